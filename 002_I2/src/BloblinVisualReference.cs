@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to EnemyVisualReference.
+/// </summary>
+public class BloblinVisualReference : EnemyVisualReference
+{
+	
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using AllalorEngine;
+
+/// <summary>
+/// Holds only a combat config reference and has no behaviour of its own.
+/// </summary>
+public class CombatSpawnCube : MonoBehaviour 
+{
+    public RData CombatConfig;
+}

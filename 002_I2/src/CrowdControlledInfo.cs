@@ -1,0 +1,21 @@
+using System;
+
+public class CrowdControlledInfo
+{
+    public string                   ID;
+    public Type                     BehaviourType;
+    public ECrowdControlPriority    Priority;
+    public CrowdControledBehaviour  Behavior;
+    public object[]                 Params;
+
+    /// <summary>
+    /// Params defaults to null, but behaviours such as ConfusedBehaviour index into it directly.
+    /// </summary>
+    public CrowdControlledInfo(string aID, Type aBehaviour, ECrowdControlPriority aPriority, object[] aParams = null)
+    {
+        ID = aID;
+        BehaviourType = aBehaviour;
+        Priority = aPriority;
+        Params = aParams;
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Steps are numbered 0 to 2 in declaration order.
+/// </summary>
+public enum EDailyBonusStep
+{
+	STEP_CHOOSE,
+	STEP_WAIT,
+	STEP_PICKUP,
+}

@@ -1,0 +1,101 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using FrimaEngine;
+using FrimaTools;
+
+public class FindLanceMissionEvent : MissionEvent
+{
+    private CutSceneController mClay;
+    private CutSceneController mLance;
+
+    private DialogPopup mDialogPopup;
+
+    public override void Launch()
+    {
+        base.Launch();
+    }
+
+    public override void Load()
+    {
+        StartCoroutine(PrepareCutScene());
+        base.Load();
+    }
+
+    IEnumerator PrepareCutScene()
+    {
+        List<KnightController> aKnightList = MonoSingleton<CombatManager>.Instance.GetKnightList();
+        // Unlocks Lance before anything is shown or loaded.
+        MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
+
+        for (int i = 0; i < aKnightList.Count; i++)
+        {
+            // Combat knights are hidden rather than destroyed, for the duration of the cutscene.
+            aKnightList[i].gameObject.SetActive(false);
+        }
+
+        RData aKnightVisual = EKnightMap.GetKnightData(EKnightType.Clay).m_VisualReference;
+
+        yield return aKnightVisual.Load();
+        GameObject aClayGameObject = (GameObject)aKnightVisual.target;
+        aKnightVisual.Dispose();
+
+        // Clay spawns 10 units along +x from the centre. The LookAt on the next line turns it to
+        // face -x, toward Lance.
+        aClayGameObject = (GameObject)Instantiate(aClayGameObject, m_EventCenter - Vector3.left * 10.0f, Quaternion.LookRotation(-Vector3.left));
+        aClayGameObject.transform.LookAt(new Vector3(aClayGameObject.transform.position.x - 1.0f, aClayGameObject.transform.position.y, aClayGameObject.transform.position.z));
+        aClayGameObject.AddComponent(EKnightMap.GetKnightData(EKnightType.Clay).CharacterScriptClass);
+        // The cutscene crowd control keeps Clay's own controller idle so that CutSceneController
+        // can drive it.
+        aClayGameObject.GetComponent<KnightController>().GetCrowdControlled(new CrowdControlledInfo("CutScene", null, ECrowdControlPriority.MAX));
+        mClay = aClayGameObject.gameObject.AddComponent<CutSceneController>();
+
+        aKnightVisual = EKnightMap.GetKnightData(EKnightType.Lance).m_VisualReference;
+
+        yield return aKnightVisual.Load();
+        GameObject aLanceGameObject = (GameObject)aKnightVisual.target;
+        aKnightVisual.Dispose();
+
+        // Lance stands at the centre facing +x, toward Clay.
+        aLanceGameObject = (GameObject)Instantiate(aLanceGameObject, m_EventCenter, Quaternion.LookRotation(-Vector3.left));
+        aLanceGameObject.AddComponent(EKnightMap.GetKnightData(EKnightType.Lance).CharacterScriptClass);
+        aLanceGameObject.GetComponent<KnightController>().GetCrowdControlled(new CrowdControlledInfo("CutScene", null, ECrowdControlPriority.MAX));
+        mLance = (CutSceneController)aLanceGameObject.AddComponent<CutSceneController>();
+
+        StartCam(aLanceGameObject.GetComponent<CharacterVisualReference>().m_CamTarget);
+
+        LoadDone();
+    }
+
+    public override void Run()
+    {
+        // Subscribed before the move starts so that an immediate arrival still raises the
+        // callback.
+        mClay.OnPositionReached += OnClayReachedPosition;
+        // Clay walks 5.5 units and stops 4.5 units from Lance.
+        mClay.MoveToPosition(m_EventCenter - Vector3.left * 4.5f);
+        mLance.LookAtThat(mClay.gameObject);
+    }
+
+    void OnClayReachedPosition()
+    {
+        // Unsubscribed so the dialog opens only once.
+        mClay.OnPositionReached -= OnClayReachedPosition;
+        MonoSingleton<DialogManager>.Instance.ShowDialog(m_DialogList, OnDialogDone, null, true, EDialogDirection.Left);
+    }
+
+    void OnDialogDone()
+    {
+        MonoSingleton<DialogManager>.Instance.HideDialog();
+        EndEvent();
+    }
+
+    protected override void EndEvent()
+    {
+        mLance.StopLooking();
+        // Both cutscene instances are destroyed before the base ending runs.
+        Destroy(mClay.gameObject);
+        Destroy(mLance.gameObject);
+        base.EndEvent();
+    }
+}

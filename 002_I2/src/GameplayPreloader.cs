@@ -1,0 +1,7 @@
+using UnityEngine;
+using AllalorEngine;
+
+public class GameplayPreloader : PreloaderData
+{
+    
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Charge effect objects switched on and off by LanceController across the charge states.
+/// </summary>
+public class LanceVisualReference : KnightVisualReference 
+{
+	#region FX Reference
+	
+	public GameObject m_SwordCharge;
+	public GameObject m_SwordChargeReady;
+	public GameObject m_SwordReleaseSpin;
+	
+	
+	public GameObject m_KnightCharge;
+	public GameObject m_KnightChargeReady;
+	public GameObject m_KnightReleaseSpin;
+
+	#endregion
+}

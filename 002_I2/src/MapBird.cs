@@ -1,0 +1,28 @@
+using UnityEngine;
+using FrimaEngine;
+
+public class MapBird : MonoBehaviour
+{
+    Transform mFrightener;
+    bool mAlreadyFrightened = false;
+
+    void Start()
+    {
+        // Found by name, so the scene needs an object called WorldMapFortrex or .transform throws.
+        mFrightener = GameObject.Find("WorldMapFortrex").transform;
+        Destroy(this);
+    }
+
+    void Update()
+    {
+        // The flag makes the bird sound play at most once per bird.
+        if (mAlreadyFrightened == false)
+        {
+            if (Vector3.Distance(transform.position, mFrightener.position) < 8.0f)
+            {
+                mAlreadyFrightened = true;
+                AudioManager.Instance.PlaySound("Birds", transform);
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+using AllalorEngine;
+
+/// <summary>
+/// Uses only the shared PowerData fields and adds none of its own.
+/// </summary>
+[Serializable]
+public class PowerOfUnitedKnightsData : PowerData {
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using FrimaEngine;
+
+/// <summary>
+/// Adds nothing to VirtualScrollList and serves as its own component type.
+/// </summary>
+public class PowerSelectorScroll : VirtualScrollList
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+// --------------------------------------------------------
+//SandTornado Data
+//--------------------------------------------------------
+
+public class SandTornadoData : PowerData
+{
+}

@@ -1,0 +1,8 @@
+using FrimaEngine;
+
+/// <summary>
+/// No tuning beyond the shared PowerData fields.
+/// </summary>
+public class SilkSpiderData : PowerData
+{
+}

@@ -1,0 +1,5 @@
+using FrimaEngine;
+
+public class SkunkStenchData : PowerData
+{
+}
