@@ -1,5 +1,5 @@
 using System.Collections;
-using AllalorEngine;
+using FrimaEngine;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -62,7 +62,7 @@ public class ChangeLevelTutorialStep : AbstractTutorialStep
         if (WaitForScreenToBeReady != EScreen.TutorialArrow)
         {
             ScreenInfo info = EScreenMap.Value[WaitForScreenToBeReady];
-            AllalorEngine.UIScreen screen = ScreenManager.Instance.GetScreen(info.m_Screen);
+            FrimaEngine.UIScreen screen = ScreenManager.Instance.GetScreen(info.m_Screen);
             while (screen != null)
             {
                 yield return new WaitForEndOfFrame();

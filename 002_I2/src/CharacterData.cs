@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 
 //Base class for games to stand values common to CharacterController on prefab instance.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// A world-map mission cube. It shows the mission confirm while m_Fortrex is inside the detection

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 using I2.Loc;
 using TMPro;
 using UnityEngine;

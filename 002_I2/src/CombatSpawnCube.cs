@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Holds only a combat config reference and has no behaviour of its own.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 
 public class CreditsScreen : UIScreen
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Summons a taunting chicken in front of the caster that pulls enemies onto itself, then explodes

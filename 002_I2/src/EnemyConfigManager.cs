@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class EnemyConfigManager : AllalorEngine.MonoSingleton<EnemyConfigManager> {
+public class EnemyConfigManager : FrimaEngine.MonoSingleton<EnemyConfigManager> {
 
     [Tooltip("1.0f == 100% health || 2.0f == 200% health")]
     public Range MiniBossHealthBonusPercent;

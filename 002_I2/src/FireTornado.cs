@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Moving tornado that homes on the nearest enemy it has touched, or on the caster when there is

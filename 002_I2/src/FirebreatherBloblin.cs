@@ -1,6 +1,6 @@
 using UnityEngine;
 using StateMachineGame;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Alternates a three-mouth flame breath with lobbed fireballs. The breath has priority, and

@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Editor-tuned values for the firebreather. Cooldowns are in seconds, since they are counted down

@@ -1,6 +1,6 @@
 using UnityEngine;
 using StateMachineGame;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Burning bloblin that rolls toward its target and pounds. Each landing leaves a damaging pillar

@@ -497,7 +497,7 @@ public class FlamaUltimate : EnemyController
             CreateFireHammerLine(hitPos, Quaternion.AngleAxis(m_FlamaData.m_HammerLineMultilineAngle, Vector3.up) * hammerForward, m_FlamaData.m_HammerLineDist, m_FlamaData.m_HammerLineSpacing);
         }
 
-        AllalorEngine.AudioManager.Instance.PlaySound("FlamaUltimate_FireHammer_SFX", transform, 1f, 0f, 0f);
+        FrimaEngine.AudioManager.Instance.PlaySound("FlamaUltimate_FireHammer_SFX", transform, 1f, 0f, 0f);
 
     }
 
@@ -609,7 +609,7 @@ public class FlamaUltimate : EnemyController
 
     private void OnAnimEvent_HammerBomb()
     {
-        AllalorEngine.AudioManager.Instance.PlaySound("FlamaUltimate_HammerBomb_SFX", transform, 1f, 0f, 0f);
+        FrimaEngine.AudioManager.Instance.PlaySound("FlamaUltimate_HammerBomb_SFX", transform, 1f, 0f, 0f);
         GameObject flamaBombGO = FXManager.Instance.PlayFX(m_FlamaData.m_FireBombBombRData, m_VisualReference.m_HammerBombLaunchPos.position,
                                                     Vector3.forward, 0f, "CombatSpecific", -1f, false).gameObject;
 
@@ -649,7 +649,7 @@ public class FlamaUltimate : EnemyController
         LookAtTarget();
 
         mAnimator.SetTrigger("FlameWreck");
-        AllalorEngine.AudioManager.Instance.PlaySound("FlamaUltimate_FlameWreck_SFX", transform, 1f, 0f, 0f);
+        FrimaEngine.AudioManager.Instance.PlaySound("FlamaUltimate_FlameWreck_SFX", transform, 1f, 0f, 0f);
 
         // The hammer and sword FX are only created while mHP is above 1.
         if (mHP > 1)
@@ -704,7 +704,7 @@ public class FlamaUltimate : EnemyController
         GameObject cycloneGO = FXManager.Instance.PlayFX(m_FlamaData.m_FireCycloneRData, m_VisualReference.m_FireCycloneLaunchPos.position,
                                                          Vector3.forward, 0f, "CombatSpecific", -1, false).gameObject;
 
-        AllalorEngine.AudioManager.Instance.PlaySound("FlamaUltimate_FireCyclone_SFX", transform, 1f, 0f, 0f);
+        FrimaEngine.AudioManager.Instance.PlaySound("FlamaUltimate_FireCyclone_SFX", transform, 1f, 0f, 0f);
 
         cycloneGO.transform.forward = m_VisualReference.m_FireCycloneLaunchPos.forward;
 

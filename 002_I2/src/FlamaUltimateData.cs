@@ -4,7 +4,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 
 [Serializable]
 public class FlamaUltimateAction

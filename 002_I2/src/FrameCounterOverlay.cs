@@ -1,6 +1,6 @@
 using UnityEngine;
 using TMPro;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Overlay that refreshes once per real second with the current frame rate and the sampled frame

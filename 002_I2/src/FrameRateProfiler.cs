@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 
 internal class FrameRateProfiler : MonoSingleton<FrameRateProfiler>
 {

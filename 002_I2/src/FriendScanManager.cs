@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 using TMPro;
 
 public class FriendScanManager : UnityBehaviour {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using AllalorEngine;
+using FrimaEngine;
 using TMPro;
 
 public class FriendScanScreen : UIScreen

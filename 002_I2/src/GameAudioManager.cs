@@ -1,10 +1,10 @@
 using UnityEngine;
 using System.Collections;
-using AllalorEngine;
+using FrimaEngine;
 using System;
 
 /// <summary>
-/// Game-side audio front end over AllalorEngine.AudioManager. Tracks one current music track and
+/// Game-side audio front end over FrimaEngine.AudioManager. Tracks one current music track and
 /// one current voice-over, and lowers the music and SFX categories while a voice-over plays.
 /// </summary>
 public class GameAudioManager : MonoSingleton<GameAudioManager>
@@ -67,8 +67,8 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
             m_PlayingVO.m_AudioObjectName = m_PlayingVO.m_AudioObject.name;
             m_PlayingVO.m_VOType = aVOType;
             // Update multipliers.
-            MonoSingleton<AllalorEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.MUSIC.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.MusicVolume * m_VolumeMultiplierForVO));
-            MonoSingleton<AllalorEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.SFX.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.FXVolume * m_VolumeMultiplierForVO));
+            MonoSingleton<FrimaEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.MUSIC.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.MusicVolume * m_VolumeMultiplierForVO));
+            MonoSingleton<FrimaEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.SFX.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.FXVolume * m_VolumeMultiplierForVO));
             // Each VO starts a watcher. Watchers check whatever VO is current, not the one they
             // were started for, so watchers of replaced VOs run until the latest VO ends and each
             // restores the volumes.
@@ -88,8 +88,8 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
             m_PlayingVO.m_AudioObject = null;
             m_PlayingVO.m_AudioObjectName = string.Empty;
             // Restore regular volumes.
-            MonoSingleton<AllalorEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.MUSIC.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.MusicVolume));
-            MonoSingleton<AllalorEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.SFX.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.FXVolume));
+            MonoSingleton<FrimaEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.MUSIC.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.MusicVolume));
+            MonoSingleton<FrimaEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.SFX.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.FXVolume));
         }
     }
     /// <summary>
@@ -105,8 +105,8 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
         m_PlayingVO.m_AudioObject = null;
         m_PlayingVO.m_AudioObjectName = string.Empty;
         // Restore regular volumes.
-        MonoSingleton<AllalorEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.MUSIC.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.MusicVolume));
-        MonoSingleton<AllalorEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.SFX.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.FXVolume));
+        MonoSingleton<FrimaEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.MUSIC.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.MusicVolume));
+        MonoSingleton<FrimaEngine.AudioManager>.Instance.SetCategoryVolume(SoundCategory.SFX.ToString(), (MonoSingleton<OptionsManager>.Instance.Options.FXVolume));
     }
 
     public void PlayVOAsync(string aVOName, VOType aVOType, RData aSoundBankToLoad)
@@ -123,10 +123,10 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
     {
         if (!RData.IsNullOrEmpty(aSoundBankToLoad) && !string.IsNullOrEmpty(aVOName))
         {
-            if (!MonoSingleton<AllalorEngine.AudioManager>.Instance.IsSoundBankLoaded(aSoundBankToLoad))
+            if (!MonoSingleton<FrimaEngine.AudioManager>.Instance.IsSoundBankLoaded(aSoundBankToLoad))
             {
-                AllalorEngine.SoundBankInfo info = new AllalorEngine.SoundBankInfo(aSoundBankToLoad, SoundCategory.VO.ToString());
-                yield return MonoSingleton<AllalorEngine.AudioManager>.Instance.LoadSoundBank(info);    // Wait for the sound bank to be loaded.
+                FrimaEngine.SoundBankInfo info = new FrimaEngine.SoundBankInfo(aSoundBankToLoad, SoundCategory.VO.ToString());
+                yield return MonoSingleton<FrimaEngine.AudioManager>.Instance.LoadSoundBank(info);    // Wait for the sound bank to be loaded.
             }
             AudioObject voAudioObject = PlayVO(aVOName, aVOType);                           // Play the VOSound.
             if (voAudioObject != null)
@@ -135,7 +135,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
             }
             else
             {
-                MonoSingleton<AllalorEngine.AudioManager>.Instance.UnloadSoundBank(aSoundBankToLoad); // The VO wasn't played. Unload immediately.
+                MonoSingleton<FrimaEngine.AudioManager>.Instance.UnloadSoundBank(aSoundBankToLoad); // The VO wasn't played. Unload immediately.
             }
         }
         else
@@ -155,7 +155,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
         }
         if (!RData.IsNullOrEmpty(aSoundBankToUnload))
         {
-            MonoSingleton<AllalorEngine.AudioManager>.Instance.UnloadSoundBank(aSoundBankToUnload);
+            MonoSingleton<FrimaEngine.AudioManager>.Instance.UnloadSoundBank(aSoundBankToUnload);
         }
     }
 
@@ -215,7 +215,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
         }
         else
         {
-            m_CurrentPlayingMusic = MonoSingleton<AllalorEngine.AudioManager>.Instance.PlayMusic(aMusic, aVolume, 0f, 0f) as AudioObject;
+            m_CurrentPlayingMusic = MonoSingleton<FrimaEngine.AudioManager>.Instance.PlayMusic(aMusic, aVolume, 0f, 0f) as AudioObject;
         }
 
         if (m_CurrentPlayingMusic == null)
@@ -249,7 +249,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
         }
         else
         {
-            m_CurrentPlayingMusic = MonoSingleton<AllalorEngine.AudioManager>.Instance.PlayMusic(aMusic + "Intro", aVolume, 0f, 0f) as AudioObject;
+            m_CurrentPlayingMusic = MonoSingleton<FrimaEngine.AudioManager>.Instance.PlayMusic(aMusic + "Intro", aVolume, 0f, 0f) as AudioObject;
         }
         
         if (m_CurrentPlayingMusic == null)
@@ -278,7 +278,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
         }
         else
         {
-            m_CurrentPlayingMusic = MonoSingleton<AllalorEngine.AudioManager>.Instance.PlayMusic(aMusic, aPosition, null, aVolume, 0f, 0f) as AudioObject;
+            m_CurrentPlayingMusic = MonoSingleton<FrimaEngine.AudioManager>.Instance.PlayMusic(aMusic, aPosition, null, aVolume, 0f, 0f) as AudioObject;
         }
 
         if (m_CurrentPlayingMusic == null)
@@ -308,7 +308,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
         }
         else
         {
-            m_CurrentPlayingMusic = MonoSingleton<AllalorEngine.AudioManager>.Instance.PlayMusic(aMusic, aTransform, aVolume, 0f, 0f) as AudioObject;
+            m_CurrentPlayingMusic = MonoSingleton<FrimaEngine.AudioManager>.Instance.PlayMusic(aMusic, aTransform, aVolume, 0f, 0f) as AudioObject;
         }
 
         if (m_CurrentPlayingMusic == null)
@@ -337,7 +337,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
     /// </summary>
     public AudioSource Play2DSound(string aSFX, float aVolume = 1.0f)
     {
-        AudioObject sfx = MonoSingleton<AllalorEngine.AudioManager>.Instance.PlaySound(aSFX, aVolume, 0f, 0f) as AudioObject;
+        AudioObject sfx = MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound(aSFX, aVolume, 0f, 0f) as AudioObject;
         if (sfx == null)
         {
             Debug.LogWarning("Error when playing 2D sound : " + aSFX);
@@ -350,7 +350,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
 
     public AudioSource Play3DSound(string aSound, Vector3 aPosition, float aMinDist = 1, float aMaxDist = 500, float aVolume = 1.0f)
     {
-        AudioObject sfx = MonoSingleton<AllalorEngine.AudioManager>.Instance.PlaySound(aSound, aPosition, null, aVolume, 0f, 0f) as AudioObject;
+        AudioObject sfx = MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound(aSound, aPosition, null, aVolume, 0f, 0f) as AudioObject;
         if (sfx == null)
         {
             Debug.LogWarning("Error when playing 3D sound : " + aSound);
@@ -368,7 +368,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
 
     public AudioSource Play3DSoundWithParent(string aSound, Transform aTransform, float aMinDist = 1, float aMaxDist = 500, float aVolume = 1.0f)
     {
-        AudioObject sfx = MonoSingleton<AllalorEngine.AudioManager>.Instance.PlaySound(aSound, aTransform, aVolume, 0f, 0f) as AudioObject;
+        AudioObject sfx = MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound(aSound, aTransform, aVolume, 0f, 0f) as AudioObject;
         if (sfx == null)
         {
             Debug.LogWarning("Error when playing 3D sound : " + aSound);
@@ -446,7 +446,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
 
     public void StopSound(string a_SoundLinkage)
     {
-        MonoSingleton<AllalorEngine.AudioManager>.Instance.StopSound(a_SoundLinkage);
+        MonoSingleton<FrimaEngine.AudioManager>.Instance.StopSound(a_SoundLinkage);
     }
 
 	#endregion

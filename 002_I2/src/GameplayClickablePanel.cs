@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public class GameplayClickablePanel : AllalorEngine.UIScreen
+public class GameplayClickablePanel : FrimaEngine.UIScreen
 {
     public event System.Action<Vector2> OnMouseDown;
     public event System.Action<Vector2> OnMouseUp;

@@ -1,11 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class GarageInteractionScreen : AllalorEngine.UIScreen {
+public class GarageInteractionScreen : FrimaEngine.UIScreen {
 
 
 	public string m_CelebrationSound;
-	public AllalorEngine.SoundBankInfo m_SoundBankInfo ;
+	public FrimaEngine.SoundBankInfo m_SoundBankInfo ;
 	public TMPro.TextMeshProUGUI m_VehicleName;
 	public TMPro.TextMeshProUGUI m_TapToPlayText;
 	public GameObject m_VehicleFinishedCelebration;
@@ -15,32 +15,32 @@ public class GarageInteractionScreen : AllalorEngine.UIScreen {
 	
 		// The sound bank is loaded for this screen's lifetime and unloaded through its RData in
 		// OnDestroy.
-		AllalorEngine.MonoSingleton<AllalorEngine.AudioManager>.Instance.LoadSoundBank (m_SoundBankInfo);
+		FrimaEngine.MonoSingleton<FrimaEngine.AudioManager>.Instance.LoadSoundBank (m_SoundBankInfo);
 
 	}
 
 
 	protected override void OnDestroy ()
 	{
-		AllalorEngine.MonoSingleton<AllalorEngine.AudioManager>.Instance.UnloadSoundBank (m_SoundBankInfo.m_RData);
+		FrimaEngine.MonoSingleton<FrimaEngine.AudioManager>.Instance.UnloadSoundBank (m_SoundBankInfo.m_RData);
 	}
 
 
 	public void PlayCelebration(){
 		// Shows the vehicle name and the completed text in upper case on two lines, with the
 		// second line starting with a space.
-		m_VehicleName.text = AllalorEngine.MonoSingleton<GarageManager>.Instance.CurrentVehiculeData.m_NameLocID.Text.ToUpper() +"\n " + AllalorEngine.MonoSingleton<GarageManager>.Instance.m_CompletedID.Text.ToUpper();
+		m_VehicleName.text = FrimaEngine.MonoSingleton<GarageManager>.Instance.CurrentVehiculeData.m_NameLocID.Text.ToUpper() +"\n " + FrimaEngine.MonoSingleton<GarageManager>.Instance.m_CompletedID.Text.ToUpper();
 
 		// The celebration object is activated before the sound plays.
 		m_VehicleFinishedCelebration.SetActive (true);
-		AllalorEngine.MonoSingleton<AllalorEngine.AudioManager>.Instance.PlaySound(m_CelebrationSound);
+		FrimaEngine.MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound(m_CelebrationSound);
 
 	}
 	#region BUTTON_CALLBACK
 
 	public void BackButtonClick(){
 
-		AllalorEngine.MonoSingleton<GarageManager>.Instance.SwitchScreenToUpgradeView ();
+		FrimaEngine.MonoSingleton<GarageManager>.Instance.SwitchScreenToUpgradeView ();
 	}
 
 

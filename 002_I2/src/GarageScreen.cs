@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using AllalorEngine;
+using FrimaEngine;
 using TMPro;
 using UnityEngine.UI;
 

@@ -1,4 +1,4 @@
-using AllalorEngine;
+using FrimaEngine;
 using I2.Loc.SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;

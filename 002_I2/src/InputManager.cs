@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// This manager let the gameplay know the kind of input we
@@ -62,7 +62,7 @@ public class InputManager : MonoSingleton<InputManager>
             if (Mathf.Abs(lDeltaVec.x) > lThreshHoldHorizontal && 
                 Mathf.Abs(lDeltaVec.y) > lThreeholdVertical)
             {
-                AllalorEngine.MonoSingleton<CheatManagerNex>.Instance.ShowCheats();
+                FrimaEngine.MonoSingleton<CheatManagerNex>.Instance.ShowCheats();
             }
         }
     }

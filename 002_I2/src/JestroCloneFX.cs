@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 
 
 /// <summary>

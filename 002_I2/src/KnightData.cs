@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 using I2.Loc;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Rolling pounder with a burning fire trail. It pounds once inside m_PoundAttackRange and after

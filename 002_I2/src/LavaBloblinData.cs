@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Fire trail timing in seconds, pound cooldown range, pound duration and pound range.

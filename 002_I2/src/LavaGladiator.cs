@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Melee fighter. Every m_WarCryCooldown seconds it shouts, giving nearby enemies a timed damage

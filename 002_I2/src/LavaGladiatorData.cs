@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// War cry range in world units, duration and cooldown in seconds, attack turn rate in degrees per

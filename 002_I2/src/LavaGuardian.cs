@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Melee fighter with a normal strike and a cooldown-gated shatter strike that damages and knocks

@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// All values default to zero, so each asset must set its cooldowns, shatter range and knockback.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using AllalorEngine;
+using FrimaEngine;
 
 public class MatCapApplicator : MonoBehaviour 
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Plays the cannon and circuit dissolve-in, spawns the knight-specific bot, dissolves everything

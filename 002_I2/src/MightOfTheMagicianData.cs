@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 public class MightOfTheMagicianData : PowerData
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Raises weapon damage for the duration, with a coloured weapon glow and an aura on the caster.

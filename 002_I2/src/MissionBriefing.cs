@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine.UI;
 using TMPro;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 
 public class MissionBriefingPowers : MonoBehaviour
 {

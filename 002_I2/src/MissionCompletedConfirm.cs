@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.ObjectModel;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Popup that tracks a world map object. It expects a_Infos as {MissionData, parent GameObject}. It

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using AllalorEngine;
+using FrimaEngine;
 using System;
 
 using Random = UnityEngine.Random;

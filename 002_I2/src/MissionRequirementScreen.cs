@@ -1,6 +1,6 @@
 using UnityEngine;
 using TMPro;
-using AllalorEngine;
+using FrimaEngine;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -11,9 +11,9 @@ public class MonsoonStormData : PowerData
     public float m_HealTickFrequency = 1f;
     public float m_HealTickAmountPercent = 0.02f;
     public float m_SlowAmout = -0.25f;
-    public AllalorEngine.RData m_RainFX;
-    public AllalorEngine.RData m_CloudFX;
-    public AllalorEngine.RData m_SlowFX;
+    public FrimaEngine.RData m_RainFX;
+    public FrimaEngine.RData m_CloudFX;
+    public FrimaEngine.RData m_SlowFX;
 }
 
 /// <summary>

@@ -6,9 +6,9 @@ public class MothSwarmData : PowerData
     public float m_VulnerabilityPercent = 0.4f;
     public string m_ActivationSound = "Power_MothSwarm";
     public float m_LoopingSfxTimeBuffer = 1f;
-    public AllalorEngine.RData m_VulnerabilityFX;
-    public AllalorEngine.RData m_MothFX;
-    public AllalorEngine.RData m_ActivationFX;
+    public FrimaEngine.RData m_VulnerabilityFX;
+    public FrimaEngine.RData m_MothFX;
+    public FrimaEngine.RData m_ActivationFX;
 }
 
 /// <summary>

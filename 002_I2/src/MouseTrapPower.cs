@@ -5,10 +5,10 @@ public class MouseTrapData : PowerData
 {
     public int m_FlatBaseDamage = 100;
     public float m_TrapDamage = 2.25f;
-    public AllalorEngine.RData m_CheeseFX;
-    public AllalorEngine.RData m_TrapFX;
-    public AllalorEngine.RData m_ImpactFX;
-    public AllalorEngine.RData m_TrailFX;
+    public FrimaEngine.RData m_CheeseFX;
+    public FrimaEngine.RData m_TrapFX;
+    public FrimaEngine.RData m_ImpactFX;
+    public FrimaEngine.RData m_TrailFX;
     public int m_CheeseNumber = 5;
     public int m_TrapNumber = 5;
     public float m_FallHeight = 5;

@@ -15,15 +15,15 @@ public class NexoBladeData : PowerData
     public float m_AttackPercent2 = 2f;
     public float m_AttackPercent3 = 1.5f;
 
-    public AllalorEngine.RData m_Lightning_FX;
-    public AllalorEngine.RData m_Trail_FX;
-    public AllalorEngine.RData m_Electrocute_FX;
-    public AllalorEngine.RData m_Weapon_Glow_FX;
-    public AllalorEngine.RData m_AaronCrossbowCircuits_2x;
-    public AllalorEngine.RData m_LanceLanceCircuits_2x;
-    public AllalorEngine.RData m_AxlAxeCircuits_2X;
-    public AllalorEngine.RData m_ClaySwordCircuits_2x;
-    public AllalorEngine.RData m_MacyMace_2x;
+    public FrimaEngine.RData m_Lightning_FX;
+    public FrimaEngine.RData m_Trail_FX;
+    public FrimaEngine.RData m_Electrocute_FX;
+    public FrimaEngine.RData m_Weapon_Glow_FX;
+    public FrimaEngine.RData m_AaronCrossbowCircuits_2x;
+    public FrimaEngine.RData m_LanceLanceCircuits_2x;
+    public FrimaEngine.RData m_AxlAxeCircuits_2X;
+    public FrimaEngine.RData m_ClaySwordCircuits_2x;
+    public FrimaEngine.RData m_MacyMace_2x;
 }
 
 /// <summary>
@@ -33,7 +33,7 @@ public class NexoBladeElectrode
 {
     public GameObject m_Electrode;
 
-    public NexoBladeElectrode(AllalorEngine.RData aElectrode, CharacterController aTarget)
+    public NexoBladeElectrode(FrimaEngine.RData aElectrode, CharacterController aTarget)
     {
         m_Electrode = FXManager.Instance.PlayFX(aElectrode, aTarget.transform.position , Vector3.forward + Vector3.up, 2f, "Power", -1f).gameObject;
         m_Electrode.transform.SetParent(aTarget.transform);
@@ -50,7 +50,7 @@ public class NexoBladePower : Power
 {
     List<NexoBladeElectrode> m_Electrodes = new List<NexoBladeElectrode>();
     NexoBladeData mTypedPowerData;
-    AllalorEngine.RData m_CurrentWeaponFX;
+    FrimaEngine.RData m_CurrentWeaponFX;
     GameObject m_WeaponFXGO;
     List<CharacterController> m_EnemiesAlreadyTouched;
     CharacterController m_PreviousEnemyTargeting;
@@ -68,7 +68,7 @@ public class NexoBladePower : Power
     {
         base.UnleashPower();
         
-        AllalorEngine.AudioManager.Instance.PlaySound("Power_NexoBlade", 1, 0, 0);
+        FrimaEngine.AudioManager.Instance.PlaySound("Power_NexoBlade", 1, 0, 0);
         
         m_EnemiesAlreadyTouched = new List<CharacterController>();
 
@@ -163,7 +163,7 @@ public class NexoBladePower : Power
 
     private IEnumerator OrientedChainLight(GameObject aOrigin, GameObject aTarget)
     {
-        AllalorEngine.AudioManager.Instance.PlaySound("NexoBladeHit", 1, 0, 0);
+        FrimaEngine.AudioManager.Instance.PlaySound("NexoBladeHit", 1, 0, 0);
         GameObject _ChainLight = FXManager.Instance.PlayFX(mTypedPowerData.m_Trail_FX, 2f, "Power", 1.8f).gameObject;
         _ChainLight.GetComponent<NexoBladeTargetingLightning>().Init(aOrigin, aTarget);
         yield return 0;
@@ -230,7 +230,7 @@ public class NexoBladePower : Power
         // The chain loop checks this flag only after its current wait, so at most that wait
         // finishes first.
         m_IsFinished = true;
-        AllalorEngine.AudioManager.Instance.StopSound("Power_NexoBlade");
+        FrimaEngine.AudioManager.Instance.StopSound("Power_NexoBlade");
         OnPowerDone();
     }
 }

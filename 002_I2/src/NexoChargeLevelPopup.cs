@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using AllalorEngine;
+using FrimaEngine;
 
 public class NexoChargeLevelPopup : UIScreen
 {

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using TMPro;
 using System;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 
 public class NexoChargePopup : UIScreen
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Lingering fire that hits knights inside it once per damage delay until it returns to the pool.

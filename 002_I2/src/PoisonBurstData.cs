@@ -1,6 +1,6 @@
 using System;
 
-using AllalorEngine;
+using FrimaEngine;
 
 
 /// <summary>

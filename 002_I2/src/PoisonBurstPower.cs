@@ -3,7 +3,7 @@ using System.Collections;
 
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 using System;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Base class for a cast power. Cast loads data and asks the caster to cast. UnleashPower

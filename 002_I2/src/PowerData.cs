@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 using I2.Loc;
 using UnityEngine;
 

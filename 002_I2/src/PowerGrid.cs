@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using AllalorTools;
 using I2.Loc;
 using DG.Tweening;
-using AllalorEngine;
+using FrimaEngine;
 using TMPro;
 
 public class PowerGrid : MonoBehaviour

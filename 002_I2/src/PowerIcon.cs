@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 using Shared.AllalorEngine.AtlasMaker;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Uses only the shared PowerData fields and adds none of its own.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Turret that lives on the plant FX. After a first delay it attacks every cooldown. Damage lands

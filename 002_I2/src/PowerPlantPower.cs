@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Spawns a plant turret at the caster's weapon and finishes once the plant exists. The plant then

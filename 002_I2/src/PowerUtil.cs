@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Static registry of every added power. It keeps per-colour bonus caches that are recomputed from

@@ -1,4 +1,4 @@
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// An asset reference and how many of it to preload.

@@ -1,6 +1,6 @@
 using System;
 
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// These damage values go to each moving part of the prism FX.

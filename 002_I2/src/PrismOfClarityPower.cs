@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 
 public class PrismOfClarityPower : Power {
     private PrismOfClarityData m_PowerData;

@@ -2,7 +2,7 @@ using System;
 
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 
 
 [Serializable]

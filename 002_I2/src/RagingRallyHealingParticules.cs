@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Heal particle that an impulse throws up. After one second, MoveToCharacter takes over.

@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using System;
 
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// While active, every hit on the caster that has a hitter releases healing particles. Their total

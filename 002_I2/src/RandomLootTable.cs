@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 
 [System.Serializable]

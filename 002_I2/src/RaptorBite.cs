@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Places NB_TRAPS trap FX one second after Init and shows their raptors.

@@ -1,4 +1,4 @@
-using AllalorEngine;
+using FrimaEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using System.Collections;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 
 public class RollingFireballPower : Power

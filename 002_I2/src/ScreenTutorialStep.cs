@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -58,7 +58,7 @@ public class ScreenTutorialStep : AbstractTutorialStep
 	IEnumerator WaitForScreen()
 	{
         ScreenInfo info = EScreenMap.Value[m_ScreenInfo.Screen];
-		AllalorEngine.UIScreen screen = null;
+		FrimaEngine.UIScreen screen = null;
 		screen = ScreenManager.Instance.GetScreen(info.m_Screen);
 		// Polls each frame until the screen is registered. If it never appears, the loop never
 		// ends.
@@ -123,7 +123,7 @@ public class ScreenTutorialStep : AbstractTutorialStep
             // screen must already be loaded.
             if (aTutorialStepButton.UICamera == null && aTutorialStepButton.TutorialStep == ETutorialStep.PowerCollectionUnlockPower)
             {
-                AllalorEngine.UIScreen graphicsUI = ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.PowerCollectionScreen].m_Screen);
+                FrimaEngine.UIScreen graphicsUI = ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.PowerCollectionScreen].m_Screen);
                 aTutorialStepButton.UICamera = graphicsUI.m_ScreenCameras[0];
             }
 

@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Vuforia;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Class to manage all the state about the AR Scanning mechanic

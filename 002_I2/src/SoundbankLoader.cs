@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Loads the SFX bank at Start and unloads it in OnDestroy, tying the bank's lifetime to this

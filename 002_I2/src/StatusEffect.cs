@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Base class for timed effects. A duration of -1 means no countdown, so the effect lasts until

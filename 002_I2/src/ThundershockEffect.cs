@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Boosts a knight's weapon with a trail FX, a damage multiplier, flat damage and a hit FX.

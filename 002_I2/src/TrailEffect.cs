@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Places a marker where the object's current ballistic path drops to ground height.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 using System.Collections.Generic;
 
 public class VehiculeManager : MonoSingleton< VehiculeManager >

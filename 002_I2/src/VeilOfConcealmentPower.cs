@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using AllalorEngine;
+using FrimaEngine;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Pooled power object. A water ball dissolves in, becomes a puddle, waits for the first enemy in

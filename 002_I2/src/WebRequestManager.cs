@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using HTTP = BestHTTP;
 
-internal class WebRequestManager : AllalorEngine.MonoSingleton<WebRequestManager>
+internal class WebRequestManager : FrimaEngine.MonoSingleton<WebRequestManager>
 {
     const string CACHE_INVALIDATION_PARAM = "?v=";
     string m_CacheInvalidationParam;

@@ -5,9 +5,9 @@ using I2.Loc;
 using I2.Loc.SimpleJSON;
 using System.Collections.Generic;
 using System.IO;
-using AllalorEngine;
+using FrimaEngine;
 
-public class Where2GoManager : AllalorEngine.MonoSingleton<Where2GoManager>
+public class Where2GoManager : FrimaEngine.MonoSingleton<Where2GoManager>
 {
 	public bool m_EnableWhere2GoService;
 

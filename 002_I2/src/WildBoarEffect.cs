@@ -1,5 +1,5 @@
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// While active, adds flat damage, move speed and a damage multiplier to the knight, and launches a

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using AllalorEngine;
+using FrimaEngine;
 
 /// <summary>
 /// Popup showing the world map, with the player icon placed by its relative position within the map

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using AllalorEngine;
+using FrimaEngine;
 
 public class ZoneRequirementData : ScriptableObject
 {   

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using AllalorEngine;
+using FrimaEngine;
 
 public class ZoneRequirementSpawn:MonoBehaviour{
 
