@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Debug=FrimaEngine.Debug;
 /// <summary>
 /// base class for intro.
 /// </summary>

@@ -9,9 +9,8 @@ using UnityEngine;
 /// Chains lightning from a random enemy in range to its nearest untouched neighbours. There is one
 /// hop every 0.2 s, and the power reports done 1 s after the last hop.
 /// </summary>
-public class BacklashLightningPower : Power
+public partial class BacklashLightningPower : Power
 {
-    private BacklashLightningData m_TypedPowerData;
     private List<TargetingLightning> m_TargetingsLightning = new List<TargetingLightning>();
     private List<Electrode> m_Electrodes = new List<Electrode>();
 
@@ -26,13 +25,6 @@ public class BacklashLightningPower : Power
     /// </summary>
     private List<CharacterController> m_EnemiesAlreadyTouched;
 
-    public override void Cast()
-    {
-        m_TypedPowerData = PowerUtil.GetPowerData(EPower.BACKLASH_LIGHTNING) as BacklashLightningData;
-        SetPowerData(m_TypedPowerData);
-        mCaster.CastPower(EPower.BACKLASH_LIGHTNING, UnleashPower);
-    }
-
     /// <summary>
     /// Line endpoints are set again every frame so each bolt follows the characters as they move.
     /// </summary>
@@ -44,33 +36,11 @@ public class BacklashLightningPower : Power
         }
     }
 
-    public override void UnleashPower()
-    {
-        base.UnleashPower();
-
-        m_Character = GetComponent<CharacterController>();
-        m_EnemiesAlreadyTouched = new List<CharacterController>();
-
-        MonoSingleton<AudioManager>.Instance.PlaySound("Power_BacklashLightning");
-        MonoSingleton<FXManager>.Instance.PlayFX(m_TypedPowerData.m_FX_BacklashLightning_Activate, m_Character.transform.position, Vector3.forward, 1.0f, "Power", -1f, false);
-
-        m_SphereCollider = gameObject.GetComponent<SphereCollider>();
-        if(m_SphereCollider == null)
-        {
-            m_SphereCollider = gameObject.AddComponent<SphereCollider>();
-        }
-        // The radius stays 0 except inside ChainLigthningAttack, which widens it only around the
-        // target query.
-        m_SphereCollider.radius = 0;
-        m_SphereCollider.isTrigger = true;
-        StartCoroutine(WaitingLightningCharge());
-    }
-
     private IEnumerator WaitingLightningCharge()
     {
         // 0.45 s plus 0.2 s means the first strike lands about 0.65 s after unleash.
         yield return new WaitForSeconds(0.45f);
-        MonoSingleton<FXManager>.Instance.PlayFX(m_TypedPowerData.m_FX_BacklashLightning_ShieldActivate, m_Character.transform.position + (Vector3.forward + Vector3.up), Vector3.forward, 1.0f, "Power", -1f, false);
+        MonoSingleton<FXManager>.Instance.PlayFX(mTypedPowerData.m_FX_BacklashLightning_ShieldActivate, m_Character.transform.position + (Vector3.forward + Vector3.up), Vector3.forward, 1.0f, "Power", -1f, false);
         yield return new WaitForSeconds(0.2f);
 
         StartCoroutine(ChainLigthningAttack());
@@ -80,7 +50,7 @@ public class BacklashLightningPower : Power
     {
         // The query reads the collider's radius, so the range is applied just for this call and
         // reset right after.
-        m_SphereCollider.radius = m_TypedPowerData.m_Range;
+        m_SphereCollider.radius = mTypedPowerData.m_Range;
         CharacterController randomEnemy = CombatEnemyUtil.GetRandomCharacterInRange(m_SphereCollider.transform.position, m_SphereCollider.radius, 65536, null);
         m_SphereCollider.radius = 0;
         if(randomEnemy != null)
@@ -100,7 +70,7 @@ public class BacklashLightningPower : Power
             if(CombatEnemyUtil.GetTargetableEnemyList().Count > 1)
             {
                 // Stops when the closest-enemy query returns null or the hop cap is reached.
-                while(m_CurrentEnemyTargeting != null && m_EnemiesAlreadyTouched.Count() < m_TypedPowerData.m_NbMaxEnemies)
+                while(m_CurrentEnemyTargeting != null && m_EnemiesAlreadyTouched.Count() < mTypedPowerData.m_NbMaxEnemies)
                 {
                     m_CurrentEnemyTargeting = CombatEnemyUtil.GetClosestEnemyInChainStrike(m_PreviousEnemyTargeting, m_EnemiesAlreadyTouched);
                     // A null result is added too. The while condition then ends the loop on its
@@ -120,15 +90,15 @@ public class BacklashLightningPower : Power
         // Reached whether or not an enemy was found, so the power always ends here unless
         // cancelled first.
         yield return new WaitForSeconds(1f);
-        MonoSingleton<PowerActivationManager>.Instance.ForcePowerDone(m_TypedPowerData.PowerID);
+        MonoSingleton<PowerActivationManager>.Instance.ForcePowerDone(mTypedPowerData.PowerID);
     }
 
     private IEnumerator OrientedChainLight(CharacterController aBasePosition, CharacterController aTarget)
     {
-        GameObject chainLight = MonoSingleton<FXManager>.Instance.GetFromPool(m_TypedPowerData.m_FX_BacklashLightning_ElectricGate, "Power").gameObject;
+        GameObject chainLight = MonoSingleton<FXManager>.Instance.GetFromPool(mTypedPowerData.m_FX_BacklashLightning_ElectricGate, "Power").gameObject;
         m_TargetingsLightning.Add(new TargetingLightning(chainLight, aBasePosition, aTarget));
 
-        MonoSingleton<FXManager>.Instance.PlayFX(m_TypedPowerData.m_FX_BacklashLightning_ElectricGate, aBasePosition.transform.position + Vector3.up * 20f, Vector3.forward, 1.0f, "Power", -1f, false);
+        MonoSingleton<FXManager>.Instance.PlayFX(mTypedPowerData.m_FX_BacklashLightning_ElectricGate, aBasePosition.transform.position + Vector3.up * 20f, Vector3.forward, 1.0f, "Power", -1f, false);
         // With a 0.1 s step and 0.1 alpha per step, the bolt fades over roughly 1 s before
         // returning to the pool.
         StartCoroutine(m_TargetingsLightning[m_TargetingsLightning.Count - 1].FadeChainLight(0.1f, m_TargetingsLightning.Count - 1));
@@ -146,23 +116,15 @@ public class BacklashLightningPower : Power
         {
             m_PreviousEnemyTargeting = m_CurrentEnemyTargeting;
         }
-        m_Electrodes.Add(new Electrode(m_TypedPowerData.m_FX_BacklashLightning_Electrocute, m_PreviousEnemyTargeting));
+        m_Electrodes.Add(new Electrode(mTypedPowerData.m_FX_BacklashLightning_Electrocute, m_PreviousEnemyTargeting));
         MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound("Electrocute");
 
         int lTotalDamage = m_EnemiesAlreadyTouched.Count == 0 ?
-            GetDamage(m_TypedPowerData.m_TargetFlatBaseDamage, m_TypedPowerData.m_FirstTargetAttackPowerPercent) :
-            GetDamage(m_TypedPowerData.m_TargetFlatBaseDamage, m_TypedPowerData.m_OthersTargetAttackPowerPercent);
-        HitData l_HitData = new HitData(lTotalDamage, m_Character,m_TypedPowerData.PowerColor);
+            GetDamage(mTypedPowerData.m_TargetFlatBaseDamage, mTypedPowerData.m_FirstTargetAttackPowerPercent) :
+            GetDamage(mTypedPowerData.m_TargetFlatBaseDamage, mTypedPowerData.m_OthersTargetAttackPowerPercent);
+        HitData l_HitData = new HitData(lTotalDamage, m_Character,mTypedPowerData.PowerColor);
         l_HitData.HitStrength = EHitStrength.WEAK;
         m_PreviousEnemyTargeting.ReceiveHit(l_HitData);
-    }
-
-    protected override void ManagePowerDone(bool a_IsPowerCanceled)
-    {
-        base.ManagePowerDone(a_IsPowerCanceled);
-        // Stops the chain and any fades started on this component.
-        StopAllCoroutines();
-        OnPowerDone();
     }
 }
 

@@ -21,7 +21,7 @@ public class BacklashLightningData : PowerData {
     public int m_TargetFlatBaseDamage = 10;
 }
 
-public class BacklashLightningPower : Power {
+public partial class BacklashLightningPower : Power {
 
     private BacklashLightningData mTypedPowerData;
 
@@ -65,7 +65,7 @@ public class BacklashLightningPower : Power {
             _go.transform.parent = m_Enemy1.transform;
 
             HitData _data = new HitData( GetDamage(mTypedPowerData.m_TargetFlatBaseDamage, mTypedPowerData.m_FirstTargetAttackPowerPercent), mCaster, mTypedPowerData.PowerColor );
-            _data.HitStrength = EHitStrength.NORMAL;
+            _data.HitStrength = EHitStrength.MEDIUM;
             _data.IsDirect = false;
             m_Enemy1.ReceiveHit( _data );
 
@@ -96,7 +96,7 @@ public class BacklashLightningPower : Power {
 				MonoSingleton<FXManager>.Instance.PlayFX(mTypedPowerData.m_FX_BacklashLightning_ElectricGate, m_Enemy1.transform.position, Vector3.zero, 2.0f, "Power").gameObject.transform.LookAt(m_Enemy2.transform.position + (Vector3.up * 2f));
 
                 HitData _data2 = new HitData( GetDamage(mTypedPowerData.m_TargetFlatBaseDamage, mTypedPowerData.m_OthersTargetAttackPowerPercent), mCaster, mTypedPowerData.PowerColor );
-                _data2.HitStrength = EHitStrength.NORMAL;
+                _data2.HitStrength = EHitStrength.MEDIUM;
                 _data2.IsDirect = false;
 
                 // Locals are captured for the coroutine because the fields change on the next

@@ -170,7 +170,7 @@ public class BattleAnalytics
     {
         // None is skipped. Dictionary.Add throws on a power that is already present, so each power
         // can be added only once between clears.
-        if (aPower != EPower.None)
+        if (aPower != EPower.NONE)
             m_PowerUsedByPower.Add(aPower, 0);
     }
 

@@ -18,7 +18,7 @@ public class Bloblin : PoundingBloblin
 		/// <summary>
 		/// Starts at PURE_ENEMY_STATE_LIMIT so its ids stay clear of the base enemy states.
 		/// </summary>
-		POUND_ATTACK = (int)ENEMY_STATE.PURE_ENEMY_STATE_LIMIT,
+		POUND_ATTACK = (int)ENEMY_STATE.COUNT,
 	}
 
 	protected override void InitStateMachine()

@@ -1,33 +1,5 @@
 using UnityEngine;
 
-public enum EBlueprintType
-{
-    Equipment,
-    Vehicle,
-
-    /// <summary>
-    /// Count of blueprint types; keep it last.
-    /// </summary>
-    NumberOfType
-}
-
-public enum EBlueprintVehiclePartType
-{
-
-}
-
-public enum EBlueprintEquipmentSlotType
-{
-    Weapon,
-    Chest,
-    Helmet,
-
-    /// <summary>
-    /// Count of slot types; keep it last.
-    /// </summary>
-    NumberOfType
-}
-
 public abstract class Blueprint : Item
 {
     // ReadOnly

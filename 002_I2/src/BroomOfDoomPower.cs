@@ -1,3 +1,4 @@
+using FrimaEngine;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -61,7 +61,7 @@ public class ChangeLevelTutorialStep : AbstractTutorialStep
         // still returned, so it waits for that screen to go away. Then it pauses half a second.
         if (WaitForScreenToBeReady != EScreen.TutorialArrow)
         {
-            ScreenInfo info = EScreenMap.Value[WaitForScreenToBeReady];
+            RDataAndLayer info = EScreenMap.Value[WaitForScreenToBeReady];
             FrimaEngine.UIScreen screen = ScreenManager.Instance.GetScreen(info.m_Screen);
             while (screen != null)
             {

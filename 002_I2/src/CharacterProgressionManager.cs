@@ -59,7 +59,7 @@ public class BossProgressionManager
         // weekly boss spawning until a later call succeeds.
         CloudServices.Instance.GetWeeklyBossNextTime((EAsyncResult result, double nextReset) =>
         {
-            if (result == EAsyncResult.SUCCEEDED)
+            if (result == EAsyncResult.SUCCESS)
             {
                 m_CurrentWeeklyBossTime = nextReset;
                 // The listener is removed before it is added again, so repeated calls never

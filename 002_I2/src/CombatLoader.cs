@@ -223,7 +223,7 @@ public class CombatLoader
             {
                 EnemyWave wave = combatZoneConfig.m_EnemyWaveList[j];
 
-                if (wave.WaveType == EEnemyWaveSpawnMethod.STATIC_SPAWN)
+                if (wave.WaveType == EWaveType.USE_SPAWN_POINTS)
                 {
                     for (int k = wave.EnemyInfo.Count - 1; k >= 0; k--)
                     {
@@ -254,7 +254,7 @@ public class CombatLoader
                 
                 
                 //ONDEATH
-                if (wave.NextWaveCondition == EEnemyWaveCondition.ON_DEATH)
+                if (wave.NextWaveCondition == ENextWaveCondition.KILL_ALL_ENEMIES)
                 {
                     foreach (KeyValuePair<EEnemy, int> pair in toPreloadByEnemyThisWave)
                     {

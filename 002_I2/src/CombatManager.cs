@@ -266,7 +266,7 @@ public class CombatManager : MonoSingleton<CombatManager>
 
         // Return None without searching. The first entry whose knight matches wins, and no match
         // also gives null.
-        if (aFortrexIntroType == EFortrexIntroType.None)
+        if (aFortrexIntroType == EFortrexIntroType.NoIntro)
         {
             return null;
         }

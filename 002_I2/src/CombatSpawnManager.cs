@@ -303,7 +303,7 @@ public class CombatSpawnManager : MonoBehaviour
 		}	
 	}
 	
-	public void ResetTouchPoint(bool aIsActive)
+	public void ResetTouchPoint(bool aIsActive = false)
 	{
 		for(int _i = 0; _i < TouchPointSpawnList.Count; _i++)
 		{

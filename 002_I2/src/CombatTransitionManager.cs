@@ -163,7 +163,7 @@ public class CombatTransitionManager : MonoSingleton<CombatTransitionManager>
             System.Collections.ObjectModel.ReadOnlyCollection<EPower> equippedPowers = FrimaEngine.MonoSingleton<InventoryManager>.Instance.GetEquippedPowers();
             for (int i = equippedPowers.Count - 1; i >= 0; i--)
             {
-                if (equippedPowers[i] == EPower.None)
+                if (equippedPowers[i] == EPower.NONE)
                 {
                     continue;
                 }

@@ -46,7 +46,7 @@ public class CreditsScreen : UIScreen
 
 #if UNITY_IPHONE || UNITY_ANDROID
             // Resize the text to preferer value depending on hardware detected
-            if (MonoSingleton<QualityManagerNex>.Instance.GetQuality() == ELoadQuality.ULTRA)
+            if (MonoSingleton<QualityManagerNex>.Instance.GetQuality() == EQualitySettings.Fastest)
             {
                 aFontSize = (int)(MonoSingleton<QualityManagerNex>.Instance.GetHardwareScalingFactor() * aFontSize);
             }

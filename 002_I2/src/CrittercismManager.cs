@@ -81,7 +81,7 @@ public class CrittercismManager : MonoSingleton<CrittercismManager>
 #if UNITY_ANDROID
 		m_Criticism = new CrittercismAndroidController();
 		lApiKey = lConfig.m_CrittercismApiKeyAndroid;
-#elif UNIT_IPHONE
+#elif UNITY_IPHONE
 		m_Criticism = new CrittercismiOSController();
 		lApiKey = lConfig.m_CrittercismApiKeyiIOS;
 #else

@@ -11,7 +11,7 @@ public class CrowdControlledInfo
     /// <summary>
     /// Params defaults to null, but behaviours such as ConfusedBehaviour index into it directly.
     /// </summary>
-    public CrowdControlledInfo(string aID, Type aBehaviour, ECrowdControlPriority aPriority, object[] aParams = null)
+    public CrowdControlledInfo(string aID, Type aBehaviour = null, ECrowdControlPriority aPriority = ECrowdControlPriority.MAX, params object[] aParams)
     {
         ID = aID;
         BehaviourType = aBehaviour;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using FrimaEngine;
-using ManagerLauncher;
 
 /// <summary>
 /// Adds a dealt-damage multiplier and flat damage bonus to the controller while active. An optional

@@ -16,8 +16,8 @@ public class DynamiteScurrier : EnemyController
 		/// <summary>
 		/// Ids follow the base enemy states.
 		/// </summary>
-		THROW_ONE_DYNAMITE = (int)ENEMY_STATE.PURE_ENEMY_STATE_LIMIT,
-        THROW_THREE_DYNAMITE=(int)ENEMY_STATE.PURE_ENEMY_STATE_LIMIT+1,
+		THROW_ONE_DYNAMITE = (int)ENEMY_STATE.COUNT,
+        THROW_THREE_DYNAMITE=(int)ENEMY_STATE.COUNT+1,
 	}
 
 	protected override void InitStateMachine()

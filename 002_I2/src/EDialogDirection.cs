@@ -5,5 +5,6 @@ public enum EDialogDirection
 {
 	None,
 	Left,
-	Right
+	Right,
+	Both
 }

@@ -40,7 +40,7 @@ public class EPowerMap : FrimaEngine.EnumMapper<EPower, FrimaEngine.RData>
 		foreach(EPower lType in System.Enum.GetValues(typeof(EPower)))
 		{
 			// None first always.
-			if(lType == EPower.None)
+			if(lType == EPower.NONE)
 			{
 				continue;
 			}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ManagerLauncher;
 
 /// <summary>
 /// Base zone. It applies each registered status to characters entering its collision sampler and

@@ -3,12 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using FrimaEngine;
 
-public enum ENextWaveCondition
-{
-	CLEARED,
-	DELAY
-}
-
 /// <summary>
 /// Fights are counted from the mission data. Zones are visited in index order, and each finished
 /// fight drops a chest.
@@ -373,7 +367,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 					yield return new WaitForEndOfFrame();
 				}
 
-				if(lNextWaveCondition == ENextWaveCondition.CLEARED && CombatEnemyUtil.GetEnemyCount() <= 0)
+				if(lNextWaveCondition == ENextWaveCondition.KILL_ALL_ENEMIES && CombatEnemyUtil.GetEnemyCount() <= 0)
 				{
 					lCanSpawnNextWave = true;
 				}

@@ -36,7 +36,7 @@ public class EquipmentProgressionTable : ScriptableObject, ICsvImporter
             l_Entry.FirstBonus = System.Convert.ToSingle(l_Row["FirstBonus"]);
             l_Entry.SecondBonus = System.Convert.ToSingle(l_Row["SecondBonus"]);
             // Any currency text other than exactly MemoryBits maps to Touchpoint.
-            l_Entry.Currency = l_Row["Currency"].ToString() == "MemoryBits" ? EItemType.MemoryBit : EItemType.Touchpoint;
+            l_Entry.Currency = l_Row["Currency"].ToString() == "MemoryBits" ? EItemType.Currency : EItemType.Blueprint;
             l_Entry.Cost = (int)l_Row["Cost"];
             l_Entry.UpgradeDuration = (int)l_Row["UpgradeDuration"];
 

@@ -12,6 +12,8 @@ public class FXManager : MonoSingleton<FXManager>{
 	public const string COMBAT_GENERIC_POOL_GROUP_NAME 		= "CombatGeneric";
 	public const string COMBAT_SPECIFIC_POOL_GROUP_NAME 	= "CombatSpecific";
 	public const string POWER_POOL_GROUP_NAME 				= "Power";
+	public const string POOL_NAME_POWER 					= POWER_POOL_GROUP_NAME;
+	public const string COMBAT_SPECIFIC 					= COMBAT_SPECIFIC_POOL_GROUP_NAME;
 
 	private PoolManager mPMInstance;
 
@@ -374,13 +376,13 @@ public class FXManager : MonoSingleton<FXManager>{
 	public PlayingFX PlayFX(EFX aFX, float aDuration, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aSlowSpawnIn = false){
 		return PlayFXByRData(FXToRDataMapper.Value[aFX], Vector3.zero, Vector3.zero, aDuration,aPoolGroupName, aFadeEffectStartTime, aSlowSpawnIn);
 	}
-	public PlayingFX PlayFX(EFX aFX, Vector3 aPos, Vector3 aOrientation,float aDuration, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aSlowSpawnIn = false){
+	public PlayingFX PlayFX(EFX aFX, Vector3 aPos, Vector3 aOrientation = default(Vector3), float aDuration = 0, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aSlowSpawnIn = false){
 		return PlayFXByRData(FXToRDataMapper.Value[aFX], aPos, aOrientation, aDuration,aPoolGroupName, aFadeEffectStartTime, aSlowSpawnIn);
 	}
-	public PlayingFX PlayFX(RData aRData, float aDuration, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aSlowSpawnIn = false){
+	public PlayingFX PlayFX(RData aRData, float aDuration = 0, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aSlowSpawnIn = false){
 		return PlayFXByRData(aRData, Vector3.zero, Vector3.zero, aDuration,aPoolGroupName, aFadeEffectStartTime, aSlowSpawnIn);
 	}
-	public PlayingFX PlayFX(RData aRData, Vector3 aPos, Vector3 aOrientation,float aDuration, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aSlowSpawnIn = false){
+	public PlayingFX PlayFX(RData aRData, Vector3 aPos, Vector3 aOrientation = default(Vector3), float aDuration = 0, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aSlowSpawnIn = false){
 		return PlayFXByRData(aRData, aPos, aOrientation, aDuration,aPoolGroupName, aFadeEffectStartTime, aSlowSpawnIn);
 	}
 

@@ -28,7 +28,7 @@ public class FenceCollider : MonoBehaviour
 		Vector2[] shape = ZonePolygon.ToArray();
 
 		// Reversing the winding flips which side the extruded wall faces point toward.
-		if(PolygonTools.IsPolygonClockwise(shape) && m_NormalsOrientation == ENormalOrientation.INWARD)
+		if(PolygonTools.IsPolygonClockwise(shape) && m_NormalsOrientation == ENormalOrientation.Inward)
 		{
 			Array.Reverse(shape);
 		}
@@ -78,11 +78,4 @@ public class FenceCollider : MonoBehaviour
 			return m_ZonePolygon;
 		}
 	}
-}
-
-
-public enum ENormalOrientation
-{
-    INWARD,
-    OUTWARD,
 }

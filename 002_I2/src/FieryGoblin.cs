@@ -9,7 +9,7 @@ public class FieryGoblin : ExplodingGloblin
         /// Shares the value of ENEMY_STATE.CHARGING, so the state machine uses this state where the
         /// base would charge.
         /// </summary>
-        MELEE_ATTACK = ENEMY_STATE.CHARGING
+        MELEE_ATTACK = ENEMY_STATE.COUNT
     }
 
 	FieryGoblinData 			mData;

@@ -8,7 +8,7 @@ public class FireScorpion : EnemyController
         /// <summary>
         /// The next states take the integer values that follow CHARGING.
         /// </summary>
-        PREPARE_BEAM = ENEMY_STATE.CHARGING,
+        PREPARE_BEAM = ENEMY_STATE.COUNT,
         LAUNCH_BEAM,
         RECOVER_FROM_BEAM,
         THROW_BOMB,

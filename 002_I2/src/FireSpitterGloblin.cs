@@ -8,7 +8,7 @@ public class FireSpitterGloblin : ExplodingGloblin
         /// <summary>
         /// Shares the value of CHARGING. SPIT_FIRE takes the next integer.
         /// </summary>
-        MOVE_BACK = ENEMY_STATE.CHARGING,
+        MOVE_BACK = ENEMY_STATE.COUNT,
         SPIT_FIRE
     }
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using StateMachineGame;
+using static FrimaEngine.StateMachineGame;
 using FrimaEngine;
 
 /// <summary>

@@ -1,3 +1,4 @@
+using FrimaEngine;
 using UnityEngine;
 
 /// <summary>

@@ -44,7 +44,7 @@ public class GreatestHitsPower : Power
     {
 		mLastPower = MonoSingleton<PowerActivationManager>.Instance.LastUsedPower;
 
-		if (mLastPower == EPower.N_A) {
+		if (mLastPower == EPower.NONE) {
 			mLastPower = GetRandomPower();
 			// The random pick is stored as the last used power.
 			MonoSingleton<PowerActivationManager>.Instance.LastUsedPower = mLastPower;

@@ -52,7 +52,7 @@ public class HubBriefNewsPanel : HubItemsLoader
                 {
                     // On failure the panel shows the connection popup and message box instead of
                     // an empty list.
-                    if (result == EAsyncResult.Success)
+                    if (result == EAsyncResult.SUCCESS)
                         PopulateContainer(aHubItemData, m_Container, GetItem);
                     else
                         ShowMessage();

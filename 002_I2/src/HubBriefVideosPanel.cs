@@ -45,7 +45,7 @@ public class HubBriefVideosPanel : HubItemsLoader
                 {
                     // A failed request shows the shared error popup and the message box. A success
                     // fills the container, capped by m_MaxItemsCount.
-                    if (result == EAsyncResult.Success)
+                    if (result == EAsyncResult.SUCCESS)
                         PopulateContainer(aHubItemData, m_Container, GetItem);
                     else
                         ShowMessage();

@@ -69,7 +69,7 @@ public abstract class HubItemsLoader : MonoBehaviour
         {
             ApplicationManager.Configuration qualitySetting = MonoSingleton<ApplicationManager>.Instance.ApplicationConfig;
 
-            bool useLowSpecs = MonoSingleton<QualityManagerNex>.Instance.GetQuality() == EQuality.LOW;
+            bool useLowSpecs = MonoSingleton<QualityManagerNex>.Instance.GetQuality() == EQualitySettings.Low;
 
             // Low quality uses the min-spec news count from the app config. Otherwise the normal
             // count is used.

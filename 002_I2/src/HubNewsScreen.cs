@@ -58,7 +58,7 @@ public class HubNewsScreen : HubItemsLoader
         HubData.Instance.GetNewsItems(false,
                 (result, aHubItemData) =>
                 {
-                    if (result == EAsyncResult.Success)
+                    if (result == EAsyncResult.SUCCESS)
                     {
                         // An empty success shows an info popup instead of leaving the container
                         // blank. The message box is not shown.

@@ -29,7 +29,7 @@ public class HubVideosScreen : HubItemsLoader {
 
 	protected override void LoadContents() { 
 		HubData.Instance.GetVideoItems(false, ( (resultStatus, videos) => {
-			if (resultStatus == EAsyncResult.EAsyncResult_Succeeded) {
+			if (resultStatus == EAsyncResult.SUCCESS) {
 				// An empty but successful result shows an info popup and leaves both containers
 				// unfilled.
 				if (videos.Length <= 0) {

@@ -76,7 +76,7 @@ public class IceDragonTrailEffect : TrailEffect
 			MonoSingleton<AudioManager>.Instance.PlaySound("Spawn_Spikes", 1f, 0f, 0f);
 
 			// An enemy within radius 2 of several colliders is hit once per collider.
-			Collider[] enemies = Physics.OverlapSphere(colliderPos, 2, m_HitLayer);
+			Collider[] enemies = Physics.OverlapSphere(colliderPos, 2, (int)m_HitLayer);
 			for (int j = enemies.Length - 1; j >= 0; j--)
 			{
 				// This expects every collider on m_HitLayer to carry a CharacterController.
@@ -96,7 +96,7 @@ public class IceDragonTrailEffect : TrailEffect
 		{
 			Vector3 colliderPos = mColliderList[i].transform.position;
 			
-			Collider[] enemies = Physics.OverlapSphere(colliderPos, 2, m_HitLayer);
+			Collider[] enemies = Physics.OverlapSphere(colliderPos, 2, (int)m_HitLayer);
 			for (int j = enemies.Length - 1; j >= 0; j--)
 			{
 				enemies[j].GetComponent<CharacterController>().ReceiveHit(hit);

@@ -34,9 +34,9 @@ public class IncinerateFireBall : MonoBehaviour, IPoolableObject
     void OnTriggerEnter(Collider aCol)
     {
         // Only contacts on the ground or enemy layers set off the impact.
-        if ((1 << aCol.gameObject.layer & LayerMaskConstants.GROUND) != 0 || (1 << aCol.gameObject.layer & LayerMaskConstants.ENEMY) != 0)
+        if ((1 << aCol.gameObject.layer & (int)LayerMaskConstants.GROUND) != 0 || (1 << aCol.gameObject.layer & (int)LayerMaskConstants.ENEMY) != 0)
         {
-            Collider[] lCol = Physics.OverlapSphere(transform.position, m_PowerData.m_FireballImpactRadius, LayerMaskConstants.ENEMY);
+            Collider[] lCol = Physics.OverlapSphere(transform.position, m_PowerData.m_FireballImpactRadius, (int)LayerMaskConstants.ENEMY);
 
             MonoSingleton<GameAudioManager>.Instance.Play2DSound("Hit_SFX");
 

@@ -7,6 +7,8 @@ using FrimaEngine;
 [RequireComponent(typeof(JestroAnimEventInvoker))]
 public class Jestro : EnemyController
 {
+    private const string POOL_NAME = FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME;
+    private const float POOL_TIMEOUT = 3f;
     private bool        mCanCastFireNova = false;
 
     public bool         CanCastFireNova {

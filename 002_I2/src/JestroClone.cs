@@ -7,6 +7,7 @@ using FrimaEngine;
 /// </summary>
 public class JestroClone : EnemyController 
 {
+    private const string POOL_NAME = FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME;
     private int     mHitToVanish;
     private float   mShootCooldown    = 3.0f;
     private float   mProjectileSpeed;

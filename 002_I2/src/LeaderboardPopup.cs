@@ -63,7 +63,7 @@ public class LeaderboardPopup : UIScreen
 			HideLoading();
 
 			// A failure and a successful but empty board both show the no-result message.
-			if (boardResult == EAsyncResult.EAsyncResult_Succeeded && scores.Length > 0)
+			if (boardResult == EAsyncResult.SUCCESS && scores.Length > 0)
 			{
 				// The player's own row appears only when the board has entries and playerScore is
 				// not null.

@@ -1,15 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Values start at 1, so a default of 0 means no kind was set.
-/// </summary>
-public enum ELootType
-{
-    LOOT_TABLE = 1,
-    LOOT_CONTAINER,
-    ITEM,
-}
-
 public class LootTable : LootInfo, ICsvImporter
 {
     public LootTableEntry[] Table;

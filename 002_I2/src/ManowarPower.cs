@@ -90,7 +90,7 @@ public class ManowarPower : Power
                     mTypedPowerData.m_ElectrocuteFX,
                     m_Enemies[i].transform.position,
                     Vector3.zero,
-                    duration: 1.0f).gameObject;
+                    aDuration: 1.0f).gameObject;
 
                 m_Enemies[i].ReceiveHit(hitData);
 				// ApplyStunEffect

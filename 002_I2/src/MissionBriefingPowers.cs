@@ -12,7 +12,7 @@ public class MissionBriefingPowers : MonoBehaviour
 
         for(int i = 0; i < m_PowerIconList.Count; i++)
         {
-            if(i >= EquippedPowerList.Count || EquippedPowerList[i] == EPower.NoPower)
+            if(i >= EquippedPowerList.Count || EquippedPowerList[i] == EPower.NONE)
             {
                 m_PowerIconList[i].gameObject.SetActive(false);
             }

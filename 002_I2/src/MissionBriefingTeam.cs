@@ -36,7 +36,7 @@ public class MissionBriefingTeam : MonoBehaviour
             }
             else
             {
-                PlayerData data = EKnightMap.GetKnightData(party[i]);
+                KnightData data = EKnightMap.GetKnightData(party[i]);
 
                 CharacterImages[i].SpriteName = "UiKnightPict" + data.m_KnightSpriteName + "_Ui";
                 CharacterImages[i].Refresh();

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using FrimaEngine;
+using System;
 
 public class PhoenixBlazePower : Power
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using Debug=FrimaEngine.Debug;
 
 /// <summary>
 /// Plays a sound when the attached Button is clicked. While the button is not interactable, an

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ManagerLauncher;
 
 public class PoisonDamageOverTimeData : DamageOverTimeData
 {

@@ -13,7 +13,7 @@ public class Poulet : LootableObject
 	
 	private float mHealValue;
 	
-	public void Init( float aHealValue, String aPowerPool ) 
+	public void Init( float aHealValue, String aPowerPool = FXManager.COMBAT_GENERIC_POOL_GROUP_NAME ) 
 	{
 		mPoolGroupName = aPowerPool;
 		mHealValue = aHealValue;

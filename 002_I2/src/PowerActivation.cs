@@ -1,3 +1,4 @@
+using FrimaEngine;
 using UnityEngine;
 using System.Collections;
 
@@ -169,7 +170,7 @@ public class PowerActivation : MonoBehaviour
 		{
 			mAnimator.SetTrigger("PowerGroundPound");
 		}
-		else if (mPowerOutro == PowerOutro.SWORD_RAISE)
+		else if (mPowerOutro == PowerOutro.RAISE_SWORD)
 		{
 			mAnimator.SetTrigger("PowerSwordRaise");
 		}

@@ -240,7 +240,7 @@ public class PowerQuestUIData : MonoBehaviour
         }
 
         // Returns the previous icon to its normal state before marking the new one.
-        if (m_PowerSelected != EPower.None && m_IconByPower.ContainsKey(m_PowerSelected))
+        if (m_PowerSelected != EPower.NONE && m_IconByPower.ContainsKey(m_PowerSelected))
         {
             SetupPowerIconState(m_PowerSelected, m_IconByPower[m_PowerSelected]);
         }

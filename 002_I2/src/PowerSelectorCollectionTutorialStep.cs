@@ -19,7 +19,7 @@ public class PowerSelectorCollectionTutorialStep : ScreenTutorialStep
     public override void Init()
     {
         // EPower.None leaves the current PowerUnlocked value as it is.
-        if (PowerToSelect != EPower.None)
+        if (PowerToSelect != EPower.NONE)
         {
             PowerSelectorManager.PowerUnlocked = PowerUtil.GetPowerData(PowerToSelect);
         }

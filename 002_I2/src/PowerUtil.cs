@@ -9,6 +9,8 @@ using FrimaEngine;
 /// </summary>
 public class PowerUtil
 {
+	public const string c_PowerPoolName = FXManager.POWER_POOL_GROUP_NAME;
+	public const string DEFAULT_FX_POOL_NAME = FXManager.COMBAT_GENERIC_POOL_GROUP_NAME;
     /// <summary>
     /// Holds both primary and additional border IDs. A later power with the same ID replaces the
     /// earlier entry.

@@ -17,7 +17,7 @@ public class QualitySettingMaterial : MonoBehaviour
 	{
 		m_Renderer = GetComponent<Renderer>();
 		m_MaterialByQuality[(int)EQualitySettings.Low] = m_LowQualityMaterial;
-		m_MaterialByQuality[(int)EQualitySettings.None] = m_LowQualityMaterial;
+		m_MaterialByQuality[(int)EQualitySettings.Fastest] = m_LowQualityMaterial;
 		m_MaterialByQuality[(int)EQualitySettings.Mid] = m_MidQualityMaterial;
 		m_MaterialByQuality[(int)EQualitySettings.High] = m_HighQualityMaterial;
 

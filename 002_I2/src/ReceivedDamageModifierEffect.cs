@@ -1,6 +1,5 @@
 using UnityEngine;
 using FrimaEngine;
-using ManagerLauncher;
 
 /// <summary>
 /// Adds a received-damage multiplier and flat extra damage taken while active. It can also show a

@@ -1,6 +1,5 @@
 using UnityEngine;
 using FrimaEngine;
-using ManagerLauncher;
 
 public class ReceivedDamageModifierEffectData :StatusEffectData
 {

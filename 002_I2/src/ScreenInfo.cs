@@ -9,7 +9,7 @@ public class ScreenInfo
     public EScreen ScreenType;
     public object[] ScreenParams;
 
-    public ScreenInfo(EScreen aType, object[] aParams)
+    public ScreenInfo(EScreen aType, params object[] aParams)
     {
         ScreenType = aType;
         ScreenParams = aParams;

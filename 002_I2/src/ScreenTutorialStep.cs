@@ -57,7 +57,7 @@ public class ScreenTutorialStep : AbstractTutorialStep
 
 	IEnumerator WaitForScreen()
 	{
-        ScreenInfo info = EScreenMap.Value[m_ScreenInfo.Screen];
+        RDataAndLayer info = EScreenMap.Value[m_ScreenInfo.Screen];
 		FrimaEngine.UIScreen screen = null;
 		screen = ScreenManager.Instance.GetScreen(info.m_Screen);
 		// Polls each frame until the screen is registered. If it never appears, the loop never
@@ -178,7 +178,7 @@ public class ScreenTutorialStep : AbstractTutorialStep
 
     void SetUnlockedPower()
     {
-        if (m_PowerToUnlock != EPower.None)
+        if (m_PowerToUnlock != EPower.NONE)
         {
             PowerSelectorManager.PowerUnlocked = PowerUtil.GetPowerData(m_PowerToUnlock);
         }

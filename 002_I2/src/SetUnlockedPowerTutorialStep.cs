@@ -14,7 +14,7 @@ public class SetUnlockedPowerTutorialStep : AbstractTutorialStep
 		base.Begin(aReset);
 		
 		// EPower.None leaves the current PowerUnlocked value as it is.
-		if (PowerToDisplayOnlocked != EPower.None)
+		if (PowerToDisplayOnlocked != EPower.NONE)
 		{
 		    PowerSelectorManager.PowerUnlocked = PowerUtil.GetPowerData(PowerToDisplayOnlocked);
 		}

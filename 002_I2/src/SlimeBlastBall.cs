@@ -30,7 +30,7 @@ public class SlimeBlastBall : DirectProjectile
 		// first, then enemy.
 		Ray ray = new Ray(transform.position + Vector3.up, -Vector3.up);
 		RaycastHit hit;
-		if (Physics.Raycast(ray, out hit, Mathf.Infinity, (int)LayerMaskConstants.FLOOR) ||
+		if (Physics.Raycast(ray, out hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND) ||
 			Physics.Raycast(ray, out hit, Mathf.Infinity, (int)LayerMaskConstants.ENEMY))
 		{
 			Vector3 pos = hit.point;

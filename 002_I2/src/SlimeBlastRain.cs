@@ -58,7 +58,7 @@ public class SlimeBlastRain : MonoBehaviour
 		if (m_Caster.IsKnight())
 			pointAbove = CombatEnemyUtil.GetRandomZoneTarget(m_Caster, m_radius, (int)LayerMaskConstants.ENEMY, 15);
 		else
-			pointAbove = CombatEnemyUtil.GetRandomZoneTarget(m_Caster, m_radius, (int)LayerMaskConstants.PLAYER, 15);
+			pointAbove = CombatEnemyUtil.GetRandomZoneTarget(m_Caster, m_radius, (int)LayerMaskConstants.KNIGHT, 15);
 		m_ProjectileGO = FXManager.Instance.PlayFX(m_Data.m_SlimeBlast, pointAbove, Vector3.forward, 0.0f, "Power").gameObject;
 
 		if (!m_Caster.IsKnight())

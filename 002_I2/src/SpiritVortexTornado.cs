@@ -92,7 +92,7 @@ public class SpiritVortexTornado : FireTornado
                     m_HealParticles.Add(healingParticule);
                 }
                 
-                if (FlagHelper.ContainsFlag((int)enemy.GetEnemyData().TargetType, (int)ETargetType.IMMOBILE))
+                if (FlagHelper.ContainsFlag((int)enemy.GetEnemyData().TargetType, (int)ETargetType.BIG))
                 {
                     m_NotSpinningEnemyList.Add(enemy);
                 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using FrimaEngine;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// System cheats: consoles, save reset, FPS overlay, analytics test and hardware scaling.

@@ -23,7 +23,7 @@ public class TestPowerStarter : MonoBehaviour {
 		//CSVLogger
 		if (mLog == null)
 		{
-			mLog = Debug.GetLogger(typeof(Starter));
+			mLog = FrimaEngine.Debug.GetLogger(typeof(Starter));
 			CSVLoggerProxy.Init(mLog);
 		}
 	}
@@ -54,7 +54,7 @@ public class TestPowerStarter : MonoBehaviour {
 	/// The order matters: design data before progression init, power data before power progression,
 	/// and save loading only after the app configuration is ready.
 	/// </summary>
-	private IEnumerator InitializeGame() {
+	protected virtual IEnumerator InitializeGame() {
 		Input.multiTouchEnabled = false;
 
 		// Finish the bundle update check before any bundle is opened.
@@ -174,7 +174,7 @@ public class TestPowerStarter : MonoBehaviour {
 		}
 	}
 
-	private void LaunchGame() {
+	protected virtual void LaunchGame() {
 		// Set in the inspector. If its target is not a MissionData, null is passed on to the
 		// screen.
 		MissionData missionData = m_MissionData.target as MissionData;

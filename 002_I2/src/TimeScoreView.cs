@@ -46,9 +46,9 @@ public class TimeScoreView : MonoBehaviour
             for (int i = 0; i < m_PowerIcons.Length; i++)
             {
                 PowerIcon icon = m_PowerIcons[i];
-                EPower power = i < value.Length ? value[i] : EPower.None;
+                EPower power = i < value.Length ? value[i] : EPower.NONE;
 
-				if (i < value.Length && power != EPower.None)
+				if (i < value.Length && power != EPower.NONE)
                 {
 					icon.gameObject.SetActive(true);
                     icon.SetPower(power);

@@ -230,24 +230,24 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 	/// These marker helpers need the arrow screen, which is null until LoadTutorialArrow has
 	/// finished.
 	/// </summary>
-	public void ShowTutorialArrow(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.TOP, float aOffset = 0.0f)
+	public void ShowTutorialArrow(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.Up, float aOffset = 0.0f)
 	{
 		mTutorialArrow.SetTarget(aObject, aObjectCamera, aOrientation, aOffset);
 		mTutorialArrow.ShowOnlyArrow();
 	}
 	
-	public void ShowTutorialArrowAndTouchScreenMarker(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.TOP, float aOffset = 0.0f)
+	public void ShowTutorialArrowAndTouchScreenMarker(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.Up, float aOffset = 0.0f)
 	{
 		mTutorialArrow.SetTargetAndShow(aObject, aObjectCamera, aOrientation, aOffset);
 	}
 	
-	public void ShowTutorialScreenTouchMarker(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.TOP, float aOffset = 0.0f)
+	public void ShowTutorialScreenTouchMarker(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.Up, float aOffset = 0.0f)
 	{
 		mTutorialArrow.SetTarget(aObject, aObjectCamera, aOrientation, aOffset);
 		mTutorialArrow.ShowOnlyScreenTouch(false);
 	}
 
-    public void ShowTutorialScreenTouchMarkerWithHand(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.TOP, float aOffset = 0.0f)
+    public void ShowTutorialScreenTouchMarkerWithHand(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.Up, float aOffset = 0.0f)
     {
         mTutorialArrow.SetTarget(aObject, aObjectCamera, aOrientation, aOffset);
         mTutorialArrow.ShowOnlyScreenTouch(true);

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using I2.Loc.SimpleJSON;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Loads the list of video formats from a remote endpoint and puts one per button so each can be

@@ -1,5 +1,4 @@
 using FrimaEngine;
-using FrimaEngine.ResourcesLoader;
 
 /// <summary>
 /// Completes when Continue is pressed on the power selector, or through the base click handling.

@@ -21,7 +21,7 @@ public class Wallet
 	{
 		// Only MemoryBit gets a container, so every other type indexes a null slot. Init must run
 		// before any other call, and callers must pass MemoryBit.
-		mEarnedCurrencyByCurrencyType = new CurrencyContainer[(int)ECurrencyType._MAX];
+		mEarnedCurrencyByCurrencyType = new CurrencyContainer[(int)ECurrencyType.Count];
 
 		mEarnedCurrencyByCurrencyType[(int)ECurrencyType.MemoryBit] = new CurrencyContainer( );
 	}

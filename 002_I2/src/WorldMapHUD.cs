@@ -224,7 +224,7 @@ public class WorldMapHUD : UIScreen
 			// C#.
 			InputManager.Instance.OnBackButtonPressed -= OnBackClick;
 			ScreenInfo screenInfo = new ScreenInfo(EScreen.MainMenu);
-			UnityScreenManagerGame.Instance.ChangeLevel(EScene.MainMenu, screenChange:screenInfo);
+			UnityScreenManagerGame.Instance.ChangeLevel(EScene.MainMenu, aOpenedScreenInfo:screenInfo);
 
 			MonoSingleton<GameAudioManager>.Instance.Play2DMusic(EMusic.InFortexMusic.ToString());
 		}

@@ -73,7 +73,7 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
         int lLastZoneIndex = m_Zones.Count - 1;
         for (int i=0; i<m_Zones.Count; ++i)
         {
-            if (m_Zones[i].m_Zone >= EZone.CONTRACT_ZONE_1) // Skip non standard zones.
+            if (m_Zones[i].m_Zone >= EZone.VehicleClay) // Skip non standard zones.
                 continue;
 
             if (m_Zones[i].Unlocked)
@@ -269,7 +269,7 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
     {
         switch (aECameraAnimEvent)
         {
-            case (ECameraAnimEvent.A_UnlockZone):
+            case (ECameraAnimEvent.OpenZoneGate):
                 // Clear Zone
                 if (m_CurrentWorldZoneUnlocked.m_ZoneRequirement &&
                     m_CurrentWorldZoneUnlocked.m_ZoneRequirement.m_GateZone)
@@ -300,7 +300,7 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
         }
     }
 
-    public void ShowMissionConfirm(bool aShow, MissionData aFightData, GameObject aParent, ECombatCubeState aCubeState, TouchPointCube aTouchPointcube)
+    public void ShowMissionConfirm(bool aShow, MissionData aFightData, GameObject aParent, ECombatCubeState aCubeState, TouchPointCube aTouchPointcube = null)
     {
         ShowConfirmStack lShowConfirmStack = new ShowConfirmStack();
         lShowConfirmStack.m_Show = aShow;

@@ -1,0 +1,54 @@
+using UnityEngine;
+using System.Collections;
+using FrimaEngine;
+
+/// <summary>
+/// The launcher scene's starter. It runs the boot chain of TestPowerStarter (the copy made to test
+/// powers), first fetching the routing and the app configuration it depends on, then checks the
+/// video cache and opens the title screens: the logo, then the splash screen.
+/// </summary>
+[FrimaManager]
+public class Starter : TestPowerStarter
+{
+	private bool mAppConfigLoaded = false;
+
+	protected override IEnumerator InitializeGame()
+	{
+		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.FrimaLogo, null, false);
+
+		MonoSingleton<Where2GoManager>.Instance.LoadWhere2GoData();
+		while (!MonoSingleton<Where2GoManager>.Instance.IsAssetServerGet)
+		{
+			yield return null;
+		}
+
+		// The bundled config is the last fallback, so with a listener the event always comes.
+		MonoSingleton<ApplicationManager>.Instance.OnAppConfigLoaded += HandleAppConfigLoaded;
+		MonoSingleton<ApplicationManager>.Instance.LoadAppConfig();
+		while (!mAppConfigLoaded)
+		{
+			yield return null;
+		}
+
+		yield return StartCoroutine(base.InitializeGame());
+	}
+
+	private void HandleAppConfigLoaded()
+	{
+		MonoSingleton<ApplicationManager>.Instance.OnAppConfigLoaded -= HandleAppConfigLoaded;
+		MonoSingleton<CrittercismManager>.Instance.CompleteInitialization();
+		MonoSingleton<AnalyticsManager>.Instance.CompleteInitialization();
+		mAppConfigLoaded = true;
+	}
+
+	protected override void LaunchGame()
+	{
+		StartCoroutine(LaunchTitleScreens());
+	}
+
+	private IEnumerator LaunchTitleScreens()
+	{
+		yield return StartCoroutine(MonoSingleton<VideoCachingManager>.Instance.ValidateVideoCache());
+		yield return StartCoroutine(MonoSingleton<ApplicationManager>.Instance.WaitFrimaLogoScreenAndGotoSplashScreen());
+	}
+}

@@ -1,0 +1,40 @@
+// Stand-in for the Unity engine (UnityEngine): NavMesh (straight paths), AndroidJavaObject/AndroidJavaClass (no Java: calls return default values).
+using System;
+
+namespace UnityEngine
+{
+	public class NavMeshPath
+	{
+		public Vector3[] corners = new Vector3[0];
+		public void ClearCorners() { corners = new Vector3[0]; }
+	}
+
+	public static class NavMesh
+	{
+		public const int AllAreas = -1;
+		// No walkable surface is known, so the path is the straight segment between the two points.
+		public static bool CalculatePath(Vector3 aSource, Vector3 aTarget, int aAreaMask, NavMeshPath aPath)
+		{
+			aPath.corners = new Vector3[] { aSource, aTarget };
+			return true;
+		}
+	}
+
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string aClassName, params object[] aArgs) { className = aClassName; }
+		public string className { get; private set; }
+		public void Call(string aMethod, params object[] aArgs) { }
+		public T Call<T>(string aMethod, params object[] aArgs) { return default(T); }
+		public void CallStatic(string aMethod, params object[] aArgs) { }
+		public T CallStatic<T>(string aMethod, params object[] aArgs) { return default(T); }
+		public T Get<T>(string aField) { return default(T); }
+		public T GetStatic<T>(string aField) { return default(T); }
+		public void Dispose() { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string aClassName) : base(aClassName) { }
+	}
+}
