@@ -71,11 +71,14 @@ namespace FrimaEngine
 		void OnExitPool();
 	}
 
-	// A coroutine whose last yielded value of type T is kept in Value.
-	public class Coroutine<T>
+	// A coroutine whose last yielded value of type T is kept in Value; yielding it waits for its end.
+	public class Coroutine<T> : CustomYieldInstruction
 	{
 		public T Value;
 		public Coroutine coroutine;
+		private bool mDone;
+
+		public override bool keepWaiting { get { return !mDone; } }
 
 		public Coroutine(MonoBehaviour aOwner, IEnumerator aRoutine)
 		{
@@ -84,8 +87,17 @@ namespace FrimaEngine
 
 		private IEnumerator Run(IEnumerator aRoutine)
 		{
-			while (aRoutine.MoveNext())
+			while (true)
 			{
+				try
+				{
+					if (!aRoutine.MoveNext()) break;
+				}
+				catch (Exception e)
+				{
+					UnityEngine.Debug.LogException(e);
+					break;
+				}
 				object lCurrent = aRoutine.Current;
 				if (lCurrent is T)
 				{
@@ -97,6 +109,7 @@ namespace FrimaEngine
 					yield return lCurrent;
 				}
 			}
+			mDone = true;
 		}
 	}
 

@@ -195,11 +195,16 @@ namespace FrimaEngine
 		public WWW OpenBundle(string aName)
 		{
 			mOpen.Add(aName);
+			AssetStandIn.AddBundleRoot(BundleFolder(aName));
 			return new WWW(new Uri(Path.GetFullPath(Path.Combine(BundleFolder(aName), BUNDLE_MANIFEST))).AbsoluteUri);
 		}
 
 		public bool IsBundleOpen(string aName) { return mOpen.Contains(aName); }
 
-		public void CloseBundle(string aName) { mOpen.Remove(aName); }
+		public void CloseBundle(string aName)
+		{
+			mOpen.Remove(aName);
+			AssetStandIn.RemoveBundleRoot(BundleFolder(aName));
+		}
 	}
 }

@@ -77,6 +77,7 @@ namespace FrimaEngine
 					Destroy(lGO);
 					yield break;
 				}
+				if (lScreen.m_ScreenCameras == null || lScreen.m_ScreenCameras.Count == 0) lScreen.m_ScreenCameras = new List<Camera>(lGO.GetComponentsInChildren<Camera>(true));
 				lScreen.ScreenData = aScreen;
 				lScreen.ScreenLayer = aLayer;
 				mScreens.Add(lScreen);

@@ -11,11 +11,14 @@ namespace FrimaEngine
 	{
 		public static event Action OnManagersLaunched;
 
+		// The [FrimaManager] classes this scene's launcher starts, by type name.
+		public List<string> m_Managers = new List<string>();
+
 		private static readonly Dictionary<Type, object> mImplementations = new Dictionary<Type, object>();
 
 		public bool IsInit { get; private set; }
 
-		// Called once by the host at start: creates the managers and implementations, then raises OnManagersLaunched.
+		// Called once by the host at start: creates the listed managers and the implementations, then raises OnManagersLaunched.
 		public static void Launch()
 		{
 			ManagerLauncher lLauncher = Instance;
@@ -29,7 +32,7 @@ namespace FrimaEngine
 					object lImplementation = Activator.CreateInstance(lType);
 					foreach (Type lInterface in lType.GetInterfaces()) mImplementations[lInterface] = lImplementation;
 				}
-				if (lType.IsDefined(typeof(FrimaManagerAttribute), false) && typeof(Component).IsAssignableFrom(lType)) lManagers.Add(lType);
+				if (lType.IsDefined(typeof(FrimaManagerAttribute), false) && typeof(Component).IsAssignableFrom(lType) && lLauncher.m_Managers.Contains(lType.Name)) lManagers.Add(lType);
 			}
 			foreach (Type lType in lManagers)
 			{

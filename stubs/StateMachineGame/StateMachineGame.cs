@@ -21,6 +21,7 @@ namespace FrimaEngine
 		private int mCurrent = -1;
 		private int mNext = -1;
 		private float mTimer;
+		private bool mExiting;
 
 		public int CurrentState { get { return mCurrent; } }
 		public int NextState { get { return mNext; } }
@@ -46,19 +47,22 @@ namespace FrimaEngine
 
 		public bool CompareState(Enum aState) { return mCurrent == Key(aState); }
 
+		// Runs OnExit of the current state (NextState is the new one meanwhile), then OnEnter of the new one.
 		public void SetState(Enum aState, bool aForce = false)
 		{
 			int lNew = Key(aState);
 			if (lNew == mCurrent && !aForce) return;
 			if (!mStates.ContainsKey(lNew)) UnityEngine.Debug.LogWarning("StateMachine: state not added: " + aState);
 			mNext = lNew;
+			if (mExiting) return; // OnExit redirected the transition in progress
+			mExiting = true;
 			Run(mCurrent, TypeActionState.OnExit);
-			if (mNext != lNew) return; // OnExit changed the state itself
+			mExiting = false;
 			PreviousState = mCurrent;
-			mCurrent = lNew;
+			mCurrent = mNext;
+			mNext = -1;
 			mTimer = 0f;
 			Run(mCurrent, TypeActionState.OnEnter);
-			if (mCurrent == lNew) mNext = -1;
 		}
 
 		private void Run(int aState, TypeActionState aType)

@@ -46,11 +46,17 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
 		static readonly Dictionary<Type, Dictionary<string, FieldInfo>> sFieldsByName = new Dictionary<Type, Dictionary<string, FieldInfo>>();
 
+		// Folders of the opened asset bundles: searched after Root, by path and by guid.
+		static readonly List<string> sBundleRoots = new List<string>();
+
 		#region Public API
-		// aPath: relative to Root (or absolute), without extension.
+		public static void AddBundleRoot(string aFolder) { if (!sBundleRoots.Contains(aFolder)) { sBundleRoots.Add(aFolder); sGuids = null; } }
+		public static void RemoveBundleRoot(string aFolder) { if (sBundleRoots.Remove(aFolder)) sGuids = null; }
+
+		// aPath: relative to Root or to an opened bundle (or absolute), without extension.
 		public static Object Load(string aPath, Type aType)
 		{
-			string lFile = FindFile(Path.Combine(Root, aPath));
+			string lFile = new[] { Root }.Concat(sBundleRoots).Select(r => FindFile(Path.Combine(r, aPath))).FirstOrDefault(f => f != null);
 			return lFile == null ? null : Adapt(LoadFile(lFile), aType ?? typeof(Object));
 		}
 		public static Object LoadByGuid(string aGuid)
@@ -58,8 +64,8 @@ namespace UnityEngine
 			if (sGuids == null)
 			{
 				sGuids = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-				if (Directory.Exists(Root))
-					foreach (string f in Directory.EnumerateFiles(Root, "*.json", SearchOption.AllDirectories))
+				foreach (string lRoot in new[] { Root }.Concat(sBundleRoots).Where(Directory.Exists))
+					foreach (string f in Directory.EnumerateFiles(lRoot, "*.json", SearchOption.AllDirectories))
 					{
 						string lText = File.ReadAllText(f);
 						if (lText.IndexOf("\"guid\"", StringComparison.Ordinal) < 0) continue;
@@ -115,7 +121,7 @@ namespace UnityEngine
 				?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(aName)).FirstOrDefault(x => x != null);
 			return sTypes[aName] = t;
 		}
-		internal static void Clear() { sCache.Clear(); sGuids = null; }
+		internal static void Clear() { sCache.Clear(); sGuids = null; sBundleRoots.Clear(); }
 		#endregion
 
 		#region Files
@@ -270,6 +276,7 @@ namespace UnityEngine
 			object o = t.IsValueType ? Activator.CreateInstance(t)
 				: t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true)
 				: RuntimeHelpers.GetUninitializedObject(t);
+			if (!t.IsValueType) Object.FillDefaults(o, 1);
 			Fill(o, e, aPrefab, false);
 			return o;
 		}

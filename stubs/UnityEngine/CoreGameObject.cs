@@ -61,6 +61,7 @@ namespace UnityEngine
 		internal Component AddComponentRaw(Type aType)
 		{
 			Component c = (Component)Activator.CreateInstance(aType, true);
+			FillDefaults(c);
 			c.mGameObject = this;
 			mComponents.Add(c);
 			if (c is MonoBehaviour mb && !mIsAsset) MonoBehaviour.sBehaviours.Add(mb);

@@ -137,6 +137,7 @@ namespace UnityEngine
 				o.Register();
 			}
 			else o = (Object)Activator.CreateInstance(aType, true);
+			FillDefaults(o);
 			return o;
 		}
 		#endregion
@@ -186,6 +187,26 @@ namespace UnityEngine
 				|| (!t.IsAbstract && !t.IsInterface && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(t)
 					&& (t.Namespace == null || !t.Namespace.StartsWith("System")));
 			return sSerializable[t] = r;
+		}
+
+		// As Unity's serialiser does, a script's serialised fields are never null: strings are empty, arrays and lists
+		// empty, [Serializable] classes constructed (nested up to Unity's depth limit).
+		internal static void FillDefaults(object aObj, int aDepth = 0)
+		{
+			if (aDepth > 7) return;
+			foreach (FieldInfo f in SerializedFields(aObj.GetType()))
+			{
+				Type t = f.FieldType;
+				if (t.IsValueType || IsEngineType(f.DeclaringType)) continue;
+				object v = f.GetValue(aObj);
+				bool lNested = t != typeof(string) && ElementType(t) == null && !typeof(Object).IsAssignableFrom(t) && !IsEngineType(t);
+				if (v != null) { if (lNested) FillDefaults(v, aDepth + 1); continue; }
+				if (t == typeof(string)) v = "";
+				else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+				else if (ElementType(t) != null) v = Activator.CreateInstance(t);
+				else if (lNested && t.GetConstructor(Type.EmptyTypes) != null) { v = Activator.CreateInstance(t); FillDefaults(v, aDepth + 1); }
+				if (v != null) f.SetValue(aObj, v);
+			}
 		}
 
 		internal static void CopyFields(object aSrc, object aDst, Dictionary<Object, Object> aMap)

@@ -22,10 +22,17 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string aClassName, params object[] aArgs) { className = aClassName; }
+		readonly object[] mArgs;
+		public AndroidJavaObject(string aClassName, params object[] aArgs) { className = aClassName; mArgs = aArgs; }
 		public string className { get; private set; }
 		public void Call(string aMethod, params object[] aArgs) { }
-		public T Call<T>(string aMethod, params object[] aArgs) { return default(T); }
+		// The device's file system answers android.os.StatFs(path).getAvailableBytes(); other calls give default values.
+		public T Call<T>(string aMethod, params object[] aArgs)
+		{
+			if (className == "android.os.StatFs" && aMethod == "getAvailableBytes" && typeof(T) == typeof(long))
+				return (T)(object)new System.IO.DriveInfo(System.IO.Path.GetFullPath((string)mArgs[0])).AvailableFreeSpace;
+			return default(T);
+		}
 		public void CallStatic(string aMethod, params object[] aArgs) { }
 		public T CallStatic<T>(string aMethod, params object[] aArgs) { return default(T); }
 		public T Get<T>(string aField) { return default(T); }

@@ -1,0 +1,98 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of the tests: a fresh engine world and persistent data folder for each test, frames run
+/// as the host runs them, and the design bundles opened as the boot opens them.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly string mPersistentPath;
+
+	protected GameTest()
+	{
+		PlayerLoopStandIn.Reset();
+		mPersistentPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(mPersistentPath);
+		PlayerLoopStandIn.PersistentDataPath = mPersistentPath;
+	}
+
+	public virtual void Dispose()
+	{
+		PlayerLoopStandIn.Reset();
+		try { Directory.Delete(mPersistentPath, true); } catch (IOException) { }
+	}
+
+	/// <summary>Opens bundles of Assets/AssetBundles/V1 as if downloaded, e.g. "DesignBalancing/Item".</summary>
+	protected static void OpenBundles(params string[] aNames)
+	{
+		foreach (string lName in aNames)
+		{
+			AssetStandIn.AddBundleRoot(Path.Combine(AppContext.BaseDirectory, "AssetBundles", "V1", lName));
+		}
+	}
+
+	/// <summary>Runs the player loop for this much game time.</summary>
+	protected static void Run(float aSeconds)
+	{
+		for (float t = 0f; t < aSeconds; t += Program.FRAME_TIME)
+		{
+			PlayerLoopStandIn.RunFrame(Program.FRAME_TIME);
+		}
+	}
+
+	/// <summary>Runs frames until the condition holds (giving real time to network answers); false on timeout.</summary>
+	protected static bool RunUntil(Func<bool> aCondition, float aMaxSeconds = 30f)
+	{
+		Stopwatch lWatch = Stopwatch.StartNew();
+		while (!aCondition())
+		{
+			if (lWatch.Elapsed.TotalSeconds > aMaxSeconds) return false;
+			PlayerLoopStandIn.RunFrame(Program.FRAME_TIME);
+			Thread.Sleep(1);
+		}
+		return true;
+	}
+}
+
+/// <summary>The server stand-in (stubs/Server), started on a free loopback port for the tests that need it.</summary>
+public sealed class ServerFixture : IDisposable
+{
+	public readonly string Url;
+	readonly Process mProcess;
+
+	public ServerFixture()
+	{
+		TcpListener lProbe = new TcpListener(IPAddress.Loopback, 0);
+		lProbe.Start();
+		int lPort = ((IPEndPoint)lProbe.LocalEndpoint).Port;
+		lProbe.Stop();
+		Url = "http://127.0.0.1:" + lPort;
+		string lServer = Path.Combine(AppContext.BaseDirectory, "ServerStandIn", "Server.dll");
+		mProcess = Process.Start(new ProcessStartInfo("dotnet", "\"" + lServer + "\" " + lPort)
+		{
+			RedirectStandardOutput = true,
+			RedirectStandardInput = true,
+			UseShellExecute = false,
+			WorkingDirectory = Path.GetDirectoryName(lServer),
+		});
+		string lLine;
+		while ((lLine = mProcess.StandardOutput.ReadLine()) != null && !lLine.StartsWith("listening")) { }
+		new Thread(() => { while (mProcess.StandardOutput.ReadLine() != null) { } }) { IsBackground = true }.Start();
+	}
+
+	public void Dispose()
+	{
+		try { mProcess.Kill(true); } catch (InvalidOperationException) { }
+		mProcess.Dispose();
+	}
+}
