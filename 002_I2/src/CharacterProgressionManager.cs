@@ -36,8 +36,8 @@ public class BossProgressionManager
     }
 
     /// <summary>
-    /// Unlike ClearCurrentProgression, this leaves the reset timer and its listener untouched.
-    /// m_BossesBeaten must already exist.
+    /// m_BossesBeaten must already exist. Asks the server for the next weekly reset, which starts
+    /// the reset timer.
     /// </summary>
     public void Init()
     {
@@ -46,6 +46,7 @@ public class BossProgressionManager
         m_CurrentWeeklyBossTime = 0.0;
         m_CurrentWeeklyBoss = EEnemy.NONE;
         m_IsCurrentWeeklyBossBeaten = false;
+        UpdateNextWeeklyBossTime();
     }
 
     void OnDestroy()

@@ -235,13 +235,13 @@ public class KnightEquipmentProgressionManager
                 mKnightUpgradingList.Add(aKnightType);
                 mSlotUpgradingList.Add(aSlotType);
 
-                if (nextEquipmentSlotProgression.UpgradeTimer.RemainingTime.TotalMilliseconds > 0)
+                if (nextEquipmentSlotProgression.UpgradeTimer.Duration.TotalMilliseconds > 0)
                 {
                     TimeManager.Instance.RegisterTimerListener(nextEquipmentSlotProgression.UpgradeTimer, OnTimerCompleted, true);
                 }
                 else
                 {
-                    // With no time left, the upgrade completes now; OnTimerCompleted finds the
+                    // With no duration, the upgrade completes now; OnTimerCompleted finds the
                     // entry added just above.
                     OnTimerCompleted(nextEquipmentSlotProgression.UpgradeTimer);
                 }

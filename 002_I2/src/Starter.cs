@@ -14,6 +14,9 @@ public class Starter : TestPowerStarter
 
 	protected override IEnumerator InitializeGame()
 	{
+		// Nothing else starts the log catcher: the run's log goes to <persistent>/Resources.
+		MonoSingleton<LogCatcher>.Instance.EnableLogFile = true;
+
 		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.FrimaLogo, null, false);
 
 		MonoSingleton<Where2GoManager>.Instance.LoadWhere2GoData();

@@ -157,6 +157,7 @@ namespace FrimaEngine
 					DownloadProgress = lTotal > 0 ? (float)++lDone / lTotal : 1f;
 				}
 				if (lBundleFailed) { lFailed = true; continue; }
+				Directory.CreateDirectory(BundleFolder(lBundle.Name));
 				File.WriteAllText(Path.Combine(BundleFolder(lBundle.Name), BUNDLE_MANIFEST), JsonSerializer.Serialize(lBundle));
 				mLocal.Bundles.RemoveAll(b => b.Name == lBundle.Name);
 				mLocal.Bundles.Add(lBundle);

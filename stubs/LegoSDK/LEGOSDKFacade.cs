@@ -2,7 +2,7 @@
 // Like the native SDK, it answers with Unity messages (SendMessage) to the receiver object, one frame later, on the player loop:
 // the GameObject named CallbackObjectName ("LegoIdManager"), else the GameObject holding a component of that type name.
 // Messages: OnSetupComplete / OnSetupFail, OnCurrentUserSet(json) / OnCurrentUserFailed(error), OnGetRequestUpdate(body) /
-// OnGetRequestFailed(error) (a real HTTP GET), DoOnLoggedOut / OnLoggedOutFailed. Legal pages open nothing (LastLegalPage records them).
+// OnGetRequestFailed(error) (a real HTTP GET; the session is the signed-in user, sent as the query value "user"), DoOnLoggedOut / OnLoggedOutFailed. Legal pages open nothing (LastLegalPage records them).
 // Stand-in entry points (for tests and the host): LEGOSDKFacade.Instance.StandInSignIn(string aUserName) signs a user in
 // (no one is signed in at first) and reports the new current user once the SDK is set up; SignedInUserName reads it.
 using System;
@@ -69,11 +69,12 @@ public class LEGOSDKFacade : MonoBehaviour
 			Send("OnGetRequestFailed", "No user is signed in.");
 			return;
 		}
+		string url = aURL + (aURL.Contains("?") ? "&" : "?") + "user=" + Uri.EscapeDataString(SignedInUserName);
 		Task.Run(async () =>
 		{
 			try
 			{
-				HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, aURL);
+				HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, url);
 				request.Headers.TryAddWithoutValidation("Accept", aContentType);
 				using (HttpResponseMessage reply = await mClient.SendAsync(request))
 				{

@@ -227,7 +227,11 @@ static class Program
 			string data = body.TryGetProperty("data", out JsonElement dataNode) && dataNode.ValueKind == JsonValueKind.String ? dataNode.GetString() : null;
 			if (data == null || !Convert.TryFromBase64String(data, new byte[data.Length], out _))
 				return Reply(400, 1, "data must be a base64 string");
-			mStore.Saves[user] = data;
+			// An empty save is how the client clears its copy.
+			if (data.Length == 0)
+				mStore.Saves.Remove(user);
+			else
+				mStore.Saves[user] = data;
 			Persist();
 			return Reply(200, 0, null);
 		}

@@ -31,6 +31,9 @@ namespace UnityEngine
 				Time.sFixedTime += Time.fixedDeltaTime;
 				RunStarts();
 				ForEach(m => m.FixedUpdate);
+				// Bodies move by their velocity (no gravity: scenes have no ground to stand on).
+				foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>())
+					if (!r.isKinematic && r.velocity != Vector3.zero) r.transform.position += r.velocity * Time.fixedDeltaTime;
 				Coroutine.Run(Coroutine.Wait.Fixed);
 			}
 			Time.sInFixed = false;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Physics, Rigidbody, colliders, collisions (state only: no simulation, a query hits nothing).
+// Stand-in for the Unity engine (UnityEngine): Physics, Rigidbody, colliders, collisions (state only: no simulation; a ray hits nothing, a sphere overlap finds collider bounds).
 using System;
 using System.Collections.Generic;
 
@@ -29,7 +29,7 @@ namespace UnityEngine
 		static readonly bool[,] mIgnoredLayers = new bool[32, 32];
 		static readonly RaycastHit[] mNoHits = new RaycastHit[0];
 
-		// Nothing is simulated: no ray or sphere meets a collider.
+		// Nothing is simulated: no ray or sphere cast meets a collider.
 		public static bool Raycast(Vector3 aOrigin, Vector3 aDirection, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers) { return false; }
 		public static bool Raycast(Vector3 aOrigin, Vector3 aDirection, out RaycastHit aHit, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers) { aHit = new RaycastHit(); return false; }
 		public static bool Raycast(Ray aRay, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers) { return false; }
@@ -38,7 +38,12 @@ namespace UnityEngine
 		public static bool SphereCast(Ray aRay, float aRadius, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers) { return false; }
 		public static bool SphereCast(Ray aRay, float aRadius, out RaycastHit aHit, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers) { aHit = new RaycastHit(); return false; }
 		public static RaycastHit[] SphereCastAll(Ray aRay, float aRadius, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers) { return mNoHits; }
-		public static Collider[] OverlapSphere(Vector3 aPosition, float aRadius, int aLayerMask = AllLayers) { return new Collider[0]; }
+		// The enabled colliders of active objects on the mask's layers whose bounds reach into the sphere.
+		public static Collider[] OverlapSphere(Vector3 aPosition, float aRadius, int aLayerMask = AllLayers)
+		{
+			return Array.FindAll(Object.FindObjectsOfType<Collider>(), c => c.enabled && c.gameObject.activeInHierarchy && (aLayerMask & (1 << c.gameObject.layer)) != 0
+				&& (c.ClosestPointOnBounds(aPosition) - aPosition).sqrMagnitude <= aRadius * aRadius);
+		}
 
 		public static void IgnoreCollision(Collider a, Collider b, bool aIgnore = true) { }
 		public static void IgnoreLayerCollision(int a, int b, bool aIgnore = true) { mIgnoredLayers[a, b] = mIgnoredLayers[b, a] = aIgnore; }

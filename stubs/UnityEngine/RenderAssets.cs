@@ -34,6 +34,7 @@ namespace UnityEngine
 		readonly Dictionary<string, Vector4> mVectors = new Dictionary<string, Vector4>();
 
 		public Material(Shader aShader) { shader = aShader; }
+		Material() { }	// for materials loaded from asset files
 		public Material(Material aSource)
 		{
 			shader = aSource.shader; name = aSource.name; renderQueue = aSource.renderQueue;

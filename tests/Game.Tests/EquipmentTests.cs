@@ -1,0 +1,68 @@
+using System;
+using FrimaEngine;
+using Xunit;
+
+/// <summary>Job 21: knight equipment upgrades paid with memory bits and blueprints, timed, picked up.</summary>
+public class EquipmentTests : ProgressionGameTest
+{
+	static KnightEquipmentProgressionManager Equipment { get { return ProgressionManager.EquipmentProgressionManager; } }
+
+	static KnightEquipmentProgressionData Slot(EBlueprintEquipmentSlotType aSlot)
+	{
+		return Equipment.GetEquipmentSlotProgressionForKnight(aSlot, EKnightType.Clay);
+	}
+
+	/// <summary>Gives the slot's blueprints (with the bits the blueprint level also debits) and waits out the first upgrade.</summary>
+	static void UpgradeWithBlueprints(EBlueprintEquipmentSlotType aSlot)
+	{
+		Blueprint lBlueprint = Load<Blueprint>("Blueprints/Clay" + aSlot);
+		for (int i = 0; i < 2; i++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(lBlueprint, EEconomyEventLocation.LoadSaveGame);
+		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 2, EEconomyEventLocation.LoadSaveGame);
+		Assert.True(Equipment.UpgradeEquipment(aSlot, EKnightType.Clay));
+	}
+
+	[Fact]
+	public void BlueprintUpgradeIsPaidTimedAndPickedUpIntoLevelAndStats()
+	{
+		Assert.False(Equipment.UpgradeEquipment(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay));
+		UpgradeWithBlueprints(EBlueprintEquipmentSlotType.Weapon);
+		UpgradeWithBlueprints(EBlueprintEquipmentSlotType.Armor);
+
+		Assert.Equal(0, MonoSingleton<InventoryManager>.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Weapon));
+		Assert.Equal(0, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+		Assert.True(Slot(EBlueprintEquipmentSlotType.Weapon).UpgradeTimer.Ongoing);
+		Assert.True(RunUntil(() => Slot(EBlueprintEquipmentSlotType.Armor).IsUpgradeReadyToCollect, 5f));
+		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
+
+		Equipment.PickupUpgradedEquipment(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay);
+		Equipment.PickupUpgradedEquipment(EBlueprintEquipmentSlotType.Armor, EKnightType.Clay);
+
+		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
+		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Weapon).UnlockedTier);
+		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
+		Assert.Equal(0.01f, Equipment.GetEquipmentCritChanceBonus(EKnightType.Clay), 4);
+		Assert.Equal(30, Equipment.GetEquipmentHitPointBonus(EKnightType.Clay));
+		Assert.Equal(3, Equipment.GetEquipmentDefenseBonus(EKnightType.Clay));
+		SaveAndReload();
+		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
+		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
+	}
+
+	[Theory]
+	[InlineData(49, false)]
+	[InlineData(50, true)]
+	public void MemoryBitLevelCostsItsPriceAndCompletesWithoutPickupAfterItsTimer(int aBits, bool aAccepted)
+	{
+		UpgradeWithBlueprints(EBlueprintEquipmentSlotType.Helmet);
+		Assert.True(RunUntil(() => Slot(EBlueprintEquipmentSlotType.Helmet).IsUpgradeReadyToCollect, 5f));
+		Equipment.PickupUpgradedEquipment(EBlueprintEquipmentSlotType.Helmet, EKnightType.Clay);
+		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, aBits, EEconomyEventLocation.LoadSaveGame);
+
+		Assert.Equal(aAccepted, Equipment.UpgradeEquipment(EBlueprintEquipmentSlotType.Helmet, EKnightType.Clay));
+		Assert.Equal(aAccepted ? 0 : aBits, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Helmet).Level);
+		Assert.Equal(aAccepted, Slot(EBlueprintEquipmentSlotType.Helmet).UpgradeTimer.Ongoing);
+		Assert.Equal(aAccepted, RunUntil(() => Slot(EBlueprintEquipmentSlotType.Helmet).Level == 3, 5f));
+		Assert.False(Slot(EBlueprintEquipmentSlotType.Helmet).IsUpgradeReadyToCollect);
+	}
+}

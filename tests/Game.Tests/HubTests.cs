@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using FrimaEngine;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class HubTests : GameTest, IClassFixture<ServerFixture>
+{
+	readonly ServerFixture mServer;
+
+	public HubTests(ServerFixture aServer) { mServer = aServer; }
+
+	/// <summary>The boot's route to the feeds: where2go setting, app config, then the sign-in config that names them.</summary>
+	void LoadConfigs()
+	{
+		string lConfigs = Path.Combine(Application.persistentDataPath, "Resources", "Configs");
+		Directory.CreateDirectory(lConfigs);
+		File.WriteAllText(Path.Combine(lConfigs, "where2go.json"), "{\"host\":\"" + mServer.Url + "\"}");
+		foreach (string lName in new[] { "ApplicationManager", "LegoIdManager", "PopupManagerGame", "ScreenManager", "Where2GoManager" })
+			UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
+		MonoSingleton<Where2GoManager>.Instance.LoadWhere2GoData();
+		Assert.True(RunUntil(() => MonoSingleton<Where2GoManager>.Instance.IsAssetServerGet));
+		bool lLoaded = false;
+		MonoSingleton<ApplicationManager>.Instance.OnAppConfigLoaded += () => lLoaded = true;
+		MonoSingleton<ApplicationManager>.Instance.LoadAppConfig();
+		Assert.True(RunUntil(() => lLoaded));
+		MonoSingleton<LegoIdManager>.Instance.Initialize();
+		Assert.True(RunUntil(() => MonoSingleton<LegoIdManager>.Instance.Config.customValues.newsfeedendpoint != null));
+	}
+
+	[Theory]
+	[InlineData(EQualitySettings.High, 4)]
+	[InlineData(EQualitySettings.Low, 3)]
+	public void NewsHubListsServedItems(EQualitySettings aQuality, int aShown)
+	{
+		LoadConfigs();
+		MonoSingleton<QualityManagerNex>.Instance.SetQuality(aQuality);
+		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.IPHub, new object[] { EHub.News }, true);
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<HubItem>().Length > 0));
+		HubItem[] lItems = UnityEngine.Object.FindObjectOfType<HubNewsScreen>().m_NewsContainer.GetComponentsInChildren<HubItem>();
+		Assert.Equal(aShown, lItems.Length);
+		Assert.Equal("New powers", lItems[0].m_TextTitle.text);
+		Assert.Equal("Scan a shield to unlock a new power.", lItems[0].m_TextDescription.text);
+		Assert.True(RunUntil(() => lItems[0].m_Image.texture.width == 1));
+		Assert.Equal("Share a power", lItems[2].m_TextTitle.text);
+		Assert.False(UnityEngine.Object.FindObjectOfType<HubNewsScreen>().m_MessageBox.activeSelf);
+	}
+
+	[Fact]
+	public void UnreachableFeedShowsMessageBox()
+	{
+		LoadConfigs();
+		string lFeed = Path.Combine(AppContext.BaseDirectory, "ServerStandIn", "www", "hub", "videos.json");
+		File.Move(lFeed, lFeed + ".away");
+		try
+		{
+			MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.IPHub, new object[] { EHub.Video }, true);
+			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<HubVideosScreen>() != null && UnityEngine.Object.FindObjectOfType<HubVideosScreen>().m_MessageBox.activeSelf));
+		}
+		finally { File.Move(lFeed + ".away", lFeed); }
+		Assert.True(MonoSingleton<PopupManagerGame>.Instance.IsPopupActive());
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<HubItem>());
+	}
+}

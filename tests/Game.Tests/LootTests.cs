@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 23: a won battle's memory bits and blueprint roll, the loot-table weights and the wallet's rules; job 25: the daily bonus chest.</summary>
+public class LootTests : ProgressionGameTest
+{
+	static InventoryManager Inventory { get { return MonoSingleton<InventoryManager>.Instance; } }
+
+	[Fact]
+	public void WonBattlePaysMemoryBitsAndRollsABlueprintIntoTheSavedInventory()
+	{
+		int lBits = MonoSingleton<LootManager>.Instance.EndMissionChestReward(EBattleType.EASY, false);
+		Blueprint lBlueprint = MonoSingleton<LootManager>.Instance.ResultScreenBlueprintReward(Load<LootTable>("Tables/ClayEquipment"), EBattleType.BOSS);
+
+		Assert.InRange(lBits, 10, 30);
+		Assert.Equal(lBits, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+		Assert.Equal(EKnightType.Clay, lBlueprint.m_Knight);
+		SaveAndReload();
+		Assert.Equal(lBits, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+		Assert.Equal(1, Inventory.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, ((EquipmentBlueprint)lBlueprint).m_SlotType));
+	}
+
+	[Fact]
+	public void BlueprintRollFollowsTheWeightsAndSkipsFullStacks()
+	{
+		LootTable lTable = Load<LootTable>("Tables/ClayEquipment");
+		Blueprint lWeapon = Load<Blueprint>("Blueprints/ClayWeapon");
+		while (!Inventory.IsBlueprintStackFull(lWeapon)) Inventory.AddBlueprintToInventory(lWeapon, EEconomyEventLocation.LoadSaveGame);
+		Dictionary<string, int> lCounts = new Dictionary<string, int>();
+		for (int i = 0; i < 800; i++)
+		{
+			string lName = MonoSingleton<LootManager>.Instance.ResultScreenBlueprintReward(lTable, EBattleType.EASY, 1f, false).m_ItemName;
+			lCounts[lName] = lCounts.TryGetValue(lName, out int n) ? n + 1 : 1;
+		}
+		Assert.False(lCounts.ContainsKey(lWeapon.m_ItemName));
+		Assert.InRange(lCounts["ClayShoulderPadsBlueprint"], 160, 260);
+		Assert.InRange(lCounts["ClayHelmetBlueprint"], 240, 360);
+		Assert.Null(MonoSingleton<LootManager>.Instance.ResultScreenBlueprintReward(lTable, EBattleType.EASY, 0.0000001f, false));
+	}
+
+	[Theory]
+	[InlineData(30, 50, 30u, 0u)]
+	[InlineData(30, 30, 30u, 30u)]
+	[InlineData(30, 12, 30u, 12u)]
+	public void WalletKeepsEarnedAndSpentApartAndRefusesOverdraft(int aEarned, int aDebit, uint aEarnedAfter, uint aSpentAfter)
+	{
+		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, aEarned, EEconomyEventLocation.LoadSaveGame);
+		Assert.Equal(aDebit <= aEarned, Wallet.CanDebitCurrencyByType(ECurrencyType.MemoryBit, aDebit));
+		Wallet.DebitCurrencyByType(ECurrencyType.MemoryBit, aDebit, EEconomyEventLocation.KnightUpgradeScreen);
+		Assert.Equal(aEarnedAfter, Wallet.GetEarnedCurrencyByType(ECurrencyType.MemoryBit));
+		Assert.Equal(aSpentAfter, Wallet.GetSpentCurrencyByType(ECurrencyType.MemoryBit));
+		Assert.Equal((int)(aEarnedAfter - aSpentAfter), Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+	}
+
+	[Fact]
+	public void DailyBonusChestPaysOncePerTimerAndKeepsItsStepSaved()
+	{
+		ProgressionManager lProgression = MonoSingleton<ProgressionManager>.Instance;
+		lProgression.m_DailyBonusTutorialDone = true;
+		DailyBonusPopup lPopup = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Screens/DailyBonusPopup"))).GetComponent<DailyBonusPopup>();
+		Func<int> lRewards = () => Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) + Inventory.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Helmet);
+		Run(0.1f);
+
+		lPopup.ClickChest(1);
+		Assert.Equal(EDailyBonusStep.STEP_WAIT, lProgression.m_DailyBonusStep);
+		Assert.InRange(lProgression.m_DailyBonusTimer.RemainingTime.TotalHours, 7.99, 8);
+		lPopup.ClickChest(1);
+		Assert.Equal(0, lRewards());
+		// The eight hours go by.
+		lProgression.m_DailyBonusTimer.Duration = TimeSpan.Zero;
+		Run(0.1f);
+		Assert.Equal(EDailyBonusStep.STEP_PICKUP, lProgression.m_DailyBonusStep);
+
+		lPopup.ClickChest(1);
+		int lPaid = lRewards();
+		Assert.True(lPaid > 0);
+		Assert.Equal(EDailyBonusStep.STEP_CHOOSE, lProgression.m_DailyBonusStep);
+		Run(7f);
+		lPopup.ClickChest(2);
+		Assert.Equal(lPaid, lRewards());
+		SaveAndReload();
+		Assert.Equal(EDailyBonusStep.STEP_WAIT, lProgression.m_DailyBonusStep);
+		Assert.Equal(2, lProgression.m_DailyBonusChoosedChest);
+		Assert.True(lProgression.m_DailyBonusTimer.Ongoing);
+	}
+}

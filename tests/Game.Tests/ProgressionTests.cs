@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The launcher scene's managers with the design bundles opened and a new profile started, as the
+/// boot leaves them (shared by the equipment, garage, loot and progression tests).
+/// </summary>
+public abstract class ProgressionGameTest : GameTest
+{
+	protected ProgressionGameTest()
+	{
+		foreach (string lFile in Directory.GetFiles(Path.Combine(AssetStandIn.Root, "Launcher"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
+		{
+			string lName = Path.GetFileNameWithoutExtension(lFile);
+			if (lName != "ManagerLauncher") UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
+		}
+		OpenBundles("DesignBalancing/DailyBonus", "DesignBalancing/Item", "DesignBalancing/Loot", "DesignBalancing/Mission", "DesignBalancing/Progression", "DesignBalancing/Zone");
+		MonoSingleton<ProgressionManager>.Instance.InitProgression();
+		MonoSingleton<LootManager>.Instance.Initialize();
+		Run(0.1f);
+	}
+
+	protected static Wallet Wallet { get { return MonoSingleton<InventoryManager>.Instance.Wallet; } }
+
+	protected static T Load<T>(string aPath) where T : UnityEngine.Object
+	{
+		return new RData { m_Path = aPath }.target as T;
+	}
+
+	/// <summary>Saves, then loads the save back into freshly cleared managers.</summary>
+	protected static void SaveAndReload()
+	{
+		// SaveManager is internal to the game's assembly: reached the way the managers reach it, as the singleton.
+		Type lType = typeof(ProgressionManager).Assembly.GetType("SaveManager");
+		object lSave = lType.BaseType.GetProperty("Instance").GetValue(null);
+		lType.GetMethod("SaveGameData").Invoke(lSave, new object[] { null });
+		lType.GetMethod("LoadGameData").Invoke(lSave, new object[] { null });
+		Run(0.1f);
+	}
+}
+
+/// <summary>Job 24: XP from a won battle raises the team level at the table's thresholds.</summary>
+public class ProgressionTests : ProgressionGameTest
+{
+	[Fact]
+	public void WonBattleXpRaisesTeamLevelAndKnightStatsAndIsSaved()
+	{
+		ProgressionManager lProgression = MonoSingleton<ProgressionManager>.Instance;
+		KnightProgressionInfo lClay = ProgressionManager.KnightProgressionManager.GetKnightProgression(EKnightType.Clay);
+		int lLevelUps = 0;
+		lProgression.OnTeamlevelUp += l => lLevelUps++;
+		Assert.Equal(20, lClay.CurrentLevelProgression.Attack);
+
+		Assert.False(lProgression.AddEarnedXp(60));
+		Assert.True(lProgression.AddEarnedXp(60));
+		Run(0.1f);
+
+		Assert.Equal(2, lProgression.TeamLevel);
+		Assert.Equal(1, lLevelUps);
+		Assert.Equal(24, lClay.CurrentLevelProgression.Attack);
+		Assert.Equal(28, lClay.NextLevelProgression.Attack);
+		SaveAndReload();
+		Assert.Equal(120, lProgression.EarnedXP);
+		Assert.Equal(2, lProgression.TeamLevel);
+	}
+
+	[Theory]
+	[InlineData(0, 1, 0f)]
+	[InlineData(99, 1, 0.99f)]
+	[InlineData(100, 2, 0f)]
+	[InlineData(249, 2, 0.99333f)]
+	[InlineData(1000, 6, 0f)]
+	public void LevelThresholdsAndBarFill(int aXp, int aLevel, float aFill)
+	{
+		MonoSingleton<ProgressionManager>.Instance.AddEarnedXp(aXp, true);
+		CharacterLevelManager lLevels = MonoSingleton<CharacterLevelManager>.Instance;
+		Assert.Equal(aLevel, lLevels.CharacterLevel);
+		Assert.Equal(aLevel == 6, lLevels.IsMaxCharacterLevel);
+		Assert.Equal(aLevel == 6 ? 1f : aFill, lLevels.GetExperienceBarFillAmount(), 3);
+	}
+}

@@ -1,0 +1,139 @@
+using System;
+using System.Collections;
+using System.IO;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+public class VideoTests : GameTest, IClassFixture<ServerFixture>
+{
+	readonly ServerFixture mServer;
+
+	public VideoTests(ServerFixture aServer) { mServer = aServer; }
+
+	/// <summary>The launcher objects the cache needs, the asset host read from the where2go setting as the boot reads it.</summary>
+	protected static void StartVideoManagers(string aHost)
+	{
+		string lConfigs = Path.Combine(Application.persistentDataPath, "Resources", "Configs");
+		Directory.CreateDirectory(lConfigs);
+		File.WriteAllText(Path.Combine(lConfigs, "where2go.json"), "{\"host\":\"" + aHost + "\"}");
+		foreach (string lName in new[] { "ScreenManager", "Where2GoManager", "VideoCachingManager", "VideoPlaybackManager" })
+			UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
+		MonoSingleton<Where2GoManager>.Instance.LoadWhere2GoData();
+		Assert.True(RunUntil(() => MonoSingleton<Where2GoManager>.Instance.IsAssetServerGet));
+	}
+
+	/// <summary>Runs ValidateVideoCache to its end; returns the video files downloaded (by their write times).</summary>
+	protected static int RunCache()
+	{
+		VideoCachingManager lCache = MonoSingleton<VideoCachingManager>.Instance;
+		bool lDone = false;
+		lCache.OnVideoCachingCompleted += () => lDone = true;
+		DateTime lStart = DateTime.UtcNow;
+		lCache.StartCoroutine(lCache.ValidateVideoCache());
+		Assert.True(RunUntil(() => lDone));
+		return Array.FindAll(Directory.GetFiles(lCache.LocalVideoPath), f => File.GetLastWriteTimeUtc(f) >= lStart).Length;
+	}
+
+	protected static void Launcher(params string[] aNames)
+	{
+		foreach (string lName in aNames)
+			UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
+	}
+
+	static string ServerVideo(string aName) { return Path.Combine(AppContext.BaseDirectory, "ServerStandIn", "www", "Videos", "16_9", "HD", aName + ".mp4"); }
+
+	[Fact]
+	public void CacheDownloadsMissingVideosOnce()
+	{
+		StartVideoManagers(mServer.Url);
+		Assert.Equal(2, RunCache());
+		string lCache = MonoSingleton<VideoCachingManager>.Instance.LocalVideoPath;
+		Assert.Equal(new[] { "Touchpoint_1.mp4", "Touchpoint_6.mp4" }, Array.ConvertAll(Directory.GetFiles(lCache), Path.GetFileName));
+		Assert.Equal(File.ReadAllBytes(ServerVideo("Touchpoint_1")), File.ReadAllBytes(Path.Combine(lCache, "Touchpoint_1.mp4")));
+
+		Relaunch();
+		Assert.Equal(0, RunCache());
+
+		// A .tmp marker left by an interrupted download makes its video count as missing.
+		File.WriteAllText(Path.Combine(lCache, "Touchpoint_6.tmp"), "");
+		Relaunch();
+		Assert.Equal(1, RunCache());
+		Assert.False(File.Exists(Path.Combine(lCache, "Touchpoint_6.tmp")));
+	}
+
+	void Relaunch()
+	{
+		PlayerLoopStandIn.Reset();
+		PlayerLoopStandIn.PersistentDataPath = mPersistentPath;
+		StartVideoManagers(mServer.Url);
+	}
+
+	[Fact]
+	public void CacheDownloadErrorShowsPopupAndRetries()
+	{
+		Launcher("PopupManagerGame");
+		StartVideoManagers(mServer.Url);
+		VideoCachingManager lCache = MonoSingleton<VideoCachingManager>.Instance;
+		bool lDone = false;
+		lCache.OnVideoCachingCompleted += () => lDone = true;
+		string lVideo = ServerVideo("Touchpoint_6");
+		File.Move(lVideo, lVideo + ".away");
+		try
+		{
+			lCache.StartCoroutine(lCache.ValidateVideoCache());
+			Assert.True(RunUntil(() => MonoSingleton<PopupManagerGame>.Instance.IsPopupActive()));
+		}
+		finally { File.Move(lVideo + ".away", lVideo); }
+		Assert.False(lDone);
+		Assert.True(Program.Tap("OK"));
+		Assert.True(RunUntil(() => lDone));
+		Assert.Equal(File.ReadAllBytes(lVideo), File.ReadAllBytes(Path.Combine(lCache.LocalVideoPath, "Touchpoint_6.mp4")));
+	}
+
+	[Fact]
+	public void CacheWriteFailureShowsSpacePopupAndQuits()
+	{
+		Launcher("PopupManagerGame");
+		StartVideoManagers(mServer.Url);
+		VideoCachingManager lCache = MonoSingleton<VideoCachingManager>.Instance;
+		// A folder in the video's place: the streamed data cannot be written.
+		Directory.CreateDirectory(Path.Combine(lCache.LocalVideoPath, "Touchpoint_1.mp4"));
+		bool lDone = false;
+		lCache.OnVideoCachingCompleted += () => lDone = true;
+		lCache.StartCoroutine(lCache.ValidateVideoCache());
+		Assert.True(RunUntil(() => MonoSingleton<PopupManagerGame>.Instance.IsPopupActive()));
+		Assert.Equal("Not enough space", UnityEngine.Object.FindObjectOfType<GenericPopupInfo>().Title.text);
+		Assert.True(Program.Tap("OK"));
+		Assert.True(RunUntil(() => lDone));
+		Assert.True(PlayerLoopStandIn.QuitRequested);
+		Assert.False(File.Exists(Path.Combine(lCache.LocalVideoPath, "Touchpoint_6.mp4")));
+	}
+
+	[Fact]
+	public void PlaybackFromCachePausesGameUntilEnd()
+	{
+		StartVideoManagers(mServer.Url);
+		VideoPlaybackManager lPlayer = MonoSingleton<VideoPlaybackManager>.Instance;
+		RData lBlocker = EScreenMap.Value[EScreen.GameBlocker].m_Screen;
+		string lCompleted = null, lError = null;
+		lPlayer.OnVideoPlaybackCompleted += p => lCompleted = p;
+		lPlayer.OnVideoPlaybackError += p => lError = p;
+		Run(0.1f);
+
+		Assert.False(lPlayer.PlayVideoFromDeviceCache("Touchpoint_1"));
+		Assert.EndsWith("Touchpoint_1.mp4", lError);
+		Assert.False(lPlayer.IsPlaying);
+
+		RunCache();
+		Assert.True(lPlayer.PlayVideoFromDeviceCache("Touchpoint_1"));
+		Run(0.2f);
+		Assert.True(lPlayer.IsPlaying);
+		Assert.True(ScreenManager.Instance.ContainsScreen(lBlocker));
+		Assert.True(RunUntil(() => lCompleted != null, 5f));
+		Assert.Equal("file:///" + MonoSingleton<VideoCachingManager>.Instance.LocalVideoPath + "/Touchpoint_1.mp4", lCompleted);
+		Run(0.1f);
+		Assert.False(lPlayer.IsPlaying);
+		Assert.False(ScreenManager.Instance.ContainsScreen(lBlocker));
+	}
+}
