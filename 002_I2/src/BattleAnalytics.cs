@@ -59,6 +59,7 @@ public class BattleAnalytics
     [System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
     public void StartBattle(string aMissionId, EKnightType aFirstKnight, EKnightType aSecondKnight)
     {
+        Reset();
         m_MissionId = aMissionId;
         // realtimeSinceStartup keeps running while Time.timeScale is 0, so paused time is still
         // measured.
@@ -69,6 +70,7 @@ public class BattleAnalytics
         m_SecondKnight = aSecondKnight;
 
         var powers = InventoryManager.Instance.GetEquippedPowers();
+        InitSelectedPowers(powers[0], powers[1], powers[2]);
     }
 
     [System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
@@ -79,6 +81,7 @@ public class BattleAnalytics
         m_BattleDuration = Time.realtimeSinceStartup - m_BattleStartTime;
         m_FinalHealth = aKnightHealth;
         m_BattleResult = aResult;
+        LogEndBattleEvents();
     }
 
     [System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
@@ -163,6 +166,9 @@ public class BattleAnalytics
     private void InitSelectedPowers(EPower aFirst, EPower aSecond, EPower aThird)
     {
         m_PowerUsedByPower.Clear();
+        AddSelectedPower(aFirst);
+        AddSelectedPower(aSecond);
+        AddSelectedPower(aThird);
     }
 
     [System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
@@ -187,6 +193,10 @@ public class BattleAnalytics
     [System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
     private void LogEndBattleEvents()
     {
+        LogBattleEndedEvent();
+        LogTotalMonstersKilledEvent();
+        LogPowerUsedInBattleEvent();
+        LogKnightUsedInBattleEvent();
     }
     [System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
     private void LogBattleEndedEvent()

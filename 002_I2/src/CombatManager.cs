@@ -209,6 +209,7 @@ public class CombatManager : MonoSingleton<CombatManager>
             }
         }
 
+        AnalyticsManager.BattleAnalytics.StartBattle(mMissionData.Id.ToString(), mPlayerSpawnOrder[0], mPlayerSpawnOrder.Count > 1 ? mPlayerSpawnOrder[1] : EKnightType.None);
         // The intro is chosen by the first party knight.
         FortrexIntro(GetIntro(mPlayerSpawnOrder[0], MissionData.m_FortrexIntroType));
     }
@@ -907,6 +908,7 @@ public class CombatManager : MonoSingleton<CombatManager>
 	
 	private void EndToWinScreen()
 	{
+        AnalyticsManager.BattleAnalytics.EndBattle(EBattleResult.Win, GetControlledKnight().HP);
         Messenger.Broadcast(EventConstants.ON_COMBAT_END);
         ScreenManager.Instance.HideScreen(EScreenMap.Value[EScreen.CombatHUD].m_Screen);
         MonoSingleton<CombatTransitionManager>.Instance.EndCombatWithoutTransition();
@@ -920,6 +922,7 @@ public class CombatManager : MonoSingleton<CombatManager>
 	{
 		// Every knight gets MAX-priority crowd control so nothing acts while the loss plays out.
 		Messenger.Broadcast(EventConstants.ON_COMBAT_END);
+		AnalyticsManager.BattleAnalytics.EndBattle(EBattleResult.Lose, 0);
 		for (int i = 0; i < mKnightList.Count; ++i)
 		{
 			mKnightList[i].GetCrowdControlled(new CrowdControlledInfo("FightEnd", null, ECrowdControlPriority.MAX, null));

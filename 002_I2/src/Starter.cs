@@ -17,6 +17,7 @@ public class Starter : TestPowerStarter
 		// Nothing else starts the log catcher: the run's log goes to <persistent>/Resources.
 		MonoSingleton<LogCatcher>.Instance.EnableLogFile = true;
 
+		MonoSingleton<QualityManagerNex>.Instance.SetupInitialQuality();
 		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.FrimaLogo, null, false);
 
 		MonoSingleton<Where2GoManager>.Instance.LoadWhere2GoData();

@@ -21,7 +21,7 @@ public class ThundershockPower : Power
 	{
 		this.mTypedPowerData = (PowerUtil.GetPowerData(EPower.THUNDERSHOCK) as ThundershockData);
 		base.SetPowerData(this.mTypedPowerData);
-		this.mCaster.CastPower(EPower.THUNDERSHOCK, new Action(base.UnleashPower), null);
+		this.mCaster.CastPower(EPower.THUNDERSHOCK, new Action(this.UnleashPower), null);
 	}
 
 	public override void UnleashPower()

@@ -34,7 +34,7 @@ public class TimeManager : MonoSingleton<TimeManager> {
 		// so timeScale has no effect, and it stops while the app is paused.
 		if ( mRegisteredTimerList.Count > 0 ) 
 		{
-			foreach ( PersistentTimer pTimer in mRegisteredTimerList )
+			foreach ( PersistentTimer pTimer in new List<PersistentTimer>(mRegisteredTimerList) )
 			{
 				ValidateTimerCompletion(pTimer);
 			}

@@ -31,9 +31,9 @@ namespace UnityEngine
 				Time.sFixedTime += Time.fixedDeltaTime;
 				RunStarts();
 				ForEach(m => m.FixedUpdate);
-				// Bodies move by their velocity (no gravity: scenes have no ground to stand on).
+				// Bodies move by their velocity, slowed by their drag as Unity does (no gravity: scenes have no ground to stand on).
 				foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>())
-					if (!r.isKinematic && r.velocity != Vector3.zero) r.transform.position += r.velocity * Time.fixedDeltaTime;
+					if (!r.isKinematic && r.velocity != Vector3.zero) { r.velocity *= Mathf.Clamp01(1f - r.drag * Time.fixedDeltaTime); r.transform.position += r.velocity * Time.fixedDeltaTime; }
 				Coroutine.Run(Coroutine.Wait.Fixed);
 			}
 			Time.sInFixed = false;

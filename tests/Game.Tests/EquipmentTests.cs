@@ -65,4 +65,33 @@ public class EquipmentTests : ProgressionGameTest
 		Assert.Equal(aAccepted, RunUntil(() => Slot(EBlueprintEquipmentSlotType.Helmet).Level == 3, 5f));
 		Assert.False(Slot(EBlueprintEquipmentSlotType.Helmet).IsUpgradeReadyToCollect);
 	}
+
+	[Fact]
+	public void EquipmentScreenSwitchesKnightsAndItsSlotClicksUpgradeAndPickUp()
+	{
+		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
+		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.KnightEquipmentScreen);
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
+		Run(0.2f);
+		KnightEquipmentScreen lScreen = UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>();
+		Assert.True(lScreen.m_NextKnightButton.Press());
+		Assert.Equal(EKnightType.Lance, EquipmentKnigthSpawnManager.Instance.CurrentKnightType);
+		Run(0.2f);
+		Assert.True(lScreen.m_PreviousKnightButton.Press());
+		Assert.Equal(EKnightType.Clay, EquipmentKnigthSpawnManager.Instance.CurrentKnightType);
+		Run(0.2f);
+
+		KnightEquipmentSlotView lWeapon = lScreen.EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Weapon];
+		Assert.False(lWeapon.UpgradeButton.Press());
+		Blueprint lBlueprint = Load<Blueprint>("Blueprints/ClayWeapon");
+		for (int i = 0; i < 2; i++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(lBlueprint, EEconomyEventLocation.LoadSaveGame);
+		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 2, EEconomyEventLocation.LoadSaveGame);
+		Assert.True(lWeapon.UpgradeButton.Press());
+		Assert.True(Slot(EBlueprintEquipmentSlotType.Weapon).UpgradeTimer.Ongoing);
+		Assert.True(lWeapon.BuildView.gameObject.activeSelf);
+		Assert.True(RunUntil(() => lWeapon.ConfirmButton.gameObject.activeInHierarchy, 5f));
+		Assert.True(lWeapon.ConfirmButton.Press());
+		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
+		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
+	}
 }

@@ -24,7 +24,14 @@ public abstract class GameTest : IDisposable
 		mPersistentPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(mPersistentPath);
 		PlayerLoopStandIn.PersistentDataPath = mPersistentPath;
+		// The game's servers come from the app config; until a test reads one, they point at a
+		// loopback port where nothing answers, never at the addresses written in the code.
+		ApplicationManager.Configuration lNoServers = new ApplicationManager.Configuration();
+		lNoServers.m_GameServerURL = lNoServers.m_LegoIdServerURL = NO_SERVER;
+		FrimaEngine.MonoSingleton<Where2GoManager>.Instance.UpdateGameServerAndLegoIdServerUrlFromConfig(lNoServers);
 	}
+
+	protected const string NO_SERVER = "http://127.0.0.1:1";
 
 	public virtual void Dispose()
 	{

@@ -136,4 +136,62 @@ public class VideoTests : GameTest, IClassFixture<ServerFixture>
 		Assert.False(lPlayer.IsPlaying);
 		Assert.False(ScreenManager.Instance.ContainsScreen(lBlocker));
 	}
+
+	[Fact]
+	public void TouchPointVideoPaysMemoryBitsThenHidesAndSavesIt()
+	{
+		NavigationTests.Launch(mServer.Url);
+		MonoSingleton<LootManager>.Instance.Initialize();
+		RunCache();
+		// The world map as its scene holds it: the vehicle, the camera following it, a zone with its touch point.
+		GameObject lFortrex = new GameObject("WorldMapFortrex");
+		lFortrex.SetActive(false);
+		lFortrex.transform.position = new Vector3(20f, 0f, 0f);
+		GameObject lCamera = new GameObject("Main Camera");
+		lCamera.tag = "MainCamera";
+		lCamera.AddComponent<Camera>();
+		lCamera.AddComponent<Animator>();
+		new GameObject("AudioListener").transform.SetParent(lCamera.transform);
+		lCamera.AddComponent<WorldCam>().mTarget = lFortrex.transform;
+		GameObject lZone = new GameObject("Zone");
+		lZone.SetActive(false);
+		lZone.AddComponent<WorldZone>().m_Zone = EZone.Knightonia;
+		TouchPointCube lTouchPoint = new GameObject("TouchPoint").AddComponent<TouchPointCube>();
+		lTouchPoint.m_Zone = EZone.Knightonia;
+		WorldMapManager lMap = new GameObject("WorldMapManager").AddComponent<WorldMapManager>();
+		lMap.m_Fortrex = lFortrex.AddComponent<FortrexController>();
+		lMap.m_Zones = new System.Collections.Generic.List<WorldZone> { lZone.GetComponent<WorldZone>() };
+		ZoneProgressionManager lZones = MonoSingleton<ProgressionManager>.Instance.ZoneProgression;
+		lZones.m_ActiveTouchPointZone[0] = true;
+		Wallet lWallet = MonoSingleton<InventoryManager>.Instance.Wallet;
+		int lBits = lWallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit);
+		Run(0.5f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<TouchpointConfirm>());
+
+		lFortrex.transform.position = new Vector3(1f, 0f, 0f);
+		Run(0.5f);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<TouchpointConfirm>());
+		Assert.True(Program.Tap("Fight"));
+		Run(0.2f);
+		Assert.True(MonoSingleton<VideoPlaybackManager>.Instance.IsPlaying);
+		Assert.False(lTouchPoint.gameObject.activeSelf);
+		Assert.False(lZones.m_ActiveTouchPointZone[0]);
+		Assert.True(RunUntil(() => !MonoSingleton<VideoPlaybackManager>.Instance.IsPlaying, 5f));
+		Run(0.5f);
+		// Team level 1 times the loot table's multiplier (10 to 20).
+		Assert.InRange(lWallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) - lBits, 10, 20);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<TouchpointConfirm>());
+		SaveGameData lSaved;
+		using (BinaryReader lReader = new BinaryReader(new MemoryStream(ReadSave())))
+			lSaved = new SaveGameSerializer().ReadSaveData(lReader);
+		Assert.False(lSaved.m_ProgressionData.m_ZoneProgression.m_AllZoneProgression[0].m_IsTouchPointReady);
+		Assert.Equal(lWallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit), (int)(lSaved.m_InventoryData.m_EarnedMemoryBits - lSaved.m_InventoryData.m_SpentMemoryBits));
+	}
+
+	static byte[] ReadSave()
+	{
+		byte[] lBytes = null;
+		new LocalStorage().Read((aResult, aBytes) => lBytes = aBytes);
+		return lBytes;
+	}
 }

@@ -15,6 +15,7 @@ public class WorldMapTests : ProgressionGameTest
 		GameObject lCamera = new GameObject("Main Camera");
 		lCamera.tag = "MainCamera";
 		lCamera.AddComponent<Camera>();
+		lCamera.AddComponent<Animator>();
 		new GameObject("AudioListener").transform.SetParent(lCamera.transform);
 		lCamera.AddComponent<WorldCam>().mTarget = lFortrex.transform;
 
@@ -23,6 +24,15 @@ public class WorldMapTests : ProgressionGameTest
 		ZoneRequirementSpawn lSpawn = lZoneObject.AddComponent<ZoneRequirementSpawn>();
 		lSpawn.m_Requirement = new RData { m_Path = aRequirement };
 		lSpawn.m_WorldZone = lZone;
+		GameObject lGate = new GameObject("Gate");
+		lGate.transform.SetParent(lZoneObject.transform);
+		lGate.AddComponent<Animator>();
+		GameObject lLights = new GameObject("FX_ZoneGate_Lights");
+		lLights.AddComponent<ParticleSystem>();
+		lLights.transform.SetParent(lGate.transform);
+		lSpawn.m_GateZone = lGate.AddComponent<GateZone>();
+		lSpawn.m_GateZone.m_LockGO = new GameObject("Lock");
+		lSpawn.m_GateZone.m_KnightZone = EKnightType.None;
 		lZone.m_Zone = aZone;
 		lZone.m_EnterRequirements = new RData { m_Path = aRequirement };
 		lZone.m_ZoneRequirement = lSpawn;
@@ -66,6 +76,7 @@ public class WorldMapTests : ProgressionGameTest
 		Assert.True(lZone.Unlocked);
 		Assert.True(lZones.IsZoneUnlocked(EZone.Knightonia));
 		Assert.Equal(new[] { EZone.Knightonia }, lUnlocked);
+		Assert.False(lZone.m_ZoneRequirement.m_GateZone.m_LockGO.activeSelf);
 
 		SaveAndReload();
 		Assert.True(MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(EZone.Knightonia));

@@ -1,0 +1,103 @@
+using System;
+using System.Threading;
+using FrimaEngine;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Job 22: the garage's vehicle parts, upgraded with blueprints on a timer, then built onto the vehicle.</summary>
+public class GarageTests : ProgressionGameTest
+{
+	static GarageScreen Screen { get { return UnityEngine.Object.FindObjectOfType<GarageScreen>(); } }
+
+	static VehiculePartProgression Part(int aIndex)
+	{
+		return ProgressionManager.GarageProgressionManager.GetVehiculeProgressionByKnight(EKnightType.Clay).m_Parts[aIndex];
+	}
+
+	static bool Press(GameObject aButton)
+	{
+		return aButton.activeInHierarchy && aButton.GetComponent<Button>().Press();
+	}
+
+	/// <summary>The garage scene's objects, as the level holds them; GarageManager opens its screen.</summary>
+	static void OpenGarage(int aBlueprintsPerPart)
+	{
+		for (int i = 1; i <= 3; i++)
+		{
+			Blueprint lBlueprint = Load<Blueprint>("Blueprints/ClayVehiclePart" + i);
+			for (int n = 0; n < aBlueprintsPerPart; n++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(lBlueprint, EEconomyEventLocation.LoadSaveGame);
+		}
+		UnityEngine.Object.Instantiate(Resources.Load("Garage/Garage"));
+		Assert.True(RunUntil(() => Screen != null && MonoSingleton<GarageManager>.Instance.CurrentVehicule != null, 5f));
+	}
+
+	[Fact]
+	public void PartsUpgradedWithBlueprintsThenBuiltMakeTheVehicleBuiltAndSaved()
+	{
+		OpenGarage(5);
+		for (int i = 0; i < 3; i++) Assert.True(Press(Screen.m_PanelPart[i].m_ButtonUpgrade));
+		Assert.True(RunUntil(() => Part(0).IsBuilded && Part(1).IsBuilded && Part(2).IsBuilded, 5f));
+		Assert.False(MonoSingleton<ProgressionManager>.Instance.IsVehicleBuilt(EKnightType.Clay));
+
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.True(Press(Screen.m_PanelPart[i].m_ButtonBuild));
+			Run(1.5f);
+			// The player drags the part onto the vehicle and taps it there.
+			GarageManager lGarage = MonoSingleton<GarageManager>.Instance;
+			InputStandIn.SetMousePosition(lGarage.MainCamera.WorldToScreenPoint(lGarage.m_VehiculeAnchor.transform.position));
+			Run(0.1f);
+			VehiculeBuildFollowMouse lPart = UnityEngine.Object.FindObjectOfType<VehiculeBuildFollowMouse>();
+			Assert.True(lPart.IsInPosition);
+			lPart.SendMessage("OnMouseDown");
+			Assert.True(Part(i).IsPlacedOnVehicule);
+			Assert.True(RunUntil(() => Screen != null, 6f));
+			Run(0.1f);
+		}
+
+		Assert.Equal(1, Part(2).CurrentLevel);
+		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsVehicleBuilt(EKnightType.Clay));
+		Assert.True(Screen.m_PanelPart[0].m_CompletedVisual.activeSelf);
+		SaveAndReload();
+		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsVehicleBuilt(EKnightType.Clay));
+	}
+
+	[Theory]
+	[InlineData(4, false)]
+	[InlineData(5, true)]
+	public void UpgradeNeedsTheFullBlueprintCountAndStartsThePartsTimer(int aBlueprints, bool aAccepted)
+	{
+		OpenGarage(aBlueprints);
+		VehiculePartPanel lPanel = Screen.m_PanelPart[1];
+
+		Assert.Equal(aAccepted, lPanel.m_ButtonUpgrade.GetComponent<Button>().interactable);
+		Assert.Equal(aAccepted, Press(lPanel.m_ButtonUpgrade));
+		Assert.Equal(aAccepted, MonoSingleton<InventoryManager>.Instance.GetBlueprintCountForVehiculeSlot(EKnightType.Clay, EBlueprintVehiclePartType.VehiclePart2) < aBlueprints);
+		Assert.Equal(aAccepted, Part(1).UpgradeTimer.Ongoing);
+		Assert.Equal(aAccepted, lPanel.m_MeterBuildUp.activeSelf);
+		Assert.Equal(aAccepted ? 2 : 0, Part(1).UpgradeTimer.Duration.TotalSeconds);
+		Run(1f);
+		Assert.False(Part(1).IsBuilded);
+		Assert.Equal(aAccepted, RunUntil(() => Part(1).IsBuilded, 3f));
+		Assert.Equal(aAccepted, lPanel.m_ButtonBuild.activeSelf);
+		Assert.False(Part(1).IsPlacedOnVehicule);
+	}
+
+	[Fact]
+	public void PartTimerKeepsRunningThroughTheSaveAndIsSettledWhenTheGarageShowsItAgain()
+	{
+		OpenGarage(5);
+		Assert.True(Press(Screen.m_PanelPart[0].m_ButtonUpgrade));
+		SaveAndReload();
+		Assert.True(Part(0).UpgradeTimer.Ongoing);
+		Assert.False(Part(0).IsBuilded);
+
+		Thread.Sleep(2100);
+		Screen.DisplayNextVehiculeClick();
+
+		Assert.True(Part(0).IsBuilded);
+		Assert.True(Screen.m_PanelPart[0].m_ButtonBuild.activeSelf);
+		Assert.False(Screen.m_PanelPart[0].m_ButtonUpgrade.activeSelf);
+	}
+}
