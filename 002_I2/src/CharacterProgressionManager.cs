@@ -195,10 +195,11 @@ public class CharacterLevelManager : MonoSingleton<CharacterLevelManager>
         {
             int i = 0;
 
-            for (i = 0; i < m_LevelList.Length; i++)
+            for (i = 0; i < m_LevelList.Length - 1; i++)
             {
                 // Finds the first entry whose next requirement is above the earned XP. With
-                // requirements [0, 100, 250] and 120 XP this gives index 1, which is level 2.
+                // requirements [0, 100, 250] and 120 XP this gives index 1, which is level 2; at
+                // 250 XP or more, the last entry.
                 if (ProgressionManager.Instance.EarnedXP < m_LevelList[i + 1].XPRequired)
                 {
                     break;

@@ -202,9 +202,11 @@ public class InventoryManager : MonoSingleton<InventoryManager>
 		return Consume(GetStackIndex(EBlueprintType.Equipment, aKnight, (int)aSlot), aCount);
 	}
 
-	public bool ConsumeBlueprintForVehiculeSlot(EKnightType aKnight, EBlueprintVehiclePartType aPart, int aCount = 1)
+	/// <summary>A vehicle part is upgraded with a full stack of its blueprints.</summary>
+	public bool ConsumeBlueprintForVehiculeSlot(EKnightType aKnight, EBlueprintVehiclePartType aPart)
 	{
-		return Consume(GetStackIndex(EBlueprintType.Vehicle, aKnight, (int)aPart), aCount);
+		int lIndex = GetStackIndex(EBlueprintType.Vehicle, aKnight, (int)aPart);
+		return lIndex >= 0 && Consume(lIndex, mBlueprints[lIndex].m_Blueprint.m_MaxStackSize);
 	}
 
 	/// <summary>Takes aCount from the stack; nothing is taken when it holds fewer.</summary>

@@ -495,7 +495,7 @@ public class PowerProgressionManager
                 float lPreviousEnergy = m_ScanEnergy;
                 int lPreviousEnergyInt = Mathf.FloorToInt(m_ScanEnergy);
 
-                while (lElapsed.Milliseconds > 0 && m_ScanEnergy < ScanEnergyMax)
+                while (lElapsed.TotalMilliseconds > 0 && m_ScanEnergy < ScanEnergyMax)
                 {
                     int lEnergyRate = m_EnergyChargingRates[Math.Min(lPreviousEnergyInt, m_EnergyChargingRates.Length - 1)];
                     // The fraction left to finish the current unit, e.g. 0.6 at 2.4 energy.

@@ -2,7 +2,7 @@ using System;
 using FrimaEngine;
 using Xunit;
 
-/// <summary>Job 21: knight equipment upgrades paid with memory bits and blueprints, timed, picked up.</summary>
+/// <summary>Job 21: knight equipment upgrades on the equipment screen, paid with memory bits and blueprints, timed, picked up.</summary>
 public class EquipmentTests : ProgressionGameTest
 {
 	static KnightEquipmentProgressionManager Equipment { get { return ProgressionManager.EquipmentProgressionManager; } }
@@ -19,33 +19,6 @@ public class EquipmentTests : ProgressionGameTest
 		for (int i = 0; i < 2; i++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(lBlueprint, EEconomyEventLocation.LoadSaveGame);
 		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 2, EEconomyEventLocation.LoadSaveGame);
 		Assert.True(Equipment.UpgradeEquipment(aSlot, EKnightType.Clay));
-	}
-
-	[Fact]
-	public void BlueprintUpgradeIsPaidTimedAndPickedUpIntoLevelAndStats()
-	{
-		Assert.False(Equipment.UpgradeEquipment(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay));
-		UpgradeWithBlueprints(EBlueprintEquipmentSlotType.Weapon);
-		UpgradeWithBlueprints(EBlueprintEquipmentSlotType.Armor);
-
-		Assert.Equal(0, MonoSingleton<InventoryManager>.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Weapon));
-		Assert.Equal(0, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
-		Assert.True(Slot(EBlueprintEquipmentSlotType.Weapon).UpgradeTimer.Ongoing);
-		Assert.True(RunUntil(() => Slot(EBlueprintEquipmentSlotType.Armor).IsUpgradeReadyToCollect, 5f));
-		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
-
-		Equipment.PickupUpgradedEquipment(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay);
-		Equipment.PickupUpgradedEquipment(EBlueprintEquipmentSlotType.Armor, EKnightType.Clay);
-
-		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
-		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Weapon).UnlockedTier);
-		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
-		Assert.Equal(0.01f, Equipment.GetEquipmentCritChanceBonus(EKnightType.Clay), 4);
-		Assert.Equal(30, Equipment.GetEquipmentHitPointBonus(EKnightType.Clay));
-		Assert.Equal(3, Equipment.GetEquipmentDefenseBonus(EKnightType.Clay));
-		SaveAndReload();
-		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
-		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
 	}
 
 	[Theory]
@@ -82,15 +55,32 @@ public class EquipmentTests : ProgressionGameTest
 		Run(0.2f);
 
 		KnightEquipmentSlotView lWeapon = lScreen.EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Weapon];
+		KnightEquipmentSlotView lArmor = lScreen.EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Armor];
 		Assert.False(lWeapon.UpgradeButton.Press());
-		Blueprint lBlueprint = Load<Blueprint>("Blueprints/ClayWeapon");
-		for (int i = 0; i < 2; i++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(lBlueprint, EEconomyEventLocation.LoadSaveGame);
-		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 2, EEconomyEventLocation.LoadSaveGame);
+		foreach (string lSlot in new[] { "Weapon", "Armor" })
+		{
+			for (int i = 0; i < 2; i++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(Load<Blueprint>("Blueprints/Clay" + lSlot), EEconomyEventLocation.LoadSaveGame);
+		}
+		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 4, EEconomyEventLocation.LoadSaveGame);
 		Assert.True(lWeapon.UpgradeButton.Press());
+		Assert.True(lArmor.UpgradeButton.Press());
+
+		Assert.Equal(0, MonoSingleton<InventoryManager>.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Weapon));
+		Assert.Equal(0, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
 		Assert.True(Slot(EBlueprintEquipmentSlotType.Weapon).UpgradeTimer.Ongoing);
 		Assert.True(lWeapon.BuildView.gameObject.activeSelf);
-		Assert.True(RunUntil(() => lWeapon.ConfirmButton.gameObject.activeInHierarchy, 5f));
+		Assert.True(RunUntil(() => lWeapon.ConfirmButton.gameObject.activeInHierarchy && lArmor.ConfirmButton.gameObject.activeInHierarchy, 5f));
+		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
 		Assert.True(lWeapon.ConfirmButton.Press());
+		Assert.True(lArmor.ConfirmButton.Press());
+
+		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
+		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Weapon).UnlockedTier);
+		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
+		Assert.Equal(0.01f, Equipment.GetEquipmentCritChanceBonus(EKnightType.Clay), 4);
+		Assert.Equal(30, Equipment.GetEquipmentHitPointBonus(EKnightType.Clay));
+		Assert.Equal(3, Equipment.GetEquipmentDefenseBonus(EKnightType.Clay));
+		SaveAndReload();
 		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
 		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
 	}

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -21,6 +22,11 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		PlayerLoopStandIn.Reset();
+		// The screen manager's static events outlive its objects: a new world starts with none.
+		foreach (FieldInfo lEvent in typeof(FrimaEngine.ScreenManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+		{
+			if (typeof(Delegate).IsAssignableFrom(lEvent.FieldType)) lEvent.SetValue(null, null);
+		}
 		mPersistentPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(mPersistentPath);
 		PlayerLoopStandIn.PersistentDataPath = mPersistentPath;

@@ -19,11 +19,9 @@ public class PowerTests : GameTest
 			string lName = Path.GetFileNameWithoutExtension(lFile);
 			if (lName != "ManagerLauncher") UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
 		}
-		foreach (string lBundle in new[] { "DesignBalancing/Item", "DesignBalancing/Progression", "DesignBalancing/Zone", "Power/Design/Data" })
-		{
-			OpenBundles(lBundle);
-		}
+		OpenBundles("DesignBalancing/Item", "DesignBalancing/Loot", "DesignBalancing/Mission", "DesignBalancing/Progression", "DesignBalancing/Zone", "Power/Design/Data");
 		MonoSingleton<ProgressionManager>.Instance.InitProgression();
+		MonoSingleton<LootManager>.Instance.Initialize();
 		// The boot's power step (TestPowerStarter.LoadPowerData).
 		TestPowerStarter lStarter = new GameObject("Starter").AddComponent<TestPowerStarter>();
 		lStarter.enabled = false;
@@ -41,6 +39,57 @@ public class PowerTests : GameTest
 		lController.InitKnightController();
 		MonoSingleton<CombatManager>.Instance.GetKnightList().Add(lController);
 		return lController;
+	}
+
+	/// <summary>What the battle scene holds (as in BattleTests): the entrance, then one combat zone with its spawn points.</summary>
+	static void BuildArena()
+	{
+		GameObject lEntrance = new GameObject("Entrance");
+		GameObject lSpawn = new GameObject("CharacterSpawnPoint");
+		lSpawn.transform.parent = lEntrance.transform;
+		lEntrance.AddComponent<CombatZoneEntrance>().m_CharacterSpawnPoint = lSpawn.AddComponent<CharacterSpawnPoint>();
+		GameObject lZone = new GameObject("CombatZone");
+		lZone.AddComponent<BoxCollider>().isTrigger = true;
+		CombatZone lCombatZone = lZone.AddComponent<CombatZone>();
+		lCombatZone.m_Center = Child(lZone, "Center", Vector3.zero);
+		lCombatZone.m_SpecificCamMoveTo = new CamMoveTo(null, 0f);
+		Child(lZone, "Chest", Vector3.zero).gameObject.AddComponent<ChestSpawnPoint>();
+		for (int j = 0; j < 3; j++)
+		{
+			lCombatZone.m_InitialSpawnPoints.Add(Child(lZone, "Initial" + j, new Vector3(1.5f, 0f, j - 1f)));
+			lCombatZone.m_SpawnPoints.Add(Child(lZone, "Spawn" + j, new Vector3(1.5f, 0f, j - 1f)).gameObject.AddComponent<SpawnPoint>());
+		}
+	}
+
+	static Transform Child(GameObject aParent, string aName, Vector3 aLocal)
+	{
+		GameObject lChild = new GameObject(aName);
+		lChild.transform.parent = aParent.transform;
+		lChild.transform.localPosition = aLocal;
+		return lChild.transform;
+	}
+
+	/// <summary>Equips the power in the first slot and fights the first mission until its enemies stand in the zone.</summary>
+	static KnightController BeginBattle(EPower aPower)
+	{
+		MonoSingleton<InventoryManager>.Instance.SetPowerAtIndex(0, aPower);
+		MissionData lMission = new RData("Battle/Mission01", null, typeof(MissionData)).target as MissionData;
+		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
+		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == lMission.m_Scene.ToString()) BuildArena(); };
+		MonoSingleton<CombatTransitionManager>.Instance.BeginCombat(lMission);
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatCamera>() != null, 20f));
+		UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>().OnDoorOpened();
+		Run(0.5f);
+		Assert.True(Program.Tap("Clay") && Program.Tap("Lance"));
+		Assert.True(Program.Tap("Fight"));
+		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetKnightList().Count == 2, 10f));
+		KnightController lKnight = MonoSingleton<CombatManager>.Instance.GetControlledKnight();
+		// The knight prefabs name no shield bone yet (Assets/Knights): the shield part stands in for it.
+		if (lKnight.KnightVisualRef.ShieldBone == null) lKnight.KnightVisualRef.ShieldBone = lKnight.GetShieldTransform();
+		Assert.True(RunUntil(() => lKnight.IsListeningInput, 15f));
+		UnityEngine.Object.FindObjectOfType<CombatZone>().SendMessage("OnTriggerEnter", lKnight.GetComponent<Collider>());
+		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetEnemyList().Count > 0, 10f));
+		return lKnight;
 	}
 	#endregion
 
@@ -92,5 +141,42 @@ public class PowerTests : GameTest
 		}
 		Assert.Equal(aReady, lSlot.PowerReadyState.activeSelf);
 		Assert.Equal(!aReady, lSlot.PowerChargingState.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(EPower.ROLLING_FIREBALL, "RollingFireball", true)]
+	[InlineData(EPower.THUNDERSHOCK, "ConfusedBehaviour", false)]
+	[InlineData(EPower.CLONING, "KnightClone", false)]
+	[InlineData(EPower.AVENGING_ULTRA_ARMOR, "ReceivedDamageModifierEffect", false)]
+	public void ReadySlotCastsItsPowerInBattle(EPower aPower, string aEffect, bool aDamagesEnemies)
+	{
+		KnightController lKnight = BeginBattle(aPower);
+		CombatPowerUI lSlot = UnityEngine.Object.FindObjectOfType<CombatPowerHUD>().PowerUI[0];
+		Assert.True(lSlot.PowerChargingState.activeSelf);
+		// The knight's swings charge the slot (their hits come from the animation's event).
+		Assert.True(RunUntil(() =>
+		{
+			foreach (CharacterController lEnemy in MonoSingleton<CombatManager>.Instance.GetEnemyList().ToArray())
+			{
+				if (lKnight.AttackTarget(lEnemy.transform)) lKnight.SendMessage("OnMeleeHit");
+			}
+			return lSlot.PowerReadyState.activeSelf;
+		}, 15f));
+		// Scenes have no ground: bodies stop as its friction would stop them.
+		foreach (Rigidbody lBody in UnityEngine.Object.FindObjectsOfType<Rigidbody>()) lBody.Sleep();
+		// Cast on the next wave, as it comes.
+		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetEnemyList().Count(e => !e.IsDead()) >= 2, 10f));
+		var lHP = MonoSingleton<CombatManager>.Instance.GetEnemyList().ToDictionary(e => e, e => e.HP);
+		Assert.True(Program.Tap("Slot0"));
+		Assert.NotNull(lKnight.GetComponent(PowerUtil.GetPowerData(aPower).m_PowerScriptClass));
+		// The intro animation's events.
+		Run(0.5f);
+		lKnight.SendMessage("OnPowerActivate");
+		Run(0.5f);
+		lKnight.SendMessage("OnPowerHit");
+		Assert.True(lSlot.PowerActiveState.activeSelf);
+		Type lEffect = AssetStandIn.ResolveType(aEffect);
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType(lEffect) != null, 20f));
+		Assert.Equal(aDamagesEnemies, RunUntil(() => lHP.Any(p => p.Key.HP < p.Value), 5f));
 	}
 }

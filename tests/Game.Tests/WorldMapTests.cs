@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using FrimaEngine;
 using UnityEngine;
 using Xunit;
@@ -6,12 +8,62 @@ using Xunit;
 /// <summary>Jobs 10-12 over a world map built as its scene would hold it (scenes are not written).</summary>
 public class WorldMapTests : ProgressionGameTest
 {
-	/// <summary>A map with the vehicle, the main camera following it and one zone gated by aRequirement.</summary>
-	static WorldZone BuildMap(string aRequirement, EZone aZone)
+	internal static UnityScreenManagerGame Screens { get { return MonoSingleton<UnityScreenManagerGame>.Instance; } }
+
+	internal static T Shown<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+
+	/// <summary>Leaves a map built by the test the way the game leaves it, so that it keeps no handler into the next test.</summary>
+	public override void Dispose()
 	{
+		if (MonoSingleton<WorldMapManager>.IsInstantiated)
+		{
+			Screens.ChangeLevel(EScene.EmptyScene, false);
+			Run(1f);
+		}
+		base.Dispose();
+	}
+
+	/// <summary>The power data, loaded as the boot loads it.</summary>
+	internal static void LoadPowers()
+	{
+		OpenBundles("Power/Design/Data");
+		Starter lStarter = new GameObject("Starter").AddComponent<Starter>();
+		lStarter.enabled = false;
+		lStarter.StartCoroutine("LoadPowerData");
+		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();
+		Run(0.1f);
+	}
+
+	/// <summary>The power data as the boot loads it, then the main menu level and screen as the splash screen opens them.</summary>
+	internal static void OpenMainMenu()
+	{
+		LoadPowers();
+		Screens.ChangeLevel(EScene.MainMenu, true, new ScreenInfo(EScreen.MainMenu), true, true, true);
+		Run(2f);
+		Assert.NotNull(Shown<MainMenuUI>());
+	}
+
+	/// <summary>
+	/// The world map scene's objects: the vehicle, the main camera following it, one zone (gated by
+	/// aRequirement when given) whose spawn manager holds a mission cube for each of aMissions, and
+	/// the manager with the map boundaries.
+	/// </summary>
+	static WorldZone BuildMap(EZone aZone, string aRequirement, params string[] aMissions)
+	{
+		if (Screens.CurrentLevel != EScene.WorldMap)
+		{
+			Screens.ChangeLevel(EScene.WorldMap, true, null, true, false, true);
+			Run(2f);
+		}
+		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 		GameObject lFortrex = new GameObject("WorldMapFortrex");
-		lFortrex.SetActive(false);
+		lFortrex.AddComponent<Rigidbody>();
 		FortrexController lController = lFortrex.AddComponent<FortrexController>();
+		lController.mVisual = new GameObject("Visual");
+		lController.mVisual.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
+		lController.mLevelCollider = new GameObject("Level").AddComponent<MeshCollider>();
+		lController.mFrontSampler = lFortrex.transform;
+		lController.m_ZoneVehicles = new List<ZoneVehicle>();
 		GameObject lCamera = new GameObject("Main Camera");
 		lCamera.tag = "MainCamera";
 		lCamera.AddComponent<Camera>();
@@ -21,27 +73,133 @@ public class WorldMapTests : ProgressionGameTest
 
 		GameObject lZoneObject = new GameObject(aZone.ToString());
 		WorldZone lZone = lZoneObject.AddComponent<WorldZone>();
-		ZoneRequirementSpawn lSpawn = lZoneObject.AddComponent<ZoneRequirementSpawn>();
-		lSpawn.m_Requirement = new RData { m_Path = aRequirement };
-		lSpawn.m_WorldZone = lZone;
-		GameObject lGate = new GameObject("Gate");
-		lGate.transform.SetParent(lZoneObject.transform);
-		lGate.AddComponent<Animator>();
-		GameObject lLights = new GameObject("FX_ZoneGate_Lights");
-		lLights.AddComponent<ParticleSystem>();
-		lLights.transform.SetParent(lGate.transform);
-		lSpawn.m_GateZone = lGate.AddComponent<GateZone>();
-		lSpawn.m_GateZone.m_LockGO = new GameObject("Lock");
-		lSpawn.m_GateZone.m_KnightZone = EKnightType.None;
 		lZone.m_Zone = aZone;
-		lZone.m_EnterRequirements = new RData { m_Path = aRequirement };
-		lZone.m_ZoneRequirement = lSpawn;
+		lZone.m_SpawnManager = lZoneObject.AddComponent<CombatSpawnManager>();
+		lZone.m_SpawnManager.MissionSpawnList = new List<CombatCube>();
+		for (int i = 0; i < aMissions.Length; i++)
+		{
+			lZone.m_SpawnManager.MissionSpawnList.Add(BuildCube(aMissions[i], new Vector3(50f * (i + 1), 0f, 0f)));
+		}
+		lZone.m_SpawnManager.WeeklyBattleSpawnPoint = BuildCube("WorldMap/WeeklyBoss", new Vector3(0f, 0f, 150f));
+		if (aRequirement != null)
+		{
+			ZoneRequirementSpawn lSpawn = lZoneObject.AddComponent<ZoneRequirementSpawn>();
+			lSpawn.m_Requirement = new RData { m_Path = aRequirement };
+			lSpawn.m_WorldZone = lZone;
+			GameObject lGate = new GameObject("Gate");
+			lGate.transform.SetParent(lZoneObject.transform);
+			lGate.AddComponent<Animator>();
+			GameObject lLights = new GameObject("FX_ZoneGate_Lights");
+			lLights.AddComponent<ParticleSystem>();
+			lLights.transform.SetParent(lGate.transform);
+			lSpawn.m_GateZone = lGate.AddComponent<GateZone>();
+			lSpawn.m_GateZone.m_LockGO = new GameObject("Lock");
+			lSpawn.m_GateZone.m_KnightZone = EKnightType.None;
+			lZone.m_EnterRequirements = new RData { m_Path = aRequirement };
+			lZone.m_ZoneRequirement = lSpawn;
+		}
 
 		WorldMapManager lMap = new GameObject("WorldMapManager").AddComponent<WorldMapManager>();
 		lMap.m_Fortrex = lController;
+		lMap.SoundBankToLoad = new RData { m_Path = "WorldMap/SFX_WorldMap" };
 		lMap.m_Zones = new List<WorldZone> { lZone };
+		lMap.m_MapBoundary_BottomLeft = new GameObject("BottomLeft").transform;
+		lMap.m_MapBoundary_TopRight = new GameObject("TopRight").transform;
+		lMap.m_MapBoundary_TopRight.position = new Vector3(200f, 0f, 200f);
 		Run(0.5f);
 		return lZone;
+	}
+
+	/// <summary>A mission spot with its combat cube, as the zone's spawn manager lists them.</summary>
+	static CombatCube BuildCube(string aMission, Vector3 aPosition)
+	{
+		GameObject lSpot = new GameObject("Spot " + aMission);
+		lSpot.transform.position = aPosition;
+		GameObject lCube = new GameObject(aMission);
+		lCube.transform.SetParent(lSpot.transform, false);
+		CombatCubeReference lReference = lCube.AddComponent<CombatCubeReference>();
+		lReference.FXActivated = new GameObject("FX");
+		lReference.AnimationRef = lCube.AddComponent<Animation>();
+		lReference.IconScreen = lCube.AddComponent<MeshRenderer>();
+		CombatCube lCombatCube = lCube.AddComponent<CombatCube>();
+		lCombatCube.m_MissionData = new RData { m_Path = aMission };
+		return lCombatCube;
+	}
+
+	[Fact]
+	public void PlayShowsTheMapHudAndLeavingSavesTheVehiclePosition()
+	{
+		OpenMainMenu();
+		NavigationTests.Tap("Play");
+		Assert.Equal(EScene.WorldMap, Screens.CurrentLevel);
+		BuildMap(EZone.Onboarding, null, "Battle/Mission01");
+		WorldMapHUD lHud = Shown<WorldMapHUD>();
+		Assert.NotNull(lHud);
+		Assert.NotNull(lHud.GetComponentInChildren<Compass>());
+		Assert.Equal(MonoSingleton<CharacterLevelManager>.Instance.CharacterLevel.ToString(), lHud.m_LevelNumberLabel.text);
+
+		NavigationTests.Tap("Minimap");
+		Assert.NotNull(Shown<WorldMinimapPopup>());
+		NavigationTests.Tap("Close");
+		Assert.Null(Shown<WorldMinimapPopup>());
+
+		// Physics is not simulated: the vehicle is put where driving would have brought it.
+		Vector3 lDriven = new Vector3(12f, 0f, 30f);
+		MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position = lDriven;
+		NavigationTests.Tap("Back", 2f);
+		Assert.Equal(EScene.MainMenu, Screens.CurrentLevel);
+		Assert.NotNull(Shown<MainMenuUI>());
+		Assert.Equal(lDriven, MonoSingleton<NavigationManager>.Instance.m_FortrexPos);
+	}
+
+	/// <summary>Drives the vehicle next to the first mission cube of the map, as far as the cube's detection.</summary>
+	static void DriveToMission(WorldZone aZone, float aDistance)
+	{
+		MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position = aZone.m_SpawnManager.MissionSpawnList[0].transform.position + new Vector3(aDistance, 0f, 0f);
+		Run(0.5f);
+	}
+
+	// Near the cube, the current mission asks to fight, a completed one to replay, one above the team level shows the level
+	// it needs; driving away hides it.
+	[Theory]
+	[InlineData("Battle/Mission01", false, typeof(MissionConfirm))]
+	[InlineData("Battle/Mission01", true, typeof(MissionCompletedConfirm))]
+	[InlineData("WorldMap/Mission03", false, typeof(MissionRequirementScreen))]
+	public void MissionCubeNearTheVehicleShowsItsScreen(string aMission, bool aCompleted, System.Type aScreen)
+	{
+		if (aCompleted) MonoSingleton<ProgressionManager>.Instance.CompleteMission(Load<MissionData>(aMission).Id, 1);
+		WorldZone lZone = BuildMap(EZone.Onboarding, null, aMission);
+		Assert.Null(Object.FindObjectOfType(aScreen));
+		DriveToMission(lZone, 3f);
+		UIScreen lShown = (UIScreen)Object.FindObjectOfType(aScreen);
+		Assert.NotNull(lShown);
+		if (lShown is MissionRequirementScreen) Assert.Equal("3", ((MissionRequirementScreen)lShown).m_TextInfoLevel.m_Text.text);
+		DriveToMission(lZone, 10f);
+		Assert.Null(Object.FindObjectOfType(aScreen));
+	}
+
+	// Fight: with fewer than four powers unlocked they are all equipped and the battle starts, the game saved; with four
+	// the power selector opens.
+	[Theory]
+	[InlineData(3)]
+	[InlineData(4)]
+	public void FightStartsTheBattleOrOpensThePowerSelector(int aPowers)
+	{
+		LoadPowers();
+		EPower[] lPowers = { EPower.STRONGHOLD_OF_RESOLUTION, EPower.THUNDERSHOCK, EPower.ROLLING_FIREBALL, EPower.DRAGON_OF_JUSTICE };
+		ProgressionManager.PowerProgressionManager.ClearProgression();
+		for (int i = 0; i < aPowers; i++) ProgressionManager.PowerProgressionManager.UnlockPower(lPowers[i]);
+		WorldZone lZone = BuildMap(EZone.Onboarding, null, "Battle/Mission01");
+		DriveToMission(lZone, 3f);
+		string lSave = Path.Combine(mPersistentPath, LocalStorage.SAVE_FILE_NAME);
+		File.Delete(lSave);
+
+		Assert.True(Program.Tap("Fight"));
+		EScene lExpected = aPowers < 4 ? EScene.Knightonia_Forest_1 : EScene.PowerSelectorBattle;
+		Assert.True(RunUntil(() => Application.loadedLevelName == lExpected.ToString(), 10f));
+		Assert.Equal(lExpected, Screens.CurrentLevel);
+		Assert.Equal(aPowers < 4, File.Exists(lSave));
+		if (aPowers < 4) Assert.Equal(lPowers.Take(aPowers), MonoSingleton<InventoryManager>.Instance.GetEquippedPowers().Take(aPowers));
 	}
 
 	static ZoneRequirementScreen ShowRequirement(WorldZone aZone)
@@ -54,7 +212,7 @@ public class WorldMapTests : ProgressionGameTest
 	[Fact]
 	public void ZoneUnlocksWhenItsRequirementsAreMetAndIsSaved()
 	{
-		WorldZone lZone = BuildMap("Knightonia", EZone.Knightonia);
+		WorldZone lZone = BuildMap(EZone.Knightonia, "Knightonia");
 		ZoneProgressionManager lZones = MonoSingleton<ProgressionManager>.Instance.ZoneProgression;
 		Assert.False(lZone.Unlocked);
 

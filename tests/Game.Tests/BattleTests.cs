@@ -1,0 +1,304 @@
+// The game is built with this symbol (Game.csproj); calls to its [Conditional] analytics methods need it here too.
+#define ENABLE_ANALYTICS
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using Flurry = Analytics.Flurry;
+using FrimaEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Battles run frame by frame through CombatTransitionManager.BeginCombat, CombatLoader and
+/// CombatManager. Levels are empty scenes, so the tests build the arena objects the loader looks
+/// for (combat zones with their spawn points, the entrance) once the battle level is loaded, and
+/// send the animation events the engine would (hits, door opened).
+/// </summary>
+public class BattleTests : GameTest
+{
+	public BattleTests() { Setup(); }
+
+	#region Helpers (shared: other battle tests call Setup then StartBattle)
+	/// <summary>The launcher scene's managers and the design bundles, without the boot chain.</summary>
+	public static void Setup()
+	{
+		foreach (string lFile in Directory.GetFiles(Path.Combine(AssetStandIn.Root, "Launcher"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
+		{
+			string lName = Path.GetFileNameWithoutExtension(lFile);
+			if (lName != "ManagerLauncher") UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
+		}
+		OpenBundles("DesignBalancing/Item", "DesignBalancing/Loot", "DesignBalancing/Mission", "DesignBalancing/Progression", "DesignBalancing/Zone", "Power/Design/Data");
+		MonoSingleton<ProgressionManager>.Instance.InitProgression();
+		MonoSingleton<LootManager>.Instance.Initialize();
+		Run(0.1f);
+	}
+
+	public static MissionData Mission(string aName)
+	{
+		return new RData("Battle/" + aName, null, typeof(MissionData)).target as MissionData;
+	}
+
+	internal static CombatManager Combat { get { return MonoSingleton<CombatManager>.Instance; } }
+	internal static EnemySpawnManager Spawner { get { return MonoSingleton<EnemySpawnManager>.Instance; } }
+
+	/// <summary>What the battle scene holds: the entrance, then one zone per fight along -x.</summary>
+	static void BuildArena(int aZoneCount)
+	{
+		GameObject lEntrance = new GameObject("Entrance");
+		GameObject lSpawn = new GameObject("CharacterSpawnPoint");
+		lSpawn.transform.parent = lEntrance.transform;
+		lEntrance.AddComponent<CombatZoneEntrance>().m_CharacterSpawnPoint = lSpawn.AddComponent<CharacterSpawnPoint>();
+		for (int i = 0; i < aZoneCount; i++)
+		{
+			GameObject lZone = new GameObject("CombatZone" + i);
+			lZone.transform.position = new Vector3(-30f * i, 0f, 0f);
+			lZone.AddComponent<BoxCollider>().isTrigger = true;
+			CombatZone lCombatZone = lZone.AddComponent<CombatZone>();
+			lCombatZone.m_Center = Child(lZone, "Center", Vector3.zero);
+			lCombatZone.m_SpecificCamMoveTo = new CamMoveTo(null, 0f);
+			Child(lZone, "Chest", Vector3.zero).gameObject.AddComponent<ChestSpawnPoint>();
+			for (int j = 0; j < 3; j++)
+			{
+				lCombatZone.m_InitialSpawnPoints.Add(Child(lZone, "Initial" + j, new Vector3(1.5f, 0f, j - 1f)));
+				lCombatZone.m_SpawnPoints.Add(Child(lZone, "Spawn" + j, new Vector3(1.5f, 0f, j - 1f)).gameObject.AddComponent<SpawnPoint>());
+			}
+		}
+	}
+
+	static Transform Child(GameObject aParent, string aName, Vector3 aLocal)
+	{
+		GameObject lChild = new GameObject(aName);
+		lChild.transform.parent = aParent.transform;
+		lChild.transform.localPosition = aLocal;
+		return lChild.transform;
+	}
+
+	/// <summary>
+	/// Starts aMission with Clay and aSecond (unlocked here): loading, intro, knight selection, then
+	/// the controlled knight enters the first zone (unless told not to). Returns it once the zone's fight has begun.
+	/// </summary>
+	public static KnightController StartBattle(MissionData aMission, EKnightType aSecond = EKnightType.Lance, bool aEnterFirstZone = true)
+	{
+		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(aSecond);
+		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == aMission.m_Scene.ToString()) BuildArena(aMission.m_CombatZoneConfigList.Count); };
+		MonoSingleton<CombatTransitionManager>.Instance.BeginCombat(aMission);
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatCamera>() != null, 20f));
+		UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>().OnDoorOpened();	// the door animation's event
+		Run(0.5f);
+		Assert.True(Program.Tap("Clay") && Program.Tap(aSecond.ToString()) && Program.Tap("Fight"));
+		Assert.True(RunUntil(() => Combat.GetKnightList().Count == 2, 10f));
+		KnightController lKnight = Combat.GetControlledKnight();
+		Assert.True(RunUntil(() => lKnight.IsListeningInput, 15f));
+		if (aEnterFirstZone) EnterZone(0);
+		Assert.True(!aEnterFirstZone || RunUntil(() => Spawner.IsFightOngoing(), 10f));
+		return lKnight;
+	}
+
+	internal static void EnterZone(int aIndex)
+	{
+		CombatZone lZone = UnityEngine.Object.FindObjectsOfType<CombatZone>().First(z => z.name == "CombatZone" + aIndex);
+		lZone.SendMessage("OnTriggerEnter", Combat.GetControlledKnight().GetComponent<Collider>());
+	}
+
+	/// <summary>The controlled knight fights until the zone's waves are over; each swing's hit is its animation's event.</summary>
+	internal static void FightZone()
+	{
+		Assert.True(RunUntil(() =>
+		{
+			KnightController lKnight = Combat.GetControlledKnight();
+			foreach (CharacterController lEnemy in Combat.GetEnemyList().ToArray())
+			{
+				if (lKnight.AttackTarget(lEnemy.transform)) lKnight.SendMessage("OnMeleeHit");
+			}
+			return !Spawner.IsFightOngoing();
+		}, 60f));
+	}
+
+	/// <summary>The enemies' swings land (their animation events) until the controlled knight changes or the fight is over.</summary>
+	static void EnemiesHitUntilKnightChanges()
+	{
+		KnightController lKnight = Combat.GetControlledKnight();
+		Assert.True(RunUntil(() =>
+		{
+			foreach (CharacterController lEnemy in Combat.GetEnemyList().ToArray()) lEnemy.SendMessage("OnMeleeHit", SendMessageOptions.DontRequireReceiver);
+			Run(0.3f);
+			return Combat.GetControlledKnight() != lKnight || lKnight.HP <= 0;
+		}, 60f));
+	}
+
+	/// <summary>The controlled knight walks to the chest of the last zone, which wins the fight.</summary>
+	static void OpenLastChest()
+	{
+		LootChest lChest = null;
+		Assert.True(RunUntil(() => (lChest = UnityEngine.Object.FindObjectOfType<LootChest>()) != null, 10f));
+		Combat.GetControlledKnight().MoveTo(lChest.transform.position);
+	}
+
+	string SavePath { get { return Path.Combine(mPersistentPath, LocalStorage.SAVE_FILE_NAME); } }
+	#endregion
+
+	// Job 14 (won) and job 32: the last chest wins the fight, the mission is completed, the result scene saves; the battle's analytics are sent.
+	[Fact]
+	public void BattleIsWonThroughLoaderAndManagers()
+	{
+		FrimaEngine.MonoSingleton<AnalyticsManager>.Instance.CompleteInitialization();
+		StartBattle(Mission("Mission01"));
+		FightZone();
+		OpenLastChest();
+		Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.Resultscreen, 30f));
+		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(1));
+		Flurry.Record lBattle = Analytics.MonoSingleton<Flurry>.Instance.Events.Find(e => e.Name == "Battle");
+		Assert.Equal("Win", lBattle.Parameters["Battle Result"]);
+		Assert.Equal("1", lBattle.Parameters["Mission Id"]);
+		Assert.Contains(Analytics.MonoSingleton<Flurry>.Instance.Events, e => e.Name == "KnightUsedInBattle" && e.Parameters["Knight ID 2"] == "Lance");
+		Assert.True(RunUntil(() => Program.Tap("Next"), 10f));
+		Assert.True(RunUntil(() => File.Exists(SavePath) && Program.Tap("BigWorldMap"), 20f));
+		Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.WorldMap, 20f));
+	}
+
+	// Job 14 (lost) and job 15: the first knight knocked out hands over to the second, the second loses the fight; the lose screen saves, then retries or leaves.
+	[Theory]
+	[InlineData("Restart", EScene.Knightonia_Forest_1)]
+	[InlineData("WorldMap", EScene.WorldMap)]
+	public void LostBattleRetriesOrLeaves(string aButton, EScene aNextScene)
+	{
+		StartBattle(Mission("Mission01"));
+		EnemiesHitUntilKnightChanges();
+		Assert.True(RunUntil(() => Combat.GetControlledKnight() != null && Combat.GetControlledKnight().GetKnightType() == EKnightType.Lance, 10f));
+		EnemiesHitUntilKnightChanges();
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatResultScreenLose>() != null, 30f));
+		Assert.False(MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(1));
+		Run(1f);
+		Assert.True(Program.Tap(aButton));
+		Assert.True(RunUntil(() => File.Exists(SavePath) && Application.loadedLevelName == aNextScene.ToString(), 30f));
+		Run(1f);
+	}
+
+	// Job 15: the HUD's switch button swaps the knights.
+	[Fact]
+	public void HudSwapsKnights()
+	{
+		StartBattle(Mission("Mission01"), EKnightType.Lance, false);
+		Assert.True(RunUntil(() => Program.Tap("SwitchKnights"), 10f));
+		Assert.True(RunUntil(() => Combat.GetControlledKnight() != null && Combat.GetControlledKnight().GetKnightType() == EKnightType.Lance && Combat.GetControlledKnight().IsListeningInput, 10f));
+	}
+
+	// Job 14: enemies come at the higher of the effective and the team level, 5 lower for EASY and 5 higher for HARD.
+	[Theory]
+	[InlineData(EBattleType.REGULAR, 0, 1)]
+	[InlineData(EBattleType.EASY, 1000, 1)]
+	[InlineData(EBattleType.HARD, 1000, 11)]
+	public void EnemyLevelFollowsTheLevelRule(EBattleType aType, int aXp, int aLevel)
+	{
+		MissionData lMission = Mission("Mission01");
+		lMission.BattleType = aType;
+		MonoSingleton<ProgressionManager>.Instance.AddEarnedXp(aXp, true);
+		StartBattle(lMission);
+		Assert.NotEmpty(Combat.GetEnemyList());
+		Assert.All(Combat.GetEnemyList(), e => Assert.Equal(aLevel, ((EnemyController)e).Level));
+	}
+
+	// Job 16: a DELAY wave lets the next wave in while the first is alive; a KILL_ALL_ENEMIES wave waits.
+	[Theory]
+	[InlineData(ENextWaveCondition.DELAY, 4)]
+	[InlineData(ENextWaveCondition.KILL_ALL_ENEMIES, 2)]
+	public void NextWaveWaitsForItsCondition(ENextWaveCondition aCondition, int aEnemies)
+	{
+		MissionData lMission = Mission("Mission01");
+		CombatZoneConfig lZone = lMission.m_CombatZoneConfigList[0];
+		lZone.m_InitialEnemyList.Clear();
+		EnemyWave lFirst = lZone.m_EnemyWaveList[0];
+		lFirst.NextWaveCondition = aCondition;
+		lZone.m_EnemyWaveList.Add(new EnemyWave { WaveType = lFirst.WaveType, QuantityToSpawn = lFirst.QuantityToSpawn, EnemyInfo = lFirst.EnemyInfo, EnemyToSpawnAroundPlayer = lFirst.EnemyToSpawnAroundPlayer });
+		StartBattle(lMission);
+		Run(5f);
+		Assert.Equal(aEnemies, CombatEnemyUtil.GetEnemyCount());
+	}
+
+	// Job 16: Jestro's phase follows its health: phase 2 at 70% or less, phase 3 at 40% or less (one big hit passes through phase 2), each change entering CHANGE_PHASE.
+	[Theory]
+	[InlineData(0.71f, typeof(JestroPhase1))]
+	[InlineData(0.70f, typeof(JestroPhase2))]
+	[InlineData(0.41f, typeof(JestroPhase2))]
+	[InlineData(0.40f, typeof(JestroPhase3))]
+	public void JestroPhaseFollowsItsHealth(float aHealthLeft, Type aPhase)
+	{
+		MissionData lMission = Mission("Mission02");
+		lMission.m_CombatZoneConfigList.RemoveAt(0);	// straight to the boss zone
+		KnightController lKnight = StartBattle(lMission);
+		Jestro lJestro = UnityEngine.Object.FindObjectOfType<Jestro>();
+		Assert.IsType<JestroPhase1>(lJestro.GetComponent<JestroPhase>());
+		lJestro.ReceiveHit(new HitData(lJestro.MaxHP - Mathf.RoundToInt(lJestro.MaxHP * aHealthLeft), lKnight));
+		Run(0.1f);
+		Assert.IsType(aPhase, lJestro.GetComponent<JestroPhase>());
+		Assert.Equal(aPhase != typeof(JestroPhase1), lJestro.CompareState((ENEMY_STATE)JESTRO_STATE.CHANGE_PHASE));
+	}
+
+	// Job 29: a won fight's end event (Find*MissionEvent) unlocks its knight and tells it in a dialog; tapped through, the result scene follows.
+	[Fact]
+	public void MissionEndEventUnlocksItsKnight()
+	{
+		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
+		MissionData lMission = Mission("Mission01");
+		lMission.m_MissionEndEvent = new RData("Event/FindLance", null, typeof(GameObject));
+		StartBattle(lMission, EKnightType.Axl);
+		Assert.False(MonoSingleton<ProgressionManager>.Instance.IsKnightTypeUnlocked(EKnightType.Lance));
+		FightZone();
+		OpenLastChest();
+		Assert.True(RunUntil(() => MonoSingleton<DialogManager>.Instance.IsVisible, 30f));
+		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsKnightTypeUnlocked(EKnightType.Lance));
+		DialogPanel lPanel = MonoSingleton<DialogManager>.Instance.GetDialogPopup().DialogPanelList[0];
+		Assert.True(RunUntil(() => lPanel.m_MessageLabel.text == "Clay! Let me ride with you.", 5f));
+		Assert.Equal(EScene.Knightonia_Forest_1, MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel);
+		Assert.True(RunUntil(() =>
+		{
+			if (InputStandIn.Pending == 0) InputStandIn.PressKey(KeyCode.Mouse0);	// taps: the first ends the typing, one after 2 s closes
+			return MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.Resultscreen;
+		}, 20f));
+		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(1));
+	}
+}
+
+/// <summary>The boss fight with a signed-in player, whose boss time goes to the server stand-in's leaderboard.</summary>
+public class BossBattleTests : GameTest, IClassFixture<ServerFixture>
+{
+	readonly ServerFixture mServer;
+
+	public BossBattleTests(ServerFixture aServer) { mServer = aServer; BattleTests.Setup(); }
+
+	// Job 16: Mission02's boss goes through its three phases under the knight's swings; knocked out, it is registered as beaten and its fight time is posted.
+	[Fact]
+	public void BossKnockedOutIsBeatenAndItsTimePosted()
+	{
+		MonoSingleton<Where2GoManager>.Instance.UpdateGameServerAndLegoIdServerUrlFromConfig(new ApplicationManager.Configuration { m_GameServerURL = mServer.Url + "/api", m_LegoIdServerURL = mServer.Url + "/id" });
+		LegoIdManager lLegoId = MonoSingleton<LegoIdManager>.Instance;
+		Assert.True(SignInTests.InitializeLegoId(lLegoId));
+		LEGOSDKFacade.Instance.StandInSignIn("Boss" + Guid.NewGuid().ToString("N").Substring(0, 6));
+		Assert.True(RunUntil(() => lLegoId.Token != string.Empty, 10f));
+
+		KnightController lKnight = BattleTests.StartBattle(BattleTests.Mission("Mission02"));
+		BattleTests.FightZone();
+		Run(1f);
+		BattleTests.EnterZone(1);
+		Jestro lJestro = UnityEngine.Object.FindObjectOfType<Jestro>();
+		List<Type> lPhases = new List<Type>();
+		Assert.True(RunUntil(() =>
+		{
+			if (lKnight.AttackTarget(lJestro.transform)) lKnight.SendMessage("OnMeleeHit");
+			JestroPhase lPhase = lJestro.GetComponent<JestroPhase>();
+			if (lPhase != null && !lPhases.Contains(lPhase.GetType())) lPhases.Add(lPhase.GetType());
+			return lJestro.IsDead();
+		}, 20f));
+		Assert.Equal(new[] { typeof(JestroPhase1), typeof(JestroPhase2), typeof(JestroPhase3) }, lPhases);
+		Assert.Contains(EEnemy.JESTRO, MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.BeatenBosses);
+
+		HttpClient lClient = new HttpClient();
+		lClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + lLegoId.Token);
+		string lEntry = null;
+		Assert.True(RunUntil(() => (lEntry = lClient.GetAsync(mServer.Url + "/api/leaderboard/user?bossId=0").Result.Content.ReadAsStringAsync().Result).Contains("\"entry\""), 10f));
+		Assert.Equal((int)lJestro.GetCurrentFightTime().TotalMilliseconds, JsonDocument.Parse(lEntry).RootElement.GetProperty("entry").GetProperty("score").GetInt32());
+	}
+}
