@@ -1,9 +1,116 @@
+using System.Linq;
+using System.Reflection;
 using FrimaEngine;
+using UnityEngine;
 using Xunit;
 
-/// <summary>Job 20: the power quests of the collection screen.</summary>
+/// <summary>Job 20: the power collection screen, its quests and the try battle.</summary>
 public class CollectionTests : ProgressionGameTest
 {
+	static PowerQuestProgressionManager Quests { get { return MonoSingleton<ProgressionManager>.Instance.PowerQuestProgression; } }
+
+	static int Bits { get { return Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit); } }
+
+	/// <summary>
+	/// The power lists of PowerUtil are static: they outlive a test's world, so a new one starts them empty, as a new
+	/// start of the game does, before the power data is loaded again.
+	/// </summary>
+	internal static void ClearPowerLists()
+	{
+		foreach (string lName in new[] { "mAllPower", "mBasicPower" })
+		{
+			((System.Collections.IList)typeof(PowerUtil).GetField(lName, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+		}
+	}
+
+	/// <summary>The main menu with exactly these powers unlocked, then the vehicle menu's collection button.</summary>
+	static PowerCollectionScreen OpenCollection(params EPower[] aPowers)
+	{
+		ClearPowerLists();
+		WorldMapTests.OpenMainMenu();
+		ProgressionManager.PowerProgressionManager.ClearProgression();
+		foreach (EPower lPower in aPowers) ProgressionManager.PowerProgressionManager.UnlockPower(lPower);
+		NavigationTests.Tap("FortrexButton", 0.5f);
+		NavigationTests.Tap("PowerCollection", 2f);
+		Assert.Equal(EScene.PowerCollection, WorldMapTests.Screens.CurrentLevel);
+		return WorldMapTests.Shown<PowerCollectionScreen>();
+	}
+
+	// Job 20: the collection opened from the main menu shows the unlocked powers available and the others locked; the quest
+	// tab's completed quest pays its bits once, saved as COMPLETED.
+	[Fact]
+	public void CollectionListsTheUnlockedPowersAndAQuestChestPaysOnce()
+	{
+		PowerQuestData lQuest = Load<PowerQuest>("Quests/PowerQuest").m_Quests[0];
+		PowerCollectionScreen lScreen = OpenCollection(lQuest.m_PowerRequired);
+		PowerIcon[] lIcons = lScreen.PowerGrid.GetComponentsInChildren<PowerIcon>();
+		Assert.Equal(PowerUtil.GetAllReleasedPower().Count, lIcons.Length);
+		Assert.Equal(lQuest.m_PowerRequired.OrderBy(p => p), lIcons.Where(i => i.m_CurrentState != PowerIcon.EPowerIconState.LOCKED).Select(i => i.Power).OrderBy(p => p));
+		Assert.True(lScreen.PowerQuestScreen.m_IconQuest.activeSelf);
+
+		int lBits = Bits;
+		NavigationTests.Tap("Quest");
+		NavigationTests.Tap("Chest");
+		Assert.Equal(lBits + lQuest.m_BitReward, Bits);
+		Assert.False(Program.Tap("Chest"));
+		Assert.False(lScreen.PowerQuestScreen.m_IconQuest.activeSelf);
+		SaveAndReload();
+		Assert.Equal(PowerQuestStatus.COMPLETED, Quests.m_PowerQuestProgressions[0].m_Status);
+		Assert.Equal(lBits + lQuest.m_BitReward, Bits);
+	}
+
+	/// <summary>What the try level holds (levels are not written): the entrance and one combat zone with its spawn points.</summary>
+	static void BuildTryArena()
+	{
+		GameObject lEntrance = new GameObject("Entrance");
+		GameObject lSpawn = new GameObject("CharacterSpawnPoint");
+		lSpawn.transform.parent = lEntrance.transform;
+		lEntrance.AddComponent<CombatZoneEntrance>().m_CharacterSpawnPoint = lSpawn.AddComponent<CharacterSpawnPoint>();
+		GameObject lZone = new GameObject("CombatZone0");
+		lZone.AddComponent<BoxCollider>().isTrigger = true;
+		CombatZone lCombatZone = lZone.AddComponent<CombatZone>();
+		lCombatZone.m_Center = new GameObject("Center").transform;
+		lCombatZone.m_Center.parent = lZone.transform;
+		lCombatZone.m_SpecificCamMoveTo = new CamMoveTo(null, 0f);
+		new GameObject("Chest").AddComponent<ChestSpawnPoint>().transform.parent = lZone.transform;
+		for (int j = 0; j < 3; j++)
+		{
+			Transform lPoint = new GameObject("Spawn" + j).transform;
+			lPoint.parent = lZone.transform;
+			lPoint.localPosition = new Vector3(1.5f, 0f, j - 1f);
+			lCombatZone.m_InitialSpawnPoints.Add(lPoint);
+			lCombatZone.m_SpawnPoints.Add(lPoint.gameObject.AddComponent<SpawnPoint>());
+		}
+	}
+
+	// Job 20: Try it fights the try mission in its level with the selected power alone in slot 0, ready at once; its enemies
+	// drop no bits, and leaving through the pause screen returns to the collection with the wallet unchanged.
+	[Fact]
+	public void TryBattleReturnsToTheCollectionWithTheWalletUnchanged()
+	{
+		PowerCollectionScreen lScreen = OpenCollection(EPower.STRONGHOLD_OF_RESOLUTION, EPower.THUNDERSHOCK);
+		Assert.True(lScreen.PowerGrid.GetComponentsInChildren<PowerIcon>().First(i => i.Power == EPower.THUNDERSHOCK).PowerButton.Press());
+		int lBits = Bits;
+		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == EScene.TryPower.ToString()) BuildTryArena(); };
+		NavigationTests.Tap("TryIt");
+		Assert.True(RunUntil(() => BattleTests.Combat.GetControlledKnight() != null && BattleTests.Combat.GetControlledKnight().IsListeningInput, 20f));
+		Assert.Equal(EScene.TryPower, WorldMapTests.Screens.CurrentLevel);
+		Assert.Equal(new[] { EPower.THUNDERSHOCK, EPower.NONE, EPower.NONE }, MonoSingleton<InventoryManager>.Instance.GetEquippedPowers());
+		CombatPowerUI lSlot = WorldMapTests.Shown<CombatHUD>().PowerHUD.PowerUI[0];
+		Assert.True(RunUntil(() => lSlot.PowerReadyState.activeSelf, 5f));
+
+		Assert.True(RunUntil(() => BattleTests.Combat.GetEnemyList().Count > 0, 5f));
+		BattleTests.FightZone();
+		Run(2f);
+		Assert.Null(WorldMapTests.Shown<LootableObject>());
+		WorldMapTests.Shown<CombatHUD>().PauseGame(true);	// what the HUD's pause button does
+		Run(0.5f);
+		NavigationTests.Tap("QuitTryPower");
+		Assert.True(RunUntil(() => WorldMapTests.Shown<PowerCollectionScreen>() != null, 20f));
+		Assert.Equal(EScene.PowerCollection, WorldMapTests.Screens.CurrentLevel);
+		Assert.Equal(lBits, Bits);
+	}
+
 	// The first quest needs two powers: it is completed, with a chest to open, only once both are unlocked, and until its
 	// chest has been opened (its saved status COMPLETED).
 	[Theory]
@@ -14,16 +121,15 @@ public class CollectionTests : ProgressionGameTest
 	public void QuestCompletesWhenAllItsPowersAreUnlocked(int aUnlocked, bool aOpened, PowerQuestStatus aStatus, bool aToOpen)
 	{
 		WorldMapTests.LoadPowers();
-		PowerQuestProgressionManager lQuests = MonoSingleton<ProgressionManager>.Instance.PowerQuestProgression;
-		PowerQuestData lQuest = lQuests.m_PowerQuests.m_Quests[0];
+		PowerQuestData lQuest = Quests.m_PowerQuests.m_Quests[0];
 		ProgressionManager.PowerProgressionManager.ClearProgression();
 		for (int i = 0; i < aUnlocked; i++) ProgressionManager.PowerProgressionManager.UnlockPower(lQuest.m_PowerRequired[i]);
-		if (aOpened) lQuests.m_PowerQuestProgressions[0].m_Status = PowerQuestStatus.COMPLETED;
+		if (aOpened) Quests.m_PowerQuestProgressions[0].m_Status = PowerQuestStatus.COMPLETED;
 		int lNoMore = 0;
-		lQuests.OnNoMoreQuestToOpened += () => lNoMore++;
+		Quests.OnNoMoreQuestToOpened += () => lNoMore++;
 
 		Assert.Equal(aStatus, PowerQuest.ValidateQuest(lQuest));
-		Assert.Equal(aToOpen, lQuests.HasPowerQuestToOpen());
+		Assert.Equal(aToOpen, Quests.HasPowerQuestToOpen());
 		Assert.Equal(aToOpen ? 0 : 1, lNoMore);
 	}
 }

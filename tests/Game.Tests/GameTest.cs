@@ -22,10 +22,17 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		PlayerLoopStandIn.Reset();
-		// The screen manager's static events outlive its objects: a new world starts with none.
+		UnityEngine.Random.InitState(1);
+		// The screen manager's static events and the power registry outlive their objects (the game
+		// fills them once a run): a new world starts with none.
 		foreach (FieldInfo lEvent in typeof(FrimaEngine.ScreenManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 		{
 			if (typeof(Delegate).IsAssignableFrom(lEvent.FieldType)) lEvent.SetValue(null, null);
+		}
+		foreach (FieldInfo lRegistry in typeof(PowerUtil).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+		{
+			(lRegistry.GetValue(null) as System.Collections.ICollection as System.Collections.IDictionary)?.Clear();
+			(lRegistry.GetValue(null) as System.Collections.IList)?.Clear();
 		}
 		mPersistentPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(mPersistentPath);

@@ -148,6 +148,7 @@ public class PowerTests : GameTest
 	[InlineData(EPower.THUNDERSHOCK, "ConfusedBehaviour", false)]
 	[InlineData(EPower.CLONING, "KnightClone", false)]
 	[InlineData(EPower.AVENGING_ULTRA_ARMOR, "ReceivedDamageModifierEffect", false)]
+	[InlineData(EPower.DRAGON_OF_JUSTICE, "AttachToTransform", true)]	// its projectile
 	public void ReadySlotCastsItsPowerInBattle(EPower aPower, string aEffect, bool aDamagesEnemies)
 	{
 		KnightController lKnight = BeginBattle(aPower);
@@ -175,6 +176,13 @@ public class PowerTests : GameTest
 		Run(0.5f);
 		lKnight.SendMessage("OnPowerHit");
 		Assert.True(lSlot.PowerActiveState.activeSelf);
+		// A goblin hitting from the far end of its reach (over ~2.2 units away) gets the dragon's projectile back.
+		foreach (Goblin lGoblin in lHP.Keys.OfType<Goblin>().Where(e => !e.IsDead()).Take(aPower == EPower.DRAGON_OF_JUSTICE ? 1 : 0))
+		{
+			lGoblin.transform.position = lKnight.transform.position + new Vector3(2.6f, 0f, 0f);
+			lGoblin.transform.LookAt(lKnight.transform);
+			lGoblin.SendMessage("OnMeleeHit");
+		}
 		Type lEffect = AssetStandIn.ResolveType(aEffect);
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType(lEffect) != null, 20f));
 		Assert.Equal(aDamagesEnemies, RunUntil(() => lHP.Any(p => p.Key.HP < p.Value), 5f));

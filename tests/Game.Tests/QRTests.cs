@@ -30,13 +30,23 @@ public class QRTests : GameTest
 	[Fact]
 	public void SharedCodeGivesReceiverThePowerAtSendersLevel()
 	{
+		CollectionTests.ClearPowerLists();
 		ScanTests.StartWithFirstPowerOnly();
-		// The sender has Thundershock at 3 stars.
+		FrimaEngine.MonoSingleton<TutorialManager>.Instance.LoadTutorialScreen();	// as the boot does
+		// The share video (a first share plays it), as the video cache leaves it on the device.
+		System.IO.File.WriteAllText(System.IO.Directory.CreateDirectory(FrimaEngine.MonoSingleton<VideoCachingManager>.Instance.LocalVideoPath).FullName + "/Touchpoint_8.mp4", "video");
+		// The sender has Thundershock at 3 stars, equipped first: the collection opens on it; its friend scan button shows the code.
 		Powers.UnlockPower(EPower.THUNDERSHOCK, 3);
-		PowerColorData lColors = EPowerColorMap.GetPowerColorData(PowerUtil.GetPowerData(EPower.THUNDERSHOCK).PowerColor);
-		Texture2D lCode = null;
-		PowerSharer.GenerateQRCode(EPower.THUNDERSHOCK, lColors.m_QRCodeBGColor, lColors.m_QRCodeFGColor, 4f, t => lCode = t);
-		Assert.NotNull(lCode);
+		FrimaEngine.MonoSingleton<InventoryManager>.Instance.SetPowerAtIndex(0, EPower.THUNDERSHOCK);
+		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == "FriendScan") new GameObject("FriendScan").AddComponent<FriendScanManager>(); };	// the level's object (scenes are not written)
+		NavigationTests.Tap("FortrexButton", 0.5f);
+		NavigationTests.Tap("PowerCollection", 2f);
+		NavigationTests.Tap("FriendScan");
+		FriendScanPowerShareFX lShare = null;
+		Assert.True(RunUntil(() => (lShare = UnityEngine.Object.FindObjectOfType<FriendScanPowerShareFX>()) != null, 10f));
+		Assert.Equal("3", UnityEngine.Object.FindObjectOfType<FriendScanScreen>().m_StarLabel.text);
+		Assert.True(FrimaEngine.MonoSingleton<TutorialManager>.Instance.IsSingleTutorialComplete(ETutorialStep.SharePower));
+		Texture2D lCode = lShare.m_Code.GetComponent<Renderer>().material.mainTexture as Texture2D;
 
 		// The receiver does not have it.
 		Powers.ClearProgression();
