@@ -25,15 +25,7 @@ public class BattleTests : GameTest
 	/// <summary>The launcher scene's managers and the design bundles, without the boot chain.</summary>
 	public static void Setup()
 	{
-		foreach (string lFile in Directory.GetFiles(Path.Combine(AssetStandIn.Root, "Launcher"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
-		{
-			string lName = Path.GetFileNameWithoutExtension(lFile);
-			if (lName != "ManagerLauncher") UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
-		}
-		OpenBundles("DesignBalancing/Item", "DesignBalancing/Loot", "DesignBalancing/Mission", "DesignBalancing/Progression", "DesignBalancing/Zone", "Power/Design/Data");
-		MonoSingleton<ProgressionManager>.Instance.InitProgression();
-		MonoSingleton<LootManager>.Instance.Initialize();
-		Run(0.1f);
+		LaunchManagers();
 	}
 
 	public static MissionData Mission(string aName)
@@ -45,7 +37,7 @@ public class BattleTests : GameTest
 	internal static EnemySpawnManager Spawner { get { return MonoSingleton<EnemySpawnManager>.Instance; } }
 
 	/// <summary>What the battle scene holds: the entrance, then one zone per fight along -x.</summary>
-	static void BuildArena(int aZoneCount)
+	internal static void BuildArena(int aZoneCount)
 	{
 		GameObject lEntrance = new GameObject("Entrance");
 		GameObject lSpawn = new GameObject("CharacterSpawnPoint");

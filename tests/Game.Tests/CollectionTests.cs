@@ -59,30 +59,6 @@ public class CollectionTests : ProgressionGameTest
 		Assert.Equal(lBits + lQuest.m_BitReward, Bits);
 	}
 
-	/// <summary>What the try level holds (levels are not written): the entrance and one combat zone with its spawn points.</summary>
-	static void BuildTryArena()
-	{
-		GameObject lEntrance = new GameObject("Entrance");
-		GameObject lSpawn = new GameObject("CharacterSpawnPoint");
-		lSpawn.transform.parent = lEntrance.transform;
-		lEntrance.AddComponent<CombatZoneEntrance>().m_CharacterSpawnPoint = lSpawn.AddComponent<CharacterSpawnPoint>();
-		GameObject lZone = new GameObject("CombatZone0");
-		lZone.AddComponent<BoxCollider>().isTrigger = true;
-		CombatZone lCombatZone = lZone.AddComponent<CombatZone>();
-		lCombatZone.m_Center = new GameObject("Center").transform;
-		lCombatZone.m_Center.parent = lZone.transform;
-		lCombatZone.m_SpecificCamMoveTo = new CamMoveTo(null, 0f);
-		new GameObject("Chest").AddComponent<ChestSpawnPoint>().transform.parent = lZone.transform;
-		for (int j = 0; j < 3; j++)
-		{
-			Transform lPoint = new GameObject("Spawn" + j).transform;
-			lPoint.parent = lZone.transform;
-			lPoint.localPosition = new Vector3(1.5f, 0f, j - 1f);
-			lCombatZone.m_InitialSpawnPoints.Add(lPoint);
-			lCombatZone.m_SpawnPoints.Add(lPoint.gameObject.AddComponent<SpawnPoint>());
-		}
-	}
-
 	// Job 20: Try it fights the try mission in its level with the selected power alone in slot 0, ready at once; its enemies
 	// drop no bits, and leaving through the pause screen returns to the collection with the wallet unchanged.
 	[Fact]
@@ -91,7 +67,7 @@ public class CollectionTests : ProgressionGameTest
 		PowerCollectionScreen lScreen = OpenCollection(EPower.STRONGHOLD_OF_RESOLUTION, EPower.THUNDERSHOCK);
 		Assert.True(lScreen.PowerGrid.GetComponentsInChildren<PowerIcon>().First(i => i.Power == EPower.THUNDERSHOCK).PowerButton.Press());
 		int lBits = Bits;
-		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == EScene.TryPower.ToString()) BuildTryArena(); };
+		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == EScene.TryPower.ToString()) BattleTests.BuildArena(1); };
 		NavigationTests.Tap("TryIt");
 		Assert.True(RunUntil(() => BattleTests.Combat.GetControlledKnight() != null && BattleTests.Combat.GetControlledKnight().IsListeningInput, 20f));
 		Assert.Equal(EScene.TryPower, WorldMapTests.Screens.CurrentLevel);

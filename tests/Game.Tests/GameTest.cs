@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -59,6 +60,23 @@ public abstract class GameTest : IDisposable
 		{
 			AssetStandIn.AddBundleRoot(Path.Combine(AppContext.BaseDirectory, "AssetBundles", "V1", lName));
 		}
+	}
+
+	/// <summary>
+	/// The launcher scene's managers with the design and power bundles opened and the progression and
+	/// loot initialised, as the boot leaves them, without the boot chain.
+	/// </summary>
+	protected static void LaunchManagers()
+	{
+		foreach (string lFile in Directory.GetFiles(Path.Combine(AssetStandIn.Root, "Launcher"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
+		{
+			string lName = Path.GetFileNameWithoutExtension(lFile);
+			if (lName != "ManagerLauncher") UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
+		}
+		OpenBundles("DesignBalancing/DailyBonus", "DesignBalancing/Item", "DesignBalancing/Loot", "DesignBalancing/Mission", "DesignBalancing/Progression", "DesignBalancing/Zone", "Power/Design/Data");
+		FrimaEngine.MonoSingleton<ProgressionManager>.Instance.InitProgression();
+		FrimaEngine.MonoSingleton<LootManager>.Instance.Initialize();
+		Run(0.1f);
 	}
 
 	/// <summary>Runs the player loop for this much game time.</summary>

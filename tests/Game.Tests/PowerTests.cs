@@ -13,15 +13,7 @@ public class PowerTests : GameTest
 {
 	public PowerTests()
 	{
-		// The launcher scene's managers, without the boot chain.
-		foreach (string lFile in Directory.GetFiles(Path.Combine(AssetStandIn.Root, "Launcher"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
-		{
-			string lName = Path.GetFileNameWithoutExtension(lFile);
-			if (lName != "ManagerLauncher") UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
-		}
-		OpenBundles("DesignBalancing/Item", "DesignBalancing/Loot", "DesignBalancing/Mission", "DesignBalancing/Progression", "DesignBalancing/Zone", "Power/Design/Data");
-		MonoSingleton<ProgressionManager>.Instance.InitProgression();
-		MonoSingleton<LootManager>.Instance.Initialize();
+		LaunchManagers();
 		// The boot's power step (TestPowerStarter.LoadPowerData).
 		TestPowerStarter lStarter = new GameObject("Starter").AddComponent<TestPowerStarter>();
 		lStarter.enabled = false;
@@ -41,41 +33,13 @@ public class PowerTests : GameTest
 		return lController;
 	}
 
-	/// <summary>What the battle scene holds (as in BattleTests): the entrance, then one combat zone with its spawn points.</summary>
-	static void BuildArena()
-	{
-		GameObject lEntrance = new GameObject("Entrance");
-		GameObject lSpawn = new GameObject("CharacterSpawnPoint");
-		lSpawn.transform.parent = lEntrance.transform;
-		lEntrance.AddComponent<CombatZoneEntrance>().m_CharacterSpawnPoint = lSpawn.AddComponent<CharacterSpawnPoint>();
-		GameObject lZone = new GameObject("CombatZone");
-		lZone.AddComponent<BoxCollider>().isTrigger = true;
-		CombatZone lCombatZone = lZone.AddComponent<CombatZone>();
-		lCombatZone.m_Center = Child(lZone, "Center", Vector3.zero);
-		lCombatZone.m_SpecificCamMoveTo = new CamMoveTo(null, 0f);
-		Child(lZone, "Chest", Vector3.zero).gameObject.AddComponent<ChestSpawnPoint>();
-		for (int j = 0; j < 3; j++)
-		{
-			lCombatZone.m_InitialSpawnPoints.Add(Child(lZone, "Initial" + j, new Vector3(1.5f, 0f, j - 1f)));
-			lCombatZone.m_SpawnPoints.Add(Child(lZone, "Spawn" + j, new Vector3(1.5f, 0f, j - 1f)).gameObject.AddComponent<SpawnPoint>());
-		}
-	}
-
-	static Transform Child(GameObject aParent, string aName, Vector3 aLocal)
-	{
-		GameObject lChild = new GameObject(aName);
-		lChild.transform.parent = aParent.transform;
-		lChild.transform.localPosition = aLocal;
-		return lChild.transform;
-	}
-
 	/// <summary>Equips the power in the first slot and fights the first mission until its enemies stand in the zone.</summary>
 	static KnightController BeginBattle(EPower aPower)
 	{
 		MonoSingleton<InventoryManager>.Instance.SetPowerAtIndex(0, aPower);
 		MissionData lMission = new RData("Battle/Mission01", null, typeof(MissionData)).target as MissionData;
 		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
-		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == lMission.m_Scene.ToString()) BuildArena(); };
+		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == lMission.m_Scene.ToString()) BattleTests.BuildArena(1); };
 		MonoSingleton<CombatTransitionManager>.Instance.BeginCombat(lMission);
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatCamera>() != null, 20f));
 		UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>().OnDoorOpened();

@@ -13,15 +13,7 @@ public abstract class ProgressionGameTest : GameTest
 {
 	protected ProgressionGameTest()
 	{
-		foreach (string lFile in Directory.GetFiles(Path.Combine(AssetStandIn.Root, "Launcher"), "*.json").OrderBy(f => f, StringComparer.Ordinal))
-		{
-			string lName = Path.GetFileNameWithoutExtension(lFile);
-			if (lName != "ManagerLauncher") UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
-		}
-		OpenBundles("DesignBalancing/DailyBonus", "DesignBalancing/Item", "DesignBalancing/Loot", "DesignBalancing/Mission", "DesignBalancing/Progression", "DesignBalancing/Zone");
-		MonoSingleton<ProgressionManager>.Instance.InitProgression();
-		MonoSingleton<LootManager>.Instance.Initialize();
-		Run(0.1f);
+		LaunchManagers();
 	}
 
 	protected static Wallet Wallet { get { return MonoSingleton<InventoryManager>.Instance.Wallet; } }
