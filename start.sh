@@ -7,5 +7,8 @@ dotnet build stubs/Server -v:q -nologo > /dev/null
 dotnet stubs/Server/bin/Debug/net10.0/Server.dll 8642 > server.log 2>&1 < /dev/null &
 SERVER=$!
 trap 'kill $SERVER 2> /dev/null' EXIT
-until grep -q listening server.log 2> /dev/null; do sleep 0.2; done
+until grep -q listening server.log 2> /dev/null; do
+	kill -0 $SERVER 2> /dev/null || { cat server.log; exit 1; }
+	sleep 0.2
+done
 dotnet run --project host -- "${1:-PersistentData}"
