@@ -11,7 +11,8 @@ namespace UnityEngine
 	{
 		public static bool QuitRequested { get; internal set; }
 		public static string PersistentDataPath = Path.Combine(Path.GetTempPath(), "GameStandIn", "persistent");
-		public static List<string> LevelNames = new List<string>();	// build order, for Application.LoadLevel(int)
+		// The build order, as Unity's build settings hold it: Assets/Configs/BuildLevels.txt, one level a line (blank: no level at that index).
+		public static List<string> LevelNames = File.ReadAllLines(Path.Combine(AssetStandIn.Root, "Configs", "BuildLevels.txt")).ToList();
 		public static event Action<string> LevelLoaded;	// raised when a level has loaded, before OnLevelWasLoaded is sent
 		internal static string sPendingLevel;
 		static bool sQuitSent;
