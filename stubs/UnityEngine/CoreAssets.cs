@@ -347,8 +347,9 @@ namespace UnityEngine
 			AssetStandIn.Unload(aAsset);
 		}
 		public static AsyncOperation UnloadUnusedAssets() { AssetStandIn.UnloadUnused(); return new AsyncOperation { mDone = true }; }
-		public static Object[] FindObjectsOfTypeAll(Type aType) { return Object.AllLive().Where(aType.IsInstanceOfType).ToArray(); }
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Object.AllLive().OfType<T>().ToArray(); }
+		// Objects made at runtime come before loaded assets, as in Unity, where they hold the lower (negative) instance IDs.
+		public static Object[] FindObjectsOfTypeAll(Type aType) { return Object.AllLive().Where(aType.IsInstanceOfType).OrderBy(o => !Object.InScene(o, true)).ToArray(); }
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray(); }
 	}
 
 	// A bundle is a folder of asset files (see the format at the top of this file).

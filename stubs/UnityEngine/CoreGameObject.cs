@@ -160,8 +160,9 @@ namespace UnityEngine
 			if (mDestroyed) return;
 			if (activeInHierarchy && !mIsAsset)
 				foreach (GameObject g in Descendants(false)) foreach (Component c in g.mComponents.ToArray()) c.OnDeactivated();
+			// As in Unity: every OnDisable first, then OnDestroy parent before child, components in their order.
+			foreach (Component c in mComponents.ToArray()) c.DestroyComponent();
 			foreach (Transform ch in mTransform.mChildren.ToArray()) ch.gameObject.DestroyNow();
-			for (int i = mComponents.Count - 1; i >= 0; i--) mComponents[i].DestroyComponent();
 			if (mTransform.mParent != null) mTransform.mParent.mChildren.Remove(mTransform);
 			MarkDestroyed();
 		}
