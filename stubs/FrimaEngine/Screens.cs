@@ -105,7 +105,7 @@ namespace FrimaEngine
 			return HideScreen(GetScreen(aScreen));
 		}
 
-		// Destroys the screen at once; the returned coroutine ends on the next frame, once it is gone.
+		// Destroys the screen at once and unloads its prefab; the returned coroutine ends on the next frame, once it is gone.
 		public Coroutine HideScreen(UIScreen aScreen)
 		{
 			if (aScreen != null)
@@ -113,6 +113,8 @@ namespace FrimaEngine
 				mScreens.Remove(aScreen);
 				if (OnScreenDestroyed != null) OnScreenDestroyed(aScreen.ScreenData, aScreen);
 				Destroy(aScreen.gameObject);
+				// The screen's prefab is let go with it: its RData reads as loaded again only once the screen is shown anew.
+				if (aScreen.ScreenData != null) aScreen.ScreenData.Dispose();
 			}
 			return StartCoroutine(NextFrame());
 		}

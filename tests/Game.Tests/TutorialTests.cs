@@ -23,51 +23,102 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 
 	static TutorialManager Tutorial { get { return MonoSingleton<TutorialManager>.Instance; } }
 
-	[Fact]
-	public void FirstPlayEntersTheFirstStepWithTheInitialPower()
+	WorldZone mMap;
+
+	/// <summary>
+	/// What the levels hold, built when they load (scenes are not written): the world map with the
+	/// onboarding zone's two missions, and each tutorial battle's arena.
+	/// </summary>
+	void BuildLevelsOnLoad()
 	{
-		SplashScreen lSplash = BootToSplash(mPersistentPath, mServer.Url);
-		Assert.Equal(-1, Tutorial.CurrentTutorialStepIndex);
-		lSplash.OnClickPlay();
-		Run(0.5f);
-		Assert.True(Tutorial.IsTutorialActive);
-		Assert.Equal(0, Tutorial.CurrentTutorialStepIndex);
-		Assert.Equal(ETutorialStep.PowerScan1, Tutorial.GetCurrentMainStep());
-		Assert.IsType<VideoTutorialStep>(Tutorial.GetCurrentTutorielStepScript());
-		Assert.False(lSplash.gameObject.activeSelf);
-		PowerProgressionManager lPowers = ProgressionManager.PowerProgressionManager;
-		Assert.True(lPowers.IsPowerUnlocked(TutorialManager.INITIAL_POWER));
-		Assert.Equal(TutorialManager.INITIAL_POWER, PowerSelectorManager.PowerUnlocked.PowerID);
-		Assert.Equal(lPowers.ScanEnergyMax, lPowers.ScanEnergy);
-		Assert.False(MonoSingleton<ProgressionManager>.Instance.IsChargeAttackUnlocked);
+		MissionData[] lMissions = { BattleTests.Mission("Mission01"), BattleTests.Mission("Mission02") };
+		PlayerLoopStandIn.LevelLoaded += aLevel =>
+		{
+			if (aLevel == EScene.WorldMap.ToString()) mMap = WorldMapTests.BuildMapObjects(EZone.Onboarding, null, "Battle/Mission01", "Battle/Mission02");
+			foreach (MissionData lMission in lMissions)
+			{
+				if (aLevel == lMission.m_Scene.ToString()) BattleTests.BuildArena(lMission.m_CombatZoneConfigList.Count);
+			}
+		};
 	}
 
-	// A game saved at step aSavedIndex resumes there: the level-free steps 6 (memory bits up to 200),
-	// 7 (third power shown) and 8 run to the end, each saved; a restarted game then skips the tutorial.
-	[Theory]
-	[InlineData(6, 200)]
-	[InlineData(7, 0)]
-	public void SavedStepResumesAndCompletesTheTutorial(int aSavedIndex, int aBits)
+	/// <summary>On the world map, once the step points at the mission's cube, the vehicle drives to it; the tutorial battle then plays out and its result screen leads back to the map.</summary>
+	void DriveToMissionAndWinItsBattle(ETutorialStep aMarkerStep, int aMission)
 	{
-		SplashScreen lSplash = BootToSplash(mPersistentPath, mServer.Url);
-		Tutorial.CurrentTutorialStepIndex = aSavedIndex;
-		int lCompleted = 0;
-		List<ETutorialStep> lSteps = new List<ETutorialStep>();
-		Tutorial.OnTutorialCompleted += () => lCompleted++;
-		Tutorial.OnTutorialStepCompleted += lSteps.Add;
-		lSplash.OnClickPlay();
-		Assert.True(RunUntil(() => lCompleted > 0, 10f));
-		ETutorialStep[] lExpected = { ETutorialStep.EquipmentImprovementGiveMemoryBit, ETutorialStep.SetThirdPowerUnlockedTutorial, ETutorialStep.CompleteTutorial };
-		Assert.Equal(lExpected[(aSavedIndex - 6)..], lSteps);
-		Assert.False(Tutorial.IsTutorialActive);
-		Assert.Equal(Tutorial.TutorialStepList.Length, Tutorial.CurrentTutorialStepIndex);
-		Assert.Equal(aBits, MonoSingleton<InventoryManager>.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
-		Assert.Equal(EPower.THUNDERSHOCK, PowerSelectorManager.PowerUnlocked.PowerID);
+		Assert.True(RunUntil(() => Tutorial.GetCurrentSubStep() == aMarkerStep && MonoSingleton<WorldMapManager>.IsInstantiated && MonoSingleton<WorldMapManager>.Instance.IsReadyForTutorial, 20f));
+		Run(1f);
+		WorldMapTests.DriveToMission(mMap, 3f, aMission);
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>() != null, 20f));
+		UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>().OnDoorOpened();	// the door animation's event
+		Assert.True(RunUntil(() => Program.Tap("Next"), 20f));
+		Assert.True(RunUntil(() => Program.Tap("BigWorldMap") || Program.Tap("WorldMap"), 20f));
+	}
 
+	/// <summary>The power collection: the power unlocked by the tutorial is tapped once its unlock has played, then Back.</summary>
+	static void UnlockThePowerInTheCollection()
+	{
+		PowerIcon lIcon = null;
+		Assert.True(RunUntil(() => (lIcon = Array.Find(UnityEngine.Object.FindObjectsOfType<PowerIcon>(), i => i.Power == TutorialManager.INITIAL_POWER)) != null && Tutorial.GetCurrentSubStep() == ETutorialStep.PowerCollectionUnlockPower, 20f));
+		Assert.True(RunUntil(() => lIcon.PowerButton.Press(), 10f));
+		Assert.True(RunUntil(() => Tutorial.GetCurrentSubStep() == ETutorialStep.PowerCollectionBackButton && Program.Tap("Back"), 10f));
+	}
+
+	/// <summary>Quits and starts the game again on the same save, up to the splash.</summary>
+	SplashScreen Restart()
+	{
 		PlayerLoopStandIn.Reset();
-		lSplash = BootToSplash(mPersistentPath, mServer.Url);
+		BuildLevelsOnLoad();
+		return BootToSplash(mPersistentPath, mServer.Url);
+	}
+
+	// Job 28: a first Play runs every step of the tutorial through the game's own screens and buttons (the video, the
+	// world map's marker, mission 1, the collection's unlocked power and Back, mission 2, the memory bits, the third
+	// power); each step is saved, so the next start skips the tutorial: Play opens the main menu.
+	[Fact]
+	public void PlayRunsTheTutorialToItsEndAndTheNextPlayOpensTheMainMenu()
+	{
+		BuildLevelsOnLoad();
+		BootToSplash(mPersistentPath, mServer.Url);
+		List<ETutorialStep> lSteps = new List<ETutorialStep>();
+		Tutorial.OnTutorialStepCompleted += lSteps.Add;
+		Assert.True(Program.Tap("Play"));
+		Assert.True(Tutorial.IsTutorialActive);
+		Assert.Equal(ProgressionManager.PowerProgressionManager.ScanEnergyMax, ProgressionManager.PowerProgressionManager.ScanEnergy);
+
+		DriveToMissionAndWinItsBattle(ETutorialStep.ToMission1, 0);
+		UnlockThePowerInTheCollection();
+		DriveToMissionAndWinItsBattle(ETutorialStep.MoveToEvaMission, 1);
+		Assert.True(RunUntil(() => !Tutorial.IsTutorialActive, 20f));
+		ETutorialStep[] lExpected = { ETutorialStep.PowerScan1, ETutorialStep.ToMission1, ETutorialStep.TutorialMission1, ETutorialStep.GoToPowerCollection, ETutorialStep.ToMission2, ETutorialStep.TutorialMission2, ETutorialStep.EquipmentImprovementGiveMemoryBit, ETutorialStep.SetThirdPowerUnlockedTutorial, ETutorialStep.CompleteTutorial };
+		Assert.Equal(lExpected, lSteps);
+		Assert.Equal(200, MonoSingleton<InventoryManager>.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+
+		SplashScreen lSplash = Restart();
 		Assert.Equal(Tutorial.TutorialStepList.Length, Tutorial.CurrentTutorialStepIndex);
-		Assert.False(Tutorial.StartTutorial());
+		Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(TutorialManager.INITIAL_POWER));
+		Assert.True(Program.Tap("Play"));
+		Assert.True(RunUntil(() => Application.loadedLevelName == EScene.MainMenu.ToString() && UnityEngine.Object.FindObjectOfType<MainMenuUI>() != null, 10f));
+		Assert.False(Tutorial.IsTutorialActive);
+	}
+
+	// Job 28: quit after the collection step, the game resumes from its own save at the next step (the world map's
+	// marker on mission 2), with the power the tutorial unlocked.
+	[Fact]
+	public void TutorialResumesFromTheStepItSaved()
+	{
+		BuildLevelsOnLoad();
+		BootToSplash(mPersistentPath, mServer.Url);
+		Assert.True(Program.Tap("Play"));
+		DriveToMissionAndWinItsBattle(ETutorialStep.ToMission1, 0);
+		UnlockThePowerInTheCollection();
+		Assert.True(RunUntil(() => Tutorial.CurrentTutorialStepIndex == 4, 10f));
+
+		Restart();
+		Assert.Equal(4, Tutorial.CurrentTutorialStepIndex);
+		Assert.True(Program.Tap("Play"));
+		Assert.True(RunUntil(() => Tutorial.GetCurrentSubStep() == ETutorialStep.MoveToEvaMission && MonoSingleton<WorldMapManager>.IsInstantiated && MonoSingleton<WorldMapManager>.Instance.IsReadyForTutorial, 20f));
+		Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(TutorialManager.INITIAL_POWER));
+		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(BattleTests.Mission("Mission01").Id));
 	}
 
 	[Fact]

@@ -55,6 +55,14 @@ public class WorldMapTests : ProgressionGameTest
 			Screens.ChangeLevel(EScene.WorldMap, true, null, true, false, true);
 			Run(2f);
 		}
+		WorldZone lZone = BuildMapObjects(aZone, aRequirement, aMissions);
+		Run(0.5f);
+		return lZone;
+	}
+
+	/// <summary>What the world map scene holds (see BuildMap), built when its level loads.</summary>
+	internal static WorldZone BuildMapObjects(EZone aZone, string aRequirement, params string[] aMissions)
+	{
 		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 		GameObject lFortrex = new GameObject("WorldMapFortrex");
 		lFortrex.AddComponent<Rigidbody>();
@@ -106,7 +114,6 @@ public class WorldMapTests : ProgressionGameTest
 		lMap.m_MapBoundary_BottomLeft = new GameObject("BottomLeft").transform;
 		lMap.m_MapBoundary_TopRight = new GameObject("TopRight").transform;
 		lMap.m_MapBoundary_TopRight.position = new Vector3(200f, 0f, 200f);
-		Run(0.5f);
 		return lZone;
 	}
 
@@ -116,6 +123,7 @@ public class WorldMapTests : ProgressionGameTest
 		GameObject lSpot = new GameObject("Spot " + aMission);
 		lSpot.transform.position = aPosition;
 		GameObject lCube = new GameObject(aMission);
+		lCube.tag = "MissionWorldMapMarker";
 		lCube.transform.SetParent(lSpot.transform, false);
 		CombatCubeReference lReference = lCube.AddComponent<CombatCubeReference>();
 		lReference.FXActivated = new GameObject("FX");
@@ -152,10 +160,10 @@ public class WorldMapTests : ProgressionGameTest
 		Assert.Equal(lDriven, MonoSingleton<NavigationManager>.Instance.m_FortrexPos);
 	}
 
-	/// <summary>Drives the vehicle next to the first mission cube of the map, as far as the cube's detection.</summary>
-	static void DriveToMission(WorldZone aZone, float aDistance)
+	/// <summary>Drives the vehicle next to a mission cube of the map (the first unless told), as far as the cube's detection.</summary>
+	internal static void DriveToMission(WorldZone aZone, float aDistance, int aMission = 0)
 	{
-		MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position = aZone.m_SpawnManager.MissionSpawnList[0].transform.position + new Vector3(aDistance, 0f, 0f);
+		MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position = aZone.m_SpawnManager.MissionSpawnList[aMission].transform.position + new Vector3(aDistance, 0f, 0f);
 		Run(0.5f);
 	}
 
