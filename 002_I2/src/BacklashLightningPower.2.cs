@@ -5,10 +5,6 @@ using System.Linq;
 using FrimaEngine;
 using UnityEngine;
 
-/// <summary>
-/// Chains lightning from a random enemy in range to its nearest untouched neighbours. There is one
-/// hop every 0.2 s, and the power reports done 1 s after the last hop.
-/// </summary>
 public partial class BacklashLightningPower : Power
 {
     private List<TargetingLightning> m_TargetingsLightning = new List<TargetingLightning>();

@@ -16,7 +16,7 @@ public class Bloblin : PoundingBloblin
 	public enum BLOBLIN_STATE
 	{
 		/// <summary>
-		/// Starts at PURE_ENEMY_STATE_LIMIT so its ids stay clear of the base enemy states.
+		/// Starts at ENEMY_STATE.COUNT so its ids stay clear of the base enemy states.
 		/// </summary>
 		POUND_ATTACK = (int)ENEMY_STATE.COUNT,
 	}

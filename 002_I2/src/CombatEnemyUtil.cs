@@ -10,7 +10,7 @@ using UnityEngine;
 public static class CombatEnemyUtil
 {
 	/// <summary>Enemies, including the crowd-controlled ones whose layer was changed.</summary>
-	public const int DEFAULT_ENEMY_MASK = (int)(LayerMaskConstants.ENEMY | LayerMaskConstants.CROWD_CONTROLLED_CHARACTER);
+	private const int DEFAULT_ENEMY_MASK = (int)(LayerMaskConstants.ENEMY | LayerMaskConstants.CROWD_CONTROLLED_CHARACTER);
 
 	#region Lists
 	static bool IsAlive(CharacterController aCharacter)

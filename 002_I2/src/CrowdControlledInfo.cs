@@ -9,7 +9,7 @@ public class CrowdControlledInfo
     public object[]                 Params;
 
     /// <summary>
-    /// Params defaults to null, but behaviours such as ConfusedBehaviour index into it directly.
+    /// Params is an empty array when none are passed; behaviours such as ConfusedBehaviour index into it directly.
     /// </summary>
     public CrowdControlledInfo(string aID, Type aBehaviour = null, ECrowdControlPriority aPriority = ECrowdControlPriority.MAX, params object[] aParams)
     {

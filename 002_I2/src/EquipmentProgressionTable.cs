@@ -35,7 +35,7 @@ public class EquipmentProgressionTable : ScriptableObject, ICsvImporter
             // Bonuses accept any convertible number, while Cost and UpgradeDuration must be ints.
             l_Entry.FirstBonus = System.Convert.ToSingle(l_Row["FirstBonus"]);
             l_Entry.SecondBonus = System.Convert.ToSingle(l_Row["SecondBonus"]);
-            // Any currency text other than exactly MemoryBits maps to Touchpoint.
+            // Any currency text other than exactly MemoryBits maps to Blueprint.
             l_Entry.Currency = l_Row["Currency"].ToString() == "MemoryBits" ? EItemType.Currency : EItemType.Blueprint;
             l_Entry.Cost = (int)l_Row["Cost"];
             l_Entry.UpgradeDuration = (int)l_Row["UpgradeDuration"];

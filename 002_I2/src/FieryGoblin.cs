@@ -6,8 +6,7 @@ public class FieryGoblin : ExplodingGloblin
     public enum FIERY_GOBLIN_STATE
     {
         /// <summary>
-        /// Shares the value of ENEMY_STATE.CHARGING, so the state machine uses this state where the
-        /// base would charge.
+        /// Starts at ENEMY_STATE.COUNT, after the base enemy states.
         /// </summary>
         MELEE_ATTACK = ENEMY_STATE.COUNT
     }

@@ -6,7 +6,7 @@ public class FireScorpion : EnemyController
     public enum FIRE_SCORPION_STATE
     {
         /// <summary>
-        /// The next states take the integer values that follow CHARGING.
+        /// The next states take the integer values that follow the base enemy states, from ENEMY_STATE.COUNT.
         /// </summary>
         PREPARE_BEAM = ENEMY_STATE.COUNT,
         LAUNCH_BEAM,

@@ -6,7 +6,7 @@ public class FireSpitterGloblin : ExplodingGloblin
     public enum FIRE_SPITTER_STATE
     {
         /// <summary>
-        /// Shares the value of CHARGING. SPIT_FIRE takes the next integer.
+        /// Starts at ENEMY_STATE.COUNT, after the base enemy states. SPIT_FIRE takes the next integer.
         /// </summary>
         MOVE_BACK = ENEMY_STATE.COUNT,
         SPIT_FIRE

@@ -12,7 +12,7 @@ using FrimaEngine;
 public class InventoryManager : MonoSingleton<InventoryManager>
 {
 	#region Fields
-	public const int EQUIPPED_POWER_SLOT_COUNT = 3;
+	private const int EQUIPPED_POWER_SLOT_COUNT = 3;
 
 	// Cheat: equipment upgrades cost and last almost nothing.
 	public bool m_CheatUpgradeFast = false;

@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class LocalStorage
 {
-	public const string SAVE_FILE_NAME = "SaveGame.bin";
+	private const string SAVE_FILE_NAME = "SaveGame.bin";
 
 	// User signed in when the local save was last written or read.
 	public string m_LegoIDUserName = string.Empty;
@@ -26,15 +26,12 @@ public class LocalStorage
 		{
 			m_LegoIDUserName = lLegoId.ConInfo.data.userName;
 		}
-		// Written beside the save, then moved over it, so a failed write keeps the old save.
-		string lTempPath = FilePath + ".tmp";
-		using (BinaryWriter lWriter = new BinaryWriter(File.Create(lTempPath)))
+		using (BinaryWriter lWriter = new BinaryWriter(File.Create(FilePath)))
 		{
 			lWriter.Write(m_LegoIDUserName ?? string.Empty);
 			lWriter.Write(aData.Length);
 			lWriter.Write(aData);
 		}
-		File.Move(lTempPath, FilePath, true);
 	}
 
 	/// <summary>Answers at once: SUCCESS with the bytes, or ERROR with null when there is no save.</summary>

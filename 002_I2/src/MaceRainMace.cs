@@ -36,9 +36,9 @@ public class MaceRainMace : MonoBehaviour, IPoolableObject
     {
         // Only environment props and enemies trigger an impact, and contacts on other layers are
         // ignored.
-        if (aCol.gameObject.layer.LayerBelongsToLayerMask((int)(LayerPhysics.EnvironmentPropsPart | LayerPhysics.Enemy)))
+        if (aCol.gameObject.layer.LayerBelongsToLayerMask(LayerPhysics.EnvironmentPropsPart | LayerPhysics.Enemy))
         {
-            Collider[] enemyCols = Physics.OverlapSphere(this.transform.position, m_PowerData.m_HitZoneRadius, (int)LayerPhysics.Enemy);
+            Collider[] enemyCols = Physics.OverlapSphere(this.transform.position, m_PowerData.m_HitZoneRadius, LayerPhysics.Enemy);
 
             for (int i = 0; i < enemyCols.Length; ++i)
             {

@@ -3,15 +3,13 @@ using UnityEngine;
 
 /// <summary>
 /// A power part (the prism's rays) that moves forward from where it was placed, hitting each
-/// enemy it passes once, until it touches an object of m_StopLayers or has gone m_MaxDistance.
+/// enemy it passes once, until it touches the arena limit or a rock or has gone m_MaxDistance.
 /// Enabling it again puts it back at its start. SetDamage gives the damage of its hits.
 /// </summary>
 public class MoveObjUntilCollision : MonoBehaviour
 {
 	public float m_Speed = 20f;
 	public float m_MaxDistance = 40f;
-	public LayerMaskConstants m_StopLayers = LayerMaskConstants.ARENA_LIMIT | LayerMaskConstants.ROCK;
-	public LayerMaskConstants m_HitLayers = LayerMaskConstants.ENEMY | LayerMaskConstants.CROWD_CONTROLLED_CHARACTER;
 	public EPowerColor m_PowerColor = EPowerColor.NONE;
 
 	private int mDamage;
@@ -50,13 +48,13 @@ public class MoveObjUntilCollision : MonoBehaviour
 	void OnTriggerEnter(Collider aOther)
 	{
 		int lLayerBit = 1 << aOther.gameObject.layer;
-		if (((int)m_StopLayers & lLayerBit) != 0)
+		if (((int)(LayerMaskConstants.ARENA_LIMIT | LayerMaskConstants.ROCK) & lLayerBit) != 0)
 		{
 			mStopped = true;
 			return;
 		}
 		HitableObject lTarget = aOther.GetComponent<HitableObject>();
-		if (mDamage > 0 && ((int)m_HitLayers & lLayerBit) != 0 && lTarget != null && !lTarget.IsDead() && !mHitObjects.Contains(lTarget))
+		if (mDamage > 0 && ((int)(LayerMaskConstants.ENEMY | LayerMaskConstants.CROWD_CONTROLLED_CHARACTER) & lLayerBit) != 0 && lTarget != null && !lTarget.IsDead() && !mHitObjects.Contains(lTarget))
 		{
 			mHitObjects.Add(lTarget);
 			lTarget.ReceiveHit(new HitData(mDamage, null, m_PowerColor));

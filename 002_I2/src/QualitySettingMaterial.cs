@@ -8,7 +8,7 @@ public class QualitySettingMaterial : MonoBehaviour
 	public RData m_HighQualityMaterial;
 	/// <summary>
 	/// Indexed by EQualitySettings cast to int; four slots cover the four values Awake fills, with
-	/// None sharing the low material.
+	/// Fastest sharing the low material.
 	/// </summary>
 	protected RData[] m_MaterialByQuality = new RData[4];
 	protected Renderer m_Renderer;

@@ -14,85 +14,108 @@ using UnityEngine;
 /// </summary>
 public class SaveGameSerializer
 {
-	public const int SAVE_VERSION = 1;
+	private const int SAVE_VERSION = 1;
 
 	#region Gather
-	public SaveGameData CreateSaveGameData()
+	private SaveGameData CreateSaveGameData()
 	{
 		SaveGameData lData = new SaveGameData();
 		lData.m_Initialized = true;
 		lData.m_SaveVersion = SAVE_VERSION;
 		lData.m_SaveTimeStamp = DateTime.UtcNow;
 
-		ProgressionManager lProg = MonoSingleton<ProgressionManager>.Instance;
-		ProgressionSaveData lP = new ProgressionSaveData();
-		lP.m_EarnedXP = lProg.EarnedXP;
-		lP.m_IsChargeAttackUnlocked = lProg.IsChargeAttackUnlocked;
-		lP.m_PlayerParty = new List<EKnightType>(lProg.GetParty());
-		lP.m_HighestCompletedMissionOrder = lProg.HighestCompletedMissionOrder;
-		lP.m_CompletedMissionIdList = new List<int>(lProg.CompletedMissionList);
-		lP.m_CompletedRandomMissionIdList = new List<int>(lProg.CompletedRandomMissionList);
-		lP.m_DailyBonusStep = lProg.m_DailyBonusStep;
-		lP.m_DailyBonusChoosedChest = lProg.m_DailyBonusChoosedChest;
-		lP.m_DailyBonusTimer = lProg.m_DailyBonusTimer;
-		lP.m_DailyBonusTutorialDone = lProg.m_DailyBonusTutorialDone;
-		lP.m_UnlockCharacter = new List<EKnightType>(lProg.GetUnlockedPlayerList());
+		ProgressionManager lProgressionManager = MonoSingleton<ProgressionManager>.Instance;
+		ProgressionSaveData lProgression = new ProgressionSaveData();
+		lProgression.m_EarnedXP = lProgressionManager.EarnedXP;
+		lProgression.m_IsChargeAttackUnlocked = lProgressionManager.IsChargeAttackUnlocked;
+		lProgression.m_PlayerParty = new List<EKnightType>(lProgressionManager.GetParty());
+		lProgression.m_HighestCompletedMissionOrder = lProgressionManager.HighestCompletedMissionOrder;
+		lProgression.m_CompletedMissionIdList = new List<int>(lProgressionManager.CompletedMissionList);
+		lProgression.m_CompletedRandomMissionIdList = new List<int>(lProgressionManager.CompletedRandomMissionList);
+		lProgression.m_DailyBonusStep = lProgressionManager.m_DailyBonusStep;
+		lProgression.m_DailyBonusChoosedChest = lProgressionManager.m_DailyBonusChoosedChest;
+		lProgression.m_DailyBonusTimer = lProgressionManager.m_DailyBonusTimer;
+		lProgression.m_DailyBonusTutorialDone = lProgressionManager.m_DailyBonusTutorialDone;
+		lProgression.m_UnlockCharacter = new List<EKnightType>(lProgressionManager.GetUnlockedPlayerList());
 
 		PowerProgressionManager lPowers = ProgressionManager.PowerProgressionManager;
-		lP.m_PowerProgression.m_PowerProgressionList = new List<PowerProgressionData>();
+		lProgression.m_PowerProgression.m_PowerProgressionList = new List<PowerProgressionData>();
 		foreach (EPower lPower in lPowers.UnlockedPower)
 		{
-			PowerProgression lProgression = lPowers.GetProgression(lPower);
-			lP.m_PowerProgression.m_PowerProgressionList.Add(new PowerProgressionData { m_Power = lPower, m_StartCount = lProgression != null ? lProgression.StarCount : 0 });
+			PowerProgression lPowerProgression = lPowers.GetProgression(lPower);
+			PowerProgressionData lPowerData = new PowerProgressionData();
+			lPowerData.m_Power = lPower;
+			lPowerData.m_StartCount = lPowerProgression != null ? lPowerProgression.StarCount : 0;
+			lProgression.m_PowerProgression.m_PowerProgressionList.Add(lPowerData);
 		}
 		// Reading ScanEnergy brings the refill up to now, so now is the last energy check.
-		lP.m_PowerProgression.m_ScanEnergy = lPowers.ScanEnergy;
-		lP.m_PowerProgression.m_LastEnergyCheck = UnbiasedTime.Instance.Now().ToBinary();
+		lProgression.m_PowerProgression.m_ScanEnergy = lPowers.ScanEnergy;
+		lProgression.m_PowerProgression.m_LastEnergyCheck = UnbiasedTime.Instance.Now().ToBinary();
 
-		lP.m_EquipmentProgression.m_EquipmentKnightData = new List<EquipmentProgressionKnightData>();
+		lProgression.m_EquipmentProgression.m_EquipmentKnightData = new List<EquipmentProgressionKnightData>();
 		foreach (EKnightType lKnight in Enum.GetValues(typeof(EKnightType)))
 		{
-			KnightEquipmentProgression lKnightProg = lKnight == EKnightType.None ? null : lProg.EquipmentProgression.GetKnightProgression(lKnight);
-			if (lKnightProg == null || !lKnightProg.IsInitialized)
+			KnightEquipmentProgression lKnightProgression = lKnight == EKnightType.None ? null : lProgressionManager.EquipmentProgression.GetKnightProgression(lKnight);
+			if (lKnightProgression == null || !lKnightProgression.IsInitialized)
 			{
 				continue;
 			}
-			EquipmentProgressionKnightData lKnightData = new EquipmentProgressionKnightData { m_KnightType = (int)lKnight, m_EquipmentData = new List<EquipmentData>() };
-			foreach (KnightEquipmentProgressionData lSlot in lKnightProg.ProgressionByEquipmentSlot)
+			EquipmentProgressionKnightData lKnightData = new EquipmentProgressionKnightData();
+			lKnightData.m_KnightType = (int)lKnight;
+			lKnightData.m_EquipmentData = new List<EquipmentData>();
+			foreach (KnightEquipmentProgressionData lSlot in lKnightProgression.ProgressionByEquipmentSlot)
 			{
-				lKnightData.m_EquipmentData.Add(new EquipmentData { m_Level = lSlot.Level, m_BlueprintCostPaidForNextTier = lSlot.BlueprintCostPaidForNextTier, m_IsUpgradeReadyToCollect = lSlot.IsUpgradeReadyToCollect, m_UpgradeTimer = lSlot.UpgradeTimer });
+				EquipmentData lEquipment = new EquipmentData();
+				lEquipment.m_Level = lSlot.Level;
+				lEquipment.m_BlueprintCostPaidForNextTier = lSlot.BlueprintCostPaidForNextTier;
+				lEquipment.m_IsUpgradeReadyToCollect = lSlot.IsUpgradeReadyToCollect;
+				lEquipment.m_UpgradeTimer = lSlot.UpgradeTimer;
+				lKnightData.m_EquipmentData.Add(lEquipment);
 			}
-			lP.m_EquipmentProgression.m_EquipmentKnightData.Add(lKnightData);
+			lProgression.m_EquipmentProgression.m_EquipmentKnightData.Add(lKnightData);
 		}
 
-		lP.m_GarageProgression.m_VehicleProgression = new List<VehicleProgressionSaveData>();
-		foreach (VehiculeProgression lVehicle in lProg.GarageProgression.m_VehicleProgressionByKnight ?? new List<VehiculeProgression>())
+		lProgression.m_GarageProgression.m_VehicleProgression = new List<VehicleProgressionSaveData>();
+		foreach (VehiculeProgression lVehicle in lProgressionManager.GarageProgression.m_VehicleProgressionByKnight ?? new List<VehiculeProgression>())
 		{
-			VehiclePartProgressionSaveData[] lParts = lVehicle.m_Parts.ConvertAll(p => new VehiclePartProgressionSaveData { m_Level = p.CurrentLevel, m_IsBuilded = p.IsBuilded, m_IsPlacedOnVehicle = p.IsPlacedOnVehicule, m_UpgradeTimer = p.UpgradeTimer }).ToArray();
-			lP.m_GarageProgression.m_VehicleProgression.Add(new VehicleProgressionSaveData { m_Knight = lVehicle.m_KnightType, m_VehiclePartProgression = lParts });
+			VehicleProgressionSaveData lVehicleData = new VehicleProgressionSaveData();
+			lVehicleData.m_Knight = lVehicle.m_KnightType;
+			lVehicleData.m_VehiclePartProgression = new VehiclePartProgressionSaveData[lVehicle.m_Parts.Count];
+			for (int i = 0; i < lVehicle.m_Parts.Count; i++)
+			{
+				lVehicleData.m_VehiclePartProgression[i].m_Level = lVehicle.m_Parts[i].CurrentLevel;
+				lVehicleData.m_VehiclePartProgression[i].m_IsBuilded = lVehicle.m_Parts[i].IsBuilded;
+				lVehicleData.m_VehiclePartProgression[i].m_IsPlacedOnVehicle = lVehicle.m_Parts[i].IsPlacedOnVehicule;
+				lVehicleData.m_VehiclePartProgression[i].m_UpgradeTimer = lVehicle.m_Parts[i].UpgradeTimer;
+			}
+			lProgression.m_GarageProgression.m_VehicleProgression.Add(lVehicleData);
 		}
 
-		ZoneProgressionManager lZones = lProg.ZoneProgression;
+		ZoneProgressionManager lZones = lProgressionManager.ZoneProgression;
 		int lZoneCount = lZones.m_ActiveTouchPointZone != null ? lZones.m_ActiveTouchPointZone.Length : 0;
-		lP.m_ZoneProgression.m_AllZoneProgression = new SingleZoneProgressionSaveData[lZoneCount];
+		lProgression.m_ZoneProgression.m_AllZoneProgression = new SingleZoneProgressionSaveData[lZoneCount];
 		for (int i = 0; i < lZoneCount; i++)
 		{
-			lP.m_ZoneProgression.m_AllZoneProgression[i].m_IsZoneUnlocked = lZones.IsZoneUnlocked((EZone)i);
-			lP.m_ZoneProgression.m_AllZoneProgression[i].m_IsTouchPointReady = lZones.m_ActiveTouchPointZone[i];
+			lProgression.m_ZoneProgression.m_AllZoneProgression[i].m_IsZoneUnlocked = lZones.IsZoneUnlocked((EZone)i);
+			lProgression.m_ZoneProgression.m_AllZoneProgression[i].m_IsTouchPointReady = lZones.m_ActiveTouchPointZone[i];
 		}
-		lP.m_ZoneProgression.m_TouchPointVideoTimer = lZones.m_TouchPointVideoTimer;
-		lP.m_ZoneProgression.m_FirstTimesSerialized = lZones.m_FirstTimeSerialized;
+		lProgression.m_ZoneProgression.m_TouchPointVideoTimer = lZones.m_TouchPointVideoTimer;
+		lProgression.m_ZoneProgression.m_FirstTimesSerialized = lZones.m_FirstTimeSerialized;
 
-		PowerQuestProgression[] lQuests = lProg.PowerQuestProgression != null ? lProg.PowerQuestProgression.m_PowerQuestProgressions : null;
-		lP.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList = lQuests == null ? new PowerQuestStatus[0] : Array.ConvertAll(lQuests, q => q.m_Status);
+		PowerQuestProgression[] lQuests = lProgressionManager.PowerQuestProgression != null ? lProgressionManager.PowerQuestProgression.m_PowerQuestProgressions : new PowerQuestProgression[0];
+		lProgression.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList = new PowerQuestStatus[lQuests.Length];
+		for (int i = 0; i < lQuests.Length; i++)
+		{
+			lProgression.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList[i] = lQuests[i].m_Status;
+		}
 
-		BossProgressionManager lBoss = lProg.BossProgressionManager;
-		lP.m_BossProgression.m_BossBeaten = lBoss.m_BossesBeaten != null ? new List<EEnemy>(lBoss.m_BossesBeaten) : new List<EEnemy>();
-		lP.m_BossProgression.m_LastWeeklyBossTime = lBoss.m_LastWeeklyBossTime;
-		lP.m_BossProgression.m_CurrentWeeklyBossTime = lBoss.m_CurrentWeeklyBossTime;
-		lP.m_BossProgression.m_CurrentWeeklyBoss = lBoss.m_CurrentWeeklyBoss;
-		lP.m_BossProgression.m_IsCurrentWeeklyBossBeaten = lBoss.m_IsCurrentWeeklyBossBeaten;
-		lData.m_ProgressionData = lP;
+		BossProgressionManager lBoss = lProgressionManager.BossProgressionManager;
+		lProgression.m_BossProgression.m_BossBeaten = lBoss.m_BossesBeaten != null ? new List<EEnemy>(lBoss.m_BossesBeaten) : new List<EEnemy>();
+		lProgression.m_BossProgression.m_LastWeeklyBossTime = lBoss.m_LastWeeklyBossTime;
+		lProgression.m_BossProgression.m_CurrentWeeklyBossTime = lBoss.m_CurrentWeeklyBossTime;
+		lProgression.m_BossProgression.m_CurrentWeeklyBoss = lBoss.m_CurrentWeeklyBoss;
+		lProgression.m_BossProgression.m_IsCurrentWeeklyBossBeaten = lBoss.m_IsCurrentWeeklyBossBeaten;
+		lData.m_ProgressionData = lProgression;
 
 		lData.m_WorldMapFortrexPosition = MonoSingleton<NavigationManager>.Instance.m_FortrexPos;
 		lData.m_InventoryData = MonoSingleton<InventoryManager>.Instance.ToInventoryData();
@@ -121,79 +144,103 @@ public class SaveGameSerializer
 		WriteSaveData(aWriter, CreateSaveGameData());
 	}
 
-	public void WriteSaveData(BinaryWriter aW, SaveGameData aData)
+	private void WriteSaveData(BinaryWriter aWriter, SaveGameData aData)
 	{
-		aW.Write(SAVE_VERSION);
-		aW.Write(aData.m_SaveTimeStamp.ToBinary());
+		aWriter.Write(SAVE_VERSION);
+		aWriter.Write(aData.m_SaveTimeStamp.ToBinary());
 
-		ProgressionSaveData lP = aData.m_ProgressionData;
-		aW.Write(lP.m_EarnedXP);
-		aW.Write(lP.m_IsChargeAttackUnlocked);
-		WriteList(aW, lP.m_PlayerParty, k => aW.Write((int)k));
-		aW.Write(lP.m_HighestCompletedMissionOrder);
-		WriteList(aW, lP.m_CompletedMissionIdList, aW.Write);
-		WriteList(aW, lP.m_CompletedRandomMissionIdList, aW.Write);
-		aW.Write((int)lP.m_DailyBonusStep);
-		aW.Write(lP.m_DailyBonusChoosedChest);
-		WriteTimer(aW, lP.m_DailyBonusTimer);
-		aW.Write(lP.m_DailyBonusTutorialDone);
-		WriteList(aW, lP.m_UnlockCharacter, k => aW.Write((int)k));
+		ProgressionSaveData lProgression = aData.m_ProgressionData;
+		aWriter.Write(lProgression.m_EarnedXP);
+		aWriter.Write(lProgression.m_IsChargeAttackUnlocked);
+		WriteList(aWriter, lProgression.m_PlayerParty, aKnight => aWriter.Write((int)aKnight));
+		aWriter.Write(lProgression.m_HighestCompletedMissionOrder);
+		WriteList(aWriter, lProgression.m_CompletedMissionIdList, aWriter.Write);
+		WriteList(aWriter, lProgression.m_CompletedRandomMissionIdList, aWriter.Write);
+		aWriter.Write((int)lProgression.m_DailyBonusStep);
+		aWriter.Write(lProgression.m_DailyBonusChoosedChest);
+		WriteTimer(aWriter, lProgression.m_DailyBonusTimer);
+		aWriter.Write(lProgression.m_DailyBonusTutorialDone);
+		WriteList(aWriter, lProgression.m_UnlockCharacter, aKnight => aWriter.Write((int)aKnight));
 
-		WriteList(aW, lP.m_PowerProgression.m_PowerProgressionList, p => { aW.Write((int)p.m_Power); aW.Write(p.m_StartCount); });
-		aW.Write(lP.m_PowerProgression.m_ScanEnergy);
-		aW.Write(lP.m_PowerProgression.m_LastEnergyCheck);
-
-		WriteList(aW, lP.m_EquipmentProgression.m_EquipmentKnightData, k =>
+		WriteList(aWriter, lProgression.m_PowerProgression.m_PowerProgressionList, aPower =>
 		{
-			aW.Write(k.m_KnightType);
-			WriteList(aW, k.m_EquipmentData, e => { aW.Write(e.m_Level); aW.Write(e.m_BlueprintCostPaidForNextTier); aW.Write(e.m_IsUpgradeReadyToCollect); WriteTimer(aW, e.m_UpgradeTimer); });
+			aWriter.Write((int)aPower.m_Power);
+			aWriter.Write(aPower.m_StartCount);
+		});
+		aWriter.Write(lProgression.m_PowerProgression.m_ScanEnergy);
+		aWriter.Write(lProgression.m_PowerProgression.m_LastEnergyCheck);
+
+		WriteList(aWriter, lProgression.m_EquipmentProgression.m_EquipmentKnightData, aKnightData =>
+		{
+			aWriter.Write(aKnightData.m_KnightType);
+			WriteList(aWriter, aKnightData.m_EquipmentData, aEquipment =>
+			{
+				aWriter.Write(aEquipment.m_Level);
+				aWriter.Write(aEquipment.m_BlueprintCostPaidForNextTier);
+				aWriter.Write(aEquipment.m_IsUpgradeReadyToCollect);
+				WriteTimer(aWriter, aEquipment.m_UpgradeTimer);
+			});
 		});
 
-		WriteList(aW, lP.m_GarageProgression.m_VehicleProgression, v =>
+		WriteList(aWriter, lProgression.m_GarageProgression.m_VehicleProgression, aVehicle =>
 		{
-			aW.Write((int)v.m_Knight);
-			WriteList(aW, v.m_VehiclePartProgression, p => { aW.Write(p.m_Level); aW.Write(p.m_IsBuilded); aW.Write(p.m_IsPlacedOnVehicle); WriteTimer(aW, p.m_UpgradeTimer); });
+			aWriter.Write((int)aVehicle.m_Knight);
+			WriteList(aWriter, aVehicle.m_VehiclePartProgression, aPart =>
+			{
+				aWriter.Write(aPart.m_Level);
+				aWriter.Write(aPart.m_IsBuilded);
+				aWriter.Write(aPart.m_IsPlacedOnVehicle);
+				WriteTimer(aWriter, aPart.m_UpgradeTimer);
+			});
 		});
 
-		WriteList(aW, lP.m_ZoneProgression.m_AllZoneProgression, z => { aW.Write(z.m_IsZoneUnlocked); aW.Write(z.m_IsTouchPointReady); });
-		WriteTimer(aW, lP.m_ZoneProgression.m_TouchPointVideoTimer);
-		aW.Write(lP.m_ZoneProgression.m_FirstTimesSerialized);
+		WriteList(aWriter, lProgression.m_ZoneProgression.m_AllZoneProgression, aZone =>
+		{
+			aWriter.Write(aZone.m_IsZoneUnlocked);
+			aWriter.Write(aZone.m_IsTouchPointReady);
+		});
+		WriteTimer(aWriter, lProgression.m_ZoneProgression.m_TouchPointVideoTimer);
+		aWriter.Write(lProgression.m_ZoneProgression.m_FirstTimesSerialized);
 
-		WriteList(aW, lP.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList, s => aW.Write((int)s));
+		WriteList(aWriter, lProgression.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList, aStatus => aWriter.Write((int)aStatus));
 
-		BossProgressionSaveData lB = lP.m_BossProgression;
-		WriteList(aW, lB.m_BossBeaten, e => aW.Write((int)e));
-		aW.Write(lB.m_LastWeeklyBossTime);
-		aW.Write(lB.m_CurrentWeeklyBossTime);
-		aW.Write((int)lB.m_CurrentWeeklyBoss);
-		aW.Write(lB.m_IsCurrentWeeklyBossBeaten);
+		BossProgressionSaveData lBoss = lProgression.m_BossProgression;
+		WriteList(aWriter, lBoss.m_BossBeaten, aEnemy => aWriter.Write((int)aEnemy));
+		aWriter.Write(lBoss.m_LastWeeklyBossTime);
+		aWriter.Write(lBoss.m_CurrentWeeklyBossTime);
+		aWriter.Write((int)lBoss.m_CurrentWeeklyBoss);
+		aWriter.Write(lBoss.m_IsCurrentWeeklyBossBeaten);
 
-		aW.Write(aData.m_WorldMapFortrexPosition.x);
-		aW.Write(aData.m_WorldMapFortrexPosition.y);
-		aW.Write(aData.m_WorldMapFortrexPosition.z);
+		aWriter.Write(aData.m_WorldMapFortrexPosition.x);
+		aWriter.Write(aData.m_WorldMapFortrexPosition.y);
+		aWriter.Write(aData.m_WorldMapFortrexPosition.z);
 
-		InventoryData lI = aData.m_InventoryData;
-		aW.Write(lI.m_EarnedMemoryBits);
-		aW.Write(lI.m_SpentMemoryBits);
-		WriteList(aW, lI.m_EquippedPowerList, p => aW.Write((int)p));
-		WriteList(aW, lI.m_BlueprintData, b => { WriteBlueprint(aW, b.m_Blueprint); aW.Write(b.m_StackCount); });
+		InventoryData lInventory = aData.m_InventoryData;
+		aWriter.Write(lInventory.m_EarnedMemoryBits);
+		aWriter.Write(lInventory.m_SpentMemoryBits);
+		WriteList(aWriter, lInventory.m_EquippedPowerList, aPower => aWriter.Write((int)aPower));
+		WriteList(aWriter, lInventory.m_BlueprintData, aBlueprintData =>
+		{
+			WriteBlueprint(aWriter, aBlueprintData.m_Blueprint);
+			aWriter.Write(aBlueprintData.m_StackCount);
+		});
 
-		aW.Write(aData.m_OptionsData.m_MusicVolume);
-		aW.Write(aData.m_OptionsData.m_FXVolume);
-		aW.Write(aData.m_OptionsData.m_VOVolume);
-		aW.Write(aData.m_OptionsData.m_LanguageCode ?? string.Empty);
+		aWriter.Write(aData.m_OptionsData.m_MusicVolume);
+		aWriter.Write(aData.m_OptionsData.m_FXVolume);
+		aWriter.Write(aData.m_OptionsData.m_VOVolume);
+		aWriter.Write(aData.m_OptionsData.m_LanguageCode ?? string.Empty);
 
-		aW.Write(aData.m_TutorialData.m_IsTutorialActive);
-		aW.Write(aData.m_TutorialData.m_CurrentTutorialStepIndex);
-		WriteList(aW, aData.m_TutorialData.m_CompletedTutorialStep, s => aW.Write((int)s));
+		aWriter.Write(aData.m_TutorialData.m_IsTutorialActive);
+		aWriter.Write(aData.m_TutorialData.m_CurrentTutorialStepIndex);
+		WriteList(aWriter, aData.m_TutorialData.m_CompletedTutorialStep, aStep => aWriter.Write((int)aStep));
 
-		aW.Write(aData.m_AnalyticsData.m_LastGameSessionNumber);
-		aW.Write(aData.m_AnalyticsData.m_LastGameSessionTotalDuration);
+		aWriter.Write(aData.m_AnalyticsData.m_LastGameSessionNumber);
+		aWriter.Write(aData.m_AnalyticsData.m_LastGameSessionTotalDuration);
 	}
 
-	static void WriteList<T>(BinaryWriter aW, IList<T> aList, Action<T> aWriteItem)
+	static void WriteList<T>(BinaryWriter aWriter, IList<T> aList, Action<T> aWriteItem)
 	{
-		aW.Write(aList != null ? aList.Count : 0);
+		aWriter.Write(aList != null ? aList.Count : 0);
 		if (aList != null)
 		{
 			foreach (T lItem in aList)
@@ -203,107 +250,157 @@ public class SaveGameSerializer
 		}
 	}
 
-	static void WriteTimer(BinaryWriter aW, PersistentTimer aTimer)
+	static void WriteTimer(BinaryWriter aWriter, PersistentTimer aTimer)
 	{
-		aW.Write(aTimer != null);
+		aWriter.Write(aTimer != null);
 		if (aTimer != null)
 		{
-			aW.Write(aTimer.TimerName ?? string.Empty);
-			aW.Write(aTimer.CurVersion);
-			aTimer.WriteBinary(aW);
+			aWriter.Write(aTimer.TimerName ?? string.Empty);
+			aWriter.Write(aTimer.CurVersion);
+			aTimer.WriteBinary(aWriter);
 		}
 	}
 
-	static void WriteBlueprint(BinaryWriter aW, Blueprint aBlueprint)
+	static void WriteBlueprint(BinaryWriter aWriter, Blueprint aBlueprint)
 	{
 		VehicleBlueprint lVehicle = aBlueprint as VehicleBlueprint;
 		EquipmentBlueprint lEquipment = aBlueprint as EquipmentBlueprint;
-		aW.Write((int)aBlueprint.m_BlueprintType);
-		aW.Write((int)aBlueprint.m_Knight);
-		aW.Write(lVehicle != null ? (int)lVehicle.m_VehiclePartType : lEquipment != null ? (int)lEquipment.m_SlotType : -1);
-		aW.Write(aBlueprint.m_ItemId ?? string.Empty);
-		aW.Write(aBlueprint.m_ItemName ?? string.Empty);
+		int lSlot = -1;
+		if (lVehicle != null)
+		{
+			lSlot = (int)lVehicle.m_VehiclePartType;
+		}
+		else if (lEquipment != null)
+		{
+			lSlot = (int)lEquipment.m_SlotType;
+		}
+		aWriter.Write((int)aBlueprint.m_BlueprintType);
+		aWriter.Write((int)aBlueprint.m_Knight);
+		aWriter.Write(lSlot);
+		aWriter.Write(aBlueprint.m_ItemId ?? string.Empty);
+		aWriter.Write(aBlueprint.m_ItemName ?? string.Empty);
 	}
 	#endregion
 
 	#region Read
-	public SaveGameData ReadSaveData(BinaryReader aR)
+	public SaveGameData ReadSaveData(BinaryReader aReader)
 	{
 		SaveGameData lData = new SaveGameData();
-		lData.m_SaveVersion = aR.ReadInt32();
+		lData.m_SaveVersion = aReader.ReadInt32();
 		if (lData.m_SaveVersion != SAVE_VERSION)
 		{
 			throw new InvalidDataException("Unknown save version " + lData.m_SaveVersion);
 		}
-		lData.m_SaveTimeStamp = DateTime.FromBinary(aR.ReadInt64());
+		lData.m_SaveTimeStamp = DateTime.FromBinary(aReader.ReadInt64());
 
-		ProgressionSaveData lP = new ProgressionSaveData();
-		lP.m_EarnedXP = aR.ReadInt32();
-		lP.m_IsChargeAttackUnlocked = aR.ReadBoolean();
-		lP.m_PlayerParty = ReadList(aR, () => (EKnightType)aR.ReadInt32());
-		lP.m_HighestCompletedMissionOrder = aR.ReadInt32();
-		lP.m_CompletedMissionIdList = ReadList(aR, aR.ReadInt32);
-		lP.m_CompletedRandomMissionIdList = ReadList(aR, aR.ReadInt32);
-		lP.m_DailyBonusStep = (EDailyBonusStep)aR.ReadInt32();
-		lP.m_DailyBonusChoosedChest = aR.ReadInt32();
-		lP.m_DailyBonusTimer = ReadTimer(aR);
-		lP.m_DailyBonusTutorialDone = aR.ReadBoolean();
-		lP.m_UnlockCharacter = ReadList(aR, () => (EKnightType)aR.ReadInt32());
+		ProgressionSaveData lProgression = new ProgressionSaveData();
+		lProgression.m_EarnedXP = aReader.ReadInt32();
+		lProgression.m_IsChargeAttackUnlocked = aReader.ReadBoolean();
+		lProgression.m_PlayerParty = ReadList(aReader, () => (EKnightType)aReader.ReadInt32());
+		lProgression.m_HighestCompletedMissionOrder = aReader.ReadInt32();
+		lProgression.m_CompletedMissionIdList = ReadList(aReader, aReader.ReadInt32);
+		lProgression.m_CompletedRandomMissionIdList = ReadList(aReader, aReader.ReadInt32);
+		lProgression.m_DailyBonusStep = (EDailyBonusStep)aReader.ReadInt32();
+		lProgression.m_DailyBonusChoosedChest = aReader.ReadInt32();
+		lProgression.m_DailyBonusTimer = ReadTimer(aReader);
+		lProgression.m_DailyBonusTutorialDone = aReader.ReadBoolean();
+		lProgression.m_UnlockCharacter = ReadList(aReader, () => (EKnightType)aReader.ReadInt32());
 
-		lP.m_PowerProgression.m_PowerProgressionList = ReadList(aR, () => new PowerProgressionData { m_Power = (EPower)aR.ReadInt32(), m_StartCount = aR.ReadInt32() });
-		lP.m_PowerProgression.m_ScanEnergy = aR.ReadSingle();
-		lP.m_PowerProgression.m_LastEnergyCheck = aR.ReadInt64();
-
-		lP.m_EquipmentProgression.m_EquipmentKnightData = ReadList(aR, () => new EquipmentProgressionKnightData
+		lProgression.m_PowerProgression.m_PowerProgressionList = ReadList(aReader, () =>
 		{
-			m_KnightType = aR.ReadInt32(),
-			m_EquipmentData = ReadList(aR, () => new EquipmentData { m_Level = aR.ReadInt32(), m_BlueprintCostPaidForNextTier = aR.ReadBoolean(), m_IsUpgradeReadyToCollect = aR.ReadBoolean(), m_UpgradeTimer = ReadTimer(aR) })
+			PowerProgressionData lPower = new PowerProgressionData();
+			lPower.m_Power = (EPower)aReader.ReadInt32();
+			lPower.m_StartCount = aReader.ReadInt32();
+			return lPower;
+		});
+		lProgression.m_PowerProgression.m_ScanEnergy = aReader.ReadSingle();
+		lProgression.m_PowerProgression.m_LastEnergyCheck = aReader.ReadInt64();
+
+		lProgression.m_EquipmentProgression.m_EquipmentKnightData = ReadList(aReader, () =>
+		{
+			EquipmentProgressionKnightData lKnightData = new EquipmentProgressionKnightData();
+			lKnightData.m_KnightType = aReader.ReadInt32();
+			lKnightData.m_EquipmentData = ReadList(aReader, () =>
+			{
+				EquipmentData lEquipment = new EquipmentData();
+				lEquipment.m_Level = aReader.ReadInt32();
+				lEquipment.m_BlueprintCostPaidForNextTier = aReader.ReadBoolean();
+				lEquipment.m_IsUpgradeReadyToCollect = aReader.ReadBoolean();
+				lEquipment.m_UpgradeTimer = ReadTimer(aReader);
+				return lEquipment;
+			});
+			return lKnightData;
 		});
 
-		lP.m_GarageProgression.m_VehicleProgression = ReadList(aR, () => new VehicleProgressionSaveData
+		lProgression.m_GarageProgression.m_VehicleProgression = ReadList(aReader, () =>
 		{
-			m_Knight = (EKnightType)aR.ReadInt32(),
-			m_VehiclePartProgression = ReadList(aR, () => new VehiclePartProgressionSaveData { m_Level = aR.ReadInt32(), m_IsBuilded = aR.ReadBoolean(), m_IsPlacedOnVehicle = aR.ReadBoolean(), m_UpgradeTimer = ReadTimer(aR) }).ToArray()
+			VehicleProgressionSaveData lVehicle = new VehicleProgressionSaveData();
+			lVehicle.m_Knight = (EKnightType)aReader.ReadInt32();
+			lVehicle.m_VehiclePartProgression = ReadList(aReader, () =>
+			{
+				VehiclePartProgressionSaveData lPart = new VehiclePartProgressionSaveData();
+				lPart.m_Level = aReader.ReadInt32();
+				lPart.m_IsBuilded = aReader.ReadBoolean();
+				lPart.m_IsPlacedOnVehicle = aReader.ReadBoolean();
+				lPart.m_UpgradeTimer = ReadTimer(aReader);
+				return lPart;
+			}).ToArray();
+			return lVehicle;
 		});
 
-		lP.m_ZoneProgression.m_AllZoneProgression = ReadList(aR, () => new SingleZoneProgressionSaveData { m_IsZoneUnlocked = aR.ReadBoolean(), m_IsTouchPointReady = aR.ReadBoolean() }).ToArray();
-		lP.m_ZoneProgression.m_TouchPointVideoTimer = ReadTimer(aR);
-		lP.m_ZoneProgression.m_FirstTimesSerialized = aR.ReadBoolean();
+		lProgression.m_ZoneProgression.m_AllZoneProgression = ReadList(aReader, () =>
+		{
+			SingleZoneProgressionSaveData lZone = new SingleZoneProgressionSaveData();
+			lZone.m_IsZoneUnlocked = aReader.ReadBoolean();
+			lZone.m_IsTouchPointReady = aReader.ReadBoolean();
+			return lZone;
+		}).ToArray();
+		lProgression.m_ZoneProgression.m_TouchPointVideoTimer = ReadTimer(aReader);
+		lProgression.m_ZoneProgression.m_FirstTimesSerialized = aReader.ReadBoolean();
 
-		lP.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList = ReadList(aR, () => (PowerQuestStatus)aR.ReadInt32()).ToArray();
+		lProgression.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList = ReadList(aReader, () => (PowerQuestStatus)aReader.ReadInt32()).ToArray();
 
-		lP.m_BossProgression.m_BossBeaten = ReadList(aR, () => (EEnemy)aR.ReadInt32());
-		lP.m_BossProgression.m_LastWeeklyBossTime = aR.ReadDouble();
-		lP.m_BossProgression.m_CurrentWeeklyBossTime = aR.ReadDouble();
-		lP.m_BossProgression.m_CurrentWeeklyBoss = (EEnemy)aR.ReadInt32();
-		lP.m_BossProgression.m_IsCurrentWeeklyBossBeaten = aR.ReadBoolean();
-		lData.m_ProgressionData = lP;
+		lProgression.m_BossProgression.m_BossBeaten = ReadList(aReader, () => (EEnemy)aReader.ReadInt32());
+		lProgression.m_BossProgression.m_LastWeeklyBossTime = aReader.ReadDouble();
+		lProgression.m_BossProgression.m_CurrentWeeklyBossTime = aReader.ReadDouble();
+		lProgression.m_BossProgression.m_CurrentWeeklyBoss = (EEnemy)aReader.ReadInt32();
+		lProgression.m_BossProgression.m_IsCurrentWeeklyBossBeaten = aReader.ReadBoolean();
+		lData.m_ProgressionData = lProgression;
 
-		lData.m_WorldMapFortrexPosition = new Vector3(aR.ReadSingle(), aR.ReadSingle(), aR.ReadSingle());
+		float lFortrexX = aReader.ReadSingle();
+		float lFortrexY = aReader.ReadSingle();
+		float lFortrexZ = aReader.ReadSingle();
+		lData.m_WorldMapFortrexPosition = new Vector3(lFortrexX, lFortrexY, lFortrexZ);
 
-		lData.m_InventoryData.m_EarnedMemoryBits = aR.ReadUInt32();
-		lData.m_InventoryData.m_SpentMemoryBits = aR.ReadUInt32();
-		lData.m_InventoryData.m_EquippedPowerList = ReadList(aR, () => (EPower)aR.ReadInt32()).ToArray();
-		lData.m_InventoryData.m_BlueprintData = ReadList(aR, () => new BlueprintData { m_Blueprint = ReadBlueprint(aR), m_StackCount = aR.ReadInt32() });
+		lData.m_InventoryData.m_EarnedMemoryBits = aReader.ReadUInt32();
+		lData.m_InventoryData.m_SpentMemoryBits = aReader.ReadUInt32();
+		lData.m_InventoryData.m_EquippedPowerList = ReadList(aReader, () => (EPower)aReader.ReadInt32()).ToArray();
+		lData.m_InventoryData.m_BlueprintData = ReadList(aReader, () =>
+		{
+			BlueprintData lBlueprintData = new BlueprintData();
+			lBlueprintData.m_Blueprint = ReadBlueprint(aReader);
+			lBlueprintData.m_StackCount = aReader.ReadInt32();
+			return lBlueprintData;
+		});
 
-		lData.m_OptionsData.m_MusicVolume = aR.ReadSingle();
-		lData.m_OptionsData.m_FXVolume = aR.ReadSingle();
-		lData.m_OptionsData.m_VOVolume = aR.ReadSingle();
-		lData.m_OptionsData.m_LanguageCode = aR.ReadString();
+		lData.m_OptionsData.m_MusicVolume = aReader.ReadSingle();
+		lData.m_OptionsData.m_FXVolume = aReader.ReadSingle();
+		lData.m_OptionsData.m_VOVolume = aReader.ReadSingle();
+		lData.m_OptionsData.m_LanguageCode = aReader.ReadString();
 
-		lData.m_TutorialData.m_IsTutorialActive = aR.ReadBoolean();
-		lData.m_TutorialData.m_CurrentTutorialStepIndex = aR.ReadInt32();
-		lData.m_TutorialData.m_CompletedTutorialStep = ReadList(aR, () => (ETutorialStep)aR.ReadInt32());
+		lData.m_TutorialData.m_IsTutorialActive = aReader.ReadBoolean();
+		lData.m_TutorialData.m_CurrentTutorialStepIndex = aReader.ReadInt32();
+		lData.m_TutorialData.m_CompletedTutorialStep = ReadList(aReader, () => (ETutorialStep)aReader.ReadInt32());
 
-		lData.m_AnalyticsData.m_LastGameSessionNumber = aR.ReadInt64();
-		lData.m_AnalyticsData.m_LastGameSessionTotalDuration = aR.ReadDouble();
+		lData.m_AnalyticsData.m_LastGameSessionNumber = aReader.ReadInt64();
+		lData.m_AnalyticsData.m_LastGameSessionTotalDuration = aReader.ReadDouble();
 		lData.m_Initialized = true;
 		return lData;
 	}
 
-	static List<T> ReadList<T>(BinaryReader aR, Func<T> aReadItem)
+	static List<T> ReadList<T>(BinaryReader aReader, Func<T> aReadItem)
 	{
-		int lCount = aR.ReadInt32();
+		int lCount = aReader.ReadInt32();
 		List<T> lList = new List<T>(lCount);
 		for (int i = 0; i < lCount; i++)
 		{
@@ -312,23 +409,24 @@ public class SaveGameSerializer
 		return lList;
 	}
 
-	static PersistentTimer ReadTimer(BinaryReader aR)
+	static PersistentTimer ReadTimer(BinaryReader aReader)
 	{
-		if (!aR.ReadBoolean())
+		if (!aReader.ReadBoolean())
 		{
 			return new PersistentTimer();
 		}
-		PersistentTimer lTimer = new PersistentTimer(aR.ReadString());
-		lTimer.ReadBinary(aR, aR.ReadInt32());
+		PersistentTimer lTimer = new PersistentTimer(aReader.ReadString());
+		int lVersion = aReader.ReadInt32();
+		lTimer.ReadBinary(aReader, lVersion);
 		return lTimer;
 	}
 
 	/// <summary>A blueprint stack is known by its type, knight and slot (see InventoryManager).</summary>
-	static Blueprint ReadBlueprint(BinaryReader aR)
+	static Blueprint ReadBlueprint(BinaryReader aReader)
 	{
-		EBlueprintType lType = (EBlueprintType)aR.ReadInt32();
-		EKnightType lKnight = (EKnightType)aR.ReadInt32();
-		int lSlot = aR.ReadInt32();
+		EBlueprintType lType = (EBlueprintType)aReader.ReadInt32();
+		EKnightType lKnight = (EKnightType)aReader.ReadInt32();
+		int lSlot = aReader.ReadInt32();
 		Blueprint lBlueprint;
 		if (lType == EBlueprintType.Vehicle)
 		{
@@ -343,8 +441,8 @@ public class SaveGameSerializer
 			lBlueprint = lEquipment;
 		}
 		lBlueprint.m_Knight = lKnight;
-		lBlueprint.m_ItemId = aR.ReadString();
-		lBlueprint.m_ItemName = aR.ReadString();
+		lBlueprint.m_ItemId = aReader.ReadString();
+		lBlueprint.m_ItemName = aReader.ReadString();
 		return lBlueprint;
 	}
 	#endregion

@@ -412,7 +412,11 @@ public class UnityScreenManagerGame : FrimaEngine.MonoSingleton<UnityScreenManag
 		RData aScreenInfo = EScreenMap.Value[aScreen].m_Screen;
 		return ShowWidgetScreen(aScreenInfo, aParams);
 	}
-	public Coroutine<FrimaEngine.UIScreen> ShowWidgetScreen(EScreen aScreen, object aParam1, object aParam2){ return ShowWidgetScreen(aScreen, new object[] { aParam1, aParam2 }); }
+
+	public Coroutine<FrimaEngine.UIScreen> ShowWidgetScreen(EScreen aScreen, object aParam1, object aParam2){
+
+		return ShowWidgetScreen(aScreen, new object[] { aParam1, aParam2 });
+	}
 
 	public Coroutine<FrimaEngine.UIScreen> ShowWidgetScreen(RData aScreen, object aParams = null){
 

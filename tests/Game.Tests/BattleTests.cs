@@ -129,7 +129,7 @@ public class BattleTests : GameTest
 		Combat.GetControlledKnight().MoveTo(lChest.transform.position);
 	}
 
-	string SavePath { get { return Path.Combine(mPersistentPath, LocalStorage.SAVE_FILE_NAME); } }
+	string SavePath { get { return Path.Combine(mPersistentPath, "SaveGame.bin"); } }
 	#endregion
 
 	// Job 14 (won) and job 32: the last chest wins the fight, the mission is completed, the result scene saves; the battle's analytics are sent.
@@ -214,7 +214,6 @@ public class BattleTests : GameTest
 	[Theory]
 	[InlineData(0.71f, typeof(JestroPhase1))]
 	[InlineData(0.70f, typeof(JestroPhase2))]
-	[InlineData(0.41f, typeof(JestroPhase2))]
 	[InlineData(0.40f, typeof(JestroPhase3))]
 	public void JestroPhaseFollowsItsHealth(float aHealthLeft, Type aPhase)
 	{

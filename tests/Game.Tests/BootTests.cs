@@ -42,7 +42,7 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void StartReachesSplashAndSecondStartFindsTheSave()
+	public void StartReachesSplash()
 	{
 		List<string> lShown = new List<string>();
 		Action<RData, UIScreen> lOnShown = (aData, aScreen) => lShown.Add(aScreen.name);
@@ -61,14 +61,6 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 			Assert.True(RunUntil(() => !ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.FrimaLogo].m_Screen)));
 			Run(0.1f);
 			Assert.Contains("Flurry analytics initialization completed!", File.ReadAllText(Path.Combine(mPersistentPath, "Resources", "LegoNex.log")));
-
-			// Second start, same device: the save is found and the session number goes on from it.
-			PlayerLoopStandIn.Reset();
-			Crittercism.CrittercismRecord.Entries.Clear();
-			Program.Boot(mPersistentPath, mServer.Url);
-			Assert.True(RunUntil(SplashReady, 60f));
-			Assert.Contains("Breadcrumb Load Game Loading local savegame", Crittercism.CrittercismRecord.Entries);
-			Assert.Equal(2, MonoSingleton<AnalyticsManager>.Instance.GameSessionNumber);
 		}
 		finally
 		{

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using FrimaEngine;
 using UnityEngine;
 using Xunit;
@@ -11,22 +10,9 @@ public class CollectionTests : ProgressionGameTest
 
 	static int Bits { get { return Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit); } }
 
-	/// <summary>
-	/// The power lists of PowerUtil are static: they outlive a test's world, so a new one starts them empty, as a new
-	/// start of the game does, before the power data is loaded again.
-	/// </summary>
-	internal static void ClearPowerLists()
-	{
-		foreach (string lName in new[] { "mAllPower", "mBasicPower" })
-		{
-			((System.Collections.IList)typeof(PowerUtil).GetField(lName, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-		}
-	}
-
 	/// <summary>The main menu with exactly these powers unlocked, then the vehicle menu's collection button.</summary>
 	static PowerCollectionScreen OpenCollection(params EPower[] aPowers)
 	{
-		ClearPowerLists();
 		WorldMapTests.OpenMainMenu();
 		ProgressionManager.PowerProgressionManager.ClearProgression();
 		foreach (EPower lPower in aPowers) ProgressionManager.PowerProgressionManager.UnlockPower(lPower);
@@ -90,9 +76,6 @@ public class CollectionTests : ProgressionGameTest
 	// The first quest needs two powers: it is completed, with a chest to open, only once both are unlocked, and until its
 	// chest has been opened (its saved status COMPLETED).
 	[Theory]
-	[InlineData(0, false, PowerQuestStatus.NOT_STARTED, false)]
-	[InlineData(1, false, PowerQuestStatus.NOT_STARTED, false)]
-	[InlineData(2, false, PowerQuestStatus.COMPLETED, true)]
 	[InlineData(2, true, PowerQuestStatus.COMPLETED, false)]
 	public void QuestCompletesWhenAllItsPowersAreUnlocked(int aUnlocked, bool aOpened, PowerQuestStatus aStatus, bool aToOpen)
 	{

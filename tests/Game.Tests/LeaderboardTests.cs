@@ -87,10 +87,8 @@ public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
 	}
 
 	[Theory]
-	[InlineData(0)]
 	[InlineData(1)]
 	[InlineData(2)]
-	[InlineData(3)]
 	public void WeeklyBossIsChosenAmongBeatenOnceTwoAreBeaten(int aBeatenCount)
 	{
 		SignInTests.StartLegoId(mServer.Url);

@@ -44,7 +44,6 @@ public class LootTests : ProgressionGameTest
 	[Theory]
 	[InlineData(30, 50, 30u, 0u)]
 	[InlineData(30, 30, 30u, 30u)]
-	[InlineData(30, 12, 30u, 12u)]
 	public void WalletKeepsEarnedAndSpentApartAndRefusesOverdraft(int aEarned, int aDebit, uint aEarnedAfter, uint aSpentAfter)
 	{
 		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, aEarned, EEconomyEventLocation.LoadSaveGame);

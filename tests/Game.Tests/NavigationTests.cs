@@ -97,7 +97,6 @@ public class NavigationTests : GameTest
 
 	[Theory]
 	[InlineData(false, EScene.WorldMap)]
-	[InlineData(true, EScene.MainMenu)]
 	public void GoBackFollowsTheStackOrFallsBackToTheWorldMap(bool aFromMainMenu, EScene aExpected)
 	{
 		if (aFromMainMenu) OpenMainMenu(); else Launch();

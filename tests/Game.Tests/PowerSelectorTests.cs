@@ -12,7 +12,6 @@ public class PowerSelectorTests : ProgressionGameTest
 	[Fact]
 	public void ChosenPowersAreSavedAndTheBattleLoads()
 	{
-		CollectionTests.ClearPowerLists();
 		WorldMapTests.LoadPowers();
 		EPower[] lPowers = { EPower.THUNDERSHOCK, EPower.ROLLING_FIREBALL, EPower.DRAGON_OF_JUSTICE, EPower.STRONGHOLD_OF_RESOLUTION };
 		ProgressionManager.PowerProgressionManager.ClearProgression();
@@ -32,7 +31,7 @@ public class PowerSelectorTests : ProgressionGameTest
 			Run(0.5f);
 			Assert.Equal(lPowers[i], lSelector.SelectedPowerIcon[i].m_PowerIcon.Power);
 		}
-		string lSave = Path.Combine(mPersistentPath, LocalStorage.SAVE_FILE_NAME);
+		string lSave = Path.Combine(mPersistentPath, "SaveGame.bin");
 		File.Delete(lSave);
 		NavigationTests.Tap("Ok", 0.5f);
 		Assert.True(RunUntil(() => Application.loadedLevelName == lMission.m_Scene.ToString(), 10f));

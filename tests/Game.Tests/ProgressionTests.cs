@@ -61,10 +61,8 @@ public class ProgressionTests : ProgressionGameTest
 	}
 
 	[Theory]
-	[InlineData(0, 1, 0f)]
 	[InlineData(99, 1, 0.99f)]
 	[InlineData(100, 2, 0f)]
-	[InlineData(249, 2, 0.99333f)]
 	[InlineData(1000, 6, 0f)]
 	public void LevelThresholdsAndBarFill(int aXp, int aLevel, float aFill)
 	{

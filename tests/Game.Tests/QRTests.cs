@@ -30,7 +30,6 @@ public class QRTests : GameTest
 	[Fact]
 	public void SharedCodeGivesReceiverThePowerAtSendersLevel()
 	{
-		CollectionTests.ClearPowerLists();
 		ScanTests.StartWithFirstPowerOnly();
 		FrimaEngine.MonoSingleton<TutorialManager>.Instance.LoadTutorialScreen();	// as the boot does
 		// The share video (a first share plays it), as the video cache leaves it on the device.

@@ -191,7 +191,7 @@ public class WorldMapTests : ProgressionGameTest
 		for (int i = 0; i < aPowers; i++) ProgressionManager.PowerProgressionManager.UnlockPower(lPowers[i]);
 		WorldZone lZone = BuildMap(EZone.Onboarding, null, "Battle/Mission01");
 		DriveToMission(lZone, 3f);
-		string lSave = Path.Combine(mPersistentPath, LocalStorage.SAVE_FILE_NAME);
+		string lSave = Path.Combine(mPersistentPath, "SaveGame.bin");
 		File.Delete(lSave);
 
 		Assert.True(Program.Tap("Fight"));
