@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# The start: the server stand-in (routing, asset host, identity config, game server) on 127.0.0.1:8642, then the game.
+# The start: the server stand-in (asset host, identity config, game server) on 127.0.0.1:8642, then the game.
 # usage: bash start.sh [persistent data folder]   (the player's actions come on standard input, see host/Program.cs)
 set -e
 cd "$(dirname "$0")"

@@ -1,5 +1,5 @@
-// Stand-in for the BestHTTP plug-in (BestHTTP): HTTPRequest/HTTPResponse doing real downloads through System.Net.Http.
-// The transfer runs on a worker task; its callbacks (Callback for streamed fragments and the end, OnProgress) are queued and
+// Stand-in for the BestHTTP plug-in (BestHTTP): HTTPRequest/HTTPResponse doing real streamed GET downloads through System.Net.Http.
+// The transfer runs on a worker task; its callbacks (the callback for streamed fragments and the end, OnProgress) are queued and
 // delivered on the player-loop thread by HTTPManager.OnUpdate(), which a hidden HTTPUpdateDelegator component calls each frame
 // and the request's own MoveNext calls when it is yielded (StartCoroutine(request)).
 using System;
@@ -8,7 +8,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -16,8 +15,6 @@ using UnityEngine;
 namespace BestHTTP
 {
 	public enum HTTPRequestStates { Initial, Queued, Processing, Finished, Error, Aborted, ConnectionTimedOut, TimedOut }
-
-	public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch }
 
 	public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
 	public delegate void OnDownloadProgressDelegate(HTTPRequest originalRequest, int downloaded, int downloadLength);
@@ -64,16 +61,12 @@ namespace BestHTTP
 
 	public class HTTPRequest : IEnumerator, IDisposable
 	{
-		public Uri Uri;
-		public HTTPMethods MethodType;
-		public bool IsKeepAlive = true;
+		private static readonly TimeSpan CONNECT_TIMEOUT = TimeSpan.FromSeconds(20);
+		private static readonly TimeSpan TIMEOUT = TimeSpan.FromSeconds(60);
+		private readonly Uri mUri;
 		public bool DisableCache;
-		public bool UseStreaming;
 		public int StreamFragmentSize = 4 * 1024;
-		public TimeSpan ConnectTimeout = TimeSpan.FromSeconds(20);
-		public TimeSpan Timeout = TimeSpan.FromSeconds(60);
-		public byte[] RawData;
-		public OnRequestFinishedDelegate Callback;
+		private OnRequestFinishedDelegate mCallback;
 		public OnDownloadProgressDelegate OnProgress;
 
 		private CancellationTokenSource mCancel;
@@ -84,20 +77,11 @@ namespace BestHTTP
 
 		public HTTPRequestStates State { get; internal set; }
 		public HTTPResponse Response { get; private set; }
-		public Exception Exception { get; private set; }
 
-		public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, true, false, null) { }
-		public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, true, false, callback) { }
-		public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback) : this(uri, methodType, true, false, callback) { }
-		public HTTPRequest(Uri uri, bool isKeepAlive, bool disableCache, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, isKeepAlive, disableCache, callback) { }
-
-		public HTTPRequest(Uri uri, HTTPMethods methodType, bool isKeepAlive, bool disableCache, OnRequestFinishedDelegate callback)
+		public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback)
 		{
-			Uri = uri;
-			MethodType = methodType;
-			IsKeepAlive = isKeepAlive;
-			DisableCache = disableCache;
-			Callback = callback;
+			mUri = uri;
+			mCallback = callback;
 			State = HTTPRequestStates.Initial;
 		}
 
@@ -107,7 +91,6 @@ namespace BestHTTP
 				return this;
 			State = HTTPRequestStates.Queued;
 			Response = null;
-			Exception = null;
 			mDownloaded = 0;
 			mDownloadLength = -1;
 			mCancel = new CancellationTokenSource();
@@ -124,21 +107,19 @@ namespace BestHTTP
 			if (mCancel != null)
 				mCancel.Cancel();
 			State = HTTPRequestStates.Aborted;
-			HTTPManager.Post(() => { if (Callback != null) Callback(this, null); });
+			HTTPManager.Post(() => { if (mCallback != null) mCallback(this, null); });
 		}
 
 		public void Clear()
 		{
-			RawData = null;
 			Response = null;
-			Exception = null;
 		}
 
 		public void Dispose()
 		{
 			if (State < HTTPRequestStates.Finished && mCancel != null)
 				mCancel.Cancel();
-			Callback = null;
+			mCallback = null;
 			OnProgress = null;
 		}
 
@@ -167,18 +148,16 @@ namespace BestHTTP
 				using (CancellationTokenSource total = CancellationTokenSource.CreateLinkedTokenSource(aToken))
 				using (CancellationTokenSource connect = CancellationTokenSource.CreateLinkedTokenSource(total.Token))
 				{
-					total.CancelAfter(Timeout);
-					connect.CancelAfter(ConnectTimeout);
-					HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), Uri);
+					total.CancelAfter(TIMEOUT);
+					connect.CancelAfter(CONNECT_TIMEOUT);
+					HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Get, mUri);
 					if (DisableCache)
 						message.Headers.CacheControl = new System.Net.Http.Headers.CacheControlHeaderValue { NoCache = true };
-					if (RawData != null)
-						message.Content = new ByteArrayContent(RawData);
 					HTTPManager.Post(() => { if (State == HTTPRequestStates.Queued) State = HTTPRequestStates.Processing; });
 					using (HttpResponseMessage reply = await HTTPManager.Client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, connect.Token))
 					{
 						connected = true;
-						response = new HTTPResponse((int)reply.StatusCode, reply.ReasonPhrase, UseStreaming);
+						response = new HTTPResponse((int)reply.StatusCode);
 						HTTPResponse posted = response;
 						HTTPManager.Post(() => { if (State < HTTPRequestStates.Finished) Response = posted; });
 						long? length = reply.Content.Headers.ContentLength;
@@ -188,25 +167,24 @@ namespace BestHTTP
 					}
 				}
 				response.IsStreamingFinished = true;
-				Complete(HTTPRequestStates.Finished, response, null);
+				Complete(HTTPRequestStates.Finished, response);
 			}
-			catch (OperationCanceledException e)
+			catch (OperationCanceledException)
 			{
 				if (!aToken.IsCancellationRequested)
-					Complete(connected ? HTTPRequestStates.TimedOut : HTTPRequestStates.ConnectionTimedOut, null, e);
+					Complete(connected ? HTTPRequestStates.TimedOut : HTTPRequestStates.ConnectionTimedOut, null);
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				Complete(HTTPRequestStates.Error, null, e);
+				Complete(HTTPRequestStates.Error, null);
 			}
 		}
 
 		private async Task Read(Stream aStream, HTTPResponse aResponse, CancellationToken aToken)
 		{
-			int size = UseStreaming ? Math.Max(1, StreamFragmentSize) : 64 * 1024;
+			int size = Math.Max(1, StreamFragmentSize);
 			byte[] fragment = new byte[size];
 			int filled = 0;
-			MemoryStream whole = UseStreaming ? null : new MemoryStream();
 			int read;
 			while ((read = await aStream.ReadAsync(fragment, filled, size - filled, aToken)) > 0)
 			{
@@ -214,24 +192,17 @@ namespace BestHTTP
 				mDownloaded += read;
 				if (filled == size)
 				{
-					Flush(aResponse, whole, fragment, filled);
+					Flush(aResponse, fragment, filled);
 					filled = 0;
 				}
 				QueueProgress();
 			}
 			if (filled > 0)
-				Flush(aResponse, whole, fragment, filled);
-			if (whole != null)
-				aResponse.Data = whole.ToArray();
+				Flush(aResponse, fragment, filled);
 		}
 
-		private void Flush(HTTPResponse aResponse, MemoryStream aWhole, byte[] aBuffer, int aCount)
+		private void Flush(HTTPResponse aResponse, byte[] aBuffer, int aCount)
 		{
-			if (aWhole != null)
-			{
-				aWhole.Write(aBuffer, 0, aCount);
-				return;
-			}
 			byte[] copy = new byte[aCount];
 			Buffer.BlockCopy(aBuffer, 0, copy, 0, aCount);
 			aResponse.AddStreamedFragment(copy);
@@ -241,8 +212,8 @@ namespace BestHTTP
 			HTTPManager.Post(() =>
 			{
 				mFragmentsQueued = false;
-				if (State < HTTPRequestStates.Finished && Callback != null && aResponse.HasStreamedFragments)
-					Callback(this, aResponse);
+				if (State < HTTPRequestStates.Finished && mCallback != null && aResponse.HasStreamedFragments)
+					mCallback(this, aResponse);
 			});
 		}
 
@@ -259,21 +230,20 @@ namespace BestHTTP
 			});
 		}
 
-		// Ends the request on the main thread: the state is set, then Callback runs once.
-		private void Complete(HTTPRequestStates aState, HTTPResponse aResponse, Exception aException)
+		// Ends the request on the main thread: the state is set, then mCallback runs once.
+		private void Complete(HTTPRequestStates aState, HTTPResponse aResponse)
 		{
 			HTTPManager.Post(() =>
 			{
 				if (State >= HTTPRequestStates.Finished)
 					return;
 				State = aState;
-				Exception = aException;
 				if (aResponse != null)
 					Response = aResponse;
 				if (aState == HTTPRequestStates.Finished && OnProgress != null)
 					OnProgress(this, mDownloaded, mDownloadLength < 0 ? mDownloaded : mDownloadLength);
-				if (Callback != null)
-					Callback(this, aResponse);
+				if (mCallback != null)
+					mCallback(this, aResponse);
 			});
 		}
 		#endregion
@@ -284,20 +254,14 @@ namespace BestHTTP
 		private readonly object mLock = new object();
 		private List<byte[]> mFragments = new List<byte[]>();
 
-		public int StatusCode { get; private set; }
-		public string Message { get; private set; }
-		public bool IsStreamed { get; private set; }
+		private readonly int mStatusCode;
 		public bool IsStreamingFinished { get; internal set; }
-		public byte[] Data { get; internal set; }
 
-		public bool IsSuccess { get { return (StatusCode >= 200 && StatusCode < 300) || StatusCode == 304; } }
-		public string DataAsText { get { return Data == null ? null : Encoding.UTF8.GetString(Data); } }
+		public bool IsSuccess { get { return (mStatusCode >= 200 && mStatusCode < 300) || mStatusCode == 304; } }
 
-		internal HTTPResponse(int aStatusCode, string aMessage, bool aIsStreamed)
+		internal HTTPResponse(int aStatusCode)
 		{
-			StatusCode = aStatusCode;
-			Message = aMessage;
-			IsStreamed = aIsStreamed;
+			mStatusCode = aStatusCode;
 		}
 
 		internal bool HasStreamedFragments { get { lock (mLock) return mFragments != null && mFragments.Count > 0; } }
@@ -328,7 +292,6 @@ namespace BestHTTP
 		{
 			lock (mLock)
 				mFragments = null;
-			Data = null;
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Crittercism crash-reporting SDK (CrittercismAndroid, CrittercismIOS, namespace Crittercism): records what it is sent.
 // Tests read Crittercism.CrittercismRecord.Entries: one line per call, "Init <appID>", "Begin <name>", "End <name>", "Fail <name>",
-// "Breadcrumb <text>"; CrittercismRecord.OpenTransactions holds the transactions begun and not yet ended or failed.
+// "Breadcrumb <text>".
 using System.Collections.Generic;
 
 namespace Crittercism
@@ -8,21 +8,12 @@ namespace Crittercism
 	public static class CrittercismRecord
 	{
 		public static readonly List<string> Entries = new List<string>();
-		public static readonly List<string> OpenTransactions = new List<string>();
-		public static string AppID;
 
 		internal static void Add(string aKind, string aText)
 		{
 			lock (Entries)
 			{
 				Entries.Add(aKind + " " + aText);
-				if (aKind == "Begin")
-				{
-					if (!OpenTransactions.Contains(aText))
-						OpenTransactions.Add(aText);
-				}
-				else if (aKind == "End" || aKind == "Fail")
-					OpenTransactions.Remove(aText);
 			}
 		}
 	}
@@ -30,7 +21,7 @@ namespace Crittercism
 
 public static class CrittercismAndroid
 {
-	public static void Init(string appID) { Crittercism.CrittercismRecord.AppID = appID; Crittercism.CrittercismRecord.Add("Init", appID); }
+	public static void Init(string appID) { Crittercism.CrittercismRecord.Add("Init", appID); }
 	public static void BeginTransaction(string name) { Crittercism.CrittercismRecord.Add("Begin", name); }
 	public static void EndTransaction(string name) { Crittercism.CrittercismRecord.Add("End", name); }
 	public static void FailTransaction(string name) { Crittercism.CrittercismRecord.Add("Fail", name); }
@@ -39,7 +30,7 @@ public static class CrittercismAndroid
 
 public static class CrittercismIOS
 {
-	public static void Init(string appID) { Crittercism.CrittercismRecord.AppID = appID; Crittercism.CrittercismRecord.Add("Init", appID); }
+	public static void Init(string appID) { Crittercism.CrittercismRecord.Add("Init", appID); }
 	public static void BeginTransaction(string name) { Crittercism.CrittercismRecord.Add("Begin", name); }
 	public static void EndTransaction(string name) { Crittercism.CrittercismRecord.Add("End", name); }
 	public static void FailTransaction(string name) { Crittercism.CrittercismRecord.Add("Fail", name); }

@@ -238,7 +238,6 @@ namespace FrimaEngine
 		public static HTTPRequest CreateStreamingDownloadHTTPRequest(string aUrl, OnRequestFinishedDelegate aOnStreaming, OnDownloadProgressDelegate aOnProgress)
 		{
 			HTTPRequest lRequest = new HTTPRequest(new Uri(aUrl), aOnStreaming);
-			lRequest.UseStreaming = true;
 			lRequest.StreamFragmentSize = STREAM_FRAGMENT_SIZE;
 			lRequest.DisableCache = true;
 			lRequest.OnProgress = aOnProgress;

@@ -1,10 +1,10 @@
-// Stand-in for the LEGO account sign-in SDK (LEGOSDKFacade, LEGOSDKLegalLanguages): a local account, no native windows.
+// Stand-in for the account sign-in SDK (LEGOSDKFacade, LEGOSDKLegalLanguages): a local account, no native windows.
 // Like the native SDK, it answers with Unity messages (SendMessage) to the receiver object, one frame later, on the player loop:
-// the GameObject named CallbackObjectName ("LegoIdManager"), else the GameObject holding a component of that type name.
+// the GameObject named CALLBACK_OBJECT_NAME ("LegoIdManager"), else the GameObject holding a component of that type name.
 // Messages: OnSetupComplete / OnSetupFail, OnCurrentUserSet(json) / OnCurrentUserFailed(error), OnGetRequestUpdate(body) /
-// OnGetRequestFailed(error) (a real HTTP GET; the session is the signed-in user, sent as the query value "user"), DoOnLoggedOut / OnLoggedOutFailed. Legal pages open nothing (LastLegalPage records them).
-// Stand-in entry points (for tests and the host): LEGOSDKFacade.Instance.StandInSignIn(string aUserName) signs a user in
-// (no one is signed in at first) and reports the new current user once the SDK is set up; SignedInUserName reads it.
+// OnGetRequestFailed(error) (a real HTTP GET; the session is the signed-in user, sent as the query value "user"), DoOnLoggedOut / OnLoggedOutFailed. Legal pages open nothing.
+// Stand-in entry point (a test calls it): LEGOSDKFacade.Instance.StandInSignIn(string aUserName) signs a user in
+// (no one is signed in at first) and reports the new current user once the SDK is set up.
 using System;
 using System.Collections.Concurrent;
 using System.Net.Http;
@@ -19,17 +19,14 @@ public enum LEGOSDKLegalLanguages
 
 public class LEGOSDKFacade : MonoBehaviour
 {
-	public static string CallbackObjectName = "LegoIdManager";
+	private const string CALLBACK_OBJECT_NAME = "LegoIdManager";
 
 	private static LEGOSDKFacade mInstance;
 	private static readonly HttpClient mClient = new HttpClient();
 	private readonly ConcurrentQueue<string[]> mMessages = new ConcurrentQueue<string[]>();
 	private bool mIsSetUp;
 
-	public string Experience { get; private set; }
-	public string ConfigurationURL { get; private set; }
-	public string SignedInUserName { get; private set; }
-	public string LastLegalPage { get; private set; }
+	private string mSignedInUserName;
 
 	public static LEGOSDKFacade Instance
 	{
@@ -48,8 +45,6 @@ public class LEGOSDKFacade : MonoBehaviour
 	#region SDK calls
 	public void SetUpConfigurationURLAndExperience(string aExperience, string aConfigurationURL)
 	{
-		Experience = aExperience;
-		ConfigurationURL = aConfigurationURL;
 		mIsSetUp = !string.IsNullOrEmpty(aExperience) && !string.IsNullOrEmpty(aConfigurationURL);
 		Send(mIsSetUp ? "OnSetupComplete" : "OnSetupFail", null);
 	}
@@ -64,12 +59,12 @@ public class LEGOSDKFacade : MonoBehaviour
 
 	public void GetRequest(string aURL, string aContentType)
 	{
-		if (SignedInUserName == null)
+		if (mSignedInUserName == null)
 		{
 			Send("OnGetRequestFailed", "No user is signed in.");
 			return;
 		}
-		string url = aURL + (aURL.Contains("?") ? "&" : "?") + "user=" + Uri.EscapeDataString(SignedInUserName);
+		string url = aURL + (aURL.Contains("?") ? "&" : "?") + "user=" + Uri.EscapeDataString(mSignedInUserName);
 		Task.Run(async () =>
 		{
 			try
@@ -94,24 +89,24 @@ public class LEGOSDKFacade : MonoBehaviour
 
 	public void LogOutUser()
 	{
-		if (SignedInUserName == null)
+		if (mSignedInUserName == null)
 		{
 			Send("OnLoggedOutFailed", null);
 			return;
 		}
-		SignedInUserName = null;
+		mSignedInUserName = null;
 		Send("DoOnLoggedOut", null);
 	}
 
-	public void PresentPrivacyPolicy(LEGOSDKLegalLanguages aLanguage) { LastLegalPage = "PrivacyPolicy/" + aLanguage; }
-	public void PresentCookiePolicy(LEGOSDKLegalLanguages aLanguage) { LastLegalPage = "CookiePolicy/" + aLanguage; }
-	public void PresentTermsOfUseInLEGOApps(LEGOSDKLegalLanguages aLanguage) { LastLegalPage = "TermsOfUseInLEGOApps/" + aLanguage; }
+	public void PresentPrivacyPolicy(LEGOSDKLegalLanguages aLanguage) { }
+	public void PresentCookiePolicy(LEGOSDKLegalLanguages aLanguage) { }
+	public void PresentTermsOfUseInLEGOApps(LEGOSDKLegalLanguages aLanguage) { }
 	#endregion
 
 	#region Stand-in entry points
 	public void StandInSignIn(string aUserName)
 	{
-		SignedInUserName = aUserName;
+		mSignedInUserName = aUserName;
 		if (mIsSetUp)
 			Send("OnCurrentUserSet", CurrentUserJson());
 	}
@@ -119,8 +114,8 @@ public class LEGOSDKFacade : MonoBehaviour
 
 	private string CurrentUserJson()
 	{
-		bool signedIn = SignedInUserName != null;
-		return "{\"Success\":true,\"Data\":{\"UserName\":" + System.Text.Json.JsonSerializer.Serialize(signedIn ? SignedInUserName : string.Empty)
+		bool signedIn = mSignedInUserName != null;
+		return "{\"Success\":true,\"Data\":{\"UserName\":" + System.Text.Json.JsonSerializer.Serialize(signedIn ? mSignedInUserName : string.Empty)
 			+ ",\"Authenticated\":" + (signedIn ? "true" : "false") + ",\"NeedToActivate\":false,\"IsChild\":false,\"Age\":0}}";
 	}
 
@@ -147,12 +142,12 @@ public class LEGOSDKFacade : MonoBehaviour
 
 	private static GameObject FindReceiver()
 	{
-		GameObject go = GameObject.Find(CallbackObjectName);
+		GameObject go = GameObject.Find(CALLBACK_OBJECT_NAME);
 		if (go != null)
 			return go;
 		foreach (MonoBehaviour behaviour in FindObjectsOfType<MonoBehaviour>())
 		{
-			if (behaviour.GetType().Name == CallbackObjectName)
+			if (behaviour.GetType().Name == CALLBACK_OBJECT_NAME)
 				return behaviour.gameObject;
 		}
 		return null;

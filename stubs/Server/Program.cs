@@ -1,4 +1,4 @@
-// Stand-in for the game's servers on loopback: routing (whereto), asset host, identity config and token, game server (time, save, leaderboard).
+// Stand-in for the game's servers on loopback: asset host, identity config and token, game server (time, save, leaderboard).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,23 +34,14 @@ static class Program
 
 	static string mBase;
 	static string mWww;
-	static string mDataFile;
 	static Store mStore = new Store();
 	static readonly object mLock = new object();
-	static readonly JsonSerializerOptions mJsonOptions = new JsonSerializerOptions { IncludeFields = true };
 	static readonly ManualResetEventSlim mStop = new ManualResetEventSlim();
 
 	static int Main(string[] aArgs)
 	{
 		int port = aArgs.Length > 0 ? int.Parse(aArgs[0]) : 8642;
-		mWww = Path.GetFullPath(aArgs.Length > 1 ? aArgs[1] : Path.Combine(AppContext.BaseDirectory, "www"));
-		if (aArgs.Length > 2)
-		{
-			Directory.CreateDirectory(aArgs[2]);
-			mDataFile = Path.Combine(aArgs[2], "server.json");
-			if (File.Exists(mDataFile))
-				mStore = JsonSerializer.Deserialize<Store>(File.ReadAllText(mDataFile), mJsonOptions);
-		}
+		mWww = Path.Combine(AppContext.BaseDirectory, "www");
 		mBase = "http://127.0.0.1:" + port;
 
 		HttpListener listener = new HttpListener();
@@ -84,7 +75,7 @@ static class Program
 			catch (Exception) { mStop.Set(); }
 		}) { IsBackground = true }.Start();
 
-		Console.WriteLine("files: " + mWww + (mDataFile != null ? ", data: " + mDataFile : ", data in memory only"));
+		Console.WriteLine("files: " + mWww);
 		Console.WriteLine("listening on " + mBase + "/");
 		mStop.Wait();
 		listener.Close();
@@ -129,8 +120,6 @@ static class Program
 	{
 		bool get = aRequest.HttpMethod == "GET";
 		Match match;
-		if (get && aPath == "/whereto")
-			return string.IsNullOrEmpty(aRequest.QueryString["build"]) ? Reply(400, 1, "build missing") : Json(200, new Dictionary<string, object> { ["host"] = mBase });
 		if (get && aPath == "/id")
 			return (200, Encoding.UTF8.GetBytes("ok"), "text/plain");
 		if (get && (match = Regex.Match(aPath, @"^/id/([A-Za-z]{2}(?:-[A-Za-z]{2})?)/go/(\d+)/(\w+)/[^/]+$")).Success)
@@ -175,7 +164,6 @@ static class Program
 			{
 				token = Guid.NewGuid().ToString("N");
 				mStore.Tokens[token] = aUser;
-				Persist();
 			}
 			return Json(200, new Dictionary<string, object> { ["Token"] = token });
 		}
@@ -232,7 +220,6 @@ static class Program
 				mStore.Saves.Remove(user);
 			else
 				mStore.Saves[user] = data;
-			Persist();
 			return Reply(200, 0, null);
 		}
 
@@ -254,7 +241,6 @@ static class Program
 				entry.Value = score.Value;
 				entry.Powers = powers;
 				entry.At = DateTime.UtcNow.Ticks;
-				Persist();
 			}
 			return Reply(200, 0, null, ("entry", Entry(entry)));
 		}
@@ -283,7 +269,6 @@ static class Program
 		mStore.Scores.Clear();
 		int days = ((int)DayOfWeek.Monday - (int)now.DayOfWeek + 7) % 7;
 		mStore.ResetAt = now.Date.AddDays(days == 0 ? 7 : days).Ticks;
-		Persist();
 	}
 
 	// The client's JSON writer may send numbers as strings.
@@ -298,11 +283,6 @@ static class Program
 		return null;
 	}
 
-	static void Persist()
-	{
-		if (mDataFile != null)
-			File.WriteAllText(mDataFile, JsonSerializer.Serialize(mStore, mJsonOptions));
-	}
 	#endregion
 
 	#region Replies

@@ -1,10 +1,10 @@
-// Stand-in for the Unity engine (UnityEngine): asset loading (Resources, AssetBundle, TextAsset, ScriptableObject) over plain files.
+// Stand-in for the Unity engine (UnityEngine): asset loading (Resources, TextAsset, ScriptableObject) over plain files.
 /*
 Asset format of the stand-in.
 - Assets are files under AssetStandIn.Root (default: the "Assets" folder beside the program, Path.Combine(AppContext.BaseDirectory, "Assets")).
   An asset is addressed by the path the code uses, without extension: a Resources path ("Combat/CombatCamera") is
-  Root/Combat/CombatCamera.json; an asset bundle is a FOLDER of such files, and a bundle asset is <bundle folder>/<name>.json
-  (found by its relative path, or else by its file name, case-insensitively).
+  Root/Combat/CombatCamera.json; an asset bundle is a FOLDER of such files: while it is open (AddBundleRoot) its assets
+  load by their paths inside it.
 - A file that is not .json (for example x.txt, x.bytes) loads as a TextAsset (bytes; text is UTF-8).
 - A .json file holds one asset: {"type":"<C# type name>", "guid":"<optional>", "name":"<optional, default the file name>", ...fields}.
   The type is found by name among the loaded types (global-namespace types of the game first, then UnityEngine types, then full names).
@@ -349,45 +349,5 @@ namespace UnityEngine
 		public static AsyncOperation UnloadUnusedAssets() { AssetStandIn.UnloadUnused(); return new AsyncOperation { mDone = true }; }
 		public static Object[] FindObjectsOfTypeAll(Type aType) { return Object.AllLive().Where(aType.IsInstanceOfType).ToArray(); }
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Object.AllLive().OfType<T>().ToArray(); }
-	}
-
-	// A bundle is a folder of asset files (see the format at the top of this file).
-	public class AssetBundle : Object
-	{
-		internal string mFolder;
-		readonly List<Object> mLoaded = new List<Object>();
-
-		public static AssetBundle LoadFromFile(string aPath)
-		{
-			string lFolder = Path.GetFullPath(Path.Combine(AssetStandIn.Root, aPath));
-			if (!Directory.Exists(lFolder)) { Debug.LogError("Unable to open archive file: " + aPath); return null; }
-			return new AssetBundle { mFolder = lFolder, name = Path.GetFileName(lFolder) };
-		}
-
-		string Find(string aName)
-		{
-			string lBase = aName.Replace('\\', '/');
-			string lDot = Path.GetExtension(lBase);
-			string f = AssetStandIn.FindFile(Path.Combine(mFolder, lBase)) ?? (lDot.Length > 0 ? AssetStandIn.FindFile(Path.Combine(mFolder, lBase.Substring(0, lBase.Length - lDot.Length))) : null);
-			if (f != null) return f;
-			string lShort = Path.GetFileNameWithoutExtension(lBase);
-			return Files().FirstOrDefault(x => string.Equals(Path.GetFileNameWithoutExtension(x), lShort, StringComparison.OrdinalIgnoreCase));
-		}
-		IEnumerable<string> Files() { return Directory.EnumerateFiles(mFolder, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.Ordinal); }
-		Object Track(Object o) { if (o != null && !mLoaded.Contains(o)) mLoaded.Add(o); return o; }
-
-		public bool Contains(string aName) { return Find(aName) != null; }
-		public Object LoadAsset(string aName) { return LoadAsset(aName, typeof(Object)); }
-		public Object LoadAsset(string aName, Type aType) { string f = Find(aName); return f == null ? null : AssetStandIn.Adapt(Track(AssetStandIn.LoadFile(f)), aType); }
-		public T LoadAsset<T>(string aName) where T : Object { return (T)LoadAsset(aName, typeof(T)); }
-		public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
-		public Object[] LoadAllAssets(Type aType) { return Files().Select(f => AssetStandIn.Adapt(Track(AssetStandIn.LoadFile(f)), aType)).Where(o => o != null).ToArray(); }
-		public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
-		public void Unload(bool aUnloadAllLoadedObjects)
-		{
-			foreach (Object o in mLoaded) { AssetStandIn.Unload(o); if (aUnloadAllLoadedObjects && o) o.DestroyNow(); }
-			mLoaded.Clear();
-			MarkDestroyed();
-		}
 	}
 }

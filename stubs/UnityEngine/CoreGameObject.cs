@@ -114,8 +114,6 @@ namespace UnityEngine
 		#region Messages
 		public void SendMessage(string aMethod, object aValue = null, SendMessageOptions aOptions = SendMessageOptions.RequireReceiver) { Send(new[] { this }, aMethod, aValue, aOptions); }
 		public void SendMessage(string aMethod, SendMessageOptions aOptions) { SendMessage(aMethod, null, aOptions); }
-		public void BroadcastMessage(string aMethod, object aValue = null, SendMessageOptions aOptions = SendMessageOptions.RequireReceiver) { Send(Descendants(true), aMethod, aValue, aOptions); }
-		public void BroadcastMessage(string aMethod, SendMessageOptions aOptions) { BroadcastMessage(aMethod, null, aOptions); }
 
 		static void Send(IEnumerable<GameObject> aTargets, string aMethod, object aValue, SendMessageOptions aOptions)
 		{
@@ -207,7 +205,6 @@ namespace UnityEngine
 
 		public void SendMessage(string aMethod, object aValue = null, SendMessageOptions aOptions = SendMessageOptions.RequireReceiver) { mGameObject.SendMessage(aMethod, aValue, aOptions); }
 		public void SendMessage(string aMethod, SendMessageOptions aOptions) { mGameObject.SendMessage(aMethod, null, aOptions); }
-		public void BroadcastMessage(string aMethod, object aValue = null, SendMessageOptions aOptions = SendMessageOptions.RequireReceiver) { mGameObject.BroadcastMessage(aMethod, aValue, aOptions); }
 	}
 
 	public class Behaviour : Component

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): MonoBehaviour (messages by reflection, coroutines, Invoke) and the yield instructions.
+// Stand-in for the Unity engine (UnityEngine): MonoBehaviour (messages by reflection, coroutines) and the yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -88,7 +88,6 @@ namespace UnityEngine
 		internal override void DestroyComponent()
 		{
 			StopAllCoroutines();
-			CancelInvoke();
 			if (mAwoken) Call(this, Msg.OnDestroy);
 			MarkDestroyed();
 		}
@@ -127,34 +126,6 @@ namespace UnityEngine
 		public void StopCoroutine(string aMethod) { foreach (Coroutine c in mCoroutines.ToArray()) if (c.mMethod == aMethod) c.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in mCoroutines.ToArray()) c.Stop(); }
 		#endregion
-
-		#region Invoke
-		internal sealed class Invocation { public MonoBehaviour Target; public string Method; public float Time, Repeat; }
-		internal static readonly List<Invocation> sInvocations = new List<Invocation>();
-
-		public void Invoke(string aMethod, float aTime) { InvokeRepeating(aMethod, aTime, -1f); }
-		public void InvokeRepeating(string aMethod, float aTime, float aRepeatRate)
-		{
-			sInvocations.Add(new Invocation { Target = this, Method = aMethod, Time = UnityEngine.Time.time + aTime, Repeat = aRepeatRate });
-		}
-		public void CancelInvoke() { sInvocations.RemoveAll(i => i.Target == this); }
-		public void CancelInvoke(string aMethod) { sInvocations.RemoveAll(i => i.Target == this && i.Method == aMethod); }
-		public bool IsInvoking() { return sInvocations.Any(i => i.Target == this); }
-		public bool IsInvoking(string aMethod) { return sInvocations.Any(i => i.Target == this && i.Method == aMethod); }
-
-		internal static void RunInvocations()
-		{
-			foreach (Invocation i in sInvocations.ToArray())
-			{
-				if (!sInvocations.Contains(i) || i.Time > UnityEngine.Time.time) continue;
-				if (i.Target.mDestroyed) { sInvocations.Remove(i); continue; }
-				if (i.Repeat > 0f) i.Time += i.Repeat; else sInvocations.Remove(i);
-				MethodInfo m = FindMethod(i.Target.GetType(), i.Method, 0);
-				if (m == null) Debug.LogError("Trying to Invoke method: " + i.Target.GetType().Name + "." + i.Method + " couldn't be called.");
-				else Call(i.Target, m);
-			}
-		}
-		#endregion
 	}
 
 	public class YieldInstruction { }
@@ -168,12 +139,6 @@ namespace UnityEngine
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
-	}
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float mUntil;
-		public WaitForSecondsRealtime(float aSeconds) { mUntil = Time.realtimeSinceStartup + aSeconds; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < mUntil; } }
 	}
 	public class AsyncOperation : YieldInstruction
 	{

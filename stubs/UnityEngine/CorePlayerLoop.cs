@@ -40,7 +40,6 @@ namespace UnityEngine
 
 			RunStarts();
 			ForEach(m => m.Update);
-			MonoBehaviour.RunInvocations();
 			Coroutine.Run(Coroutine.Wait.Frame);
 			ForEach(m => m.LateUpdate);
 			Object.ProcessDestroyQueue();
@@ -106,7 +105,7 @@ namespace UnityEngine
 			foreach (Object o in Object.AllLive()) if (!o.mDestroyed) o.DestroyNow();
 			Object.sLive.Clear();
 			Object.sDestroyQueue.Clear(); Object.sDelayedDestroy.Clear();
-			MonoBehaviour.sBehaviours.Clear(); MonoBehaviour.sStartPending.Clear(); MonoBehaviour.sInvocations.Clear(); Coroutine.sRunning.Clear();
+			MonoBehaviour.sBehaviours.Clear(); MonoBehaviour.sStartPending.Clear(); Coroutine.sRunning.Clear();
 			AssetStandIn.Clear();
 			Input.Clear();
 			QuitRequested = sQuitSent = false; sPendingLevel = null; LevelLoaded = null;

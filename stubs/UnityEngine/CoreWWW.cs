@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -27,7 +26,6 @@ namespace UnityEngine
 		volatile bool mDone;
 		byte[] mBytes = new byte[0];
 		string mError;
-		AssetBundle mBundle;
 
 		public WWW(string aUrl) : this(aUrl, null, null) { }
 		public WWW(string aUrl, WWWForm aForm) : this(aUrl, aForm.data, aForm.headers) { }
@@ -78,25 +76,6 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !mDone; } }
 
 		public void LoadImageIntoTexture(Texture2D aTexture) { if (mDone && mError == null) aTexture.LoadImage(mBytes); }
-
-		// A bundle is a folder: a file:// URL names the folder; over HTTP the answer is a zip of the folder, unpacked in the cache.
-		public AssetBundle assetBundle
-		{
-			get
-			{
-				if (!mDone || mError != null) return null;
-				if (mBundle != null) return mBundle;
-				string lFolder;
-				if (mUrl.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) lFolder = LocalPath;
-				else
-				{
-					lFolder = Path.Combine(Application.persistentDataPath, "BundleCache", Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(mUrl))).Substring(0, 16));
-					if (Directory.Exists(lFolder)) Directory.Delete(lFolder, true);
-					using (var z = new ZipArchive(new MemoryStream(mBytes))) z.ExtractToDirectory(lFolder);
-				}
-				return mBundle = AssetBundle.LoadFromFile(lFolder);
-			}
-		}
 
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }

@@ -92,109 +92,38 @@ namespace UnityEngine.UI
 		public virtual void OnSubmit(BaseEventData d) { Press(); }
 	}
 
-	public class ToggleGroup : UIBehaviour
-	{
-		public bool allowSwitchOff;
-	}
-
-	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
-	{
-		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
-		bool m_IsOn;
-		ToggleGroup m_Group;
-		public Graphic graphic;
-		public ToggleEvent onValueChanged = new ToggleEvent();
-		public ToggleGroup group { get { return m_Group; } set { m_Group = value; } }
-
-		// Switching one toggle of a group on switches the others of the group off.
-		public bool isOn
-		{
-			get { return m_IsOn; }
-			set
-			{
-				if (m_IsOn == value) return;
-				if (!value && m_Group != null && !m_Group.allowSwitchOff && IsActive() && !AnyOtherOn()) return;
-				m_IsOn = value;
-				if (value && m_Group != null) foreach (Toggle t in FindObjectsOfType<Toggle>()) if (t != this && t.m_Group == m_Group && t.m_IsOn) t.isOn = false;
-				if (graphic != null) graphic.canvasRenderer.SetAlpha(value ? 1f : 0f);
-				onValueChanged.Invoke(value);
-			}
-		}
-		bool AnyOtherOn() { foreach (Toggle t in FindObjectsOfType<Toggle>()) if (t != this && t.m_Group == m_Group && t.m_IsOn) return true; return false; }
-		void InternalToggle() { if (IsActive() && IsInteractable()) isOn = !isOn; }
-		public virtual void OnPointerClick(PointerEventData d) { if (d.button == PointerEventData.InputButton.Left) InternalToggle(); }
-		public virtual void OnSubmit(BaseEventData d) { InternalToggle(); }
-	}
+	public class Toggle : Selectable { }
 
 	public class Slider : Selectable
 	{
-		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
-		float m_MinValue, m_MaxValue = 1f, m_Value;
-		bool m_WholeNumbers;
-		public RectTransform fillRect, handleRect;
-		public Direction direction;
+		float m_Value;
+		public RectTransform handleRect;
 		public SliderEvent onValueChanged = new SliderEvent();
 
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, false); } }
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, false); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, false); } }
-		public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
-		public float normalizedValue { get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); } set { value = Mathf.Lerp(m_MinValue, m_MaxValue, value); } }
-
-		// The value is clamped to [minValue, maxValue] (and rounded for whole numbers); a change is sent to onValueChanged.
-		protected virtual void Set(float aValue, bool aSendCallback)
+		// The value is clamped to [0, 1]; a change is sent to onValueChanged.
+		public virtual float value
 		{
-			float v = Mathf.Clamp(aValue, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-			if (m_WholeNumbers) v = Mathf.Round(v);
-			if (m_Value == v) return;
-			m_Value = v;
-			if (aSendCallback) onValueChanged.Invoke(v);
+			get { return m_Value; }
+			set
+			{
+				float v = Mathf.Clamp01(value);
+				if (m_Value == v) return;
+				m_Value = v;
+				onValueChanged.Invoke(v);
+			}
 		}
 	}
 
-	public class Scrollbar : Selectable
-	{
-		public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-		[Serializable] public class ScrollEvent : UnityEvent<float> { }
-		float m_Value, m_Size = 0.2f;
-		int m_NumberOfSteps;
-		public RectTransform handleRect;
-		public Direction direction;
-		public ScrollEvent onValueChanged = new ScrollEvent();
+	public class Scrollbar : Selectable { }
 
-		public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-		public int numberOfSteps { get { return m_NumberOfSteps; } set { m_NumberOfSteps = value; Set(m_Value, false); } }
-		public float value { get { float v = Mathf.Clamp01(m_Value); return m_NumberOfSteps > 1 ? Mathf.Round(v * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1) : v; } set { Set(value, true); } }
-
-		protected virtual void Set(float aValue, bool aSendCallback)
-		{
-			float old = value;
-			m_Value = Mathf.Clamp01(aValue);
-			if (aSendCallback && old != value) onValueChanged.Invoke(value);
-		}
-	}
-
-	// onValueChange (Unity 5.0-5.2) and onValueChanged are the same event.
 	public class InputField : Selectable
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
 		string m_Text = "";
-		int m_CharacterLimit;
 		OnChangeEvent m_OnValueChange = new OnChangeEvent();
-		SubmitEvent m_EndEdit = new SubmitEvent();
-		public Text textComponent;
-		public Graphic placeholder;
-		public ContentType contentType;
-		bool mFocused;
 
 		public OnChangeEvent onValueChange { get { return m_OnValueChange; } set { m_OnValueChange = value; } }
-		public OnChangeEvent onValueChanged { get { return m_OnValueChange; } set { m_OnValueChange = value; } }
-		public SubmitEvent onEndEdit { get { return m_EndEdit; } set { m_EndEdit = value; } }
-		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
-		public bool isFocused { get { return mFocused; } }
 
 		public string text
 		{
@@ -202,14 +131,10 @@ namespace UnityEngine.UI
 			set
 			{
 				string v = value ?? "";
-				if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
 				if (v == m_Text) return;
 				m_Text = v;
-				if (textComponent != null) textComponent.text = v;
 				m_OnValueChange.Invoke(v);
 			}
 		}
-		public void ActivateInputField() { if (IsActive() && IsInteractable()) mFocused = true; }
-		public void DeactivateInputField() { if (!mFocused) return; mFocused = false; m_EndEdit.Invoke(m_Text); }
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Vuforia AR SDK (Vuforia): the camera device and its images. No camera exists; images are the ones presented.
-// Stand-in entry points (for tests and the host):
+// Stand-in for the Vuforia AR SDK (Vuforia): the camera device and its images. No camera exists; images are the ones a test presents.
+// Stand-in entry points (for tests):
 //   CameraDevice.Instance.PresentImage(byte[] aPixels, int aWidth, int aHeight, Image.PIXEL_FORMAT aFormat = Image.PIXEL_FORMAT.GRAYSCALE)
 //     sets the frame that GetCameraImage hands out (while the camera runs and that format is enabled by SetFrameFormat);
 //   CameraDevice.Instance.ClearImage() removes it. The camera runs from the start (as Vuforia starts it with the AR scene).

@@ -1,5 +1,5 @@
 // Stand-in for the Vuforia AR SDK (Vuforia): the contour-marker tracker (a forked Vuforia API). Nothing is tracked by itself:
-// markers are presented. Stand-in entry points (for tests and the host), on the scene's tracker component:
+// markers are presented by a test. Stand-in entry points (for tests), on the scene's tracker component:
 //   ContourMarkerResult Present(uint aMarkerID, Vector3 aPosition)  a marker is seen at a world position: OnContourMarkerDetected
 //     on every registered handler (one result object per marker while it stays tracked; presenting it again moves it and reports again);
 //   bool Lose(uint aMarkerID)  the marker leaves the view: OnContourMarkerLost on every handler (false if it was not tracked);

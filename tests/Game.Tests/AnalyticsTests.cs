@@ -43,7 +43,7 @@ public class AnalyticsTests : GameTest, IClassFixture<ServerFixture>
 	public void ConfigTransactionEndsWithAListenerAndFailsWithout()
 	{
 		BootTests.LoadConfig(mPersistentPath, mServer.Url, () => FrimaEngine.MonoSingleton<CrittercismManager>.Instance.CompleteInitialization());
-		Assert.Equal("local-crashes-android", Crittercism.CrittercismRecord.AppID);
+		Assert.Contains("Init local-crashes-android", Crittercism.CrittercismRecord.Entries);
 		Assert.Contains("End GameAppConfig", Crittercism.CrittercismRecord.Entries);
 
 		File.WriteAllText(Path.Combine(mPersistentPath, "Resources", "Configs", "where2go.json"), "{\"host\":\"" + BootTests.SERVER_DOWN + "\"}");
