@@ -200,7 +200,6 @@ namespace FrimaEngine
 			return new WWW(new Uri(Path.GetFullPath(Path.Combine(BundleFolder(aName), BUNDLE_MANIFEST))).AbsoluteUri);
 		}
 
-		public bool IsBundleOpen(string aName) { return mOpen.Contains(aName); }
 
 		public void CloseBundle(string aName)
 		{

@@ -220,13 +220,8 @@ namespace FrimaEngine
 
 	public static class ConsolePlusScreen
 	{
-		public static bool IsDebuggerActive { get; private set; }
-		public static bool IsDeviceLogActive { get; private set; }
-
 		public static void ActivateDebuggerDevice(bool aActivate, bool aLogOnDevice)
 		{
-			IsDebuggerActive = aActivate;
-			IsDeviceLogActive = aLogOnDevice;
 			UnityEngine.Debug.Log("ConsolePlusScreen: debugger " + (aActivate ? "on" : "off"));
 		}
 	}

@@ -31,8 +31,6 @@ public class MediaPlayerCtrl : MonoBehaviour
 	private float mPositionMs;
 	private float mVolume = 1f;
 
-	public MEDIAPLAYER_STATE GetCurrentState() { return mState; }
-	public float GetVolume() { return mVolume; }
 
 	public void Load(string strFileName)
 	{

@@ -23,7 +23,6 @@ public abstract class UITweener : MonoBehaviour
 		set { mFactor = Mathf.Clamp01(value); }
 	}
 
-	public bool isForward { get { return mDirection > 0f; } }
 
 	protected virtual void Start()
 	{

@@ -25,10 +25,7 @@ namespace FrimaEngine
 
 		public int CurrentState { get { return mCurrent; } }
 		public int NextState { get { return mNext; } }
-		public int PreviousState { get; private set; }
 		public float StateTimer { get { return mTimer; } }
-
-		public StateMachineGame() { PreviousState = -1; }
 
 		private static int Key(Enum aState) { return Convert.ToInt32(aState); }
 
@@ -58,7 +55,6 @@ namespace FrimaEngine
 			mExiting = true;
 			Run(mCurrent, TypeActionState.OnExit);
 			mExiting = false;
-			PreviousState = mCurrent;
 			mCurrent = mNext;
 			mNext = -1;
 			mTimer = 0f;

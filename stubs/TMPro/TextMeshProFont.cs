@@ -15,8 +15,6 @@ namespace TMPro
 	{
 		public int id;
 		public string name;
-		public int hashCode;
-		public int unicode;
 		public Vector2 pivot;
 		public float x, y, width, height, xOffset, yOffset, xAdvance, scale;
 		public Sprite sprite;

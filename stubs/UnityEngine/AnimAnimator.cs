@@ -20,7 +20,6 @@ namespace UnityEngine
 		public string functionName, stringParameter;
 		public int intParameter;
 		public float floatParameter, time;
-		public Object objectReferenceParameter;
 	}
 
 	public struct AnimatorStateInfo
@@ -28,9 +27,6 @@ namespace UnityEngine
 		internal string mName;
 		internal float mLength, mNormalizedTime;
 		internal bool mLoop;
-		public bool IsName(string aName) { return mName == aName || (mName != null && mName.EndsWith("." + aName)); }
-		public int shortNameHash { get { return Animator.StringToHash(mName ?? ""); } }
-		public int fullPathHash { get { return shortNameHash; } }
 		public float normalizedTime { get { return mNormalizedTime; } }
 		public float length { get { return mLength; } }
 		public bool loop { get { return mLoop; } }
@@ -48,17 +44,12 @@ namespace UnityEngine
 		readonly Dictionary<int, string> mStates = new Dictionary<int, string>();
 		public float speed = 1f;
 		public AnimatorUpdateMode updateMode;
-		public bool applyRootMotion;
-
-		// A string hash that is stable between runs (FNV-1a).
-		public static int StringToHash(string aName) { unchecked { uint h = 2166136261; foreach (char c in aName) h = (h ^ c) * 16777619; return (int)h; } }
 
 		public void SetTrigger(string aName) { mParameters[aName] = true; }
 		public void ResetTrigger(string aName) { mParameters[aName] = false; }
 		public void SetBool(string aName, bool aValue) { mParameters[aName] = aValue; }
 		public bool GetBool(string aName) { object v; return mParameters.TryGetValue(aName, out v) && v is bool && (bool)v; }
 		public void SetInteger(string aName, int aValue) { mParameters[aName] = aValue; }
-		public int GetInteger(string aName) { object v; return mParameters.TryGetValue(aName, out v) && v is int ? (int)v : 0; }
 		public void SetFloat(string aName, float aValue) { mParameters[aName] = aValue; }
 		public float GetFloat(string aName) { object v; return mParameters.TryGetValue(aName, out v) && v is float ? (float)v : 0f; }
 
@@ -99,7 +90,6 @@ namespace UnityEngine
 	{
 		public AnimationClip clip;
 		AnimationClip[] m_Animations = new AnimationClip[0];
-		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 		List<AnimationState> mStateList;
 
@@ -127,8 +117,6 @@ namespace UnityEngine
 			}
 		}
 		public void AddClip(AnimationClip aClip, string aName) { AnimationState s = this[aName]; s.clip = aClip; s.wrapMode = aClip.wrapMode != WrapMode.Default ? aClip.wrapMode : wrapMode; }
-		public AnimationClip GetClip(string aName) { AnimationState s = mStates.Find(x => x.name == aName); return s != null ? s.clip : null; }
-		public int GetClipCount() { return mStates.Count; }
 
 		public bool Play() { return clip != null && Play(clip.name); }
 		public bool Play(string aName)

@@ -26,8 +26,6 @@ namespace UnityEngine
 		public float time { get { return mPlaying ? (Time.time - mStart) * pitch : 0f; } set { mStart = Time.time - (pitch != 0f ? value / pitch : 0f); } }
 
 		public void Play() { mPlaying = true; mPaused = false; mStart = Time.time; }
-		public void PlayDelayed(float aDelay) { Play(); mStart += aDelay; }
-		public void PlayOneShot(AudioClip aClip, float aVolumeScale = 1f) { }
 		public void Stop() { mPlaying = mPaused = false; }
 		public void Pause() { mPaused = mPlaying; }
 		public void UnPause() { mPaused = false; }

@@ -23,7 +23,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
@@ -75,7 +74,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int aButton) { return GetKeyUp(KeyCode.Mouse0 + aButton); }
 		public static Vector3 mousePosition { get { return sMousePosition; } }
 		public static int touchCount { get { return sTouches.Count; } }
-		public static Touch GetTouch(int aIndex) { return sTouches[aIndex]; }
 		public static Touch[] touches { get { return sTouches.ToArray(); } }
 	}
 }

@@ -146,7 +146,6 @@ namespace UnityEngine
 		public bool isDone { get { return mDone; } }
 		public float progress { get { return mDone ? 1f : 0f; } }
 		public int priority;
-		public bool allowSceneActivation = true;
 	}
 
 	// A running coroutine: a stack of enumerators (nested yields) and what it waits for.

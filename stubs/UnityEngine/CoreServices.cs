@@ -9,7 +9,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		static readonly object sLock = new object();
-		public static bool isDebugBuild { get { return true; } }
 
 		static void Write(LogType aType, object aMessage, string aStack)
 		{
@@ -29,9 +28,6 @@ namespace UnityEngine
 		public static void LogError(object aMessage, Object aContext) { Write(LogType.Error, aMessage, null); }
 		public static void LogException(Exception aException) { Write(LogType.Exception, aException.GetType().Name + ": " + aException.Message, aException.StackTrace); }
 		public static void LogException(Exception aException, Object aContext) { LogException(aException); }
-		public static void LogFormat(string aFormat, params object[] aArgs) { Log(string.Format(aFormat, aArgs)); }
-		public static void LogWarningFormat(string aFormat, params object[] aArgs) { LogWarning(string.Format(aFormat, aArgs)); }
-		public static void LogErrorFormat(string aFormat, params object[] aArgs) { LogError(string.Format(aFormat, aArgs)); }
 		public static void DrawLine(Vector3 aStart, Vector3 aEnd) { }
 		public static void DrawLine(Vector3 aStart, Vector3 aEnd, Color aColor, float aDuration = 0f, bool aDepthTest = true) { }
 		public static void DrawRay(Vector3 aStart, Vector3 aDir) { }
@@ -67,7 +63,6 @@ namespace UnityEngine
 		public static string GetString(string aKey, string aDefault = "") { string v; return Data.@string.TryGetValue(aKey, out v) ? v : aDefault; }
 		public static bool HasKey(string aKey) { return Data.@int.ContainsKey(aKey) || Data.@float.ContainsKey(aKey) || Data.@string.ContainsKey(aKey); }
 		public static void DeleteKey(string aKey) { Remove(aKey); Save(); }
-		public static void DeleteAll() { sStore = new Store(); Save(); }
 		public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Data)); }
 	}
 

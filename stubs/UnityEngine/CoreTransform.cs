@@ -105,7 +105,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection(Vector3 aDirection) { return rotation * aDirection; }
 		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-		public Vector3 InverseTransformDirection(Vector3 aDirection) { return Quaternion.Inverse(rotation) * aDirection; }
 		#endregion
 
 		#region Moves

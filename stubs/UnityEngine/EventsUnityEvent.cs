@@ -22,8 +22,6 @@ namespace UnityEngine.Events
 		public PersistentListenerMode m_Mode;
 		public Object m_ObjectArgument;
 		public int m_IntArgument;
-		public float m_FloatArgument;
-		public string m_StringArgument;
 		public bool m_BoolArgument;
 
 		internal void Invoke(object[] aEventArgs)
@@ -53,8 +51,6 @@ namespace UnityEngine.Events
 			if (p.Length != 1) return null;
 			Type t = p[0].ParameterType;
 			if (t == typeof(int)) return new object[] { m_IntArgument };
-			if (t == typeof(float)) return new object[] { m_FloatArgument };
-			if (t == typeof(string)) return new object[] { m_StringArgument };
 			if (t == typeof(bool)) return new object[] { m_BoolArgument };
 			if (typeof(Object).IsAssignableFrom(t) && (m_ObjectArgument == null || t.IsInstanceOfType(m_ObjectArgument))) return new object[] { m_ObjectArgument };
 			return null;
@@ -68,10 +64,6 @@ namespace UnityEngine.Events
 		[NonSerialized] List<Delegate> mRuntime;
 		List<Delegate> mListeners { get { return mRuntime ?? (mRuntime = new List<Delegate>()); } }
 
-		public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-		public Object GetPersistentTarget(int aIndex) { return m_PersistentCalls[aIndex].m_Target; }
-		public string GetPersistentMethodName(int aIndex) { return m_PersistentCalls[aIndex].m_MethodName; }
-		public void RemoveAllListeners() { mListeners.Clear(); }
 
 		// Calls through reflection, letting the listener's own exception through as Unity does.
 		internal static void Call(Func<object> aCall)

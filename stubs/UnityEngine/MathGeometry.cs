@@ -54,7 +54,6 @@ namespace UnityEngine
 		public Plane(Vector3 aNormal, Vector3 aPoint) { normal = aNormal.normalized; distance = -Vector3.Dot(normal, aPoint); }
 		public Plane(Vector3 aNormal, float aDistance) { normal = aNormal.normalized; distance = aDistance; }
 		public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(normal, p) + distance; }
-		public bool GetSide(Vector3 p) { return GetDistanceToPoint(p) > 0f; }
 		public bool Raycast(Ray aRay, out float aEnter)
 		{
 			float vdot = Vector3.Dot(aRay.direction, normal), ndot = -Vector3.Dot(aRay.origin, normal) - distance;

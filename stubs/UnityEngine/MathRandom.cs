@@ -58,7 +58,5 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int i) { return new LayerMask { m_Mask = i }; }
 
 		public static int NameToLayer(string aName) { return aName == null ? -1 : Array.IndexOf(mNames, aName); }
-		public static string LayerToName(int aLayer) { return aLayer >= 0 && aLayer < 32 ? mNames[aLayer] ?? "" : ""; }
-		public static int GetMask(params string[] aNames) { int m = 0; foreach (string n in aNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
 }

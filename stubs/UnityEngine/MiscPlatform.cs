@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): NavMesh (straight paths), AndroidJavaObject/AndroidJavaClass (no Java: calls return default values).
+// Stand-in for the Unity engine (UnityEngine): NavMesh (straight paths), AndroidJavaObject (no Java: calls return default values).
 using System;
 
 namespace UnityEngine
@@ -6,12 +6,10 @@ namespace UnityEngine
 	public class NavMeshPath
 	{
 		public Vector3[] corners = new Vector3[0];
-		public void ClearCorners() { corners = new Vector3[0]; }
 	}
 
 	public static class NavMesh
 	{
-		public const int AllAreas = -1;
 		// No walkable surface is known, so the path is the straight segment between the two points.
 		public static bool CalculatePath(Vector3 aSource, Vector3 aTarget, int aAreaMask, NavMeshPath aPath)
 		{
@@ -33,15 +31,7 @@ namespace UnityEngine
 				return (T)(object)new System.IO.DriveInfo(System.IO.Path.GetFullPath((string)mArgs[0])).AvailableFreeSpace;
 			return default(T);
 		}
-		public void CallStatic(string aMethod, params object[] aArgs) { }
-		public T CallStatic<T>(string aMethod, params object[] aArgs) { return default(T); }
 		public T Get<T>(string aField) { return default(T); }
-		public T GetStatic<T>(string aField) { return default(T); }
 		public void Dispose() { }
-	}
-
-	public class AndroidJavaClass : AndroidJavaObject
-	{
-		public AndroidJavaClass(string aClassName) : base(aClassName) { }
 	}
 }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14, ETC_RGB4 = 34 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Shader : Object
@@ -21,7 +20,6 @@ namespace UnityEngine
 			if (!mShaders.TryGetValue(aName, out s) || s == null) mShaders[aName] = s = new Shader { name = aName };
 			return s;
 		}
-		public static int PropertyToID(string aName) { lock (mIds) { int id; if (!mIds.TryGetValue(aName, out id)) mIds[aName] = id = mIds.Count + 1; return id; } }
 	}
 
 	public class Material : Object
@@ -45,7 +43,6 @@ namespace UnityEngine
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 		// A property exists once the material holds a value for it.
 		public bool HasProperty(string aName) { return mFloats.ContainsKey(aName) || mColors.ContainsKey(aName) || mTextures.ContainsKey(aName) || mVectors.ContainsKey(aName); }
@@ -55,22 +52,17 @@ namespace UnityEngine
 		public int GetInt(string aName) { return (int)GetFloat(aName); }
 		public void SetColor(string aName, Color aValue) { mColors[aName] = aValue; }
 		public Color GetColor(string aName) { Color v; mColors.TryGetValue(aName, out v); return v; }
-		public void SetVector(string aName, Vector4 aValue) { mVectors[aName] = aValue; }
-		public Vector4 GetVector(string aName) { Vector4 v; mVectors.TryGetValue(aName, out v); return v; }
 		public void SetTexture(string aName, Texture aValue) { mTextures[aName] = aValue; }
 		public Texture GetTexture(string aName) { Texture v; mTextures.TryGetValue(aName, out v); return v; }
 		// Offset and scale are kept as a vector (scale x, scale y, offset x, offset y) named like Unity's "_ST" one.
 		public void SetTextureOffset(string aName, Vector2 o) { Vector4 st = ST(aName); st.z = o.x; st.w = o.y; mVectors[aName + "_ST"] = st; }
 		public Vector2 GetTextureOffset(string aName) { Vector4 st = ST(aName); return new Vector2(st.z, st.w); }
-		public void SetTextureScale(string aName, Vector2 s) { Vector4 st = ST(aName); st.x = s.x; st.y = s.y; mVectors[aName + "_ST"] = st; }
-		public Vector2 GetTextureScale(string aName) { Vector4 st = ST(aName); return new Vector2(st.x, st.y); }
 		Vector4 ST(string aName) { Vector4 v; return mVectors.TryGetValue(aName + "_ST", out v) ? v : new Vector4(1f, 1f, 0f, 0f); }
 	}
 
 	public class Texture : Object
 	{
 		protected int m_Width, m_Height;
-		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode;
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
@@ -86,17 +78,14 @@ namespace UnityEngine
 
 		Color32[] Pixels { get { int n = m_Width * m_Height; if (mPixels == null || mPixels.Length != n) mPixels = new Color32[n]; return mPixels; } }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) Pixels[y * m_Width + x] = c; }
-		public Color GetPixel(int x, int y) { x = Mathf.Clamp(x, 0, m_Width - 1); y = Mathf.Clamp(y, 0, m_Height - 1); return Pixels[y * m_Width + x]; }
 		public void SetPixels32(Color32[] aColors) { if (aColors.Length != m_Width * m_Height) throw new ArgumentException("Texture2D.SetPixels32: size of data does not match the texture"); aColors.CopyTo(Pixels, 0); }
 		public Color32[] GetPixels32() { return (Color32[])Pixels.Clone(); }
 		public void SetPixels(Color[] aColors) { if (aColors.Length != m_Width * m_Height) throw new ArgumentException("Texture2D.SetPixels: size of data does not match the texture"); for (int i = 0; i < aColors.Length; i++) Pixels[i] = aColors[i]; }
-		public Color[] GetPixels() { return Array.ConvertAll(Pixels, c => (Color)c); }
 		public void Apply() { }
 		public void Apply(bool aUpdateMipmaps, bool aMakeNoLongerReadable = false) { }
 		public bool Resize(int aWidth, int aHeight) { m_Width = aWidth; m_Height = aHeight; mPixels = null; return true; }
 
-		// Reads the size of a PNG or JPEG image (its pixels are not decoded: they are left clear) and keeps the encoded bytes.
-		public byte[] encodedData { get; private set; }
+		// Reads the size of a PNG or JPEG image (its pixels are not decoded: they are left clear).
 		public bool LoadImage(byte[] aData)
 		{
 			int w = 0, h = 0;
@@ -114,7 +103,7 @@ namespace UnityEngine
 				}
 			}
 			if (w <= 0 || h <= 0) { Resize(8, 8); return false; }
-			Resize(w, h); encodedData = aData;
+			Resize(w, h);
 			return true;
 		}
 		static int BE(byte[] d, int o, int n) { int v = 0; for (int i = 0; i < n; i++) v = (v << 8) | d[o + i]; return v; }
@@ -125,10 +114,9 @@ namespace UnityEngine
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
 		public static Sprite Create(Texture2D aTexture, Rect aRect, Vector2 aPivot, float aPixelsPerUnit = 100f)
 		{
-			return new Sprite { texture = aTexture, rect = aRect, pivot = new Vector2(aPivot.x * aRect.width, aPivot.y * aRect.height), pixelsPerUnit = aPixelsPerUnit };
+			return new Sprite { texture = aTexture, rect = aRect, pivot = new Vector2(aPivot.x * aRect.width, aPivot.y * aRect.height) };
 		}
 	}
 

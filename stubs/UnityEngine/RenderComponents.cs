@@ -11,7 +11,7 @@ namespace UnityEngine
 		bool m_Enabled = true;
 		Material[] m_Materials = new Material[0];
 		bool mInstanced;
-		public int lightmapIndex = -1, sortingOrder;
+		public int lightmapIndex = -1;
 		public Vector4 lightmapScaleOffset = new Vector4(1f, 1f, 0f, 0f);
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
@@ -53,15 +53,10 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		Vector3[] mPositions = new Vector3[2];
-		public bool useWorldSpace = true;
 		public float startWidth = 1f, endWidth = 1f;
 		public Color startColor = Color.white, endColor = Color.white;
-		public int positionCount { get { return mPositions.Length; } set { Array.Resize(ref mPositions, Math.Max(0, value)); } }
-		public void SetVertexCount(int aCount) { positionCount = aCount; }
 		public void SetPosition(int aIndex, Vector3 aPosition) { mPositions[aIndex] = aPosition; }
 		public Vector3 GetPosition(int aIndex) { return mPositions[aIndex]; }
-		public void SetWidth(float aStart, float aEnd) { startWidth = aStart; endWidth = aEnd; }
-		public void SetColors(Color aStart, Color aEnd) { startColor = aStart; endColor = aEnd; }
 	}
 
 	public class TrailRenderer : Renderer
@@ -94,12 +89,10 @@ namespace UnityEngine
 		}
 		// The camera being rendered: none, since nothing is.
 		public static Camera current { get { return null; } }
-		public static Camera[] allCameras { get { return Array.FindAll(FindObjectsOfType<Camera>(), c => c.isActiveAndEnabled); } }
 
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
 		public float aspect { get { return mAspect > 0f ? mAspect : pixelHeight > 0 ? pixelWidth / (float)pixelHeight : 1f; } set { mAspect = value; } }
-		public void ResetAspect() { mAspect = -1f; }
 
 		public void CopyFrom(Camera aOther)
 		{

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 		public float startLifetime = 5f, startSize = 1f, startSpeed = 5f, startDelay, startRotation, duration = 5f, playbackSpeed = 1f, emissionRate = 10f, gravityModifier;
 		public bool loop = true, playOnAwake = true, enableEmission = true;
-		public int maxParticles = 1000;
 		bool mPlaying, mPaused;
 		float mStart, mPausedAt;
 
@@ -28,11 +27,8 @@ namespace UnityEngine
 		}
 		// A system that does not loop ends once its start delay, duration and particle lifetime have passed.
 		public bool isPlaying { get { return mPlaying && !mPaused && (loop || Elapsed < startDelay + duration + startLifetime); } }
-		public bool isPaused { get { return mPaused; } }
-		public bool isStopped { get { return !isPlaying && !mPaused; } }
 		public int particleCount { get { return 0; } }
 		public int GetParticles(Particle[] aParticles) { return 0; }
-		public void SetParticles(Particle[] aParticles, int aSize) { }
 
 		ParticleSystem[] Targets(bool aWithChildren) { return aWithChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }; }
 		public void Play(bool aWithChildren = true)

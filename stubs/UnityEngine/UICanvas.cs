@@ -1,12 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine): Canvas, CanvasGroup, CanvasRenderer, RectTransformUtility, Font, TextAnchor, RectOffset.
+// Stand-in for the Unity engine (UnityEngine): Canvas, CanvasGroup, CanvasRenderer, RectTransformUtility, Font, RectOffset.
 using System;
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-
 	public class Font : Object { }
 
 	[Serializable]
@@ -21,13 +17,7 @@ namespace UnityEngine
 
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode;
-		public Camera worldCamera;
-		public float scaleFactor = 1f, planeDistance = 100f;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public bool overrideSorting, pixelPerfect;
-		public bool isRootCanvas { get { Transform p = transform.parent; return p == null || p.GetComponentInParent<Canvas>() == null; } }
 	}
 
 	public class CanvasGroup : Behaviour
@@ -40,11 +30,9 @@ namespace UnityEngine
 	public class CanvasRenderer : Component
 	{
 		Color mColor = Color.white;
-		public bool cull;
 		public void SetColor(Color aColor) { mColor = aColor; }
 		public Color GetColor() { return mColor; }
 		public void SetAlpha(float aAlpha) { mColor.a = aAlpha; }
-		public float GetAlpha() { return mColor.a; }
 	}
 
 	public static class RectTransformUtility
@@ -63,17 +51,6 @@ namespace UnityEngine
 			if (!new Plane(aRect.rotation * Vector3.back, aRect.position).Raycast(ray, out d)) return false;
 			aWorldPoint = ray.GetPoint(d);
 			return true;
-		}
-		public static bool ScreenPointToLocalPointInRectangle(RectTransform aRect, Vector2 aScreenPoint, Camera aCamera, out Vector2 aLocalPoint)
-		{
-			Vector3 w; aLocalPoint = Vector2.zero;
-			if (!ScreenPointToWorldPointInRectangle(aRect, aScreenPoint, aCamera, out w)) return false;
-			aLocalPoint = aRect.InverseTransformPoint(w);
-			return true;
-		}
-		public static bool RectangleContainsScreenPoint(RectTransform aRect, Vector2 aScreenPoint, Camera aCamera)
-		{
-			Vector2 l; return ScreenPointToLocalPointInRectangle(aRect, aScreenPoint, aCamera, out l) && aRect.rect.Contains(l);
 		}
 	}
 }

@@ -30,7 +30,6 @@ namespace UnityEngine.UI
 
 		public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
 		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
-		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 		public bool interactable { get { return m_Interactable; } set { if (m_Interactable == value) return; m_Interactable = value; UpdateState(false); } }
 

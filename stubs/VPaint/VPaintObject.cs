@@ -3,11 +3,8 @@ using UnityEngine;
 
 public class VPaintObject : MonoBehaviour
 {
-	public Material instanceMaterial;
-
 	public void SetInstanceMaterial(Material aMaterial)
 	{
-		instanceMaterial = aMaterial;
 		Renderer renderer = GetComponent<Renderer>();
 		if (renderer != null)
 			renderer.sharedMaterial = aMaterial;

@@ -23,11 +23,6 @@ namespace Vuforia
 		public int Width { get; set; }
 		public int Height { get; set; }
 		public PIXEL_FORMAT PixelFormat { get; set; }
-
-		public bool IsValid()
-		{
-			return Pixels != null && Width > 0 && Height > 0;
-		}
 	}
 
 	public class CameraDevice
@@ -48,7 +43,6 @@ namespace Vuforia
 		public static CameraDevice Instance { get { return mInstance; } }
 
 		public bool IsActive { get; private set; } = true;
-		public FocusMode CurrentFocusMode { get; private set; } = FocusMode.FOCUS_MODE_NORMAL;
 
 		public bool Start()
 		{
@@ -64,7 +58,6 @@ namespace Vuforia
 
 		public bool SetFocusMode(FocusMode aMode)
 		{
-			CurrentFocusMode = aMode;
 			return true;
 		}
 
