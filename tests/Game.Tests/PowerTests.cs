@@ -33,10 +33,10 @@ public class PowerTests : GameTest
 		return lController;
 	}
 
-	/// <summary>Equips the power in the first slot and fights the first mission until its enemies stand in the zone.</summary>
-	static KnightController BeginBattle(EPower aPower)
+	/// <summary>Equips the powers in the first slots and fights the first mission until its enemies stand in the zone.</summary>
+	static KnightController BeginBattle(params EPower[] aPowers)
 	{
-		MonoSingleton<InventoryManager>.Instance.SetPowerAtIndex(0, aPower);
+		for (int i = 0; i < aPowers.Length; i++) MonoSingleton<InventoryManager>.Instance.SetPowerAtIndex(i, aPowers[i]);
 		MissionData lMission = new RData("Battle/Mission01", null, typeof(MissionData)).target as MissionData;
 		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
 		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == lMission.m_Scene.ToString()) BattleTests.BuildArena(1); };
@@ -48,8 +48,6 @@ public class PowerTests : GameTest
 		Assert.True(Program.Tap("Fight"));
 		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetKnightList().Count == 2, 10f));
 		KnightController lKnight = MonoSingleton<CombatManager>.Instance.GetControlledKnight();
-		// The knight prefabs name no shield bone yet (Assets/Knights): the shield part stands in for it.
-		if (lKnight.KnightVisualRef.ShieldBone == null) lKnight.KnightVisualRef.ShieldBone = lKnight.GetShieldTransform();
 		Assert.True(RunUntil(() => lKnight.IsListeningInput, 15f));
 		UnityEngine.Object.FindObjectOfType<CombatZone>().SendMessage("OnTriggerEnter", lKnight.GetComponent<Collider>());
 		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetEnemyList().Count > 0, 10f));
@@ -115,18 +113,19 @@ public class PowerTests : GameTest
 	[InlineData(EPower.DRAGON_OF_JUSTICE, "AttachToTransform", true)]	// its projectile
 	public void ReadySlotCastsItsPowerInBattle(EPower aPower, string aEffect, bool aDamagesEnemies)
 	{
-		KnightController lKnight = BeginBattle(aPower);
+		KnightController lKnight = BeginBattle(aPower, EPower.STRONGHOLD_OF_RESOLUTION);
 		CombatPowerUI lSlot = UnityEngine.Object.FindObjectOfType<CombatPowerHUD>().PowerUI[0];
+		CombatPowerUI lSecond = UnityEngine.Object.FindObjectOfType<CombatPowerHUD>().PowerUI[1];
 		Assert.True(lSlot.PowerChargingState.activeSelf);
-		// The knight's swings charge the slot (their hits come from the animation's event).
+		// The knight's swings charge the slots (their hits come from the animation's event).
 		Assert.True(RunUntil(() =>
 		{
 			foreach (CharacterController lEnemy in MonoSingleton<CombatManager>.Instance.GetEnemyList().ToArray())
 			{
 				if (lKnight.AttackTarget(lEnemy.transform)) lKnight.SendMessage("OnMeleeHit");
 			}
-			return lSlot.PowerReadyState.activeSelf;
-		}, 15f));
+			return lSlot.PowerReadyState.activeSelf && lSecond.PowerReadyState.activeSelf;
+		}, 30f));
 		// Scenes have no ground: bodies stop as its friction would stop them.
 		foreach (Rigidbody lBody in UnityEngine.Object.FindObjectsOfType<Rigidbody>()) lBody.Sleep();
 		// Cast on the next wave, as it comes.
@@ -150,5 +149,13 @@ public class PowerTests : GameTest
 		Type lEffect = AssetStandIn.ResolveType(aEffect);
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType(lEffect) != null, 20f));
 		Assert.Equal(aDamagesEnemies, RunUntil(() => lHP.Any(p => p.Key.HP < p.Value), 5f));
+
+		// Once the first power is done, the second slot casts its power in the same battle.
+		Assert.True(RunUntil(() => lSlot.PowerChargingState.activeSelf && Program.Tap("Slot1"), 20f));
+		Run(0.5f);
+		lKnight.SendMessage("OnPowerActivate");
+		Run(0.5f);
+		lKnight.SendMessage("OnPowerHit");
+		Assert.True(RunUntil(() => lSecond.PowerActiveState.activeSelf, 5f));
 	}
 }
