@@ -132,7 +132,7 @@ public class BattleTests : GameTest
 	string SavePath { get { return Path.Combine(mPersistentPath, LocalStorage.SAVE_FILE_NAME); } }
 	#endregion
 
-	// Job 14 (won) and job 32: the last chest wins the fight, the mission is completed, the result scene saves; the battle's analytics are sent.
+	// Job 14 (won), job 24 and job 32: the last chest wins the fight, the mission is completed, the result screen adds its XP and saves; the battle's analytics are sent.
 	[Fact]
 	public void BattleIsWonThroughLoaderAndManagers()
 	{
@@ -146,7 +146,8 @@ public class BattleTests : GameTest
 		Assert.Equal("Win", lBattle.Parameters["Battle Result"]);
 		Assert.Equal("1", lBattle.Parameters["Mission Id"]);
 		Assert.Contains(Analytics.MonoSingleton<Flurry>.Instance.Events, e => e.Name == "KnightUsedInBattle" && e.Parameters["Knight ID 2"] == "Lance");
-		Assert.True(RunUntil(() => Program.Tap("Next"), 10f));
+		// The screen's flow adds the mission's XP before it shows Next.
+		Assert.True(RunUntil(() => MonoSingleton<ProgressionManager>.Instance.EarnedXP == Mission("Mission01").EndBattleXP && Program.Tap("Next"), 20f));
 		Assert.True(RunUntil(() => File.Exists(SavePath) && Program.Tap("BigWorldMap"), 20f));
 		Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.WorldMap, 20f));
 	}
