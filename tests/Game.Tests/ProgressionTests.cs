@@ -60,18 +60,21 @@ public class ProgressionTests : ProgressionGameTest
 		Assert.Equal(2, lProgression.TeamLevel);
 	}
 
+	// The scan-energy cap steps up at team levels 10 and 20 (job 18).
 	[Theory]
-	[InlineData(0, 1, 0f)]
-	[InlineData(99, 1, 0.99f)]
-	[InlineData(100, 2, 0f)]
-	[InlineData(249, 2, 0.99333f)]
-	[InlineData(1000, 6, 0f)]
-	public void LevelThresholdsAndBarFill(int aXp, int aLevel, float aFill)
+	[InlineData(0, 1, 0f, 4f)]
+	[InlineData(99, 1, 0.99f, 4f)]
+	[InlineData(100, 2, 0f, 4f)]
+	[InlineData(249, 2, 0.99333f, 4f)]
+	[InlineData(3200, 10, 0f, 8f)]
+	[InlineData(23500, 24, 0f, 10f)]
+	public void LevelThresholdsAndBarFill(int aXp, int aLevel, float aFill, float aEnergyCap)
 	{
 		MonoSingleton<ProgressionManager>.Instance.AddEarnedXp(aXp, true);
 		CharacterLevelManager lLevels = MonoSingleton<CharacterLevelManager>.Instance;
 		Assert.Equal(aLevel, lLevels.CharacterLevel);
-		Assert.Equal(aLevel == 6, lLevels.IsMaxCharacterLevel);
-		Assert.Equal(aLevel == 6 ? 1f : aFill, lLevels.GetExperienceBarFillAmount(), 3);
+		Assert.Equal(aLevel == 24, lLevels.IsMaxCharacterLevel);
+		Assert.Equal(aLevel == 24 ? 1f : aFill, lLevels.GetExperienceBarFillAmount(), 3);
+		Assert.Equal(aEnergyCap, ProgressionManager.PowerProgressionManager.ScanEnergyMax);
 	}
 }
