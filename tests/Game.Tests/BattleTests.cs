@@ -122,7 +122,7 @@ public class BattleTests : GameTest
 	}
 
 	/// <summary>The controlled knight walks to the chest of the last zone, which wins the fight.</summary>
-	static void OpenLastChest()
+	internal static void OpenLastChest()
 	{
 		LootChest lChest = null;
 		Assert.True(RunUntil(() => (lChest = UnityEngine.Object.FindObjectOfType<LootChest>()) != null, 10f));

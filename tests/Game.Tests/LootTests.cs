@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using FrimaEngine;
 using UnityEngine;
 using Xunit;
@@ -9,18 +10,29 @@ public class LootTests : ProgressionGameTest
 {
 	static InventoryManager Inventory { get { return MonoSingleton<InventoryManager>.Instance; } }
 
+	// A won boss mission (its blueprint roll always wins) rolls one blueprint per loot table on its result screen, and pays its bits.
 	[Fact]
 	public void WonBattlePaysMemoryBitsAndRollsABlueprintIntoTheSavedInventory()
 	{
-		int lBits = MonoSingleton<LootManager>.Instance.EndMissionChestReward(EBattleType.EASY, false);
-		Blueprint lBlueprint = MonoSingleton<LootManager>.Instance.ResultScreenBlueprintReward(Load<LootTable>("Tables/ClayEquipment"), EBattleType.BOSS);
-
-		Assert.InRange(lBits, 10, 30);
-		Assert.Equal(lBits, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
-		Assert.Equal(EKnightType.Clay, lBlueprint.m_Knight);
+		BattleTests.Setup();
+		MissionData lMission = BattleTests.Mission("Mission02");
+		BattleTests.StartBattle(lMission);
+		BattleTests.FightZone();
+		BattleTests.EnterZone(1);
+		BattleTests.FightZone();
+		BattleTests.OpenLastChest();
+		Assert.True(RunUntil(() => MonoSingleton<ProgressionManager>.Instance.EarnedXP > 0 && Program.Tap("Next"), 40f));
+		Assert.True(RunUntil(() => Program.Tap("BigWorldMap"), 20f));	// shown once the bits are paid and saved
+		Func<int> lBlueprints = () => Enum.GetValues(typeof(EBlueprintEquipmentSlotType)).Cast<EBlueprintEquipmentSlotType>().Sum(s => Inventory.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, s))
+			+ Enum.GetValues(typeof(EBlueprintVehiclePartType)).Cast<EBlueprintVehiclePartType>().Sum(s => Inventory.GetBlueprintCountForVehiculeSlot(EKnightType.Clay, s));
+		CombatResultScreenWin lScreen = UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>();
+		Assert.True(lScreen.m_blueprints[0].m_BlueprintUIGO.activeSelf && lScreen.m_blueprints[1].m_BlueprintUIGO.activeSelf);
+		Assert.Equal(2, lBlueprints());
+		int lBits = Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit);
+		Assert.True(lBits >= lMission.EndBattleLoot);
 		SaveAndReload();
 		Assert.Equal(lBits, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
-		Assert.Equal(1, Inventory.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, ((EquipmentBlueprint)lBlueprint).m_SlotType));
+		Assert.Equal(2, lBlueprints());
 	}
 
 	[Fact]
