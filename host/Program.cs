@@ -3,6 +3,7 @@
 // time and reads the player's actions from standard input, one a line:
 //   tap NAME     presses the active button whose GameObject is named NAME
 //   key K        presses the key K (a UnityEngine.KeyCode name, e.g. Escape)
+//   type TEXT    types TEXT into the active input field, in place of what it held
 //   wait SECONDS runs the game for that long
 //   quit         quits the game; so does the end of the input
 // usage: dotnet run --project host -- [persistent data folder] [asset host URL]
@@ -102,6 +103,22 @@ public static class Program
 		return false;
 	}
 
+	/// <summary>
+	/// Types the text into the active, interactable input field as a keyboard would, one character at
+	/// a time, each changing the field's text and raising its value-change event.
+	/// </summary>
+	public static bool Type(string aText)
+	{
+		foreach (InputField lField in UnityEngine.Object.FindObjectsOfType<InputField>())
+		{
+			if (!lField.gameObject.activeInHierarchy || !lField.IsInteractable()) continue;
+			lField.text = string.Empty;
+			for (int i = 1; i <= aText.Length; i++) lField.text = aText.Substring(0, i);
+			return true;
+		}
+		return false;
+	}
+
 	/// <summary>Runs one command; returns how long the game runs before the next one.</summary>
 	static float Execute(string aCommand)
 	{
@@ -118,6 +135,9 @@ public static class Program
 				KeyCode lKey;
 				if (Enum.TryParse(lArgument, true, out lKey)) InputStandIn.PressKey(lKey);
 				else Console.WriteLine("unknown key " + lArgument);
+				return 0.5f;
+			case "type":
+				if (!Type(lArgument)) Console.WriteLine("no active input field");
 				return 0.5f;
 			case "wait":
 				float lSeconds;

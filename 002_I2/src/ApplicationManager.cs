@@ -565,7 +565,7 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
         }
     }
 
-    public IEnumerator WaitFrimaLogoScreenAndGotoSplashScreen()
+    IEnumerator WaitFrimaLogoScreenAndGotoSplashScreen()
     {
         // Holds the logo for two seconds. The logo is hidden only after the splash screen has
         // loaded and its buttons are enabled.

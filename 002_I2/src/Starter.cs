@@ -5,7 +5,8 @@ using FrimaEngine;
 /// <summary>
 /// The launcher scene's starter. It runs the boot chain of TestPowerStarter (the copy made to test
 /// powers), first fetching the routing and the app configuration it depends on, then checks the
-/// video cache and opens the title screens: the logo, then the splash screen.
+/// video cache and opens the title screens: the logo, then the access-code screen, whose right code
+/// opens the splash screen.
 /// </summary>
 [FrimaManager]
 public class Starter : TestPowerStarter
@@ -53,6 +54,13 @@ public class Starter : TestPowerStarter
 	private IEnumerator LaunchTitleScreens()
 	{
 		yield return StartCoroutine(MonoSingleton<VideoCachingManager>.Instance.ValidateVideoCache());
-		yield return StartCoroutine(MonoSingleton<ApplicationManager>.Instance.WaitFrimaLogoScreenAndGotoSplashScreen());
+
+		// The cold start holds the logo as the restart does, then gives way to the access-code gate.
+		yield return new WaitForSeconds(2f);
+		Coroutine<UIScreen> lGate = MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.KeyCodeConfirmation);
+		yield return lGate.coroutine;
+		(lGate.Value as KeyCodeScreen).EnableScreenInteractivity();
+		yield return ScreenManager.Instance.HideScreen(EScreenMap.Value[EScreen.FrimaLogo].m_Screen);
+		yield return MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreenMap.Value[EScreen.GameVersion].m_Screen);
 	}
 }

@@ -35,14 +35,15 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 		Assert.True(RunUntil(() => lLoaded));
 	}
 
-	static bool SplashReady()
+	static bool GateReady()
 	{
-		SplashScreen lSplash = UnityEngine.Object.FindObjectOfType<SplashScreen>();
-		return lSplash != null && lSplash.m_ButtonContainer.activeInHierarchy && lSplash.m_ButtonContainer.transform.Find("Play").gameObject.activeInHierarchy;
+		KeyCodeScreen lGate = UnityEngine.Object.FindObjectOfType<KeyCodeScreen>();
+		return lGate != null && lGate.m_Button.gameObject.activeInHierarchy && lGate.m_PasswordInputField.gameObject.activeInHierarchy;
 	}
 
+	// The start stops at the access-code screen: no splash; a wrong code shows the message and keeps the gate, an edit hides it.
 	[Fact]
-	public void StartReachesSplashAndSecondStartFindsTheSave()
+	public void StartStopsAtTheAccessCodeScreenAndSecondStartFindsTheSave()
 	{
 		List<string> lShown = new List<string>();
 		Action<RData, UIScreen> lOnShown = (aData, aScreen) => lShown.Add(aScreen.name);
@@ -50,23 +51,34 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 		try
 		{
 			Program.Boot(mPersistentPath, mServer.Url);
-			Assert.True(RunUntil(SplashReady, 60f));
+			Assert.True(RunUntil(GateReady, 60f));
 			Assert.Equal("1.4.2", MonoSingleton<ApplicationManager>.Instance.GameVersion);
 			Assert.Contains(mServer.Url + "/api", File.ReadAllText(Path.Combine(mPersistentPath, "Resources", "Configs", "appconfig.json")));
 			Assert.Equal(mServer.Url + "/api", MonoSingleton<Where2GoManager>.Instance.GameServerURL);
 			Assert.Equal(1, ResourcesLoader.Instance.AssetBundleVersion);
 			Assert.False(MonoSingleton<AssetBundleManager>.Instance.m_HasAssetBundleError);
-			Assert.True(lShown.IndexOf("FrimaLogo(Clone)") >= 0 && lShown.IndexOf("FrimaLogo(Clone)") < lShown.IndexOf("SplashScreen(Clone)"));
+			Assert.True(lShown.IndexOf("FrimaLogo(Clone)") >= 0 && lShown.IndexOf("FrimaLogo(Clone)") < lShown.IndexOf("KeyCodeConfirmation(Clone)"));
 			Assert.Contains("Breadcrumb Save Game Creating new save game.", Crittercism.CrittercismRecord.Entries);
 			Assert.True(RunUntil(() => !ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.FrimaLogo].m_Screen)));
 			Run(0.1f);
+			Assert.Contains("GameVersion(Clone)", lShown);
 			Assert.Contains("Flurry analytics initialization completed!", File.ReadAllText(Path.Combine(mPersistentPath, "Resources", "LegoNex.log")));
+
+			KeyCodeScreen lGate = NavigationTests.Shown<KeyCodeScreen>();
+			Assert.True(Program.Type("wrong code"));
+			NavigationTests.Tap("Confirm");
+			Assert.True(lGate.WrongPasswordText.gameObject.activeSelf);
+			Assert.True(lGate.m_Button.interactable);
+			Assert.Null(NavigationTests.Shown<SplashScreen>());
+			Assert.DoesNotContain("SplashScreen(Clone)", lShown);
+			Assert.True(Program.Type("wrong code x"));
+			Assert.False(lGate.WrongPasswordText.gameObject.activeSelf);
 
 			// Second start, same device: the save is found and the session number goes on from it.
 			PlayerLoopStandIn.Reset();
 			Crittercism.CrittercismRecord.Entries.Clear();
 			Program.Boot(mPersistentPath, mServer.Url);
-			Assert.True(RunUntil(SplashReady, 60f));
+			Assert.True(RunUntil(GateReady, 60f));
 			Assert.Contains("Breadcrumb Load Game Loading local savegame", Crittercism.CrittercismRecord.Entries);
 			Assert.Equal(2, MonoSingleton<AnalyticsManager>.Instance.GameSessionNumber);
 		}

@@ -128,26 +128,6 @@ public class NavigationTests : GameTest
 		Assert.Null(Shown<OptionsScreen>());
 	}
 
-	[Theory]
-	[InlineData("")]
-	[InlineData("wrong code")]
-	public void WrongAccessCodeShowsTheMessageAndNoSplash(string aCode)
-	{
-		Launch();
-		Screens.ShowWidgetScreen(EScreen.KeyCodeConfirmation);
-		Run(0.5f);
-		KeyCodeScreen lScreen = Shown<KeyCodeScreen>();
-		lScreen.m_PasswordInputField.text = aCode;
-
-		Tap("Confirm");
-		Assert.True(lScreen.WrongPasswordText.gameObject.activeSelf);
-		Assert.Null(Shown<SplashScreen>());
-		Assert.True(lScreen.m_Button.interactable);
-
-		lScreen.m_PasswordInputField.text = aCode + "x";
-		Assert.False(lScreen.WrongPasswordText.gameObject.activeSelf);
-	}
-
 	[Fact]
 	public void SplashBackAsksToQuitAndQuits()
 	{

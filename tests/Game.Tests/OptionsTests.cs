@@ -17,7 +17,7 @@ public class OptionsTests : GameTest, IClassFixture<ServerFixture>
 		base.Dispose();
 	}
 
-	/// <summary>A new start of the game on the same device: a fresh world whose starter loads the save, then shows the splash.</summary>
+	/// <summary>A new start of the game on the same device: a fresh world whose starter loads the save, then shows the access-code screen.</summary>
 	static void Restart(string aAssetHost)
 	{
 		PlayerLoopStandIn.Reset();
@@ -25,7 +25,7 @@ public class OptionsTests : GameTest, IClassFixture<ServerFixture>
 		Starter lStarter = Launch(aAssetHost);
 		MonoSingleton<VideoCachingManager>.Instance.m_CachingDataList = new VideoCachingData[0];
 		lStarter.SendMessage("HandleAppConfigurationReady");
-		Assert.True(RunUntil(() => Shown<SplashScreen>() != null, 10f));
+		Assert.True(RunUntil(() => Shown<KeyCodeScreen>() != null, 10f));
 	}
 
 	[Theory]

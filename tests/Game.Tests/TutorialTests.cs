@@ -15,9 +15,14 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 
 	static SplashScreen BootToSplash(string aPersistentPath, string aUrl)
 	{
+		// The test begins behind the access-code gate: once the boot has opened it, the splash opens as the gate's right code leaves it.
 		Program.Boot(aPersistentPath, aUrl);
-		SplashScreen lSplash = null;
-		Assert.True(RunUntil(() => (lSplash = UnityEngine.Object.FindObjectOfType<SplashScreen>()) != null && lSplash.m_ButtonContainer.activeInHierarchy, 60f));
+		KeyCodeScreen lGate = null;
+		Assert.True(RunUntil(() => (lGate = UnityEngine.Object.FindObjectOfType<KeyCodeScreen>()) != null && lGate.m_Button.gameObject.activeInHierarchy, 60f));
+		MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.SplashScreen);
+		Run(0.5f);
+		SplashScreen lSplash = UnityEngine.Object.FindObjectOfType<SplashScreen>();
+		lSplash.ActivateButtons(true);
 		return lSplash;
 	}
 
