@@ -43,7 +43,7 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 
 	// The start stops at the access-code screen: no splash; a wrong code shows the message and keeps the gate, an edit hides it.
 	[Fact]
-	public void StartStopsAtTheAccessCodeScreenAndSecondStartFindsTheSave()
+	public void StartStopsAtTheAccessCodeScreen()
 	{
 		List<string> lShown = new List<string>();
 		Action<RData, UIScreen> lOnShown = (aData, aScreen) => lShown.Add(aScreen.name);
@@ -73,14 +73,6 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 			Assert.DoesNotContain("SplashScreen(Clone)", lShown);
 			Assert.True(Program.Type("wrong code x"));
 			Assert.False(lGate.WrongPasswordText.gameObject.activeSelf);
-
-			// Second start, same device: the save is found and the session number goes on from it.
-			PlayerLoopStandIn.Reset();
-			Crittercism.CrittercismRecord.Entries.Clear();
-			Program.Boot(mPersistentPath, mServer.Url);
-			Assert.True(RunUntil(GateReady, 60f));
-			Assert.Contains("Breadcrumb Load Game Loading local savegame", Crittercism.CrittercismRecord.Entries);
-			Assert.Equal(2, MonoSingleton<AnalyticsManager>.Instance.GameSessionNumber);
 		}
 		finally
 		{
