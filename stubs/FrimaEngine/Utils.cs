@@ -220,13 +220,8 @@ namespace FrimaEngine
 
 	public static class ConsolePlusScreen
 	{
-		public static bool IsDebuggerActive { get; private set; }
-		public static bool IsDeviceLogActive { get; private set; }
-
 		public static void ActivateDebuggerDevice(bool aActivate, bool aLogOnDevice)
 		{
-			IsDebuggerActive = aActivate;
-			IsDeviceLogActive = aLogOnDevice;
 			UnityEngine.Debug.Log("ConsolePlusScreen: debugger " + (aActivate ? "on" : "off"));
 		}
 	}
@@ -238,7 +233,6 @@ namespace FrimaEngine
 		public static HTTPRequest CreateStreamingDownloadHTTPRequest(string aUrl, OnRequestFinishedDelegate aOnStreaming, OnDownloadProgressDelegate aOnProgress)
 		{
 			HTTPRequest lRequest = new HTTPRequest(new Uri(aUrl), aOnStreaming);
-			lRequest.UseStreaming = true;
 			lRequest.StreamFragmentSize = STREAM_FRAGMENT_SIZE;
 			lRequest.DisableCache = true;
 			lRequest.OnProgress = aOnProgress;
