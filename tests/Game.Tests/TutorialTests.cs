@@ -36,18 +36,22 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 	/// </summary>
 	void BuildLevelsOnLoad()
 	{
-		MissionData[] lMissions = { BattleTests.Mission("Mission01"), BattleTests.Mission("Mission02") };
 		PlayerLoopStandIn.LevelLoaded += aLevel =>
 		{
 			if (aLevel == EScene.WorldMap.ToString()) mMap = WorldMapTests.BuildMapObjects(EZone.Onboarding, null, "Battle/Mission01", "Battle/Mission02");
-			foreach (MissionData lMission in lMissions)
+			foreach (string lName in new[] { "Mission01", "Mission02" })
 			{
+				MissionData lMission = BattleTests.Mission(lName);
 				if (aLevel == lMission.m_Scene.ToString()) BattleTests.BuildArena(lMission.m_CombatZoneConfigList.Count);
 			}
 		};
 	}
 
-	/// <summary>On the world map, once the step points at the mission's cube, the vehicle drives to it; the tutorial battle then plays out and its result screen leads back to the map.</summary>
+	/// <summary>
+	/// On the world map, once the step points at the mission's cube, the vehicle drives to it; the
+	/// tutorial battle begins, the knight fights each zone and opens the last chest, and the result
+	/// screen leads back to the map.
+	/// </summary>
 	void DriveToMissionAndWinItsBattle(ETutorialStep aMarkerStep, int aMission)
 	{
 		Assert.True(RunUntil(() => Tutorial.GetCurrentSubStep() == aMarkerStep && MonoSingleton<WorldMapManager>.IsInstantiated && MonoSingleton<WorldMapManager>.Instance.IsReadyForTutorial, 20f));
@@ -55,8 +59,19 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		WorldMapTests.DriveToMission(mMap, 3f, aMission);
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>() != null, 20f));
 		UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>().OnDoorOpened();	// the door animation's event
-		Assert.True(RunUntil(() => Program.Tap("Next"), 20f));
-		Assert.True(RunUntil(() => Program.Tap("BigWorldMap") || Program.Tap("WorldMap"), 20f));
+		Assert.True(RunUntil(() => BattleTests.Combat.GetControlledKnight() != null && BattleTests.Combat.GetControlledKnight().IsListeningInput, 15f));
+		for (int i = 0; i < BattleTests.Combat.MissionData.m_CombatZoneConfigList.Count; i++)
+		{
+			BattleTests.EnterZone(i);
+			Assert.True(RunUntil(() => BattleTests.Spawner.IsFightOngoing(), 10f));
+			BattleTests.FightZone();
+		}
+		BattleTests.OpenLastChest();
+		CombatResultScreenWin lResult = null;
+		Assert.True(RunUntil(() => (lResult = UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>()) != null, 30f));
+		Run(0.1f);	// the screen's start hides Next until its flow has added the XP
+		Assert.True(RunUntil(() => lResult.m_NextButton.activeInHierarchy && lResult.m_NextButton.GetComponent<ButtonIgloo>().Press(), 20f));
+		Assert.True(RunUntil(() => Array.Exists(new[] { lResult.m_BigWorldMapButton, lResult.m_WorldMapButton }, b => b.activeInHierarchy && b.GetComponent<ButtonIgloo>().Press()), 20f));
 	}
 
 	/// <summary>The power collection: the power unlocked by the tutorial is tapped once its unlock has played, then Back.</summary>
