@@ -59,15 +59,20 @@ public class CollectionTests : ProgressionGameTest
 		Assert.Equal(lBits + lQuest.m_BitReward, Bits);
 	}
 
-	// Job 20: Try it fights the try mission in its level with the selected power alone in slot 0, ready at once; its enemies
-	// drop no bits, and leaving through the pause screen returns to the collection with the wallet unchanged.
+	// Job 20: Try it fights the try mission in its level with the selected power alone in slot 0, ready at once; its waves
+	// never end in a win and drop no bits, and leaving through the pause screen returns to the collection with the wallet unchanged.
 	[Fact]
 	public void TryBattleReturnsToTheCollectionWithTheWalletUnchanged()
 	{
 		PowerCollectionScreen lScreen = OpenCollection(EPower.STRONGHOLD_OF_RESOLUTION, EPower.THUNDERSHOCK);
 		Assert.True(lScreen.PowerGrid.GetComponentsInChildren<PowerIcon>().First(i => i.Power == EPower.THUNDERSHOCK).PowerButton.Press());
 		int lBits = Bits;
-		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == EScene.TryPower.ToString()) BattleTests.BuildArena(1); };
+		PlayerLoopStandIn.LevelLoaded += aLevel =>
+		{
+			if (aLevel != EScene.TryPower.ToString()) return;
+			BattleTests.BuildArena(1);
+			UnityEngine.Object.FindObjectOfType<CombatZone>().m_InfiniteSpawnEnemy = true;	// the try arena's zone spawns without end
+		};
 		NavigationTests.Tap("TryIt");
 		Assert.True(RunUntil(() => BattleTests.Combat.GetControlledKnight() != null && BattleTests.Combat.GetControlledKnight().IsListeningInput, 20f));
 		Assert.Equal(EScene.TryPower, WorldMapTests.Screens.CurrentLevel);
@@ -76,8 +81,21 @@ public class CollectionTests : ProgressionGameTest
 		Assert.True(RunUntil(() => lSlot.PowerReadyState.activeSelf, 5f));
 
 		Assert.True(RunUntil(() => BattleTests.Combat.GetEnemyList().Count > 0, 5f));
-		BattleTests.FightZone();
-		Run(2f);
+		// The first wave is beaten; past the win delay the fight goes on with the next wave, and no win comes.
+		Assert.True(RunUntil(() =>
+		{
+			KnightController lKnight = BattleTests.Combat.GetControlledKnight();
+			foreach (CharacterController lEnemy in BattleTests.Combat.GetEnemyList().ToArray())
+			{
+				if (lKnight.AttackTarget(lEnemy.transform)) lKnight.SendMessage("OnMeleeHit");
+			}
+			return CombatEnemyUtil.GetEnemyCount() == 0;
+		}, 30f));
+		Run(7f);
+		Assert.True(BattleTests.Spawner.IsFightOngoing());
+		Assert.True(CombatEnemyUtil.GetEnemyCount() > 0);
+		Assert.Null(WorldMapTests.Shown<CombatResultScreenWin>());
+		Assert.Equal(EScene.TryPower, WorldMapTests.Screens.CurrentLevel);
 		Assert.Null(WorldMapTests.Shown<LootableObject>());
 		WorldMapTests.Shown<CombatHUD>().PauseGame(true);	// what the HUD's pause button does
 		Run(0.5f);
