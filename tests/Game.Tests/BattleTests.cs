@@ -129,6 +129,17 @@ public class BattleTests : GameTest
 		Combat.GetControlledKnight().MoveTo(lChest.transform.position);
 	}
 
+	/// <summary>A won mission's end event: once its dialog shows, taps (the first ends the typing, one after 2 s closes) until the result scene.</summary>
+	internal static void TapThroughEndEvent()
+	{
+		Assert.True(RunUntil(() => MonoSingleton<DialogManager>.Instance.IsVisible, 30f));
+		Assert.True(RunUntil(() =>
+		{
+			if (InputStandIn.Pending == 0) InputStandIn.PressKey(KeyCode.Mouse0);
+			return MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.Resultscreen;
+		}, 20f));
+	}
+
 	string SavePath { get { return Path.Combine(mPersistentPath, LocalStorage.SAVE_FILE_NAME); } }
 	#endregion
 
@@ -137,10 +148,11 @@ public class BattleTests : GameTest
 	public void BattleIsWonThroughLoaderAndManagers()
 	{
 		FrimaEngine.MonoSingleton<AnalyticsManager>.Instance.CompleteInitialization();
+		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
 		StartBattle(Mission("Mission01"));
 		FightZone();
 		OpenLastChest();
-		Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.Resultscreen, 30f));
+		TapThroughEndEvent();
 		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(1));
 		Flurry.Record lBattle = Analytics.MonoSingleton<Flurry>.Instance.Events.Find(e => e.Name == "Battle");
 		Assert.Equal("Win", lBattle.Parameters["Battle Result"]);
@@ -230,14 +242,12 @@ public class BattleTests : GameTest
 		Assert.Equal(aPhase != typeof(JestroPhase1), lJestro.CompareState((ENEMY_STATE)JESTRO_STATE.CHANGE_PHASE));
 	}
 
-	// Job 29: a won fight's end event (Find*MissionEvent) unlocks its knight and tells it in a dialog; tapped through, the result scene follows.
+	// Job 29: the first mission's end event (FindLance) unlocks its knight and tells it in a dialog; tapped through, the result scene follows.
 	[Fact]
 	public void MissionEndEventUnlocksItsKnight()
 	{
 		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
-		MissionData lMission = Mission("Mission01");
-		lMission.m_MissionEndEvent = new RData("Event/FindLance", null, typeof(GameObject));
-		StartBattle(lMission, EKnightType.Axl);
+		StartBattle(Mission("Mission01"), EKnightType.Axl);
 		Assert.False(MonoSingleton<ProgressionManager>.Instance.IsKnightTypeUnlocked(EKnightType.Lance));
 		FightZone();
 		OpenLastChest();

@@ -15,12 +15,14 @@ public class LootTests : ProgressionGameTest
 	public void WonBattlePaysMemoryBitsAndRollsABlueprintIntoTheSavedInventory()
 	{
 		BattleTests.Setup();
+		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
 		MissionData lMission = BattleTests.Mission("Mission02");
 		BattleTests.StartBattle(lMission);
 		BattleTests.FightZone();
 		BattleTests.EnterZone(1);
 		BattleTests.FightZone();
 		BattleTests.OpenLastChest();
+		BattleTests.TapThroughEndEvent();
 		Assert.True(RunUntil(() => MonoSingleton<ProgressionManager>.Instance.EarnedXP > 0 && Program.Tap("Next"), 40f));
 		Assert.True(RunUntil(() => Program.Tap("BigWorldMap"), 20f));	// shown once the bits are paid and saved
 		Func<int> lBlueprints = () => Enum.GetValues(typeof(EBlueprintEquipmentSlotType)).Cast<EBlueprintEquipmentSlotType>().Sum(s => Inventory.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, s))
