@@ -86,28 +86,41 @@ public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
 		Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation(aExpectedTerm), lPopup.m_MessageBoxLabel.text);
 	}
 
+	// Job 27: the world map sets out the weekly boss once two bosses are beaten in play, chosen among them: the shipped boss
+	// missions' Jestro and Beast Master. Each win goes back to the world map, whose scene objects are built as it loads.
 	[Theory]
 	[InlineData(0)]
 	[InlineData(1)]
 	[InlineData(2)]
-	[InlineData(3)]
-	public void WeeklyBossIsChosenAmongBeatenOnceTwoAreBeaten(int aBeatenCount)
+	public void WeeklyBossIsChosenAmongBeatenOnceTwoAreBeaten(int aBossMissions)
 	{
-		SignInTests.StartLegoId(mServer.Url);
-		BossProgressionManager lBosses = new BossProgressionManager { m_BossesBeaten = new List<EEnemy>() };
-		lBosses.Init();
-		Assert.False(lBosses.IsNeedToSpawnNewWeeklyBoss());
-		EEnemy[] lBeaten = Enum.GetValues(typeof(EEnemy)).Cast<EEnemy>().Where(e => e != EEnemy.NONE).Take(aBeatenCount).ToArray();
-		foreach (EEnemy lBoss in lBeaten.Concat(lBeaten))
-		{
-			lBosses.RegisterBeatenBoss(lBoss);
-		}
+		SignInTests.StartLegoId(mServer.Url);	// the configured game server, before the progression asks it for the weekly reset
+		BattleTests.Setup();
+		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
+		BossProgressionManager lBosses = MonoSingleton<ProgressionManager>.Instance.BossProgressionManager;
 		Assert.True(RunUntil(() => lBosses.IsNeedToSpawnNewWeeklyBoss(), 10f));
+		List<EEnemy> lBeaten = new List<EEnemy>();
+		WorldZone lZone = aBossMissions == 0 ? WorldMapTests.BuildMap(EZone.Onboarding, null) : null;
+		foreach (string lPath in new[] { "Battle/Mission02", "WorldMap/Mission04" }.Take(aBossMissions))
+		{
+			MissionData lMission = new RData(lPath, null, typeof(MissionData)).target as MissionData;
+			BattleTests.StartBattle(lMission);
+			BattleTests.FightZone();
+			BattleTests.EnterZone(1);
+			BattleTests.FightZone();
+			BattleTests.OpenLastChest();
+			BattleTests.TapThroughEndEvent();
+			Assert.True(RunUntil(() => Program.Tap("Next"), 20f));
+			Assert.True(RunUntil(() => Program.Tap("BigWorldMap"), 20f));
+			Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.WorldMap, 20f));
+			lBeaten.Add(lMission.MinibossEnemyType);
+			lZone = WorldMapTests.BuildMap(EZone.Onboarding, null);
+		}
 
-		EEnemy lWeekly = lBosses.GenerateNewWeeklyBoss();
-
-		Assert.Equal(aBeatenCount, lBosses.BeatenBosses.Count);
-		Assert.Equal(aBeatenCount >= 2, lBeaten.Contains(lWeekly));
-		Assert.Equal(aBeatenCount < 2, lBosses.IsNeedToSpawnNewWeeklyBoss());
+		CombatCube lWeekly = lZone.m_SpawnManager.WeeklyBattleSpawnPoint;
+		Assert.Equal(lBeaten, lBosses.BeatenBosses);
+		Assert.Equal(aBossMissions >= 2, lWeekly.gameObject.activeSelf);
+		Assert.Equal(aBossMissions >= 2, lBeaten.Contains(lWeekly.FightData.m_CombatZoneConfigList[0].m_InitialEnemyList[0]));
+		Assert.Equal(aBossMissions < 2, lBosses.IsNeedToSpawnNewWeeklyBoss());
 	}
 }
