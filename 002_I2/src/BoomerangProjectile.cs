@@ -139,8 +139,9 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
 
 	public void OnEnterPool ()
 	{
-		// Velocity and rotation are reset so a reused boomerang starts still and upright.
-		m_Body.velocity = Vector3.zero;
+		// Velocity and rotation are reset so a reused boomerang starts still and upright. The body is
+		// looked up here, since a pool's first fill enters it before Init.
+		GetComponent<Rigidbody>().velocity = Vector3.zero;
 		transform.rotation = Quaternion.identity;
 	}
 
