@@ -14,7 +14,6 @@ public class LootTests : ProgressionGameTest
 	[Fact]
 	public void WonBattlePaysMemoryBitsAndRollsABlueprintIntoTheSavedInventory()
 	{
-		BattleTests.Setup();
 		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
 		MissionData lMission = BattleTests.Mission("Mission02");
 		BattleTests.StartBattle(lMission);
