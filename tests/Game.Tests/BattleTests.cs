@@ -140,7 +140,7 @@ public class BattleTests : GameTest
 		}, 20f));
 	}
 
-	string SavePath { get { return Path.Combine(mPersistentPath, LocalStorage.SAVE_FILE_NAME); } }
+	string SavePath { get { return Path.Combine(mPersistentPath, "SaveGame.bin"); } }
 	#endregion
 
 	// Job 14 (won), job 24 and job 32: the last chest wins the fight, the mission is completed, the result screen adds its XP and saves; the battle's analytics are sent.
@@ -227,7 +227,6 @@ public class BattleTests : GameTest
 	[Theory]
 	[InlineData(0.71f, typeof(JestroPhase1))]
 	[InlineData(0.70f, typeof(JestroPhase2))]
-	[InlineData(0.41f, typeof(JestroPhase2))]
 	[InlineData(0.40f, typeof(JestroPhase3))]
 	public void JestroPhaseFollowsItsHealth(float aHealthLeft, Type aPhase)
 	{

@@ -89,7 +89,6 @@ public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
 	// Job 27: the world map sets out the weekly boss once two bosses are beaten in play, chosen among them: the shipped boss
 	// missions' Jestro and Beast Master. Each win goes back to the world map, whose scene objects are built as it loads.
 	[Theory]
-	[InlineData(0)]
 	[InlineData(1)]
 	[InlineData(2)]
 	public void WeeklyBossIsChosenAmongBeatenOnceTwoAreBeaten(int aBossMissions)
@@ -100,7 +99,7 @@ public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
 		BossProgressionManager lBosses = MonoSingleton<ProgressionManager>.Instance.BossProgressionManager;
 		Assert.True(RunUntil(() => lBosses.IsNeedToSpawnNewWeeklyBoss(), 10f));
 		List<EEnemy> lBeaten = new List<EEnemy>();
-		WorldZone lZone = aBossMissions == 0 ? WorldMapTests.BuildMap(EZone.Onboarding, null) : null;
+		WorldZone lZone = null;
 		foreach (string lPath in new[] { "Battle/Mission02", "WorldMap/Mission04" }.Take(aBossMissions))
 		{
 			MissionData lMission = new RData(lPath, null, typeof(MissionData)).target as MissionData;

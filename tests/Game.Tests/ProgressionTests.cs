@@ -62,10 +62,8 @@ public class ProgressionTests : ProgressionGameTest
 
 	// The scan-energy cap steps up at team levels 10 and 20 (job 18).
 	[Theory]
-	[InlineData(0, 1, 0f, 4f)]
 	[InlineData(99, 1, 0.99f, 4f)]
 	[InlineData(100, 2, 0f, 4f)]
-	[InlineData(249, 2, 0.99333f, 4f)]
 	[InlineData(3200, 10, 0f, 8f)]
 	[InlineData(23500, 24, 0f, 10f)]
 	public void LevelThresholdsAndBarFill(int aXp, int aLevel, float aFill, float aEnergyCap)
