@@ -16,6 +16,9 @@ public class QRTests : GameTest
 	public override void Dispose()
 	{
 		QRCodeHandler.StopCodeReader();
+		// The reader thread ends at its next turn: the next test's reader must not run beside it.
+		System.Reflection.FieldInfo lThread = typeof(QRCodeHandler).GetField("m_ReaderThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		SpinWait.SpinUntil(() => lThread.GetValue(null) == null, 10000);
 		CameraDevice.Instance.ClearImage();
 		base.Dispose();
 	}
