@@ -346,7 +346,7 @@ namespace UnityEngine
 			if (aAsset is GameObject || aAsset is Component) { Debug.LogError("UnloadAsset may only be used on individual assets and can not be used on GameObject's / Components or AssetBundles"); return; }
 			AssetStandIn.Unload(aAsset);
 		}
-		public static AsyncOperation UnloadUnusedAssets() { AssetStandIn.UnloadUnused(); return new AsyncOperation { mDone = true }; }
+		public static AsyncOperation UnloadUnusedAssets() { AssetStandIn.UnloadUnused(); return new AsyncOperation { mDoneAfterFrame = Time.frameCount }; }
 		// Objects made at runtime come before loaded assets, as in Unity, where they hold the lower (negative) instance IDs.
 		public static Object[] FindObjectsOfTypeAll(Type aType) { return Object.AllLive().Where(aType.IsInstanceOfType).OrderBy(o => !Object.InScene(o, true)).ToArray(); }
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray(); }

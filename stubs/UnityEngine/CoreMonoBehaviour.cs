@@ -142,9 +142,9 @@ namespace UnityEngine
 	}
 	public class AsyncOperation : YieldInstruction
 	{
-		internal bool mDone;
-		public bool isDone { get { return mDone; } }
-		public float progress { get { return mDone ? 1f : 0f; } }
+		internal int mDoneAfterFrame;	// as in Unity, an operation is done on a later frame than the one that started it
+		public bool isDone { get { return Time.frameCount > mDoneAfterFrame; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
 		public int priority;
 	}
 

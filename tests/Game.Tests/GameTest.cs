@@ -22,6 +22,22 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
+		NewWorld();
+		mPersistentPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(mPersistentPath);
+		PlayerLoopStandIn.PersistentDataPath = mPersistentPath;
+		// The game's servers come from the app config; until a test reads one, they point at a
+		// loopback port where nothing answers, never at the addresses written in the code.
+		ApplicationManager.Configuration lNoServers = new ApplicationManager.Configuration();
+		lNoServers.m_GameServerURL = lNoServers.m_LegoIdServerURL = NO_SERVER;
+		FrimaEngine.MonoSingleton<Where2GoManager>.Instance.UpdateGameServerAndLegoIdServerUrlFromConfig(lNoServers);
+	}
+
+	protected const string NO_SERVER = "http://127.0.0.1:1";
+
+	/// <summary>An empty engine world, as a new run of the game starts in.</summary>
+	protected static void NewWorld()
+	{
 		PlayerLoopStandIn.Reset();
 		UnityEngine.Random.InitState(1);
 		// The screen manager's static events and the power registry outlive their objects (the game
@@ -35,17 +51,7 @@ public abstract class GameTest : IDisposable
 			(lRegistry.GetValue(null) as System.Collections.ICollection as System.Collections.IDictionary)?.Clear();
 			(lRegistry.GetValue(null) as System.Collections.IList)?.Clear();
 		}
-		mPersistentPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(mPersistentPath);
-		PlayerLoopStandIn.PersistentDataPath = mPersistentPath;
-		// The game's servers come from the app config; until a test reads one, they point at a
-		// loopback port where nothing answers, never at the addresses written in the code.
-		ApplicationManager.Configuration lNoServers = new ApplicationManager.Configuration();
-		lNoServers.m_GameServerURL = lNoServers.m_LegoIdServerURL = NO_SERVER;
-		FrimaEngine.MonoSingleton<Where2GoManager>.Instance.UpdateGameServerAndLegoIdServerUrlFromConfig(lNoServers);
 	}
-
-	protected const string NO_SERVER = "http://127.0.0.1:1";
 
 	public virtual void Dispose()
 	{

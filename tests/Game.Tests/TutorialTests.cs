@@ -57,8 +57,15 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		Assert.True(RunUntil(() => Tutorial.GetCurrentSubStep() == aMarkerStep && MonoSingleton<WorldMapManager>.IsInstantiated && MonoSingleton<WorldMapManager>.Instance.IsReadyForTutorial, 20f));
 		Run(1f);
 		WorldMapTests.DriveToMission(mMap, 3f, aMission);
-		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>() != null, 20f));
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatCamera>() != null, 20f));
 		UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>().OnDoorOpened();	// the door animation's event
+		if (aMission > 0)
+		{
+			// Lance, found at the end of mission 1, now joins Clay: the knight selector shows.
+			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightSelectorScreen>() != null, 10f));
+			Run(0.5f);
+			Assert.True(Program.Tap("Clay") && Program.Tap("Lance") && Program.Tap("Fight"));
+		}
 		Assert.True(RunUntil(() => BattleTests.Combat.GetControlledKnight() != null && BattleTests.Combat.GetControlledKnight().IsListeningInput, 15f));
 		for (int i = 0; i < BattleTests.Combat.MissionData.m_CombatZoneConfigList.Count; i++)
 		{
@@ -67,6 +74,7 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 			BattleTests.FightZone();
 		}
 		BattleTests.OpenLastChest();
+		BattleTests.TapThroughEndEvent();
 		CombatResultScreenWin lResult = null;
 		Assert.True(RunUntil(() => (lResult = UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>()) != null, 30f));
 		Run(0.1f);	// the screen's start hides Next until its flow has added the XP
@@ -74,26 +82,35 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		Assert.True(RunUntil(() => Array.Exists(new[] { lResult.m_BigWorldMapButton, lResult.m_WorldMapButton }, b => b.activeInHierarchy && b.GetComponent<ButtonIgloo>().Press()), 20f));
 	}
 
+	/// <summary>Once the tutorial's arrow points at a button during aStep, taps that button; returns it.</summary>
+	static ButtonIgloo TapWhereTheArrowPoints(ETutorialStep aStep)
+	{
+		TutorialArrowScreen lArrow = Tutorial.GetTutorialArrow();
+		ButtonIgloo lButton = null;
+		Assert.True(RunUntil(() => Tutorial.GetCurrentSubStep() == aStep && lArrow.ArrowContainer.gameObject.activeInHierarchy && lArrow.GetTarget() != null && (lButton = lArrow.GetTarget().GetComponent<ButtonIgloo>()) != null, 20f));
+		Assert.True(lButton.Press());
+		return lButton;
+	}
+
 	/// <summary>The power collection: the power unlocked by the tutorial is tapped once its unlock has played, then Back.</summary>
 	static void UnlockThePowerInTheCollection()
 	{
-		PowerIcon lIcon = null;
-		Assert.True(RunUntil(() => (lIcon = Array.Find(UnityEngine.Object.FindObjectsOfType<PowerIcon>(), i => i.Power == TutorialManager.INITIAL_POWER)) != null && Tutorial.GetCurrentSubStep() == ETutorialStep.PowerCollectionUnlockPower, 20f));
-		Assert.True(RunUntil(() => lIcon.PowerButton.Press(), 10f));
-		Assert.True(RunUntil(() => Tutorial.GetCurrentSubStep() == ETutorialStep.PowerCollectionBackButton && Program.Tap("Back"), 10f));
+		Assert.Equal(TutorialManager.INITIAL_POWER, TapWhereTheArrowPoints(ETutorialStep.PowerCollectionUnlockPower).GetComponentInParent<PowerIcon>().Power);
+		Assert.Equal("Back", TapWhereTheArrowPoints(ETutorialStep.PowerCollectionBackButton).name);
 	}
 
 	/// <summary>Quits and starts the game again on the same save, up to the splash.</summary>
 	SplashScreen Restart()
 	{
-		PlayerLoopStandIn.Reset();
+		NewWorld();
 		BuildLevelsOnLoad();
 		return BootToSplash(mPersistentPath, mServer.Url);
 	}
 
 	// Job 28: a first Play runs every step of the tutorial through the game's own screens and buttons (the video, the
-	// world map's marker, mission 1, the collection's unlocked power and Back, mission 2, the memory bits, the third
-	// power); each step is saved, so the next start skips the tutorial: Play opens the main menu.
+	// world map's marker, mission 1, the collection's unlocked power and Back, mission 2 with its charge-attack
+	// tutorial, the memory bits, the third power); each step is saved, so the next start skips the tutorial: Play
+	// opens the main menu.
 	[Fact]
 	public void PlayRunsTheTutorialToItsEndAndTheNextPlayOpensTheMainMenu()
 	{
@@ -104,6 +121,7 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		Assert.True(Program.Tap("Play"));
 		Assert.True(Tutorial.IsTutorialActive);
 		Assert.Equal(ProgressionManager.PowerProgressionManager.ScanEnergyMax, ProgressionManager.PowerProgressionManager.ScanEnergy);
+		Assert.False(MonoSingleton<ProgressionManager>.Instance.IsChargeAttackUnlocked);
 
 		DriveToMissionAndWinItsBattle(ETutorialStep.ToMission1, 0);
 		UnlockThePowerInTheCollection();
@@ -113,9 +131,10 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		Assert.Equal(lExpected, lSteps);
 		Assert.Equal(200, MonoSingleton<InventoryManager>.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
 
-		SplashScreen lSplash = Restart();
+		Restart();
 		Assert.Equal(Tutorial.TutorialStepList.Length, Tutorial.CurrentTutorialStepIndex);
 		Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(TutorialManager.INITIAL_POWER));
+		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsChargeAttackUnlocked);	// mission 2's charge-attack tutorial
 		Assert.True(Program.Tap("Play"));
 		Assert.True(RunUntil(() => Application.loadedLevelName == EScene.MainMenu.ToString() && UnityEngine.Object.FindObjectOfType<MainMenuUI>() != null, 10f));
 		Assert.False(Tutorial.IsTutorialActive);
