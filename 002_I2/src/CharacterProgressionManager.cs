@@ -36,8 +36,8 @@ public class BossProgressionManager
     }
 
     /// <summary>
-    /// m_BossesBeaten must already exist. Asks the server for the next weekly reset, which starts
-    /// the reset timer.
+    /// Unlike ClearCurrentProgression, this leaves the reset timer and its listener untouched.
+    /// m_BossesBeaten must already exist.
     /// </summary>
     public void Init()
     {
@@ -46,7 +46,6 @@ public class BossProgressionManager
         m_CurrentWeeklyBossTime = 0.0;
         m_CurrentWeeklyBoss = EEnemy.NONE;
         m_IsCurrentWeeklyBossBeaten = false;
-        UpdateNextWeeklyBossTime();
     }
 
     void OnDestroy()
@@ -316,7 +315,7 @@ public class CharacterLevelManager : MonoSingleton<CharacterLevelManager>
         {
             if (CharacterLevel < m_LevelList.Length)
             {
-                return m_LevelList[CharacterLevel + 1];
+                return m_LevelList[CharacterLevel];
             }
 
             return  m_LevelList[m_LevelList.Length -1];

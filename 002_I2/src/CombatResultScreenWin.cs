@@ -375,15 +375,16 @@ public class CombatResultScreenWin : UIScreen
         // formula.
         m_ExperienceToAdd = m_MissionData.EndBattleXP > 0 ? m_MissionData.EndBattleXP : CalculateEndBattleXP(m_MissionData.BattleType);
 
+        // The bank starts from the wallet before the end reward.
+        m_MemoryBitsBank.SetLoot(InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
         if (m_MissionData.EndBattleLoot > 0) {
              // Both branches credit the wallet now. The returned amount is added to the in-battle
-             // memory bits for display.
+             // memory bits for display only.
              m_LootEarned += LootManager.Instance.AddMemoryBitsToWalletAndSave(m_MissionData.EndBattleLoot, EEconomyEventLocation.EndBattleMissionData, false);
         } else {
              m_LootEarned += LootManager.Instance.EndMissionChestReward(m_MissionData.BattleType, false);
         }
 
-        m_MemoryBitsBank.SetLoot(InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
         m_ExperienceGained.SetLoot(m_ExperienceToAdd);
         m_MemoryBitsGained.SetLoot(m_LootEarned);
     }
@@ -442,7 +443,7 @@ public class CombatResultScreenWin : UIScreen
 
         // The gained counter counts down while the bank counts up by the same amount.
         m_MemoryBitsBank.AddLoot(m_LootEarned);
-        LootManager.Instance.AddMemoryBitsToWalletAndSave(m_LootEarned, EEconomyEventLocation.LootInsideBattle, false);
+        LootManager.Instance.AddMemoryBitsToWalletAndSave(CombatManager.Instance.EarnedMemoryBits, EEconomyEventLocation.LootInsideBattle, false);
     }
 
     IEnumerator HideMemoryBitsOnReachZero()

@@ -64,6 +64,9 @@ public class DailyBonusChest : MonoBehaviour
     public void Spawn()
     {
         gameObject.SetActive(true);
+        // A fade-out still running (it lasts as long as the popup's one-second beat) would hide
+        // the chest again when it ends.
+        StopAllCoroutines();
         m_SpawnFX.SetActive(false);
 
         // The chest starts fully transparent, and SpawnUpdate fades it back up.

@@ -14,6 +14,8 @@ public class EquipmentKnigthSpawnManager : MonoSingleton<EquipmentKnigthSpawnMan
 {
 	#region Fields
 	public Transform m_IdlePosition;
+	// The room's upgrade FX, moved onto the knight shown.
+	public KnightUpgradeFXHandler m_UpgradeFXHandler;
 
 	public event Action<EKnightType> OnKnightChanged;
 	public event Action OnKnightMovedToIdlePosition;
@@ -111,6 +113,7 @@ public class EquipmentKnigthSpawnManager : MonoSingleton<EquipmentKnigthSpawnMan
 			yield break;
 		}
 		lKnight.GetComponent<KnightVisualController>().SetKnightActive(true);
+		yield return StartCoroutine(lKnight.GetComponent<KnightVisualController>().SetUpgradeFX(m_UpgradeFXHandler));
 		if (OnKnightMovedToIdlePosition != null)
 		{
 			OnKnightMovedToIdlePosition();

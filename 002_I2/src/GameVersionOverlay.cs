@@ -29,6 +29,7 @@ public class GameVersionOverlay : UIScreen {
     private void UpdateVersionDisplay()
     {
         m_VersionText.text = string.Format(VERSION_FORMAT, MonoSingleton<ApplicationManager>.Instance.GameVersion);
+        if (MonoSingleton<AssetBundleManager>.Instance.AssetBundleActive) SetBundleVersion = ResourcesLoader.Instance.AssetBundleVersion;
     }
 	
 	/// <summary>

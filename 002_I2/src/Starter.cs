@@ -47,6 +47,8 @@ public class Starter : TestPowerStarter
 
 	protected override void LaunchGame()
 	{
+		// The save's load has cleared the weekly reset timer: it starts from here.
+		MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.UpdateNextWeeklyBossTime();
 		StartCoroutine(LaunchTitleScreens());
 	}
 

@@ -21,7 +21,7 @@ public class TargetBlasterPower : Power
 	{
 		this.mTypedPowerData = (PowerUtil.GetPowerData(EPower.TARGET_BLASTER) as TargetBlasterData);
 		base.SetPowerData(this.mTypedPowerData);
-		this.mCaster.CastPower(EPower.TARGET_BLASTER, new Action(base.UnleashPower), null);
+		this.mCaster.CastPower(EPower.TARGET_BLASTER, new Action(this.UnleashPower), null);
 	}
 
 	public override void UnleashPower()

@@ -28,7 +28,7 @@ public class TimeBreachPower : Power
 	{
 		this.mTypedPowerData = (PowerUtil.GetPowerData(EPower.TIME_BREACH) as TimeBreachData);
 		base.SetPowerData(this.mTypedPowerData);
-		this.mCaster.CastPower(EPower.TIME_BREACH, new Action(base.UnleashPower), null);
+		this.mCaster.CastPower(EPower.TIME_BREACH, new Action(this.UnleashPower), null);
 	}
 
 	public override void UnleashPower()

@@ -38,7 +38,7 @@ public class ToxicStingPower : Power
 	{
 		this.mTypedPowerData = (PowerUtil.GetPowerData(EPower.TOXIC_STING) as ToxicStingData);
 		base.SetPowerData(this.mTypedPowerData);
-		this.mCaster.CastPower(EPower.TOXIC_STING, new Action(base.UnleashPower), null);
+		this.mCaster.CastPower(EPower.TOXIC_STING, new Action(this.UnleashPower), null);
 	}
 
 	public override void UnleashPower()

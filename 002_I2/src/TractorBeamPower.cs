@@ -20,7 +20,7 @@ public class TractorBeamPower : Power
 	{
 		this.mTypedPowerData = (PowerUtil.GetPowerData(EPower.TRACTOR_BEAM) as TractorBeamData);
 		base.SetPowerData(this.mTypedPowerData);
-		this.mCaster.CastPower(EPower.TRACTOR_BEAM, new Action(base.UnleashPower), null);
+		this.mCaster.CastPower(EPower.TRACTOR_BEAM, new Action(this.UnleashPower), null);
 	}
 
 	public override void UnleashPower()

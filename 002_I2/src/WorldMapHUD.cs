@@ -237,10 +237,12 @@ public class WorldMapHUD : UIScreen
 
 	public void OnLeaderboardClick()
 	{
+		UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.LeaderboardPopup, null);
 	}
 
 	public void OnDailyBonusClick()
 	{
+		UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.DailyBonusPopup, null);
 	}
 
 	public void OnWorldMinimapClick()

@@ -60,6 +60,7 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 			Assert.Contains("Breadcrumb Save Game Creating new save game.", Crittercism.CrittercismRecord.Entries);
 			Assert.True(RunUntil(() => !ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.FrimaLogo].m_Screen)));
 			Run(0.1f);
+			Assert.Equal("AssetBundleVersion: 1", UnityEngine.Object.FindObjectOfType<GameVersionOverlay>().m_AssetBundleVersion.text);
 			Assert.Contains("Flurry analytics initialization completed!", File.ReadAllText(Path.Combine(mPersistentPath, "Resources", "LegoNex.log")));
 
 			// Second start, same device: the save is found and the session number goes on from it.
@@ -68,6 +69,8 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 			Program.Boot(mPersistentPath, mServer.Url);
 			Assert.True(RunUntil(SplashReady, 60f));
 			Assert.Contains("Breadcrumb Load Game Loading local savegame", Crittercism.CrittercismRecord.Entries);
+			// The weekly reset, asked for once the save is loaded, makes a weekly boss due.
+			Assert.True(RunUntil(() => MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.IsNeedToSpawnNewWeeklyBoss(), 10f));
 			Assert.Equal(2, MonoSingleton<AnalyticsManager>.Instance.GameSessionNumber);
 		}
 		finally

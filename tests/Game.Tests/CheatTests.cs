@@ -4,12 +4,21 @@ using UnityEngine;
 using Xunit;
 using static NavigationTests;
 
-public class CheatTests : GameTest
+public class CheatTests : GameTest, IClassFixture<ServerFixture>
 {
+	readonly ServerFixture mServer;
+
+	public CheatTests(ServerFixture aServer) { mServer = aServer; }
+
 	[Fact]
 	public void CheatPanelStaysClosedWithoutTheDebugFileAndItsPanelsActThroughTheManagers()
 	{
-		OpenMainMenu();
+		// A first start: Play begins the tutorial, which clears the powers the boot unlocked.
+		Program.Boot(mPersistentPath, mServer.Url);
+		Assert.True(RunUntil(() => Program.Tap("Play"), 60f));
+		Run(2f);
+		PowerProgressionManager lPowers = ProgressionManager.PowerProgressionManager;
+		Assert.False(lPowers.IsPowerUnlocked(EPower.CLONING));
 		Assert.False(CheatManagerNex.IsCheatActive);
 		MonoSingleton<CheatManagerNex>.Instance.ShowCheats();
 		Run(0.5f);
@@ -26,15 +35,20 @@ public class CheatTests : GameTest
 
 		Key(KeyCode.P);
 		Assert.True(Shown<PowerCheatsPanel>().gameObject.activeSelf);
-		PowerProgressionManager lPowers = ProgressionManager.PowerProgressionManager;
 		lPowers.ScanEnergy = 0;
 		Tap("MaxEnergy");
 		Assert.Equal(lPowers.ScanEnergyMax, lPowers.ScanEnergy);
 		Tap("UnlockAllPowers");
-		Assert.All(PowerUtil.GetBasicPower(), p => Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(p.PowerID)));
+		Assert.All(PowerUtil.GetBasicPower(), p => Assert.Equal(PowerUtil.IsPowerReleased(p.PowerID), lPowers.IsPowerUnlocked(p.PowerID)));
+		Assert.False(lPowers.IsPowerUnlocked(EPower.BOOMERANG));
+		Assert.True(lPowers.IsPowerUnlocked(EPower.CLONING));
 
 		Tap("BackCheats");
 		Assert.False(Shown<CheatScreen>().PowerCheatsPanel.gameObject.activeSelf);
 		Assert.True(Shown<CheatScreen>().SectionSelectionPanel.gameObject.activeSelf);
+		Tap("ProgressionSection");
+		int lLevel = MonoSingleton<ProgressionManager>.Instance.TeamLevel;
+		Tap("LevelUp");
+		Assert.Equal(lLevel + 1, MonoSingleton<ProgressionManager>.Instance.TeamLevel);
 	}
 }

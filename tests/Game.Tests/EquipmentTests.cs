@@ -21,6 +21,23 @@ public class EquipmentTests : ProgressionGameTest
 		Assert.True(Equipment.UpgradeEquipment(aSlot, EKnightType.Clay));
 	}
 
+	/// <summary>The upgrade room's spawner with the room's upgrade FX (off until an upgrade), as the scene holds them.</summary>
+	static void BuildRoom()
+	{
+		KnightUpgradeFXHandler lHandler = new UnityEngine.GameObject("UpgradeFX").AddComponent<KnightUpgradeFXHandler>();
+		lHandler.m_UpgradeFXs = new System.Collections.Generic.List<UpgradeFx>();
+		foreach (string lAttach in new[] { "Helmet", "Chest", "Chest", "Weapon" })
+		{
+			UpgradeFx lFx = new UnityEngine.GameObject("FX" + lAttach).AddComponent<UpgradeFx>();
+			lFx.transform.SetParent(lHandler.transform);
+			lFx.m_TargetAttachPointName = lFx.m_TargetVolumeAttachPointName = lAttach;
+			lFx.m_UpgradeVolumes = new System.Collections.Generic.List<UnityEngine.GameObject>();
+			lFx.enabled = false;
+			lHandler.m_UpgradeFXs.Add(lFx);
+		}
+		new UnityEngine.GameObject("KnightSpawn").AddComponent<EquipmentKnigthSpawnManager>().m_UpgradeFXHandler = lHandler;
+	}
+
 	[Theory]
 	[InlineData(49, false)]
 	[InlineData(50, true)]
@@ -43,6 +60,7 @@ public class EquipmentTests : ProgressionGameTest
 	public void EquipmentScreenSwitchesKnightsAndItsSlotClicksUpgradeAndPickUp()
 	{
 		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
+		BuildRoom();
 		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.KnightEquipmentScreen);
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
 		Run(0.2f);
@@ -80,6 +98,13 @@ public class EquipmentTests : ProgressionGameTest
 		Assert.Equal(0.01f, Equipment.GetEquipmentCritChanceBonus(EKnightType.Clay), 4);
 		Assert.Equal(30, Equipment.GetEquipmentHitPointBonus(EKnightType.Clay));
 		Assert.Equal(3, Equipment.GetEquipmentDefenseBonus(EKnightType.Clay));
+		// The knight shows its upgrades, then lets the player switch knights and leave.
+		Assert.False(lScreen.m_NextKnightButton.interactable);
+		Assert.True(RunUntil(() => lScreen.m_NextKnightButton.interactable, 20f));
+		Assert.True(lScreen.m_NextKnightButton.Press());
+		Assert.Equal(EKnightType.Lance, EquipmentKnigthSpawnManager.Instance.CurrentKnightType);
+		Assert.True(lScreen.m_BackButton.Press());
+		Assert.Equal(EScene.WorldMap, MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel);
 		SaveAndReload();
 		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
 		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));

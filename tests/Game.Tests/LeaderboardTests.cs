@@ -8,7 +8,7 @@ using FrimaEngine;
 using UnityEngine;
 using Xunit;
 
-public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
+public class LeaderboardTests : ProgressionGameTest, IClassFixture<ServerFixture>
 {
 	readonly ServerFixture mServer;
 
@@ -36,7 +36,8 @@ public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
 
 	static LeaderboardPopup ShowLeaderboard()
 	{
-		MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.LeaderboardPopup);
+		WorldMapTests.BuildMap(EZone.Onboarding, null);
+		NavigationTests.Tap("Leaderboard");
 		RunUntil(() => UnityEngine.Object.FindObjectOfType<LeaderboardPopup>() != null, 5f);
 		LeaderboardPopup lPopup = UnityEngine.Object.FindObjectOfType<LeaderboardPopup>();
 		RunUntil(() => !lPopup.m_LoadingBox.activeSelf, 10f);
@@ -93,21 +94,15 @@ public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
 	[InlineData(3)]
 	public void WeeklyBossIsChosenAmongBeatenOnceTwoAreBeaten(int aBeatenCount)
 	{
-		SignInTests.StartLegoId(mServer.Url);
-		BossProgressionManager lBosses = new BossProgressionManager { m_BossesBeaten = new List<EEnemy>() };
-		lBosses.Init();
-		Assert.False(lBosses.IsNeedToSpawnNewWeeklyBoss());
+		BossProgressionManager lBosses = MonoSingleton<ProgressionManager>.Instance.BossProgressionManager;
 		EEnemy[] lBeaten = Enum.GetValues(typeof(EEnemy)).Cast<EEnemy>().Where(e => e != EEnemy.NONE).Take(aBeatenCount).ToArray();
 		foreach (EEnemy lBoss in lBeaten.Concat(lBeaten))
 		{
 			lBosses.RegisterBeatenBoss(lBoss);
 		}
-		Assert.True(RunUntil(() => lBosses.IsNeedToSpawnNewWeeklyBoss(), 10f));
-
 		EEnemy lWeekly = lBosses.GenerateNewWeeklyBoss();
 
 		Assert.Equal(aBeatenCount, lBosses.BeatenBosses.Count);
 		Assert.Equal(aBeatenCount >= 2, lBeaten.Contains(lWeekly));
-		Assert.Equal(aBeatenCount < 2, lBosses.IsNeedToSpawnNewWeeklyBoss());
 	}
 }

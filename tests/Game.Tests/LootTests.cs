@@ -60,26 +60,28 @@ public class LootTests : ProgressionGameTest
 	{
 		ProgressionManager lProgression = MonoSingleton<ProgressionManager>.Instance;
 		lProgression.m_DailyBonusTutorialDone = true;
-		DailyBonusPopup lPopup = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Screens/DailyBonusPopup"))).GetComponent<DailyBonusPopup>();
+		WorldMapTests.BuildMap(EZone.Onboarding, null);
+		NavigationTests.Tap("DailyBonus");
+		DailyBonusPopup lPopup = UnityEngine.Object.FindObjectOfType<DailyBonusPopup>();
 		Func<int> lRewards = () => Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) + Inventory.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Helmet);
-		Run(0.1f);
 
-		lPopup.ClickChest(1);
+		NavigationTests.Tap("Chest1");
 		Assert.Equal(EDailyBonusStep.STEP_WAIT, lProgression.m_DailyBonusStep);
 		Assert.InRange(lProgression.m_DailyBonusTimer.RemainingTime.TotalHours, 7.99, 8);
-		lPopup.ClickChest(1);
+		NavigationTests.Tap("Chest1");
 		Assert.Equal(0, lRewards());
 		// The eight hours go by.
 		lProgression.m_DailyBonusTimer.Duration = TimeSpan.Zero;
 		Run(0.1f);
 		Assert.Equal(EDailyBonusStep.STEP_PICKUP, lProgression.m_DailyBonusStep);
 
-		lPopup.ClickChest(1);
+		NavigationTests.Tap("Chest1");
 		int lPaid = lRewards();
 		Assert.True(lPaid > 0);
 		Assert.Equal(EDailyBonusStep.STEP_CHOOSE, lProgression.m_DailyBonusStep);
 		Run(7f);
-		lPopup.ClickChest(2);
+		Assert.All(lPopup.m_DailyBonusChest, c => Assert.True(c.gameObject.activeSelf));
+		NavigationTests.Tap("Chest2");
 		Assert.Equal(lPaid, lRewards());
 		SaveAndReload();
 		Assert.Equal(EDailyBonusStep.STEP_WAIT, lProgression.m_DailyBonusStep);

@@ -16,7 +16,7 @@ public class SignInTests : GameTest, IClassFixture<ServerFixture>
 	{
 		foreach (string lName in new[] { "ScreenManager", "PopupManagerGame", "LegoIdManager" })
 		{
-			UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
+			if (GameObject.Find(lName + "(Clone)") == null) UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
 		}
 		MonoSingleton<Where2GoManager>.Instance.UpdateGameServerAndLegoIdServerUrlFromConfig(new ApplicationManager.Configuration { m_GameServerURL = aServerUrl + "/api", m_LegoIdServerURL = aServerUrl + "/id" });
 		return MonoSingleton<LegoIdManager>.Instance;

@@ -48,7 +48,7 @@ public class WorldMapTests : ProgressionGameTest
 	/// aRequirement when given) whose spawn manager holds a mission cube for each of aMissions, and
 	/// the manager with the map boundaries.
 	/// </summary>
-	static WorldZone BuildMap(EZone aZone, string aRequirement, params string[] aMissions)
+	internal static WorldZone BuildMap(EZone aZone, string aRequirement, params string[] aMissions)
 	{
 		if (Screens.CurrentLevel != EScene.WorldMap)
 		{
