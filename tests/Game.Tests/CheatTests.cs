@@ -14,8 +14,8 @@ public class CheatTests : GameTest, IClassFixture<ServerFixture>
 	public void CheatPanelStaysClosedWithoutTheDebugFileAndItsPanelsActThroughTheManagers()
 	{
 		// A first start: Play begins the tutorial, which clears the powers the boot unlocked.
-		Program.Boot(mPersistentPath, mServer.Url);
-		Assert.True(RunUntil(() => Program.Tap("Play"), 60f));
+		TutorialTests.BootToSplash(mPersistentPath, mServer.Url);
+		Tap("Play");
 		Run(2f);
 		PowerProgressionManager lPowers = ProgressionManager.PowerProgressionManager;
 		Assert.False(lPowers.IsPowerUnlocked(EPower.CLONING));
