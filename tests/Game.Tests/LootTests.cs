@@ -21,6 +21,10 @@ public class LootTests : ProgressionGameTest
 		BattleTests.EnterZone(1);
 		BattleTests.FightZone();
 		BattleTests.OpenLastChest();
+		// What the screen shows gained: the battle's bits and the end reward.
+		int lShown = 0;
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>() != null
+			&& int.TryParse(UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>().m_MemoryBitsGained.GetComponent<TMPro.TextMeshProUGUI>().text, out lShown), 40f));
 		Assert.True(RunUntil(() => MonoSingleton<ProgressionManager>.Instance.EarnedXP > 0 && Program.Tap("Next"), 40f));
 		Assert.True(RunUntil(() => Program.Tap("BigWorldMap"), 20f));	// shown once the bits are paid and saved
 		Func<int> lBlueprints = () => Enum.GetValues(typeof(EBlueprintEquipmentSlotType)).Cast<EBlueprintEquipmentSlotType>().Sum(s => Inventory.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, s))
@@ -29,7 +33,8 @@ public class LootTests : ProgressionGameTest
 		Assert.True(lScreen.m_blueprints[0].m_BlueprintUIGO.activeSelf && lScreen.m_blueprints[1].m_BlueprintUIGO.activeSelf);
 		Assert.Equal(2, lBlueprints());
 		int lBits = Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit);
-		Assert.True(lBits >= lMission.EndBattleLoot);
+		Assert.True(lShown >= lMission.EndBattleLoot);
+		Assert.Equal(lShown, lBits);
 		SaveAndReload();
 		Assert.Equal(lBits, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
 		Assert.Equal(2, lBlueprints());
