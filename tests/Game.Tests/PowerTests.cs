@@ -111,6 +111,7 @@ public class PowerTests : GameTest
 	[InlineData(EPower.CLONING, "KnightClone", false)]
 	[InlineData(EPower.AVENGING_ULTRA_ARMOR, "ReceivedDamageModifierEffect", false)]
 	[InlineData(EPower.DRAGON_OF_JUSTICE, "AttachToTransform", true)]	// its projectile
+	[InlineData(EPower.TRACTOR_BEAM, "TractorBeamBehavior", true)]
 	public void ReadySlotCastsItsPowerInBattle(EPower aPower, string aEffect, bool aDamagesEnemies)
 	{
 		KnightController lKnight = BeginBattle(aPower, EPower.STRONGHOLD_OF_RESOLUTION);
