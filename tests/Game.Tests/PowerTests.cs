@@ -112,6 +112,7 @@ public class PowerTests : GameTest
 	[InlineData(EPower.AVENGING_ULTRA_ARMOR, "ReceivedDamageModifierEffect", false)]
 	[InlineData(EPower.DRAGON_OF_JUSTICE, "AttachToTransform", true)]	// its projectile
 	[InlineData(EPower.TRACTOR_BEAM, "TractorBeamBehavior", true)]
+	[InlineData(EPower.TARGET_BLASTER, "ReceivedDamageModifierEffect", false)]	// on the enemies it marks
 	[InlineData(EPower.TIME_BREACH, "ParalyzedEffect", false)]
 	[InlineData(EPower.TOXIC_STING, "ToxicSting", false)]	// its scorpion (its sting comes from its animation)
 	public void ReadySlotCastsItsPowerInBattle(EPower aPower, string aEffect, bool aDamagesEnemies)
