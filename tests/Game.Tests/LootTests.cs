@@ -35,6 +35,7 @@ public class LootTests : ProgressionGameTest
 		int lBits = Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit);
 		Assert.True(lShown >= lMission.EndBattleLoot);
 		Assert.Equal(lShown, lBits);
+		Assert.Equal(lBits.ToString(), lScreen.m_MemoryBitsBank.GetComponent<TMPro.TextMeshProUGUI>().text);
 		SaveAndReload();
 		Assert.Equal(lBits, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
 		Assert.Equal(2, lBlueprints());
