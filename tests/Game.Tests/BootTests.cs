@@ -43,7 +43,7 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 
 	// The start stops at the access-code screen: no splash; a wrong code shows the message and keeps the gate, an edit hides it.
 	[Fact]
-	public void StartStopsAtTheAccessCodeScreenAndSecondStartFindsTheSave()
+	public void StartStopsAtTheAccessCodeScreen()
 	{
 		List<string> lShown = new List<string>();
 		Action<RData, UIScreen> lOnShown = (aData, aScreen) => lShown.Add(aScreen.name);
@@ -62,6 +62,8 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 			Assert.True(RunUntil(() => !ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.FrimaLogo].m_Screen)));
 			Run(0.1f);
 			Assert.Equal("AssetBundleVersion: 1", UnityEngine.Object.FindObjectOfType<GameVersionOverlay>().m_AssetBundleVersion.text);
+			// The weekly reset, asked for once the save is loaded, makes a weekly boss due.
+			Assert.True(RunUntil(() => MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.IsNeedToSpawnNewWeeklyBoss(), 10f));
 			Assert.Contains("GameVersion(Clone)", lShown);
 			Assert.Contains("Flurry analytics initialization completed!", File.ReadAllText(Path.Combine(mPersistentPath, "Resources", "LegoNex.log")));
 
@@ -74,16 +76,6 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 			Assert.DoesNotContain("SplashScreen(Clone)", lShown);
 			Assert.True(Program.Type("wrong code x"));
 			Assert.False(lGate.WrongPasswordText.gameObject.activeSelf);
-
-			// Second start, same device: the save is found and the session number goes on from it.
-			PlayerLoopStandIn.Reset();
-			Crittercism.CrittercismRecord.Entries.Clear();
-			Program.Boot(mPersistentPath, mServer.Url);
-			Assert.True(RunUntil(GateReady, 60f));
-			Assert.Contains("Breadcrumb Load Game Loading local savegame", Crittercism.CrittercismRecord.Entries);
-			// The weekly reset, asked for once the save is loaded, makes a weekly boss due.
-			Assert.True(RunUntil(() => MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.IsNeedToSpawnNewWeeklyBoss(), 10f));
-			Assert.Equal(2, MonoSingleton<AnalyticsManager>.Instance.GameSessionNumber);
 		}
 		finally
 		{

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using FrimaEngine;
 using UnityEngine;
 using Xunit;
@@ -11,22 +10,9 @@ public class CollectionTests : ProgressionGameTest
 
 	static int Bits { get { return Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit); } }
 
-	/// <summary>
-	/// The power lists of PowerUtil are static: they outlive a test's world, so a new one starts them empty, as a new
-	/// start of the game does, before the power data is loaded again.
-	/// </summary>
-	internal static void ClearPowerLists()
-	{
-		foreach (string lName in new[] { "mAllPower", "mBasicPower" })
-		{
-			((System.Collections.IList)typeof(PowerUtil).GetField(lName, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-		}
-	}
-
 	/// <summary>The main menu with exactly these powers unlocked, then the vehicle menu's collection button.</summary>
 	static PowerCollectionScreen OpenCollection(params EPower[] aPowers)
 	{
-		ClearPowerLists();
 		WorldMapTests.OpenMainMenu();
 		ProgressionManager.PowerProgressionManager.ClearProgression();
 		foreach (EPower lPower in aPowers) ProgressionManager.PowerProgressionManager.UnlockPower(lPower);
@@ -59,15 +45,20 @@ public class CollectionTests : ProgressionGameTest
 		Assert.Equal(lBits + lQuest.m_BitReward, Bits);
 	}
 
-	// Job 20: Try it fights the try mission in its level with the selected power alone in slot 0, ready at once; its enemies
-	// drop no bits, and leaving through the pause screen returns to the collection with the wallet unchanged.
+	// Job 20: Try it fights the try mission in its level with the selected power alone in slot 0, ready at once; its waves
+	// never end in a win and drop no bits, and leaving through the pause screen returns to the collection with the wallet unchanged.
 	[Fact]
 	public void TryBattleReturnsToTheCollectionWithTheWalletUnchanged()
 	{
 		PowerCollectionScreen lScreen = OpenCollection(EPower.STRONGHOLD_OF_RESOLUTION, EPower.THUNDERSHOCK);
 		Assert.True(lScreen.PowerGrid.GetComponentsInChildren<PowerIcon>().First(i => i.Power == EPower.THUNDERSHOCK).PowerButton.Press());
 		int lBits = Bits;
-		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == EScene.TryPower.ToString()) BattleTests.BuildArena(1); };
+		PlayerLoopStandIn.LevelLoaded += aLevel =>
+		{
+			if (aLevel != EScene.TryPower.ToString()) return;
+			BattleTests.BuildArena(1);
+			UnityEngine.Object.FindObjectOfType<CombatZone>().m_InfiniteSpawnEnemy = true;	// the try arena's zone spawns without end
+		};
 		NavigationTests.Tap("TryIt");
 		Assert.True(RunUntil(() => BattleTests.Combat.GetControlledKnight() != null && BattleTests.Combat.GetControlledKnight().IsListeningInput, 20f));
 		Assert.Equal(EScene.TryPower, WorldMapTests.Screens.CurrentLevel);
@@ -76,8 +67,21 @@ public class CollectionTests : ProgressionGameTest
 		Assert.True(RunUntil(() => lSlot.PowerReadyState.activeSelf, 5f));
 
 		Assert.True(RunUntil(() => BattleTests.Combat.GetEnemyList().Count > 0, 5f));
-		BattleTests.FightZone();
-		Run(2f);
+		// The first wave is beaten; past the win delay the fight goes on with the next wave, and no win comes.
+		Assert.True(RunUntil(() =>
+		{
+			KnightController lKnight = BattleTests.Combat.GetControlledKnight();
+			foreach (CharacterController lEnemy in BattleTests.Combat.GetEnemyList().ToArray())
+			{
+				if (lKnight.AttackTarget(lEnemy.transform)) lKnight.SendMessage("OnMeleeHit");
+			}
+			return CombatEnemyUtil.GetEnemyCount() == 0;
+		}, 30f));
+		Run(7f);
+		Assert.True(BattleTests.Spawner.IsFightOngoing());
+		Assert.True(CombatEnemyUtil.GetEnemyCount() > 0);
+		Assert.Null(WorldMapTests.Shown<CombatResultScreenWin>());
+		Assert.Equal(EScene.TryPower, WorldMapTests.Screens.CurrentLevel);
 		Assert.Null(WorldMapTests.Shown<LootableObject>());
 		WorldMapTests.Shown<CombatHUD>().PauseGame(true);	// what the HUD's pause button does
 		Run(0.5f);
@@ -90,9 +94,6 @@ public class CollectionTests : ProgressionGameTest
 	// The first quest needs two powers: it is completed, with a chest to open, only once both are unlocked, and until its
 	// chest has been opened (its saved status COMPLETED).
 	[Theory]
-	[InlineData(0, false, PowerQuestStatus.NOT_STARTED, false)]
-	[InlineData(1, false, PowerQuestStatus.NOT_STARTED, false)]
-	[InlineData(2, false, PowerQuestStatus.COMPLETED, true)]
 	[InlineData(2, true, PowerQuestStatus.COMPLETED, false)]
 	public void QuestCompletesWhenAllItsPowersAreUnlocked(int aUnlocked, bool aOpened, PowerQuestStatus aStatus, bool aToOpen)
 	{

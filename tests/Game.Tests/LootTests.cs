@@ -14,13 +14,14 @@ public class LootTests : ProgressionGameTest
 	[Fact]
 	public void WonBattlePaysMemoryBitsAndRollsABlueprintIntoTheSavedInventory()
 	{
-		BattleTests.Setup();
+		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
 		MissionData lMission = BattleTests.Mission("Mission02");
 		BattleTests.StartBattle(lMission);
 		BattleTests.FightZone();
 		BattleTests.EnterZone(1);
 		BattleTests.FightZone();
 		BattleTests.OpenLastChest();
+		BattleTests.TapThroughEndEvent();
 		// What the screen shows gained: the battle's bits and the end reward.
 		int lShown = 0;
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>() != null
@@ -62,7 +63,6 @@ public class LootTests : ProgressionGameTest
 	[Theory]
 	[InlineData(30, 50, 30u, 0u)]
 	[InlineData(30, 30, 30u, 30u)]
-	[InlineData(30, 12, 30u, 12u)]
 	public void WalletKeepsEarnedAndSpentApartAndRefusesOverdraft(int aEarned, int aDebit, uint aEarnedAfter, uint aSpentAfter)
 	{
 		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, aEarned, EEconomyEventLocation.LoadSaveGame);

@@ -16,6 +16,9 @@ public class QRTests : GameTest
 	public override void Dispose()
 	{
 		QRCodeHandler.StopCodeReader();
+		// The reader thread ends at its next turn: the next test's reader must not run beside it.
+		System.Reflection.FieldInfo lThread = typeof(QRCodeHandler).GetField("m_ReaderThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		SpinWait.SpinUntil(() => lThread.GetValue(null) == null, 10000);
 		CameraDevice.Instance.ClearImage();
 		base.Dispose();
 	}
@@ -30,7 +33,6 @@ public class QRTests : GameTest
 	[Fact]
 	public void SharedCodeGivesReceiverThePowerAtSendersLevel()
 	{
-		CollectionTests.ClearPowerLists();
 		ScanTests.StartWithFirstPowerOnly();
 		FrimaEngine.MonoSingleton<TutorialManager>.Instance.LoadTutorialScreen();	// as the boot does
 		// The share video (a first share plays it), as the video cache leaves it on the device.
