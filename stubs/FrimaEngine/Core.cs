@@ -23,7 +23,9 @@ namespace FrimaEngine
 					T lFound = (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 					if ((UnityEngine.Object)lFound == null)
 					{
+						// Made here, it belongs to no scene: it lives for the whole run.
 						GameObject lGO = new GameObject(typeof(T).Name);
+						UnityEngine.Object.DontDestroyOnLoad(lGO);
 						lFound = lGO.AddComponent<T>();
 					}
 					Register(lFound);
@@ -38,7 +40,8 @@ namespace FrimaEngine
 		{
 			if ((UnityEngine.Object)mInstance == aInstance) return;
 			mInstance = aInstance;
-			UnityEngine.Object.DontDestroyOnLoad(aInstance.transform.root.gameObject);
+			// The launcher scene's managers (held before any level loads) are kept for the run; one that a later scene holds dies with it.
+			if (Application.loadedLevelName == string.Empty) UnityEngine.Object.DontDestroyOnLoad(aInstance.transform.root.gameObject);
 			MonoSingleton<T> lSingleton = aInstance as MonoSingleton<T>;
 			if (lSingleton != null && !lSingleton.mInitDone)
 			{

@@ -31,9 +31,7 @@ namespace UnityEngine
 				Time.sFixedTime += Time.fixedDeltaTime;
 				RunStarts();
 				ForEach(m => m.FixedUpdate);
-				// Bodies move by their velocity, slowed by their drag as Unity does (no gravity: scenes have no ground to stand on).
-				foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>())
-					if (!r.isKinematic && r.velocity != Vector3.zero) { r.velocity *= Mathf.Clamp01(1f - r.drag * Time.fixedDeltaTime); r.transform.position += r.velocity * Time.fixedDeltaTime; }
+				Physics.Simulate(Time.fixedDeltaTime);
 				Coroutine.Run(Coroutine.Wait.Fixed);
 			}
 			Time.sInFixed = false;
@@ -108,6 +106,7 @@ namespace UnityEngine
 			Object.sDestroyQueue.Clear(); Object.sDelayedDestroy.Clear();
 			MonoBehaviour.sBehaviours.Clear(); MonoBehaviour.sStartPending.Clear(); MonoBehaviour.sInvocations.Clear(); Coroutine.sRunning.Clear();
 			AssetStandIn.Clear();
+			Physics.Clear();
 			Input.Clear();
 			QuitRequested = sQuitSent = false; sPendingLevel = null; LevelLoaded = null;
 			Application.sLoadedLevelName = ""; Application.sLoadedLevel = 0;

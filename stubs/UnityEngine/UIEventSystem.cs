@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.EventSystems): EventSystem, event data, handler interfaces, EventTrigger, UIBehaviour.
+// Stand-in for the Unity engine (UnityEngine.EventSystems): EventSystem (with its input module's pointer press, release and click), event data, handler interfaces, EventTrigger, UIBehaviour.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -71,7 +71,7 @@ namespace UnityEngine.EventSystems
 
 		public static EventSystem current
 		{
-			get { return mSystems.Count > 0 ? mSystems[mSystems.Count - 1] : null; }
+			get { mSystems.RemoveAll(s => s == null); return mSystems.Count > 0 ? mSystems[mSystems.Count - 1] : null; }
 			set { if (value != null) { mSystems.Remove(value); mSystems.Add(value); } }
 		}
 		protected override void OnEnable() { mSystems.Remove(this); mSystems.Add(this); }
@@ -81,6 +81,59 @@ namespace UnityEngine.EventSystems
 		public bool alreadySelecting { get { return mSelecting; } }
 		public bool IsPointerOverGameObject() { return false; }
 		public bool IsPointerOverGameObject(int aPointerId) { return false; }
+
+		// As the input module does each frame: a press of the first mouse button (or a touch) goes down to the handler above the
+		// raycast target under the pointer, its release goes up to that handler, then a click if it is released over it.
+		PointerEventData mPress;
+		void Update()
+		{
+			if (current != this) return;
+			if (Input.GetMouseButtonDown(0))
+			{
+				mPress = new PointerEventData(this) { position = Input.mousePosition, pressPosition = Input.mousePosition, eligibleForClick = true, clickTime = Time.unscaledTime, clickCount = 1 };
+				mPress.pointerEnter = mPress.rawPointerPress = RaycastTarget(mPress.position);
+				mPress.pointerPress = Execute<IPointerDownHandler>(mPress.rawPointerPress, h => h.OnPointerDown(mPress)) ?? Handler<IPointerClickHandler>(mPress.rawPointerPress);
+			}
+			if (Input.GetMouseButtonUp(0) && mPress != null)
+			{
+				PointerEventData lData = mPress;
+				mPress = null;
+				lData.delta = (Vector2)Input.mousePosition - lData.position;
+				lData.position = Input.mousePosition;
+				Execute<IPointerUpHandler>(lData.pointerPress, h => h.OnPointerUp(lData));
+				if (lData.pointerPress != null && Handler<IPointerClickHandler>(RaycastTarget(lData.position)) == lData.pointerPress)
+					Execute<IPointerClickHandler>(lData.pointerPress, h => h.OnPointerClick(lData));
+			}
+		}
+
+		// The first hit of the enabled raycasters, the canvas with the highest sorting order first.
+		static GameObject RaycastTarget(Vector2 aPosition)
+		{
+			List<UI.GraphicRaycaster> lRaycasters = new List<UI.GraphicRaycaster>(FindObjectsOfType<UI.GraphicRaycaster>());
+			lRaycasters.RemoveAll(r => !r.isActiveAndEnabled);
+			lRaycasters.Sort((a, b) => Order(b).CompareTo(Order(a)));
+			foreach (UI.GraphicRaycaster r in lRaycasters)
+			{
+				GameObject lHit = r.Hit(aPosition);
+				if (lHit != null) return lHit;
+			}
+			return null;
+		}
+		static int Order(Component aRaycaster) { Canvas c = aRaycaster.GetComponentInParent<Canvas>(); return c != null ? c.sortingOrder : 0; }
+
+		// The nearest object from aTarget up that has a handler of type T.
+		static GameObject Handler<T>(GameObject aTarget) where T : class, IEventSystemHandler
+		{
+			for (Transform t = aTarget != null ? aTarget.transform : null; t != null; t = t.parent)
+				foreach (Component c in t.GetComponents<Component>()) if (c is T && (!(c is Behaviour) || ((Behaviour)c).isActiveAndEnabled)) return t.gameObject;
+			return null;
+		}
+		static GameObject Execute<T>(GameObject aTarget, Action<T> aCall) where T : class, IEventSystemHandler
+		{
+			GameObject lHandler = Handler<T>(aTarget);
+			if (lHandler != null) foreach (Component c in lHandler.GetComponents<Component>()) if (c is T) aCall((T)(object)c);
+			return lHandler;
+		}
 
 		public void SetSelectedGameObject(GameObject aSelected) { SetSelectedGameObject(aSelected, new BaseEventData(this)); }
 		public void SetSelectedGameObject(GameObject aSelected, BaseEventData aData)

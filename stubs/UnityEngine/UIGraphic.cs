@@ -129,6 +129,21 @@ namespace UnityEngine.UI
 	public class GraphicRaycaster : BaseRaycaster
 	{
 		public bool ignoreReversedGraphics = true;
+
+		// The last drawn raycast target under the screen point among the graphics of its canvas; a graphic with no
+		// RectTransform is not laid out, and nothing meets it.
+		internal GameObject Hit(Vector2 aScreenPoint)
+		{
+			Canvas lCanvas = GetComponentInParent<Canvas>();
+			Camera lCamera = lCanvas != null && lCanvas.renderMode != RenderMode.ScreenSpaceOverlay ? lCanvas.worldCamera : null;
+			Graphic[] lGraphics = GetComponentsInChildren<Graphic>();
+			for (int i = lGraphics.Length - 1; i >= 0; i--)
+			{
+				Graphic g = lGraphics[i];
+				if (g.raycastTarget && g.isActiveAndEnabled && g.rectTransform != null && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, aScreenPoint, lCamera)) return g.gameObject;
+			}
+			return null;
+		}
 	}
 
 	public abstract class LayoutGroup : UIBehaviour

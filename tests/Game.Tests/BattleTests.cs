@@ -36,18 +36,26 @@ public class BattleTests : GameTest
 	internal static CombatManager Combat { get { return MonoSingleton<CombatManager>.Instance; } }
 	internal static EnemySpawnManager Spawner { get { return MonoSingleton<EnemySpawnManager>.Instance; } }
 
-	/// <summary>What the battle scene holds: the entrance, then one zone per fight along -x.</summary>
+	/// <summary>What the battle scene holds: its event system, the ground, the entrance, then one zone per fight along -x.</summary>
 	internal static void BuildArena(int aZoneCount)
 	{
+		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+		GameObject lGround = new GameObject("Ground");
+		lGround.layer = LayerConstants.GROUND;
+		lGround.transform.position = new Vector3(-15f * aZoneCount, -0.5f, 0f);
+		lGround.AddComponent<BoxCollider>().size = new Vector3(30f * aZoneCount + 60f, 1f, 80f);
 		GameObject lEntrance = new GameObject("Entrance");
 		GameObject lSpawn = new GameObject("CharacterSpawnPoint");
 		lSpawn.transform.parent = lEntrance.transform;
+		lEntrance.transform.position = new Vector3(15f, 0f, 0f);
 		lEntrance.AddComponent<CombatZoneEntrance>().m_CharacterSpawnPoint = lSpawn.AddComponent<CharacterSpawnPoint>();
 		for (int i = 0; i < aZoneCount; i++)
 		{
 			GameObject lZone = new GameObject("CombatZone" + i);
 			lZone.transform.position = new Vector3(-30f * i, 0f, 0f);
-			lZone.AddComponent<BoxCollider>().isTrigger = true;
+			BoxCollider lTrigger = lZone.AddComponent<BoxCollider>();
+			lTrigger.isTrigger = true;
+			lTrigger.size = new Vector3(20f, 4f, 20f);
 			CombatZone lCombatZone = lZone.AddComponent<CombatZone>();
 			lCombatZone.m_Center = Child(lZone, "Center", Vector3.zero);
 			lCombatZone.m_SpecificCamMoveTo = new CamMoveTo(null, 0f);
@@ -85,26 +93,38 @@ public class BattleTests : GameTest
 		KnightController lKnight = Combat.GetControlledKnight();
 		Assert.True(RunUntil(() => lKnight.IsListeningInput, 15f));
 		if (aEnterFirstZone) EnterZone(0);
-		Assert.True(!aEnterFirstZone || RunUntil(() => Spawner.IsFightOngoing(), 10f));
 		return lKnight;
 	}
 
-	internal static void EnterZone(int aIndex)
+	/// <summary>A finger on the gameplay panel at the screen point of aWorld, as the main camera sees it, lifted the next frame.</summary>
+	internal static void Touch(Vector3 aWorld)
 	{
-		CombatZone lZone = UnityEngine.Object.FindObjectsOfType<CombatZone>().First(z => z.name == "CombatZone" + aIndex);
-		lZone.SendMessage("OnTriggerEnter", Combat.GetControlledKnight().GetComponent<Collider>());
+		InputStandIn.Touch(Camera.main.WorldToScreenPoint(aWorld));
+		Run(0.1f);
 	}
 
-	/// <summary>The controlled knight fights until the zone's waves are over; each swing's hit is its animation's event.</summary>
+	/// <summary>The player taps the ground towards the zone's middle, at most 10 units ahead, until the knight walks into its trigger.</summary>
+	internal static void EnterZone(int aIndex)
+	{
+		Vector3 lCenter = UnityEngine.Object.FindObjectsOfType<CombatZone>().First(z => z.name == "CombatZone" + aIndex).transform.position;
+		Assert.True(RunUntil(() =>
+		{
+			Vector3 lKnight = Combat.GetControlledKnight().transform.position;
+			Touch(lKnight + (lCenter - lKnight).normalized * Mathf.Min(10f, (lCenter - lKnight).magnitude));
+			Run(0.5f);
+			return Spawner.IsFightOngoing();
+		}, 20f));
+	}
+
+	/// <summary>The player taps the enemies until the zone's waves are over; each swing's hit is its animation's event.</summary>
 	internal static void FightZone()
 	{
 		Assert.True(RunUntil(() =>
 		{
 			KnightController lKnight = Combat.GetControlledKnight();
-			foreach (CharacterController lEnemy in Combat.GetEnemyList().ToArray())
-			{
-				if (lKnight.AttackTarget(lEnemy.transform)) lKnight.SendMessage("OnMeleeHit");
-			}
+			CharacterController lEnemy = Combat.GetEnemyList().FirstOrDefault(e => !e.IsDead());
+			if (lEnemy != null && lKnight.IsListeningInput) Touch(lEnemy.transform.position + Vector3.up);
+			if (lKnight.CompareState(KNIGHT_STATE.ATTACK)) lKnight.SendMessage("OnMeleeHit");
 			return !Spawner.IsFightOngoing();
 		}, 60f));
 	}

@@ -56,8 +56,15 @@ public class WorldMapTests : ProgressionGameTest
 			Run(2f);
 		}
 		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+		GameObject lGround = new GameObject("Ground");
+		lGround.layer = LayerConstants.GROUND;
+		lGround.transform.position = new Vector3(100f, -0.5f, 100f);
+		lGround.AddComponent<BoxCollider>().size = new Vector3(400f, 1f, 400f);
 		GameObject lFortrex = new GameObject("WorldMapFortrex");
 		lFortrex.AddComponent<Rigidbody>();
+		BoxCollider lBody = lFortrex.AddComponent<BoxCollider>();
+		lBody.center = new Vector3(0f, 1.5f, 0f);
+		lBody.size = new Vector3(4f, 3f, 6f);
 		FortrexController lController = lFortrex.AddComponent<FortrexController>();
 		lController.mVisual = new GameObject("Visual");
 		lController.mVisual.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
@@ -66,6 +73,7 @@ public class WorldMapTests : ProgressionGameTest
 		lController.m_ZoneVehicles = new List<ZoneVehicle>();
 		GameObject lCamera = new GameObject("Main Camera");
 		lCamera.tag = "MainCamera";
+		lCamera.transform.rotation = Quaternion.Euler(55f, 0f, 0f);
 		lCamera.AddComponent<Camera>();
 		lCamera.AddComponent<Animator>();
 		new GameObject("AudioListener").transform.SetParent(lCamera.transform);
@@ -143,13 +151,15 @@ public class WorldMapTests : ProgressionGameTest
 		NavigationTests.Tap("Close");
 		Assert.Null(Shown<WorldMinimapPopup>());
 
-		// Physics is not simulated: the vehicle is put where driving would have brought it.
-		Vector3 lDriven = new Vector3(12f, 0f, 30f);
-		MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position = lDriven;
+		// A tap on the ground drives the vehicle there.
+		Transform lFortrex = MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform;
+		Vector3 lTapped = new Vector3(12f, 0f, 30f);
+		InputStandIn.Touch(Camera.main.WorldToScreenPoint(lTapped));
+		Assert.True(RunUntil(() => Vector3.Distance(lFortrex.position, lTapped) < 2f, 10f));
 		NavigationTests.Tap("Back", 2f);
 		Assert.Equal(EScene.MainMenu, Screens.CurrentLevel);
 		Assert.NotNull(Shown<MainMenuUI>());
-		Assert.Equal(lDriven, MonoSingleton<NavigationManager>.Instance.m_FortrexPos);
+		Assert.True(Vector3.Distance(lTapped, MonoSingleton<NavigationManager>.Instance.m_FortrexPos) < 2f);
 	}
 
 	/// <summary>Drives the vehicle next to the first mission cube of the map, as far as the cube's detection.</summary>
