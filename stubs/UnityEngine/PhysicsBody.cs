@@ -75,7 +75,8 @@ namespace UnityEngine
 			foreach (Rigidbody r in Object.FindObjectsOfType<Rigidbody>())
 			{
 				if (!r.gameObject.activeInHierarchy) continue;
-				Collider lBody = Array.Find(lAll, c => !c.isTrigger && c.attachedRigidbody == r);
+				Collider lBody = r.GetComponent<Collider>();
+				if (Array.IndexOf(lAll, lBody) < 0 || lBody.isTrigger) lBody = Array.Find(lAll, c => !c.isTrigger && c.attachedRigidbody == r);
 				if (!r.isKinematic)
 				{
 					if (r.useGravity) r.velocity += gravity * aStep;

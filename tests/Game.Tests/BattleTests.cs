@@ -116,13 +116,13 @@ public class BattleTests : GameTest
 		}, 20f));
 	}
 
-	/// <summary>The player taps the enemies until the zone's waves are over; each swing's hit is its animation's event.</summary>
+	/// <summary>The player taps the nearest enemy until the zone's waves are over; each swing's hit is its animation's event.</summary>
 	internal static void FightZone()
 	{
 		Assert.True(RunUntil(() =>
 		{
 			KnightController lKnight = Combat.GetControlledKnight();
-			CharacterController lEnemy = Combat.GetEnemyList().FirstOrDefault(e => !e.IsDead());
+			CharacterController lEnemy = Combat.GetEnemyList().Where(e => !e.IsDead()).OrderBy(e => Vector3.Distance(e.transform.position, lKnight.transform.position)).FirstOrDefault();
 			if (lEnemy != null && lKnight.IsListeningInput) Touch(lEnemy.transform.position + Vector3.up);
 			if (lKnight.CompareState(KNIGHT_STATE.ATTACK)) lKnight.SendMessage("OnMeleeHit");
 			return !Spawner.IsFightOngoing();
@@ -158,6 +158,15 @@ public class BattleTests : GameTest
 	{
 		FrimaEngine.MonoSingleton<AnalyticsManager>.Instance.CompleteInitialization();
 		StartBattle(Mission("Mission01"));
+		// The debug key I throws a walking enemy up: it falls, lands on the ground, and the zone's fight can still end.
+		EnemyController lKnocked = null;
+		Assert.True(RunUntil(() =>
+		{
+			if (InputStandIn.Pending == 0) InputStandIn.PressKey(KeyCode.I);
+			return (lKnocked = Combat.GetEnemyList().OfType<EnemyController>().FirstOrDefault(e => e.CompareState(ENEMY_STATE.FALL))) != null;
+		}, 10f));
+		Assert.True(RunUntil(() => !lKnocked.CompareState(ENEMY_STATE.FALL), 20f));
+		Assert.True(lKnocked.IsGrounded());
 		FightZone();
 		OpenLastChest();
 		Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.Resultscreen, 30f));

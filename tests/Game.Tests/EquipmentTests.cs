@@ -84,4 +84,27 @@ public class EquipmentTests : ProgressionGameTest
 		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
 		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
 	}
+
+	// Job 21: each visit to the equipment room from the main menu has the room's own knight stand, so the second visit switches knights too.
+	[Fact]
+	public void SecondVisitToTheEquipmentRoomSwitchesKnights()
+	{
+		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
+		UnityEngine.PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == "KnightUpgradeRoom") new UnityEngine.GameObject("KnightStand").AddComponent<EquipmentKnigthSpawnManager>(); };
+		WorldMapTests.OpenMainMenu();
+		for (int i = 0; i < 2; i++)
+		{
+			NavigationTests.Tap("Equipment", 2f);
+			MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.KnightEquipmentScreen);
+			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
+			Run(0.2f);
+			KnightEquipmentScreen lScreen = UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>();
+			Assert.True(lScreen.m_NextKnightButton.Press());
+			Assert.Equal(EKnightType.Lance, EquipmentKnigthSpawnManager.Instance.CurrentKnightType);
+			Run(0.2f);
+			Assert.True(lScreen.m_BackButton.Press());
+			Run(2f);
+			Assert.Equal(EScene.MainMenu, MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel);
+		}
+	}
 }

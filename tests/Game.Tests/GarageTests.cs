@@ -100,4 +100,27 @@ public class GarageTests : ProgressionGameTest
 		Assert.True(Screen.m_PanelPart[0].m_ButtonBuild.activeSelf);
 		Assert.False(Screen.m_PanelPart[0].m_ButtonUpgrade.activeSelf);
 	}
+
+	// Job 22: the garage entered twice from the main menu has one manager each time, whose screen takes an upgrade.
+	[Fact]
+	public void SecondVisitToTheGarageHasOneManager()
+	{
+		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == "Garage") UnityEngine.Object.Instantiate(Resources.Load("Garage/Garage")); };
+		WorldMapTests.OpenMainMenu();
+		for (int i = 0; i < 2; i++)
+		{
+			NavigationTests.Tap("FortrexButton");
+			NavigationTests.Tap("Garage");
+			Assert.True(RunUntil(() => Screen != null && MonoSingleton<GarageManager>.Instance.CurrentVehicule != null, 5f));
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<GarageManager>());
+			Assert.True(Screen.m_BackButton.Press());
+			Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.MainMenu && UnityEngine.Object.FindObjectOfType<MainMenuUI>() != null, 5f));
+		}
+		for (int n = 0; n < 5; n++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(Load<Blueprint>("Blueprints/ClayVehiclePart1"), EEconomyEventLocation.LoadSaveGame);
+		NavigationTests.Tap("FortrexButton");
+		NavigationTests.Tap("Garage");
+		Assert.True(RunUntil(() => Screen != null && MonoSingleton<GarageManager>.Instance.CurrentVehicule != null, 5f));
+		Assert.True(Press(Screen.m_PanelPart[0].m_ButtonUpgrade));
+		Assert.True(Part(0).UpgradeTimer.Ongoing);
+	}
 }

@@ -51,7 +51,7 @@ public class PowerTests : GameTest
 		// The knight prefabs name no shield bone yet (Assets/Knights): the shield part stands in for it.
 		if (lKnight.KnightVisualRef.ShieldBone == null) lKnight.KnightVisualRef.ShieldBone = lKnight.GetShieldTransform();
 		Assert.True(RunUntil(() => lKnight.IsListeningInput, 15f));
-		UnityEngine.Object.FindObjectOfType<CombatZone>().SendMessage("OnTriggerEnter", lKnight.GetComponent<Collider>());
+		BattleTests.EnterZone(0);
 		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetEnemyList().Count > 0, 10f));
 		return lKnight;
 	}
@@ -127,8 +127,6 @@ public class PowerTests : GameTest
 			}
 			return lSlot.PowerReadyState.activeSelf;
 		}, 15f));
-		// Scenes have no ground: bodies stop as its friction would stop them.
-		foreach (Rigidbody lBody in UnityEngine.Object.FindObjectsOfType<Rigidbody>()) lBody.Sleep();
 		// Cast on the next wave, as it comes.
 		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetEnemyList().Count(e => !e.IsDead()) >= 2, 10f));
 		var lHP = MonoSingleton<CombatManager>.Instance.GetEnemyList().ToDictionary(e => e, e => e.HP);
