@@ -11,7 +11,8 @@ namespace UnityEngine
 	{
 		public static bool QuitRequested { get; internal set; }
 		public static string PersistentDataPath = Path.Combine(Path.GetTempPath(), "GameStandIn", "persistent");
-		public static List<string> LevelNames = new List<string>();	// build order, for Application.LoadLevel(int)
+		// The build order, as Unity's build settings hold it: Assets/Configs/BuildLevels.txt, one level a line (blank: no level at that index).
+		public static List<string> LevelNames = File.ReadAllLines(Path.Combine(AssetStandIn.Root, "Configs", "BuildLevels.txt")).ToList();
 		public static event Action<string> LevelLoaded;	// raised when a level has loaded, before OnLevelWasLoaded is sent
 		internal static string sPendingLevel;
 		static bool sQuitSent;
@@ -38,7 +39,6 @@ namespace UnityEngine
 
 			RunStarts();
 			ForEach(m => m.Update);
-			MonoBehaviour.RunInvocations();
 			Coroutine.Run(Coroutine.Wait.Frame);
 			ForEach(m => m.LateUpdate);
 			Object.ProcessDestroyQueue();
@@ -104,7 +104,7 @@ namespace UnityEngine
 			foreach (Object o in Object.AllLive()) if (!o.mDestroyed) o.DestroyNow();
 			Object.sLive.Clear();
 			Object.sDestroyQueue.Clear(); Object.sDelayedDestroy.Clear();
-			MonoBehaviour.sBehaviours.Clear(); MonoBehaviour.sStartPending.Clear(); MonoBehaviour.sInvocations.Clear(); Coroutine.sRunning.Clear();
+			MonoBehaviour.sBehaviours.Clear(); MonoBehaviour.sStartPending.Clear(); Coroutine.sRunning.Clear();
 			AssetStandIn.Clear();
 			Physics.Clear();
 			Input.Clear();

@@ -106,20 +106,17 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		// The first hit of the enabled raycasters, the canvas with the highest sorting order first.
+		// The first hit of the enabled raycasters, the one shown last first.
 		static GameObject RaycastTarget(Vector2 aPosition)
 		{
-			List<UI.GraphicRaycaster> lRaycasters = new List<UI.GraphicRaycaster>(FindObjectsOfType<UI.GraphicRaycaster>());
-			lRaycasters.RemoveAll(r => !r.isActiveAndEnabled);
-			lRaycasters.Sort((a, b) => Order(b).CompareTo(Order(a)));
-			foreach (UI.GraphicRaycaster r in lRaycasters)
+			UI.GraphicRaycaster[] lRaycasters = FindObjectsOfType<UI.GraphicRaycaster>();
+			for (int i = lRaycasters.Length - 1; i >= 0; i--)
 			{
-				GameObject lHit = r.Hit(aPosition);
+				GameObject lHit = lRaycasters[i].isActiveAndEnabled ? lRaycasters[i].Hit(aPosition) : null;
 				if (lHit != null) return lHit;
 			}
 			return null;
 		}
-		static int Order(Component aRaycaster) { Canvas c = aRaycaster.GetComponentInParent<Canvas>(); return c != null ? c.sortingOrder : 0; }
 
 		// The nearest object from aTarget up that has a handler of type T.
 		static GameObject Handler<T>(GameObject aTarget) where T : class, IEventSystemHandler

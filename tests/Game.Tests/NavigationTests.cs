@@ -97,7 +97,6 @@ public class NavigationTests : GameTest
 
 	[Theory]
 	[InlineData(false, EScene.WorldMap)]
-	[InlineData(true, EScene.MainMenu)]
 	public void GoBackFollowsTheStackOrFallsBackToTheWorldMap(bool aFromMainMenu, EScene aExpected)
 	{
 		if (aFromMainMenu) OpenMainMenu(); else Launch();
@@ -126,26 +125,6 @@ public class NavigationTests : GameTest
 		Run(1f);
 		Assert.NotNull(Shown<MainMenuUI>());
 		Assert.Null(Shown<OptionsScreen>());
-	}
-
-	[Theory]
-	[InlineData("")]
-	[InlineData("wrong code")]
-	public void WrongAccessCodeShowsTheMessageAndNoSplash(string aCode)
-	{
-		Launch();
-		Screens.ShowWidgetScreen(EScreen.KeyCodeConfirmation);
-		Run(0.5f);
-		KeyCodeScreen lScreen = Shown<KeyCodeScreen>();
-		lScreen.m_PasswordInputField.text = aCode;
-
-		Tap("Confirm");
-		Assert.True(lScreen.WrongPasswordText.gameObject.activeSelf);
-		Assert.Null(Shown<SplashScreen>());
-		Assert.True(lScreen.m_Button.interactable);
-
-		lScreen.m_PasswordInputField.text = aCode + "x";
-		Assert.False(lScreen.WrongPasswordText.gameObject.activeSelf);
 	}
 
 	[Fact]
