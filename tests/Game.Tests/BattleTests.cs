@@ -308,7 +308,8 @@ public class BossBattleTests : GameTest, IClassFixture<ServerFixture>
 		List<Type> lPhases = new List<Type>();
 		Assert.True(RunUntil(() =>
 		{
-			if (lKnight.AttackTarget(lJestro.transform)) lKnight.SendMessage("OnMeleeHit");
+			if (lKnight.IsListeningInput) BattleTests.Touch(lJestro.transform.position + Vector3.up);
+			if (lKnight.CompareState(KNIGHT_STATE.ATTACK)) lKnight.SendMessage("OnMeleeHit");
 			JestroPhase lPhase = lJestro.GetComponent<JestroPhase>();
 			if (lPhase != null && !lPhases.Contains(lPhase.GetType())) lPhases.Add(lPhase.GetType());
 			return lJestro.IsDead();
