@@ -3,6 +3,7 @@
 // time and reads the player's actions from standard input, one a line:
 //   tap NAME     presses the active button whose GameObject is named NAME
 //   key K        presses the key K (a UnityEngine.KeyCode name, e.g. Escape)
+//   touch X Y    touches the screen at pixel (X, Y) and lifts the finger the next frame
 //   type TEXT    types TEXT into the active input field, in place of what it held
 //   wait SECONDS runs the game for that long
 //   quit         quits the game; so does the end of the input
@@ -138,6 +139,13 @@ public static class Program
 				return 0.5f;
 			case "type":
 				if (!Type(lArgument)) Console.WriteLine("no active input field");
+				return 0.5f;
+			case "touch":
+				string[] lXY = lArgument.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				float lX, lY;
+				if (lXY.Length == 2 && float.TryParse(lXY[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lX)
+					&& float.TryParse(lXY[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lY)) InputStandIn.Touch(new Vector2(lX, lY));
+				else Console.WriteLine("touch needs X Y");
 				return 0.5f;
 			case "wait":
 				float lSeconds;

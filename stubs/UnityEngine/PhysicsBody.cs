@@ -28,7 +28,6 @@ namespace UnityEngine
 		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~4, AllLayers = -1;
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		static readonly bool[,] mIgnoredLayers = new bool[32, 32];
-		static readonly RaycastHit[] mNoHits = new RaycastHit[0];
 
 		// Rays and swept spheres meet the enabled colliders of active objects on the mask's layers by their world bounds.
 		public static bool Raycast(Vector3 aOrigin, Vector3 aDirection, float aMaxDistance = Mathf.Infinity, int aLayerMask = DefaultRaycastLayers) { RaycastHit h; return Raycast(new Ray(aOrigin, aDirection), out h, aMaxDistance, aLayerMask); }

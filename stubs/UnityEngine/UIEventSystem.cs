@@ -90,15 +90,14 @@ namespace UnityEngine.EventSystems
 			if (current != this) return;
 			if (Input.GetMouseButtonDown(0))
 			{
-				mPress = new PointerEventData(this) { position = Input.mousePosition, pressPosition = Input.mousePosition, eligibleForClick = true, clickTime = Time.unscaledTime, clickCount = 1 };
-				mPress.pointerEnter = mPress.rawPointerPress = RaycastTarget(mPress.position);
+				mPress = new PointerEventData(this) { position = Input.mousePosition, pressPosition = Input.mousePosition };
+				mPress.rawPointerPress = RaycastTarget(mPress.position);
 				mPress.pointerPress = Execute<IPointerDownHandler>(mPress.rawPointerPress, h => h.OnPointerDown(mPress)) ?? Handler<IPointerClickHandler>(mPress.rawPointerPress);
 			}
 			if (Input.GetMouseButtonUp(0) && mPress != null)
 			{
 				PointerEventData lData = mPress;
 				mPress = null;
-				lData.delta = (Vector2)Input.mousePosition - lData.position;
 				lData.position = Input.mousePosition;
 				Execute<IPointerUpHandler>(lData.pointerPress, h => h.OnPointerUp(lData));
 				if (lData.pointerPress != null && Handler<IPointerClickHandler>(RaycastTarget(lData.position)) == lData.pointerPress)
