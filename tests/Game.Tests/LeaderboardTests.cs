@@ -8,7 +8,7 @@ using FrimaEngine;
 using UnityEngine;
 using Xunit;
 
-public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
+public class LeaderboardTests : ProgressionGameTest, IClassFixture<ServerFixture>
 {
 	readonly ServerFixture mServer;
 
@@ -36,7 +36,8 @@ public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
 
 	static LeaderboardPopup ShowLeaderboard()
 	{
-		MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.LeaderboardPopup);
+		WorldMapTests.BuildMap(EZone.Onboarding, null);
+		NavigationTests.Tap("Leaderboard");
 		RunUntil(() => UnityEngine.Object.FindObjectOfType<LeaderboardPopup>() != null, 5f);
 		LeaderboardPopup lPopup = UnityEngine.Object.FindObjectOfType<LeaderboardPopup>();
 		RunUntil(() => !lPopup.m_LoadingBox.activeSelf, 10f);
@@ -94,9 +95,9 @@ public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
 	public void WeeklyBossIsChosenAmongBeatenOnceTwoAreBeaten(int aBossMissions)
 	{
 		SignInTests.StartLegoId(mServer.Url);	// the configured game server, before the progression asks it for the weekly reset
-		BattleTests.Setup();
 		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
 		BossProgressionManager lBosses = MonoSingleton<ProgressionManager>.Instance.BossProgressionManager;
+		lBosses.UpdateNextWeeklyBossTime();	// as the boot asks once it has loaded the save (Starter.LaunchGame)
 		Assert.True(RunUntil(() => lBosses.IsNeedToSpawnNewWeeklyBoss(), 10f));
 		List<EEnemy> lBeaten = new List<EEnemy>();
 		WorldZone lZone = null;
