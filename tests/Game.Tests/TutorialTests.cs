@@ -55,8 +55,11 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 	void DriveToMissionAndWinItsBattle(ETutorialStep aMarkerStep, int aMission)
 	{
 		Assert.True(RunUntil(() => Tutorial.GetCurrentSubStep() == aMarkerStep && MonoSingleton<WorldMapManager>.IsInstantiated && MonoSingleton<WorldMapManager>.Instance.IsReadyForTutorial, 20f));
-		Run(1f);
-		WorldMapTests.DriveToMission(mMap, 3f, aMission);
+		// The tutorial's arrow points at the mission's cube: a tap on the ground beside it drives the vehicle there.
+		Transform lCube = null;
+		Assert.True(RunUntil(() => (lCube = Tutorial.GetTutorialArrow().GetTarget()) != null && lCube.GetComponent<CombatCube>() != null, 10f));
+		Assert.Equal(mMap.m_SpawnManager.MissionSpawnList[aMission], lCube.GetComponent<CombatCube>());
+		InputStandIn.Touch(Camera.main.WorldToScreenPoint(lCube.position + new Vector3(3f, 0f, 0f)));
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatCamera>() != null, 20f));
 		UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>().OnDoorOpened();	// the door animation's event
 		if (aMission > 0)
@@ -73,7 +76,9 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 			Assert.True(RunUntil(() => BattleTests.Spawner.IsFightOngoing(), 10f));
 			BattleTests.FightZone();
 		}
-		BattleTests.OpenLastChest();
+		LootChest lChest = null;
+		Assert.True(RunUntil(() => (lChest = UnityEngine.Object.FindObjectOfType<LootChest>()) != null, 10f));
+		BattleTests.Touch(lChest.transform.position);	// the knight walks to the chest and opens it
 		BattleTests.TapThroughEndEvent();
 		CombatResultScreenWin lResult = null;
 		Assert.True(RunUntil(() => (lResult = UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>()) != null, 30f));

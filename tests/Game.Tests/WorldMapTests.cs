@@ -170,10 +170,10 @@ public class WorldMapTests : ProgressionGameTest
 		Assert.True(Vector3.Distance(lTapped, MonoSingleton<NavigationManager>.Instance.m_FortrexPos) < 2f);
 	}
 
-	/// <summary>Drives the vehicle next to a mission cube of the map (the first unless told), as far as the cube's detection.</summary>
-	internal static void DriveToMission(WorldZone aZone, float aDistance, int aMission = 0)
+	/// <summary>Drives the vehicle next to the first mission cube of the map, as far as the cube's detection.</summary>
+	static void DriveToMission(WorldZone aZone, float aDistance)
 	{
-		MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position = aZone.m_SpawnManager.MissionSpawnList[aMission].transform.position + new Vector3(aDistance, 0f, 0f);
+		MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position = aZone.m_SpawnManager.MissionSpawnList[0].transform.position + new Vector3(aDistance, 0f, 0f);
 		Run(0.5f);
 	}
 
