@@ -113,7 +113,7 @@ public class EquipmentKnigthSpawnManager : MonoSingleton<EquipmentKnigthSpawnMan
 			yield break;
 		}
 		lKnight.GetComponent<KnightVisualController>().SetKnightActive(true);
-		yield return StartCoroutine(lKnight.GetComponent<KnightVisualController>().SetUpgradeFX(m_UpgradeFXHandler));
+		StartCoroutine(lKnight.GetComponent<KnightVisualController>().SetUpgradeFX(m_UpgradeFXHandler));
 		if (OnKnightMovedToIdlePosition != null)
 		{
 			OnKnightMovedToIdlePosition();
