@@ -103,6 +103,20 @@ namespace UnityEngine.UI
 
 	public class GraphicRaycaster : BaseRaycaster
 	{
+		// The last drawn graphic under the screen point among those of its (overlay) canvas; a graphic with no
+		// RectTransform is not laid out, and nothing meets it.
+		internal GameObject Hit(Vector2 aScreenPoint)
+		{
+			Graphic[] lGraphics = GetComponentsInChildren<Graphic>();
+			for (int i = lGraphics.Length - 1; i >= 0; i--)
+			{
+				RectTransform r = lGraphics[i].rectTransform;
+				Vector3 lWorld;
+				if (lGraphics[i].isActiveAndEnabled && r != null && RectTransformUtility.ScreenPointToWorldPointInRectangle(r, aScreenPoint, null, out lWorld)
+					&& r.rect.Contains(r.InverseTransformPoint(lWorld))) return lGraphics[i].gameObject;
+			}
+			return null;
+		}
 	}
 
 	public abstract class LayoutGroup : UIBehaviour

@@ -49,7 +49,7 @@ public class PowerTests : GameTest
 		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetKnightList().Count == 2, 10f));
 		KnightController lKnight = MonoSingleton<CombatManager>.Instance.GetControlledKnight();
 		Assert.True(RunUntil(() => lKnight.IsListeningInput, 15f));
-		UnityEngine.Object.FindObjectOfType<CombatZone>().SendMessage("OnTriggerEnter", lKnight.GetComponent<Collider>());
+		BattleTests.EnterZone(0);
 		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetEnemyList().Count > 0, 10f));
 		return lKnight;
 	}
@@ -130,8 +130,6 @@ public class PowerTests : GameTest
 			}
 			return lSlot.PowerReadyState.activeSelf && lSecond.PowerReadyState.activeSelf;
 		}, 30f));
-		// Scenes have no ground: bodies stop as its friction would stop them.
-		foreach (Rigidbody lBody in UnityEngine.Object.FindObjectsOfType<Rigidbody>()) lBody.Sleep();
 		// Cast on the next wave, as it comes.
 		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetEnemyList().Count(e => !e.IsDead()) >= 2, 10f));
 		var lHP = MonoSingleton<CombatManager>.Instance.GetEnemyList().ToDictionary(e => e, e => e.HP);
