@@ -115,7 +115,7 @@ public class EquipmentTests : ProgressionGameTest
 	public void SecondVisitToTheEquipmentRoomSwitchesKnights()
 	{
 		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
-		UnityEngine.PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == "KnightUpgradeRoom") new UnityEngine.GameObject("KnightStand").AddComponent<EquipmentKnigthSpawnManager>(); };
+		UnityEngine.PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == "KnightUpgradeRoom") BuildRoom(); };
 		WorldMapTests.OpenMainMenu();
 		for (int i = 0; i < 2; i++)
 		{
