@@ -116,15 +116,21 @@ public class BattleTests : GameTest
 		}, 20f));
 	}
 
-	/// <summary>The player taps the nearest enemy until the zone's waves are over; each swing's hit is its animation's event.</summary>
+	/// <summary>The player taps the enemy nearest the knight; a swing's hit is its animation's event.</summary>
+	internal static void TapNearestEnemy()
+	{
+		KnightController lKnight = Combat.GetControlledKnight();
+		CharacterController lEnemy = Combat.GetEnemyList().Where(e => !e.IsDead()).OrderBy(e => Vector3.Distance(e.transform.position, lKnight.transform.position)).FirstOrDefault();
+		if (lEnemy != null && lKnight.IsListeningInput) Touch(lEnemy.transform.position + Vector3.up);
+		if (lKnight.CompareState(KNIGHT_STATE.ATTACK)) lKnight.SendMessage("OnMeleeHit");
+	}
+
+	/// <summary>The player fights until the zone's waves are over.</summary>
 	internal static void FightZone()
 	{
 		Assert.True(RunUntil(() =>
 		{
-			KnightController lKnight = Combat.GetControlledKnight();
-			CharacterController lEnemy = Combat.GetEnemyList().Where(e => !e.IsDead()).OrderBy(e => Vector3.Distance(e.transform.position, lKnight.transform.position)).FirstOrDefault();
-			if (lEnemy != null && lKnight.IsListeningInput) Touch(lEnemy.transform.position + Vector3.up);
-			if (lKnight.CompareState(KNIGHT_STATE.ATTACK)) lKnight.SendMessage("OnMeleeHit");
+			TapNearestEnemy();
 			return !Spawner.IsFightOngoing();
 		}, 60f));
 	}

@@ -117,13 +117,10 @@ public class PowerTests : GameTest
 		CombatPowerUI lSlot = UnityEngine.Object.FindObjectOfType<CombatPowerHUD>().PowerUI[0];
 		CombatPowerUI lSecond = UnityEngine.Object.FindObjectOfType<CombatPowerHUD>().PowerUI[1];
 		Assert.True(lSlot.PowerChargingState.activeSelf);
-		// The knight's swings charge the slots (their hits come from the animation's event).
+		// The knight's swings charge the slots.
 		Assert.True(RunUntil(() =>
 		{
-			foreach (CharacterController lEnemy in MonoSingleton<CombatManager>.Instance.GetEnemyList().ToArray())
-			{
-				if (lKnight.AttackTarget(lEnemy.transform)) lKnight.SendMessage("OnMeleeHit");
-			}
+			BattleTests.TapNearestEnemy();
 			return lSlot.PowerReadyState.activeSelf && lSecond.PowerReadyState.activeSelf;
 		}, 30f));
 		// Cast on the next wave, as it comes.

@@ -103,6 +103,10 @@ public class WorldMapTests : ProgressionGameTest
 			lSpawn.m_GateZone = lGate.AddComponent<GateZone>();
 			lSpawn.m_GateZone.m_LockGO = new GameObject("Lock");
 			lSpawn.m_GateZone.m_KnightZone = EKnightType.None;
+			BoxCollider lGateTrigger = lZoneObject.AddComponent<BoxCollider>();
+			lGateTrigger.isTrigger = true;
+			lGateTrigger.center = new Vector3(0f, 1f, GATE_Z);
+			lGateTrigger.size = new Vector3(20f, 6f, 2f);
 			lZone.m_EnterRequirements = new RData { m_Path = aRequirement };
 			lZone.m_ZoneRequirement = lSpawn;
 		}
@@ -212,11 +216,20 @@ public class WorldMapTests : ProgressionGameTest
 		if (aPowers < 4) Assert.Equal(lPowers.Take(aPowers), MonoSingleton<InventoryManager>.Instance.GetEquippedPowers().Take(aPowers));
 	}
 
+	const float GATE_Z = 20f;
+
+	/// <summary>The player taps the ground short of the zone's gate, then past it: the vehicle drives into the gate's trigger, which shows its requirement screen.</summary>
 	static ZoneRequirementScreen ShowRequirement(WorldZone aZone)
 	{
-		aZone.m_ZoneRequirement.ShowScreen();
+		Transform lFortrex = MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform;
+		InputStandIn.Touch(Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, GATE_Z - 12f)));
+		Assert.True(RunUntil(() => Mathf.Abs(lFortrex.position.z - (GATE_Z - 12f)) < 2f, 10f));
+		Run(1.5f);
+		InputStandIn.Touch(Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, GATE_Z + 6f)));
+		ZoneRequirementScreen lScreen = null;
+		Assert.True(RunUntil(() => (lScreen = Shown<ZoneRequirementScreen>()) != null, 10f));
 		Run(0.5f);
-		return (ZoneRequirementScreen)ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.ZoneRequirementKnight].m_Screen);
+		return lScreen;
 	}
 
 	[Fact]
