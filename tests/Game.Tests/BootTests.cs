@@ -61,6 +61,9 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 			Assert.Contains("Breadcrumb Save Game Creating new save game.", Crittercism.CrittercismRecord.Entries);
 			Assert.True(RunUntil(() => !ScreenManager.Instance.ContainsScreen(EScreenMap.Value[EScreen.FrimaLogo].m_Screen)));
 			Run(0.1f);
+			Assert.Equal("AssetBundleVersion: 1", UnityEngine.Object.FindObjectOfType<GameVersionOverlay>().m_AssetBundleVersion.text);
+			// The weekly reset, asked for once the save is loaded, makes a weekly boss due.
+			Assert.True(RunUntil(() => MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.IsNeedToSpawnNewWeeklyBoss(), 10f));
 			Assert.Contains("GameVersion(Clone)", lShown);
 			Assert.Contains("Flurry analytics initialization completed!", File.ReadAllText(Path.Combine(mPersistentPath, "Resources", "LegoNex.log")));
 

@@ -22,6 +22,10 @@ public class LootTests : ProgressionGameTest
 		BattleTests.FightZone();
 		BattleTests.OpenLastChest();
 		BattleTests.TapThroughEndEvent();
+		// What the screen shows gained: the battle's bits and the end reward.
+		int lShown = 0;
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>() != null
+			&& int.TryParse(UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>().m_MemoryBitsGained.GetComponent<TMPro.TextMeshProUGUI>().text, out lShown), 40f));
 		Assert.True(RunUntil(() => MonoSingleton<ProgressionManager>.Instance.EarnedXP > 0 && Program.Tap("Next"), 40f));
 		Assert.True(RunUntil(() => Program.Tap("BigWorldMap"), 20f));	// shown once the bits are paid and saved
 		Func<int> lBlueprints = () => Enum.GetValues(typeof(EBlueprintEquipmentSlotType)).Cast<EBlueprintEquipmentSlotType>().Sum(s => Inventory.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, s))
@@ -30,7 +34,9 @@ public class LootTests : ProgressionGameTest
 		Assert.True(lScreen.m_blueprints[0].m_BlueprintUIGO.activeSelf && lScreen.m_blueprints[1].m_BlueprintUIGO.activeSelf);
 		Assert.Equal(2, lBlueprints());
 		int lBits = Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit);
-		Assert.True(lBits >= lMission.EndBattleLoot);
+		Assert.True(lShown >= lMission.EndBattleLoot);
+		Assert.Equal(lShown, lBits);
+		Assert.Equal(lBits.ToString(), lScreen.m_MemoryBitsBank.GetComponent<TMPro.TextMeshProUGUI>().text);
 		SaveAndReload();
 		Assert.Equal(lBits, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
 		Assert.Equal(2, lBlueprints());
@@ -72,26 +78,28 @@ public class LootTests : ProgressionGameTest
 	{
 		ProgressionManager lProgression = MonoSingleton<ProgressionManager>.Instance;
 		lProgression.m_DailyBonusTutorialDone = true;
-		DailyBonusPopup lPopup = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Screens/DailyBonusPopup"))).GetComponent<DailyBonusPopup>();
+		WorldMapTests.BuildMap(EZone.Onboarding, null);
+		NavigationTests.Tap("DailyBonus");
+		DailyBonusPopup lPopup = UnityEngine.Object.FindObjectOfType<DailyBonusPopup>();
 		Func<int> lRewards = () => Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) + Inventory.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Helmet);
-		Run(0.1f);
 
-		lPopup.ClickChest(1);
+		NavigationTests.Tap("Chest1");
 		Assert.Equal(EDailyBonusStep.STEP_WAIT, lProgression.m_DailyBonusStep);
 		Assert.InRange(lProgression.m_DailyBonusTimer.RemainingTime.TotalHours, 7.99, 8);
-		lPopup.ClickChest(1);
+		NavigationTests.Tap("Chest1");
 		Assert.Equal(0, lRewards());
 		// The eight hours go by.
 		lProgression.m_DailyBonusTimer.Duration = TimeSpan.Zero;
 		Run(0.1f);
 		Assert.Equal(EDailyBonusStep.STEP_PICKUP, lProgression.m_DailyBonusStep);
 
-		lPopup.ClickChest(1);
+		NavigationTests.Tap("Chest1");
 		int lPaid = lRewards();
 		Assert.True(lPaid > 0);
 		Assert.Equal(EDailyBonusStep.STEP_CHOOSE, lProgression.m_DailyBonusStep);
 		Run(7f);
-		lPopup.ClickChest(2);
+		Assert.All(lPopup.m_DailyBonusChest, c => Assert.True(c.gameObject.activeSelf));
+		NavigationTests.Tap("Chest2");
 		Assert.Equal(lPaid, lRewards());
 		SaveAndReload();
 		Assert.Equal(EDailyBonusStep.STEP_WAIT, lProgression.m_DailyBonusStep);

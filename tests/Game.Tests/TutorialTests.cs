@@ -13,7 +13,7 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		mServer = aServer;
 	}
 
-	static SplashScreen BootToSplash(string aPersistentPath, string aUrl)
+	internal static SplashScreen BootToSplash(string aPersistentPath, string aUrl)
 	{
 		// The test begins behind the access-code gate: once the boot has opened it, the splash opens as the gate's right code leaves it.
 		Program.Boot(aPersistentPath, aUrl);
