@@ -158,9 +158,10 @@ namespace UnityEngine
 			if (mDestroyed) return;
 			if (activeInHierarchy && !mIsAsset)
 				foreach (GameObject g in Descendants(false)) foreach (Component c in g.mComponents.ToArray()) c.OnDeactivated();
-			// As in Unity: every OnDisable first, then OnDestroy parent before child, components in their order.
-			foreach (Component c in mComponents.ToArray()) c.DestroyComponent();
+			// As in Unity: every OnDisable first, then OnDestroy parent before child, components in their order; the Transform goes last.
+			foreach (Component c in mComponents.ToArray()) if (!ReferenceEquals(c, mTransform)) c.DestroyComponent();
 			foreach (Transform ch in mTransform.mChildren.ToArray()) ch.gameObject.DestroyNow();
+			mTransform.DestroyComponent();
 			if (mTransform.mParent != null) mTransform.mParent.mChildren.Remove(mTransform);
 			MarkDestroyed();
 		}
