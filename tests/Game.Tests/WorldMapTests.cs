@@ -166,10 +166,12 @@ public class WorldMapTests : ProgressionGameTest
 		Assert.True(Vector3.Distance(lTapped, MonoSingleton<NavigationManager>.Instance.m_FortrexPos) < 2f);
 	}
 
-	/// <summary>Drives the vehicle next to the first mission cube of the map, as far as the cube's detection.</summary>
+	/// <summary>Drives the vehicle by a tap on the ground this far beside the first mission cube of the map.</summary>
 	static void DriveToMission(WorldZone aZone, float aDistance)
 	{
-		MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position = aZone.m_SpawnManager.MissionSpawnList[0].transform.position + new Vector3(aDistance, 0f, 0f);
+		Vector3 lTapped = aZone.m_SpawnManager.MissionSpawnList[0].transform.position + new Vector3(aDistance, 0f, 0f);
+		InputStandIn.Touch(Camera.main.WorldToScreenPoint(lTapped));
+		Assert.True(RunUntil(() => Vector3.Distance(MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position, lTapped) < 2f, 10f));
 		Run(0.5f);
 	}
 
@@ -184,7 +186,7 @@ public class WorldMapTests : ProgressionGameTest
 		if (aCompleted) MonoSingleton<ProgressionManager>.Instance.CompleteMission(Load<MissionData>(aMission).Id, 1);
 		WorldZone lZone = BuildMap(EZone.Onboarding, null, aMission);
 		Assert.Null(Object.FindObjectOfType(aScreen));
-		DriveToMission(lZone, 3f);
+		DriveToMission(lZone, 1f);
 		UIScreen lShown = (UIScreen)Object.FindObjectOfType(aScreen);
 		Assert.NotNull(lShown);
 		if (lShown is MissionRequirementScreen) Assert.Equal("3", ((MissionRequirementScreen)lShown).m_TextInfoLevel.m_Text.text);
@@ -204,7 +206,7 @@ public class WorldMapTests : ProgressionGameTest
 		ProgressionManager.PowerProgressionManager.ClearProgression();
 		for (int i = 0; i < aPowers; i++) ProgressionManager.PowerProgressionManager.UnlockPower(lPowers[i]);
 		WorldZone lZone = BuildMap(EZone.Onboarding, null, "Battle/Mission01");
-		DriveToMission(lZone, 3f);
+		DriveToMission(lZone, 1f);
 		string lSave = Path.Combine(mPersistentPath, "SaveGame.bin");
 		File.Delete(lSave);
 
