@@ -115,12 +115,17 @@ public class EquipmentTests : ProgressionGameTest
 	public void SecondVisitToTheEquipmentRoomSwitchesKnights()
 	{
 		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
-		UnityEngine.PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == "KnightUpgradeRoom") BuildRoom(); };
+		// The room's scene holds its knight stand and its screen.
+		UnityEngine.PlayerLoopStandIn.LevelLoaded += aLevel =>
+		{
+			if (aLevel != "KnightUpgradeRoom") return;
+			BuildRoom();
+			MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.KnightEquipmentScreen);
+		};
 		WorldMapTests.OpenMainMenu();
 		for (int i = 0; i < 2; i++)
 		{
 			NavigationTests.Tap("Equipment", 2f);
-			MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.KnightEquipmentScreen);
 			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
 			Run(0.2f);
 			KnightEquipmentScreen lScreen = UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>();
