@@ -11,16 +11,10 @@ public class HubTests : GameTest, IClassFixture<ServerFixture>
 
 	public HubTests(ServerFixture aServer) { mServer = aServer; }
 
-	/// <summary>The boot's route to the feeds: where2go setting, app config, then the sign-in config that names them.</summary>
+	/// <summary>The main menu after the boot's route to the feeds: where2go setting, app config, then the sign-in config that names them.</summary>
 	void LoadConfigs()
 	{
-		string lConfigs = Path.Combine(Application.persistentDataPath, "Resources", "Configs");
-		Directory.CreateDirectory(lConfigs);
-		File.WriteAllText(Path.Combine(lConfigs, "where2go.json"), "{\"host\":\"" + mServer.Url + "\"}");
-		foreach (string lName in new[] { "ApplicationManager", "LegoIdManager", "PopupManagerGame", "ScreenManager", "Where2GoManager" })
-			UnityEngine.Object.Instantiate(Resources.Load("Launcher/" + lName));
-		MonoSingleton<Where2GoManager>.Instance.LoadWhere2GoData();
-		Assert.True(RunUntil(() => MonoSingleton<Where2GoManager>.Instance.IsAssetServerGet));
+		NavigationTests.OpenMainMenu(mServer.Url);
 		bool lLoaded = false;
 		MonoSingleton<ApplicationManager>.Instance.OnAppConfigLoaded += () => lLoaded = true;
 		MonoSingleton<ApplicationManager>.Instance.LoadAppConfig();
@@ -36,7 +30,7 @@ public class HubTests : GameTest, IClassFixture<ServerFixture>
 	{
 		LoadConfigs();
 		MonoSingleton<QualityManagerNex>.Instance.SetQuality(aQuality);
-		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.IPHub, new object[] { EHub.News }, true);
+		NavigationTests.Tap("News");
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<HubItem>().Length > 0));
 		HubItem[] lItems = UnityEngine.Object.FindObjectOfType<HubNewsScreen>().m_NewsContainer.GetComponentsInChildren<HubItem>();
 		Assert.Equal(aShown, lItems.Length);
@@ -55,7 +49,7 @@ public class HubTests : GameTest, IClassFixture<ServerFixture>
 		File.Move(lFeed, lFeed + ".away");
 		try
 		{
-			MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.IPHub, new object[] { EHub.Video }, true);
+			NavigationTests.Tap("Videos");
 			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<HubVideosScreen>() != null && UnityEngine.Object.FindObjectOfType<HubVideosScreen>().m_MessageBox.activeSelf));
 		}
 		finally { File.Move(lFeed + ".away", lFeed); }
