@@ -147,12 +147,23 @@ public class BattleTests : GameTest
 		}, 60f));
 	}
 
-	/// <summary>The controlled knight walks to the chest of the last zone, which wins the fight.</summary>
+	/// <summary>The player taps the chest of the last zone: the knight walks to it, which wins the fight.</summary>
 	internal static void OpenLastChest()
 	{
 		LootChest lChest = null;
 		Assert.True(RunUntil(() => (lChest = UnityEngine.Object.FindObjectOfType<LootChest>()) != null, 10f));
-		Combat.GetControlledKnight().MoveTo(lChest.transform.position);
+		Touch(lChest.transform.position);
+	}
+
+	/// <summary>The player wins a two-zone mission through to its end event.</summary>
+	internal static void WinTwoZoneMission(MissionData aMission)
+	{
+		StartBattle(aMission);
+		FightZone();
+		EnterZone(1);
+		FightZone();
+		OpenLastChest();
+		TapThroughEndEvent();
 	}
 
 	/// <summary>A won mission's end event: once its dialog shows, taps (the first ends the typing, one after 2 s closes) until the result scene.</summary>

@@ -104,12 +104,7 @@ public class LeaderboardTests : ProgressionGameTest, IClassFixture<ServerFixture
 		foreach (string lPath in new[] { "Battle/Mission02", "WorldMap/Mission04" }.Take(aBossMissions))
 		{
 			MissionData lMission = new RData(lPath, null, typeof(MissionData)).target as MissionData;
-			BattleTests.StartBattle(lMission);
-			BattleTests.FightZone();
-			BattleTests.EnterZone(1);
-			BattleTests.FightZone();
-			BattleTests.OpenLastChest();
-			BattleTests.TapThroughEndEvent();
+			BattleTests.WinTwoZoneMission(lMission);
 			Assert.True(RunUntil(() => Program.Tap("Next"), 20f));
 			Assert.True(RunUntil(() => Program.Tap("BigWorldMap"), 20f));
 			Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.WorldMap, 20f));

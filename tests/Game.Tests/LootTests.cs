@@ -16,12 +16,7 @@ public class LootTests : ProgressionGameTest
 	{
 		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
 		MissionData lMission = BattleTests.Mission("Mission02");
-		BattleTests.StartBattle(lMission);
-		BattleTests.FightZone();
-		BattleTests.EnterZone(1);
-		BattleTests.FightZone();
-		BattleTests.OpenLastChest();
-		BattleTests.TapThroughEndEvent();
+		BattleTests.WinTwoZoneMission(lMission);
 		// What the screen shows gained: the battle's bits and the end reward.
 		int lShown = 0;
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>() != null
