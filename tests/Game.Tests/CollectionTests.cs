@@ -70,11 +70,7 @@ public class CollectionTests : ProgressionGameTest
 		// The first wave is beaten; past the win delay the fight goes on with the next wave, and no win comes.
 		Assert.True(RunUntil(() =>
 		{
-			KnightController lKnight = BattleTests.Combat.GetControlledKnight();
-			foreach (CharacterController lEnemy in BattleTests.Combat.GetEnemyList().ToArray())
-			{
-				if (lKnight.AttackTarget(lEnemy.transform)) lKnight.SendMessage("OnMeleeHit");
-			}
+			BattleTests.TapNearestEnemy();
 			return CombatEnemyUtil.GetEnemyCount() == 0;
 		}, 30f));
 		Run(7f);
@@ -83,8 +79,7 @@ public class CollectionTests : ProgressionGameTest
 		Assert.Null(WorldMapTests.Shown<CombatResultScreenWin>());
 		Assert.Equal(EScene.TryPower, WorldMapTests.Screens.CurrentLevel);
 		Assert.Null(WorldMapTests.Shown<LootableObject>());
-		WorldMapTests.Shown<CombatHUD>().PauseGame(true);	// what the HUD's pause button does
-		Run(0.5f);
+		NavigationTests.Tap("Pause", 0.5f);
 		NavigationTests.Tap("QuitTryPower");
 		Assert.True(RunUntil(() => WorldMapTests.Shown<PowerCollectionScreen>() != null, 20f));
 		Assert.Equal(EScene.PowerCollection, WorldMapTests.Screens.CurrentLevel);
