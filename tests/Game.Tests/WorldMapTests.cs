@@ -253,7 +253,7 @@ public class WorldMapTests : ProgressionGameTest
 		ZoneRequirementScreen lScreen = ShowRequirement(lZone);
 		Assert.False(lScreen.UnlockButton.interactable);
 		Assert.True(lScreen.m_LockIcon.activeSelf);
-		lScreen.OnClickBack();
+		Assert.True(lScreen.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "Back").Press());
 		Run(0.5f);
 
 		MissionData lMission = Load<MissionData>("Battle/Mission01");
