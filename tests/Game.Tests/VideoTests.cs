@@ -143,34 +143,20 @@ public class VideoTests : GameTest, IClassFixture<ServerFixture>
 		NavigationTests.Launch(mServer.Url);
 		MonoSingleton<LootManager>.Instance.Initialize();
 		RunCache();
-		// The world map as its scene holds it: the vehicle, the camera following it, a zone with its touch point.
-		GameObject lFortrex = new GameObject("WorldMapFortrex");
-		lFortrex.SetActive(false);
-		lFortrex.transform.position = new Vector3(20f, 0f, 0f);
-		GameObject lCamera = new GameObject("Main Camera");
-		lCamera.tag = "MainCamera";
-		lCamera.AddComponent<Camera>();
-		lCamera.AddComponent<Animator>();
-		new GameObject("AudioListener").transform.SetParent(lCamera.transform);
-		lCamera.AddComponent<WorldCam>().mTarget = lFortrex.transform;
-		GameObject lZone = new GameObject("Zone");
-		lZone.SetActive(false);
-		lZone.AddComponent<WorldZone>().m_Zone = EZone.Knightonia;
-		TouchPointCube lTouchPoint = new GameObject("TouchPoint").AddComponent<TouchPointCube>();
-		lTouchPoint.m_Zone = EZone.Knightonia;
-		WorldMapManager lMap = new GameObject("WorldMapManager").AddComponent<WorldMapManager>();
-		lMap.m_Fortrex = lFortrex.AddComponent<FortrexController>();
-		lMap.m_Zones = new System.Collections.Generic.List<WorldZone> { lZone.GetComponent<WorldZone>() };
+		// The world map as its scene holds it, with the zone's touch point.
 		ZoneProgressionManager lZones = MonoSingleton<ProgressionManager>.Instance.ZoneProgression;
 		lZones.m_ActiveTouchPointZone[0] = true;
+		WorldMapTests.BuildMap(EZone.Knightonia, null);
+		TouchPointCube lTouchPoint = new GameObject("TouchPoint").AddComponent<TouchPointCube>();
+		lTouchPoint.m_Zone = EZone.Knightonia;
+		lTouchPoint.transform.position = new Vector3(0f, 0f, 30f);
 		Wallet lWallet = MonoSingleton<InventoryManager>.Instance.Wallet;
 		int lBits = lWallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit);
 		Run(0.5f);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<TouchpointConfirm>());
 
-		lFortrex.transform.position = new Vector3(1f, 0f, 0f);
-		Run(0.5f);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<TouchpointConfirm>());
+		InputStandIn.Touch(Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, 29f)));
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<TouchpointConfirm>() != null, 10f));
 		Assert.True(Program.Tap("Fight"));
 		Run(0.2f);
 		Assert.True(MonoSingleton<VideoPlaybackManager>.Instance.IsPlaying);
