@@ -38,6 +38,18 @@ public class EquipmentTests : ProgressionGameTest
 		new UnityEngine.GameObject("KnightSpawn").AddComponent<EquipmentKnigthSpawnManager>().m_UpgradeFXHandler = lHandler;
 	}
 
+	/// <summary>Waits for the room's screen, then its Next button switches from Clay to Lance.</summary>
+	static KnightEquipmentScreen ScreenSwitchedToLance()
+	{
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
+		Run(0.2f);
+		KnightEquipmentScreen lScreen = UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>();
+		Assert.True(lScreen.m_NextKnightButton.Press());
+		Assert.Equal(EKnightType.Lance, EquipmentKnigthSpawnManager.Instance.CurrentKnightType);
+		Run(0.2f);
+		return lScreen;
+	}
+
 	[Theory]
 	[InlineData(49, false)]
 	[InlineData(50, true)]
@@ -62,12 +74,7 @@ public class EquipmentTests : ProgressionGameTest
 		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
 		BuildRoom();
 		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.KnightEquipmentScreen);
-		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
-		Run(0.2f);
-		KnightEquipmentScreen lScreen = UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>();
-		Assert.True(lScreen.m_NextKnightButton.Press());
-		Assert.Equal(EKnightType.Lance, EquipmentKnigthSpawnManager.Instance.CurrentKnightType);
-		Run(0.2f);
+		KnightEquipmentScreen lScreen = ScreenSwitchedToLance();
 		Assert.True(lScreen.m_PreviousKnightButton.Press());
 		Assert.Equal(EKnightType.Clay, EquipmentKnigthSpawnManager.Instance.CurrentKnightType);
 		Run(0.2f);
@@ -126,12 +133,7 @@ public class EquipmentTests : ProgressionGameTest
 		for (int i = 0; i < 2; i++)
 		{
 			NavigationTests.Tap("Equipment", 2f);
-			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
-			Run(0.2f);
-			KnightEquipmentScreen lScreen = UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>();
-			Assert.True(lScreen.m_NextKnightButton.Press());
-			Assert.Equal(EKnightType.Lance, EquipmentKnigthSpawnManager.Instance.CurrentKnightType);
-			Run(0.2f);
+			KnightEquipmentScreen lScreen = ScreenSwitchedToLance();
 			Assert.True(lScreen.m_BackButton.Press());
 			Run(2f);
 			Assert.Equal(EScene.MainMenu, MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel);
