@@ -264,6 +264,8 @@ public abstract class CharacterController : HitableObject, IPoolableObject
 		
 		// The HP setter clamps to [0, MaxHP], so negative damage heals only up to MaxHP.
 		HP -= damageToReceive;
+		if(IsKnight())
+			AnalyticsManager.BattleAnalytics.OnKnightReceivedDammage(damageToReceive);
 		
 		if(IsDead())
 		{

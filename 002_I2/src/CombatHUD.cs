@@ -203,11 +203,12 @@ public class CombatHUD : UIScreen
 
 	private void OnKnightSwitched(KnightController aPreviouslySelected, KnightController aCurrentlySelected)
 	{
-		// The bar mapped to the incoming knight takes the outgoing one, then the entries are
-		// swapped. With A→X and B→Y, where X is the current bar, switching to B leaves A→Y and
-		// B→X.
-		StartCoroutine(CurrentKnightLifeBar.SetCharacter(aCurrentlySelected, 0.2f));
+		// The bar mapped to the incoming knight takes the outgoing one, then the current bar takes
+		// the incoming one (last, since the spawn already mapped the incoming knight to it), and
+		// the entries are swapped. With A→X and B→Y, where X is the current bar, switching to B
+		// leaves A→Y and B→X.
 		StartCoroutine(mKnightTypeBySlot[aCurrentlySelected.GetKnightType()].SetCharacter(aPreviouslySelected, 0f));
+		StartCoroutine(CurrentKnightLifeBar.SetCharacter(aCurrentlySelected, 0.2f));
 		mKnightTypeBySlot[aPreviouslySelected.GetKnightType()] = mKnightTypeBySlot[aCurrentlySelected.GetKnightType()];
 		mKnightTypeBySlot[aCurrentlySelected.GetKnightType()] = CurrentKnightLifeBar;
 	}

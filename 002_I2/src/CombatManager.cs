@@ -422,6 +422,11 @@ public class CombatManager : MonoSingleton<CombatManager>
 	private void SpawnNextKnight(Vector3 aSpawnPosition, bool aIsInvulnerable)
 	{
 		SpawnKnight(mPlayerSpawnOrder[mControlledKnightIndex], aSpawnPosition, aIsInvulnerable, false);
+		if (KnightSwitched != null)
+		{
+			KnightSwitched(mKnightList[(mControlledKnightIndex + 1) % 2], GetControlledKnight());
+		}
+		AnalyticsManager.BattleAnalytics.OnKnightSwitched(mPlayerSpawnOrder[mControlledKnightIndex]);
 
 		FxKnightSwitch knightSwitch = MonoSingleton<FXManager>.Instance.PlayFX(GetControlledKnight().GetKnightData().m_SwitchKnightFX, 5.0f, FXManager.COMBAT_SPECIFIC).gameObject.GetComponent<FxKnightSwitch>();
 		knightSwitch.Init(GetControlledKnight().VisualReference as KnightVisualReference);
@@ -668,6 +673,7 @@ public class CombatManager : MonoSingleton<CombatManager>
 	{
 		mGameIsPaused = true;
 		MonoSingleton<AudioManager>.Instance.PauseCategory("SFX");
+		AnalyticsManager.BattleAnalytics.PauseBattle();
         if (GamePaused != null)
         {
             GamePaused();
@@ -678,6 +684,7 @@ public class CombatManager : MonoSingleton<CombatManager>
 	{
 		mGameIsPaused = false;
 		MonoSingleton<AudioManager>.Instance.UnPauseCategory("SFX");
+		AnalyticsManager.BattleAnalytics.UnpauseBattle();
         if (GameResumed != null)
         {
             GameResumed();

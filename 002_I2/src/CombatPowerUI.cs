@@ -165,6 +165,7 @@ public class CombatPowerUI : UnityBehaviour
 			Power power = aKnight.gameObject.AddComponent(mPowerData.m_PowerScriptClass) as Power;
 			power.SetCaster(CombatManager.Instance.GetControlledKnight());
 			power.Cast();
+			AnalyticsManager.BattleAnalytics.OnPowerUsed(mPowerData.PowerID);
 
 			CrittercismManager.Instance.LoggingBreadcrumbs(CrittercismManager.Instance.m_CastingPowerBC + mPowerData.PowerNameID);
 		}

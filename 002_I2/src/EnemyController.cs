@@ -468,6 +468,7 @@ public abstract class EnemyController : CharacterController
 
             if (!m_OutroPlaying)
             {
+                AnalyticsManager.BattleAnalytics.OnEnemyKilled(mEnemyType);
                 if (!RData.IsNullOrEmpty(GetEnemyData().m_OutroCutScene))
                 {
                     // m_OutroPlaying stops a second GoKO from starting the cutscene again while it

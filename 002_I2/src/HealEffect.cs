@@ -94,6 +94,8 @@ public class HealEffect : StatusEffect
         lAnim.Play("FloatingHealthText");
 
         m_Controller.HP += m_HealTickAmount;
+        if (m_Controller.IsKnight())
+            AnalyticsManager.BattleAnalytics.OnKnightHealed(m_HealTickAmount);
     }
     void UpdateHeal()
     {

@@ -636,6 +636,7 @@ public abstract class KnightController : CharacterController
     protected virtual void OnEnterChargeAttack()
     {
         AudioManager.Instance.PlaySound(GetKnightType().ToString() + "_ChargedAttack_SFX", transform, 1, 0, 0);
+        AnalyticsManager.BattleAnalytics.OnChargeAttackDone();
         if (PowerActivationManager.Instance.IsInstantChargingAttack)
         {
             InitInstantCharging();
@@ -1021,6 +1022,8 @@ public abstract class KnightController : CharacterController
         }
         GameAudioManager.Instance.Play2DSound("Knight_Hit_SFX", 1f);
         base.ReceiveHit(aHitData);
+        if (CompareState(KNIGHT_STATE.KO))
+            AnalyticsManager.BattleAnalytics.LogPlayerKilled(GetKnightType(), aHitData);
     }
 
     protected void ChargeAttackOutDone()

@@ -210,17 +210,21 @@ public class BattleTests : GameTest
 		Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.WorldMap, 20f));
 	}
 
-	// Job 14 (lost) and job 15: the first knight knocked out hands over to the second, the second loses the fight; the lose screen saves, then retries or leaves.
+	// Job 14 (lost), job 15 and job 32: the first knight knocked out hands over to the second, the second loses the fight, each
+	// knock-out reported; the lose screen saves, then retries or leaves.
 	[Theory]
 	[InlineData("Restart", EScene.Knightonia_Forest_1)]
 	[InlineData("WorldMap", EScene.WorldMap)]
 	public void LostBattleRetriesOrLeaves(string aButton, EScene aNextScene)
 	{
+		FrimaEngine.MonoSingleton<AnalyticsManager>.Instance.CompleteInitialization();
 		StartBattle(Mission("Mission01"));
 		EnemiesHitUntilKnightChanges();
 		Assert.True(RunUntil(() => Combat.GetControlledKnight() != null && Combat.GetControlledKnight().GetKnightType() == EKnightType.Lance, 10f));
 		EnemiesHitUntilKnightChanges();
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatResultScreenLose>() != null, 30f));
+		Assert.Equal(new[] { "Clay", "Lance" }, Analytics.MonoSingleton<Flurry>.Instance.Events.Where(e => e.Name == "PlayerKilled").Select(e => e.Parameters["Knight ID"]));
+		Assert.Equal("1", Analytics.MonoSingleton<Flurry>.Instance.Events.Find(e => e.Name == "KnightUsedInBattle").Parameters["Knight 2 Number Of Time Used"]);
 		Assert.False(MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(1));
 		Run(1f);
 		Assert.True(Program.Tap(aButton));
@@ -228,13 +232,20 @@ public class BattleTests : GameTest
 		Run(1f);
 	}
 
-	// Job 15: the HUD's switch button swaps the knights.
+	// Job 15: the HUD's switch button swaps the knights, there and back; the life bar follows the knight in control.
 	[Fact]
 	public void HudSwapsKnights()
 	{
 		StartBattle(Mission("Mission01"), EKnightType.Lance, false);
-		Assert.True(RunUntil(() => Program.Tap("SwitchKnights"), 10f));
-		Assert.True(RunUntil(() => Combat.GetControlledKnight() != null && Combat.GetControlledKnight().GetKnightType() == EKnightType.Lance && Combat.GetControlledKnight().IsListeningInput, 10f));
+		KnightLifeBar lBar = Combat.GetCombatHUD().CurrentKnightLifeBar;
+		foreach (EKnightType lNext in new[] { EKnightType.Lance, EKnightType.Clay })
+		{
+			Assert.True(RunUntil(() => Program.Tap("SwitchKnights"), 10f));
+			Assert.True(RunUntil(() => Combat.GetControlledKnight() != null && Combat.GetControlledKnight().GetKnightType() == lNext && Combat.GetControlledKnight().IsListeningInput, 10f));
+			Run(1f);
+			Assert.Same(Combat.GetControlledKnight(), lBar.CharacterController);
+			Assert.Equal(EKnightMap.GetKnightData(lNext).LocalizedFirstName, lBar.KnightName.text);
+		}
 	}
 
 	// Job 14: enemies come at the higher of the effective and the team level, 5 lower for EASY and 5 higher for HARD.
