@@ -31,6 +31,7 @@ public class CollectionTests : ProgressionGameTest
 		PowerCollectionScreen lScreen = OpenCollection(lQuest.m_PowerRequired);
 		PowerIcon[] lIcons = lScreen.PowerGrid.GetComponentsInChildren<PowerIcon>();
 		Assert.Equal(PowerUtil.GetAllReleasedPower().Count, lIcons.Length);
+		Assert.All(lIcons, i => Assert.NotNull(i.SimpleImage.sprite));
 		Assert.Equal(lQuest.m_PowerRequired.OrderBy(p => p), lIcons.Where(i => i.m_CurrentState != PowerIcon.EPowerIconState.LOCKED).Select(i => i.Power).OrderBy(p => p));
 		Assert.True(lScreen.PowerQuestScreen.m_IconQuest.activeSelf);
 

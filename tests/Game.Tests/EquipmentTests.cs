@@ -28,11 +28,15 @@ public class EquipmentTests : ProgressionGameTest
 		lHandler.m_UpgradeFXs = new System.Collections.Generic.List<UpgradeFx>();
 		foreach (string lAttach in new[] { "Helmet", "Chest", "Chest", "Weapon" })
 		{
-			UpgradeFx lFx = new UnityEngine.GameObject("FX" + lAttach).AddComponent<UpgradeFx>();
-			lFx.transform.SetParent(lHandler.transform);
+			// Loaded with the scene: the FX component is off, so it is never enabled before an upgrade.
+			UnityEngine.GameObject lObject = new UnityEngine.GameObject("FX" + lAttach);
+			lObject.SetActive(false);
+			lObject.transform.SetParent(lHandler.transform);
+			UpgradeFx lFx = lObject.AddComponent<UpgradeFx>();
 			lFx.m_TargetAttachPointName = lFx.m_TargetVolumeAttachPointName = lAttach;
 			lFx.m_UpgradeVolumes = new System.Collections.Generic.List<UnityEngine.GameObject>();
 			lFx.enabled = false;
+			lObject.SetActive(true);
 			lHandler.m_UpgradeFXs.Add(lFx);
 		}
 		new UnityEngine.GameObject("KnightSpawn").AddComponent<EquipmentKnigthSpawnManager>().m_UpgradeFXHandler = lHandler;
@@ -68,8 +72,11 @@ public class EquipmentTests : ProgressionGameTest
 		Assert.False(Slot(EBlueprintEquipmentSlotType.Helmet).IsUpgradeReadyToCollect);
 	}
 
-	[Fact]
-	public void EquipmentScreenSwitchesKnightsAndItsSlotClicksUpgradeAndPickUp()
+	// The weapon and the armor upgraded together, or the armor alone: the knight shows its upgrades, then the room is usable again.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void EquipmentScreenSwitchesKnightsAndItsSlotClicksUpgradeAndPickUp(bool aWithWeapon)
 	{
 		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
 		BuildRoom();
@@ -82,27 +89,28 @@ public class EquipmentTests : ProgressionGameTest
 		KnightEquipmentSlotView lWeapon = lScreen.EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Weapon];
 		KnightEquipmentSlotView lArmor = lScreen.EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Armor];
 		Assert.False(lWeapon.UpgradeButton.Press());
-		foreach (string lSlot in new[] { "Weapon", "Armor" })
+		string[] lSlots = aWithWeapon ? new[] { "Weapon", "Armor" } : new[] { "Armor" };
+		foreach (string lSlot in lSlots)
 		{
 			for (int i = 0; i < 2; i++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(Load<Blueprint>("Blueprints/Clay" + lSlot), EEconomyEventLocation.LoadSaveGame);
 		}
-		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 4, EEconomyEventLocation.LoadSaveGame);
-		Assert.True(lWeapon.UpgradeButton.Press());
+		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 2 * lSlots.Length, EEconomyEventLocation.LoadSaveGame);
+		Assert.Equal(aWithWeapon, lWeapon.UpgradeButton.Press());
 		Assert.True(lArmor.UpgradeButton.Press());
 
-		Assert.Equal(0, MonoSingleton<InventoryManager>.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Weapon));
+		Assert.Equal(0, MonoSingleton<InventoryManager>.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Armor));
 		Assert.Equal(0, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
-		Assert.True(Slot(EBlueprintEquipmentSlotType.Weapon).UpgradeTimer.Ongoing);
-		Assert.True(lWeapon.BuildView.gameObject.activeSelf);
-		Assert.True(RunUntil(() => lWeapon.ConfirmButton.gameObject.activeInHierarchy && lArmor.ConfirmButton.gameObject.activeInHierarchy, 5f));
-		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
-		Assert.True(lWeapon.ConfirmButton.Press());
+		Assert.True(Slot(EBlueprintEquipmentSlotType.Armor).UpgradeTimer.Ongoing);
+		Assert.True(lArmor.BuildView.gameObject.activeSelf);
+		Assert.True(RunUntil(() => lArmor.ConfirmButton.gameObject.activeInHierarchy && lWeapon.ConfirmButton.gameObject.activeInHierarchy == aWithWeapon, 5f));
+		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Armor).Level);
+		Assert.Equal(aWithWeapon, lWeapon.ConfirmButton.Press());
 		Assert.True(lArmor.ConfirmButton.Press());
 
-		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
-		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Weapon).UnlockedTier);
-		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
-		Assert.Equal(0.01f, Equipment.GetEquipmentCritChanceBonus(EKnightType.Clay), 4);
+		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Armor).Level);
+		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Armor).UnlockedTier);
+		Assert.Equal(aWithWeapon ? 5 : 0, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
+		Assert.Equal(aWithWeapon ? 0.01f : 0f, Equipment.GetEquipmentCritChanceBonus(EKnightType.Clay), 4);
 		Assert.Equal(30, Equipment.GetEquipmentHitPointBonus(EKnightType.Clay));
 		Assert.Equal(3, Equipment.GetEquipmentDefenseBonus(EKnightType.Clay));
 		// The knight shows its upgrades, then lets the player switch knights and leave.
@@ -112,9 +120,10 @@ public class EquipmentTests : ProgressionGameTest
 		Assert.Equal(EKnightType.Lance, EquipmentKnigthSpawnManager.Instance.CurrentKnightType);
 		Assert.True(lScreen.m_BackButton.Press());
 		Assert.Equal(EScene.WorldMap, MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel);
+		Assert.Empty(mExceptions);
 		SaveAndReload();
-		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Weapon).Level);
-		Assert.Equal(5, Equipment.GetEquipmentAttackPowerBonus(EKnightType.Clay));
+		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Armor).Level);
+		Assert.Equal(30, Equipment.GetEquipmentHitPointBonus(EKnightType.Clay));
 	}
 
 	// Job 21: each visit to the equipment room from the main menu has the room's own knight stand, so the second visit switches knights too.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -19,10 +20,13 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	protected readonly string mPersistentPath;
+	/// <summary>What the game threw during the test (the engine logs an exception of a message or a coroutine and goes on).</summary>
+	protected readonly List<string> mExceptions = new List<string>();
 
 	protected GameTest()
 	{
 		NewWorld();
+		Application.logMessageReceived += OnLog;
 		mPersistentPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(mPersistentPath);
 		PlayerLoopStandIn.PersistentDataPath = mPersistentPath;
@@ -53,8 +57,14 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	void OnLog(string aText, string aStack, LogType aType)
+	{
+		if (aType == LogType.Exception) mExceptions.Add(aText + Environment.NewLine + aStack);
+	}
+
 	public virtual void Dispose()
 	{
+		Application.logMessageReceived -= OnLog;
 		PlayerLoopStandIn.Reset();
 		try { Directory.Delete(mPersistentPath, true); } catch (IOException) { }
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
 using FrimaEngine;
 using UnityEngine;
 using Xunit;
@@ -47,9 +48,9 @@ public class VideoTests : GameTest, IClassFixture<ServerFixture>
 	public void CacheDownloadsMissingVideosOnce()
 	{
 		StartVideoManagers(mServer.Url);
-		Assert.Equal(2, RunCache());
+		Assert.Equal(8, RunCache());
 		string lCache = MonoSingleton<VideoCachingManager>.Instance.LocalVideoPath;
-		Assert.Equal(new[] { "Touchpoint_1.mp4", "Touchpoint_6.mp4" }, Array.ConvertAll(Directory.GetFiles(lCache), Path.GetFileName));
+		Assert.Equal(Enumerable.Range(1, 8).Select(i => "Touchpoint_" + i + ".mp4"), Directory.GetFiles(lCache).Select(Path.GetFileName).OrderBy(f => f));
 		Assert.Equal(File.ReadAllBytes(ServerVideo("Touchpoint_1")), File.ReadAllBytes(Path.Combine(lCache, "Touchpoint_1.mp4")));
 
 		Relaunch();
@@ -172,6 +173,7 @@ public class VideoTests : GameTest, IClassFixture<ServerFixture>
 			lSaved = new SaveGameSerializer().ReadSaveData(lReader);
 		Assert.False(lSaved.m_ProgressionData.m_ZoneProgression.m_AllZoneProgression[0].m_IsTouchPointReady);
 		Assert.Equal(lWallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit), (int)(lSaved.m_InventoryData.m_EarnedMemoryBits - lSaved.m_InventoryData.m_SpentMemoryBits));
+		Assert.Empty(mExceptions);
 	}
 
 	static byte[] ReadSave()
