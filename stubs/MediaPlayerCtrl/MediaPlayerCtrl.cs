@@ -1,8 +1,11 @@
 // Stand-in for the Easy Movie Texture video player plug-in (MediaPlayerCtrl): loads, plays nothing, reports ready, end and errors.
 // Load(path) is handled on the next frame: a missing local file (a plain path under StreamingAssets, an absolute path or a file:// URL)
-// raises OnVideoError(MEDIA_ERROR_IO); anything else becomes ready (OnReady) and, with m_bAutoPlay, plays. Playing advances the seek
+// raises OnVideoError(MEDIA_ERROR_IO); a streamed http(s) URL is asked of its server first, and an answer other than success (or none)
+// raises the same error once it comes; anything else becomes ready (OnReady) and, with m_bAutoPlay, plays. Playing advances the seek
 // position with the frame time over StandInDurationMs, then raises OnEnd (or starts over with m_bLoop).
 using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
 using UnityEngine;
 
 public class MediaPlayerCtrl : MonoBehaviour
@@ -26,8 +29,11 @@ public class MediaPlayerCtrl : MonoBehaviour
 	public event VideoReady OnReady;
 	public event VideoError OnVideoError;
 
+	private static readonly HttpClient sHttp = new HttpClient();
+
 	private MEDIAPLAYER_STATE mState = MEDIAPLAYER_STATE.NOT_READY;
 	private bool mLoadPending;
+	private Task<bool> mStreamAnswer;
 	private float mPositionMs;
 	private float mVolume = 1f;
 
@@ -38,6 +44,7 @@ public class MediaPlayerCtrl : MonoBehaviour
 		mState = MEDIAPLAYER_STATE.NOT_READY;
 		mPositionMs = 0;
 		mLoadPending = true;
+		mStreamAnswer = IsStreamed(strFileName) ? AskServer(strFileName) : null;
 	}
 
 	public void UnLoad()
@@ -86,8 +93,10 @@ public class MediaPlayerCtrl : MonoBehaviour
 	{
 		if (mLoadPending)
 		{
+			if (mStreamAnswer != null && !mStreamAnswer.IsCompleted)
+				return;
 			mLoadPending = false;
-			if (!IsAvailable(m_strFileName))
+			if (mStreamAnswer != null ? !mStreamAnswer.Result : !IsAvailable(m_strFileName))
 			{
 				mState = MEDIAPLAYER_STATE.ERROR;
 				if (OnVideoError != null)
@@ -117,12 +126,27 @@ public class MediaPlayerCtrl : MonoBehaviour
 			OnEnd();
 	}
 
+	private static bool IsStreamed(string aPath)
+	{
+		return aPath != null && (aPath.StartsWith("http://") || aPath.StartsWith("https://"));
+	}
+
+	// The player's first request for the stream: only its answer's status is read.
+	private static async Task<bool> AskServer(string aUrl)
+	{
+		try
+		{
+			using (HttpResponseMessage lAnswer = await sHttp.GetAsync(aUrl, HttpCompletionOption.ResponseHeadersRead))
+				return lAnswer.IsSuccessStatusCode;
+		}
+		catch (HttpRequestException) { return false; }
+		catch (TaskCanceledException) { return false; }
+	}
+
 	private static bool IsAvailable(string aPath)
 	{
 		if (string.IsNullOrEmpty(aPath))
 			return false;
-		if (aPath.StartsWith("http://") || aPath.StartsWith("https://"))
-			return true;
 		if (aPath.StartsWith("file://"))
 		{
 			aPath = aPath.Substring("file://".Length);

@@ -16,6 +16,7 @@ namespace UnityEngine
 		public static event Action<string> LevelLoaded;	// raised when a level has loaded, before OnLevelWasLoaded is sent
 		internal static string sPendingLevel;
 		static bool sQuitSent;
+		static GameObject sMousePressed;
 
 		public static void RunFrame(float aDeltaTime)
 		{
@@ -38,6 +39,7 @@ namespace UnityEngine
 			Time.sInFixed = false;
 
 			RunStarts();
+			SendMouseEvents();
 			ForEach(m => m.Update);
 			Coroutine.Run(Coroutine.Wait.Frame);
 			ForEach(m => m.LateUpdate);
@@ -47,6 +49,26 @@ namespace UnityEngine
 			if (sPendingLevel != null) LoadPendingLevel();
 			if (QuitRequested && !sQuitSent) { sQuitSent = true; SendToAll(m => m.OnApplicationQuit, null); }
 			MonoBehaviour.sBehaviours.RemoveAll(b => b.mDestroyed);
+		}
+
+		// As the engine does before Update: a press of the first mouse button (or a touch) sends OnMouseDown to the object whose
+		// collider the main camera's ray under the pointer hits first; its release over that same object sends OnMouseUpAsButton.
+		static void SendMouseEvents()
+		{
+			if (!Input.GetMouseButtonDown(0) && !Input.GetMouseButtonUp(0)) return;
+			Camera lCamera = Camera.main;
+			RaycastHit lHit;
+			GameObject lUnder = lCamera != null && Physics.Raycast(lCamera.ScreenPointToRay(Input.mousePosition), out lHit) ? lHit.collider.gameObject : null;
+			if (Input.GetMouseButtonDown(0))
+			{
+				sMousePressed = lUnder;
+				if (lUnder != null) lUnder.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+			}
+			if (Input.GetMouseButtonUp(0))
+			{
+				if (lUnder != null && lUnder == sMousePressed) lUnder.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+				sMousePressed = null;
+			}
 		}
 
 		static void RunStarts()
@@ -108,7 +130,7 @@ namespace UnityEngine
 			AssetStandIn.Clear();
 			Physics.Clear();
 			Input.Clear();
-			QuitRequested = sQuitSent = false; sPendingLevel = null; LevelLoaded = null;
+			QuitRequested = sQuitSent = false; sPendingLevel = null; LevelLoaded = null; sMousePressed = null;
 			Application.sLoadedLevelName = ""; Application.sLoadedLevel = 0;
 			Time.sTime = Time.sDeltaTime = Time.sUnscaledTime = Time.sUnscaledDeltaTime = Time.sFixedTime = Time.sTimeSinceLevelLoad = 0f;
 			Time.sFrameCount = 0; Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;

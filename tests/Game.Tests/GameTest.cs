@@ -44,8 +44,9 @@ public abstract class GameTest : IDisposable
 	{
 		PlayerLoopStandIn.Reset();
 		UnityEngine.Random.InitState(1);
-		// The screen manager's static events and the power registry outlive their objects (the game
-		// fills them once a run): a new world starts with none.
+		// The screen manager's static events, the power registry and the hub's feeds outlive their objects
+		// (the game fills them once a run): a new world starts with none.
+		typeof(HubData).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		foreach (FieldInfo lEvent in typeof(FrimaEngine.ScreenManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 		{
 			if (typeof(Delegate).IsAssignableFrom(lEvent.FieldType)) lEvent.SetValue(null, null);

@@ -46,11 +46,12 @@ public class GarageTests : ProgressionGameTest
 			Run(1.5f);
 			// The player drags the part onto the vehicle and taps it there.
 			GarageManager lGarage = MonoSingleton<GarageManager>.Instance;
-			InputStandIn.SetMousePosition(lGarage.MainCamera.WorldToScreenPoint(lGarage.m_VehiculeAnchor.transform.position));
+			Vector3 lOnVehicle = lGarage.MainCamera.WorldToScreenPoint(lGarage.m_VehiculeAnchor.transform.position);
+			InputStandIn.SetMousePosition(lOnVehicle);
 			Run(0.1f);
-			VehiculeBuildFollowMouse lPart = UnityEngine.Object.FindObjectOfType<VehiculeBuildFollowMouse>();
-			Assert.True(lPart.IsInPosition);
-			lPart.SendMessage("OnMouseDown");
+			Assert.True(UnityEngine.Object.FindObjectOfType<VehiculeBuildFollowMouse>().IsInPosition);
+			InputStandIn.Touch(lOnVehicle);
+			Run(0.1f);
 			Assert.True(Part(i).IsPlacedOnVehicule);
 			Assert.True(RunUntil(() => Screen != null, 6f));
 			Run(0.1f);
@@ -59,6 +60,14 @@ public class GarageTests : ProgressionGameTest
 		Assert.Equal(1, Part(2).CurrentLevel);
 		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsVehicleBuilt(EKnightType.Clay));
 		Assert.True(Screen.m_PanelPart[0].m_CompletedVisual.activeSelf);
+		// A tap on the built vehicle opens its interaction view, where a tap plays its animation.
+		GarageManager lManager = MonoSingleton<GarageManager>.Instance;
+		InputStandIn.Touch(lManager.MainCamera.WorldToScreenPoint(lManager.m_VehiculeAnchor.transform.position));
+		Assert.True(RunUntil(() => lManager.IsInInteractionMode() && UnityEngine.Object.FindObjectOfType<GarageInteractionScreen>() != null, 5f));
+		Run(2f);
+		InputStandIn.Touch(lManager.MainCamera.WorldToScreenPoint(lManager.m_VehiculeAnchor.transform.position));
+		Run(0.1f);
+		Assert.True(lManager.CurrentVehicule.GetComponentInChildren<Animator>().GetBool("Interact"));
 		SaveAndReload();
 		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsVehicleBuilt(EKnightType.Clay));
 	}

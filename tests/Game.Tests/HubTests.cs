@@ -41,6 +41,28 @@ public class HubTests : GameTest, IClassFixture<ServerFixture>
 		Assert.False(UnityEngine.Object.FindObjectOfType<HubNewsScreen>().m_MessageBox.activeSelf);
 	}
 
+	// Job 7 and job 9: an item's video whose adaptive stream is missing on the server plays its plain URL instead.
+	[Fact]
+	public void HubVideoFallsBackToItsPlainUrlWhenItsStreamIsMissing()
+	{
+		LoadConfigs();
+		NavigationTests.Tap("Videos");
+		HubItem lItem = null;
+		Assert.True(RunUntil(() => (lItem = UnityEngine.Object.FindObjectOfType<HubItem>()) != null));
+		string lPlayed = null;
+		MonoSingleton<VideoPlaybackManager>.Instance.OnVideoPlaybackCompleted += p => lPlayed = p;
+		string lStream = Path.Combine(AppContext.BaseDirectory, "ServerStandIn", "www", "hub", "video", "trailer.m3u8");
+		File.Move(lStream, lStream + ".away");
+		try
+		{
+			Assert.True(lItem.m_VideoButton.GetComponent<Button>().Press());
+			Assert.True(RunUntil(() => lPlayed != null, 10f));
+		}
+		finally { File.Move(lStream + ".away", lStream); }
+		Assert.Equal(mServer.Url + "/hub/video/trailer.mp4", lPlayed);
+		Assert.False(MonoSingleton<PopupManagerGame>.Instance.IsPopupActive());
+	}
+
 	[Fact]
 	public void UnreachableFeedShowsMessageBox()
 	{
