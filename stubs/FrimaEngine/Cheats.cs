@@ -50,8 +50,11 @@ namespace FrimaEngine
 				if (mCheats == null)
 				{
 					mCheats = new List<MethodCheat>();
+					Assembly lOwn = typeof(CheatKeyCodeAttribute).Assembly;
 					foreach (Assembly lAssembly in Assemblies)
 					{
+						// Only an assembly that sees the attribute can hold a cheat (the host's own may not load their attributes).
+						if (lAssembly != lOwn && !Array.Exists(lAssembly.GetReferencedAssemblies(), n => n.FullName == lOwn.FullName)) continue;
 						Type[] lTypes;
 						try { lTypes = lAssembly.GetTypes(); } catch (ReflectionTypeLoadException e) { lTypes = Array.FindAll(e.Types, t => t != null); }
 						foreach (Type lType in lTypes)

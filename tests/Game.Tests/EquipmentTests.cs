@@ -120,7 +120,6 @@ public class EquipmentTests : ProgressionGameTest
 		Assert.Equal(EKnightType.Lance, EquipmentKnigthSpawnManager.Instance.CurrentKnightType);
 		Assert.True(lScreen.m_BackButton.Press());
 		Assert.Equal(EScene.WorldMap, MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel);
-		Assert.Empty(mExceptions);
 		SaveAndReload();
 		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Armor).Level);
 		Assert.Equal(30, Equipment.GetEquipmentHitPointBonus(EKnightType.Clay));

@@ -22,6 +22,8 @@ public abstract class GameTest : IDisposable
 	protected readonly string mPersistentPath;
 	/// <summary>What the game threw during the test (the engine logs an exception of a message or a coroutine and goes on).</summary>
 	protected readonly List<string> mExceptions = new List<string>();
+	/// <summary>Parts of the text of exceptions the test expects (faults of the first commit that stay as written); any other fails it.</summary>
+	protected readonly List<string> mExpectedExceptions = new List<string>();
 
 	protected GameTest()
 	{
@@ -42,7 +44,10 @@ public abstract class GameTest : IDisposable
 	/// <summary>An empty engine world, as a new run of the game starts in.</summary>
 	protected static void NewWorld()
 	{
+		// What the objects do as the app quits is not the game's frames (e.g. a popup's OnDestroy reaching a destroyed singleton).
+		sQuitting = true;
 		PlayerLoopStandIn.Reset();
+		sQuitting = false;
 		UnityEngine.Random.InitState(1);
 		// The screen manager's static events, the power registry and the hub's feeds outlive their objects
 		// (the game fills them once a run): a new world starts with none.
@@ -58,9 +63,11 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	static bool sQuitting;
+
 	void OnLog(string aText, string aStack, LogType aType)
 	{
-		if (aType == LogType.Exception) mExceptions.Add(aText + Environment.NewLine + aStack);
+		if (aType == LogType.Exception && !sQuitting) mExceptions.Add(aText + Environment.NewLine + aStack);
 	}
 
 	public virtual void Dispose()
@@ -68,6 +75,8 @@ public abstract class GameTest : IDisposable
 		Application.logMessageReceived -= OnLog;
 		PlayerLoopStandIn.Reset();
 		try { Directory.Delete(mPersistentPath, true); } catch (IOException) { }
+		string[] lUnexpected = mExceptions.Where(e => !mExpectedExceptions.Any(e.Contains)).ToArray();
+		Assert.True(lUnexpected.Length == 0, string.Join(Environment.NewLine, lUnexpected));
 	}
 
 	/// <summary>Opens bundles of Assets/AssetBundles/V1 as if downloaded, e.g. "DesignBalancing/Item".</summary>

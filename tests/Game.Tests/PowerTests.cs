@@ -156,6 +156,5 @@ public class PowerTests : GameTest
 		Run(0.5f);
 		lKnight.SendMessage("OnPowerHit");
 		Assert.True(RunUntil(() => lSecond.PowerActiveState.activeSelf, 5f));
-		Assert.Empty(mExceptions);
 	}
 }

@@ -55,7 +55,7 @@ public class SaveTests : GameTest, IClassFixture<ServerFixture>
 		Assert.True(RunUntil(() => (lCloud = lClient.GetStringAsync(mServer.Url + "/api/save").ContinueWith(t => t.IsFaulted ? "" : t.Result).Result).Contains("\"statusCode\":0"), 10f));
 		Assert.Equal(lLocal, Convert.FromBase64String(JsonDocument.Parse(lCloud).RootElement.GetProperty("data").GetString()));
 
-		PlayerLoopStandIn.Reset();
+		NewWorld();
 		Boot();
 		Assert.True(RunUntil(() => MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(7), 60f));
 		Assert.Equal(3, MonoSingleton<ProgressionManager>.Instance.HighestCompletedMissionOrder);

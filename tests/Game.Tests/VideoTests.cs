@@ -173,7 +173,6 @@ public class VideoTests : GameTest, IClassFixture<ServerFixture>
 			lSaved = new SaveGameSerializer().ReadSaveData(lReader);
 		Assert.False(lSaved.m_ProgressionData.m_ZoneProgression.m_AllZoneProgression[0].m_IsTouchPointReady);
 		Assert.Equal(lWallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit), (int)(lSaved.m_InventoryData.m_EarnedMemoryBits - lSaved.m_InventoryData.m_SpentMemoryBits));
-		Assert.Empty(mExceptions);
 	}
 
 	static byte[] ReadSave()
