@@ -60,7 +60,8 @@ public class KeyCodeScreen : UIScreen
 
     IEnumerator ShowSplashScreen()
     {
-        Coroutine<UIScreen> coroutine = ScreenManager.Instance.ShowAndGetScreen(EScreenMap.Value[EScreen.SplashScreen].m_Screen);
+        // Shown as a widget, as the restart shows it, so that the level change of its Play hides it.
+        Coroutine<UIScreen> coroutine = MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.SplashScreen);
         yield return coroutine;
 
         SplashScreen splashScreen = (SplashScreen)coroutine.Value;

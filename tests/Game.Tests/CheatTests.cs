@@ -13,7 +13,8 @@ public class CheatTests : GameTest, IClassFixture<ServerFixture>
 	[Fact]
 	public void CheatPanelStaysClosedWithoutTheDebugFileAndItsPanelsActThroughTheManagers()
 	{
-		// A first start: Play begins the tutorial, which clears the powers the boot unlocked.
+		// A first start: Play begins the tutorial, which clears the powers the boot unlocked, and opens its world map.
+		TutorialTests.BuildLevelsOnLoad();
 		TutorialTests.BootToSplash(mPersistentPath, mServer.Url);
 		Tap("Play");
 		Run(2f);

@@ -12,13 +12,14 @@ public class EquipmentTests : ProgressionGameTest
 		return Equipment.GetEquipmentSlotProgressionForKnight(aSlot, EKnightType.Clay);
 	}
 
-	/// <summary>Gives the slot's blueprints (with the bits the blueprint level also debits) and waits out the first upgrade.</summary>
-	static void UpgradeWithBlueprints(EBlueprintEquipmentSlotType aSlot)
+	/// <summary>Gives the slots' blueprints, with the bits the blueprint level also debits.</summary>
+	static void GiveBlueprints(params string[] aSlots)
 	{
-		Blueprint lBlueprint = Load<Blueprint>("Blueprints/Clay" + aSlot);
-		for (int i = 0; i < 2; i++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(lBlueprint, EEconomyEventLocation.LoadSaveGame);
-		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 2, EEconomyEventLocation.LoadSaveGame);
-		Assert.True(Equipment.UpgradeEquipment(aSlot, EKnightType.Clay));
+		foreach (string lSlot in aSlots)
+		{
+			for (int i = 0; i < 2; i++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(Load<Blueprint>("Blueprints/Clay" + lSlot), EEconomyEventLocation.LoadSaveGame);
+		}
+		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 2 * aSlots.Length, EEconomyEventLocation.LoadSaveGame);
 	}
 
 	/// <summary>The upgrade room's spawner with the room's upgrade FX (off until an upgrade), as the scene holds them.</summary>
@@ -59,12 +60,20 @@ public class EquipmentTests : ProgressionGameTest
 	[InlineData(50, true)]
 	public void MemoryBitLevelCostsItsPriceAndCompletesWithoutPickupAfterItsTimer(int aBits, bool aAccepted)
 	{
-		UpgradeWithBlueprints(EBlueprintEquipmentSlotType.Helmet);
-		Assert.True(RunUntil(() => Slot(EBlueprintEquipmentSlotType.Helmet).IsUpgradeReadyToCollect, 5f));
-		Equipment.PickupUpgradedEquipment(EBlueprintEquipmentSlotType.Helmet, EKnightType.Clay);
+		BuildRoom();
+		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.KnightEquipmentScreen);
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
+		Run(0.2f);
+		KnightEquipmentSlotView lHelmet = UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>().EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Helmet];
+		// The first level is paid with blueprints and picked up once built.
+		GiveBlueprints("Helmet");
+		Assert.True(lHelmet.UpgradeButton.Press());
+		Assert.True(RunUntil(() => lHelmet.ConfirmButton.gameObject.activeInHierarchy, 5f));
+		Assert.True(lHelmet.ConfirmButton.Press());
 		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, aBits, EEconomyEventLocation.LoadSaveGame);
 
-		Assert.Equal(aAccepted, Equipment.UpgradeEquipment(EBlueprintEquipmentSlotType.Helmet, EKnightType.Clay));
+		Assert.True(lHelmet.ImproveButton.gameObject.activeInHierarchy);
+		Assert.Equal(aAccepted, lHelmet.ImproveButton.Press());
 		Assert.Equal(aAccepted ? 0 : aBits, Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
 		Assert.Equal(2, Slot(EBlueprintEquipmentSlotType.Helmet).Level);
 		Assert.Equal(aAccepted, Slot(EBlueprintEquipmentSlotType.Helmet).UpgradeTimer.Ongoing);
@@ -89,12 +98,7 @@ public class EquipmentTests : ProgressionGameTest
 		KnightEquipmentSlotView lWeapon = lScreen.EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Weapon];
 		KnightEquipmentSlotView lArmor = lScreen.EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Armor];
 		Assert.False(lWeapon.UpgradeButton.Press());
-		string[] lSlots = aWithWeapon ? new[] { "Weapon", "Armor" } : new[] { "Armor" };
-		foreach (string lSlot in lSlots)
-		{
-			for (int i = 0; i < 2; i++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(Load<Blueprint>("Blueprints/Clay" + lSlot), EEconomyEventLocation.LoadSaveGame);
-		}
-		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 2 * lSlots.Length, EEconomyEventLocation.LoadSaveGame);
+		GiveBlueprints(aWithWeapon ? new[] { "Weapon", "Armor" } : new[] { "Armor" });
 		Assert.Equal(aWithWeapon, lWeapon.UpgradeButton.Press());
 		Assert.True(lArmor.UpgradeButton.Press());
 

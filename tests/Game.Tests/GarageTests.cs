@@ -32,6 +32,12 @@ public class GarageTests : ProgressionGameTest
 		Assert.True(RunUntil(() => Screen != null && MonoSingleton<GarageManager>.Instance.CurrentVehicule != null, 5f));
 	}
 
+	/// <summary>The garage scene's objects, put there when its level loads.</summary>
+	internal static void BuildGarageOnLoad()
+	{
+		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == "Garage") UnityEngine.Object.Instantiate(Resources.Load("Garage/Garage")); };
+	}
+
 	[Fact]
 	public void PartsUpgradedWithBlueprintsThenBuiltMakeTheVehicleBuiltAndSaved()
 	{
@@ -96,6 +102,8 @@ public class GarageTests : ProgressionGameTest
 	[Fact]
 	public void PartTimerKeepsRunningThroughTheSaveAndIsSettledWhenTheGarageShowsItAgain()
 	{
+		// Lance's vehicle is listed beside Clay's: Next browses to it, and again back to Clay's.
+		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
 		OpenGarage(5);
 		Assert.True(Press(Screen.m_PanelPart[0].m_ButtonUpgrade));
 		SaveAndReload();
@@ -103,7 +111,10 @@ public class GarageTests : ProgressionGameTest
 		Assert.False(Part(0).IsBuilded);
 
 		Thread.Sleep(2100);
-		Screen.DisplayNextVehiculeClick();
+		Assert.True(Screen.m_NextVehicle.Press());
+		Assert.Equal(EKnightType.Lance, MonoSingleton<GarageManager>.Instance.CurrentVehiculeData.KnightType);
+		Assert.True(Screen.m_NextVehicle.Press());
+		Assert.Equal(EKnightType.Clay, MonoSingleton<GarageManager>.Instance.CurrentVehiculeData.KnightType);
 
 		Assert.True(Part(0).IsBuilded);
 		Assert.True(Screen.m_PanelPart[0].m_ButtonBuild.activeSelf);
@@ -114,7 +125,7 @@ public class GarageTests : ProgressionGameTest
 	[Fact]
 	public void SecondVisitToTheGarageHasOneManager()
 	{
-		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == "Garage") UnityEngine.Object.Instantiate(Resources.Load("Garage/Garage")); };
+		BuildGarageOnLoad();
 		WorldMapTests.OpenMainMenu();
 		for (int i = 0; i < 2; i++)
 		{

@@ -4,8 +4,12 @@ using FrimaEngine;
 using UnityEngine;
 using Xunit;
 
-public class NavigationTests : GameTest
+public class NavigationTests : GameTest, IClassFixture<ServerFixture>
 {
+	readonly ServerFixture mServer;
+
+	public NavigationTests(ServerFixture aServer) { mServer = aServer; }
+
 	/// <summary>The launcher scene's managers and the design and power data, as the boot leaves them before the title screens.</summary>
 	internal static Starter Launch(string aAssetHost = null)
 	{
@@ -66,10 +70,20 @@ public class NavigationTests : GameTest
 		Assert.NotNull(Shown<MainMenuUI>());
 	}
 
+	/// <summary>A player whose tutorial is done starts the game: the splash's Play opens the main menu.</summary>
+	void PlayToMainMenu()
+	{
+		TutorialTests.BootToSplashWithTutorialDone(mPersistentPath, mServer.Url);
+		Tap("Play");
+		Assert.True(RunUntil(() => Screens.CurrentLevel == EScene.MainMenu && Shown<MainMenuUI>() != null, 10f));
+		Assert.Null(Shown<SplashScreen>());
+	}
+
 	[Fact]
 	public void MainMenuButtonsChangeScreenLevelAndGoBack()
 	{
-		OpenMainMenu();
+		PlayToMainMenu();
+		GarageTests.BuildGarageOnLoad();
 
 		Tap("Options");
 		Assert.NotNull(Shown<OptionsScreen>());
@@ -84,9 +98,9 @@ public class NavigationTests : GameTest
 		Assert.Equal("Garage", Application.loadedLevelName);
 		Assert.Null(Shown<MainMenuUI>());
 
-		// The garage level was entered from the main menu level: back returns there with its screen.
-		Screens.GoBack();
-		Run(2f);
+		// The garage level was entered from the main menu level: its Back returns there with its screen.
+		Assert.True(RunUntil(() => Shown<GarageScreen>() != null, 5f));
+		Tap("Back", 2f);
 		Assert.Equal(EScene.MainMenu, Screens.CurrentLevel);
 		Assert.NotNull(Shown<MainMenuUI>());
 
@@ -95,24 +109,23 @@ public class NavigationTests : GameTest
 		Assert.Equal("WorldMap", Application.loadedLevelName);
 	}
 
-	[Theory]
-	[InlineData(false, EScene.WorldMap)]
-	public void GoBackFollowsTheStackOrFallsBackToTheWorldMap(bool aFromMainMenu, EScene aExpected)
+	[Fact]
+	public void GoBackFollowsTheStackOrFallsBackToTheWorldMap()
 	{
-		if (aFromMainMenu) OpenMainMenu(); else Launch();
-		Screens.ChangeLevel(EScene.Garage, true, null, aFromMainMenu);
+		Launch();
+		Screens.ChangeLevel(EScene.Garage, true, null, false);
 		Run(2f);
 
 		Screens.GoBack();
 		Run(2f);
-		Assert.Equal(aExpected, Screens.CurrentLevel);
-		Assert.Equal(aExpected.ToString(), Application.loadedLevelName);
+		Assert.Equal(EScene.WorldMap, Screens.CurrentLevel);
+		Assert.Equal(EScene.WorldMap.ToString(), Application.loadedLevelName);
 	}
 
 	[Fact]
 	public void BackReopensTheStackedScreensInTurn()
 	{
-		OpenMainMenu();
+		PlayToMainMenu();
 		Tap("Options");
 		Tap("Credits");
 		Assert.NotNull(Shown<CreditsScreen>());
@@ -121,8 +134,7 @@ public class NavigationTests : GameTest
 		Assert.NotNull(Shown<OptionsScreen>());
 		Assert.Null(Shown<CreditsScreen>());
 
-		Screens.GoBack();
-		Run(1f);
+		Tap("Back");
 		Assert.NotNull(Shown<MainMenuUI>());
 		Assert.Null(Shown<OptionsScreen>());
 	}

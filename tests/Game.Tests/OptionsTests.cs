@@ -17,15 +17,13 @@ public class OptionsTests : GameTest, IClassFixture<ServerFixture>
 		base.Dispose();
 	}
 
-	/// <summary>A new start of the game on the same device: a fresh world whose starter loads the save, then shows the access-code screen.</summary>
-	static void Restart(string aAssetHost)
+	/// <summary>A new start of the game on the same device, its servers reachable: a fresh world booted as the host boots it, up to the access-code screen.</summary>
+	void Restart()
 	{
-		PlayerLoopStandIn.Reset();
+		NewWorld();
 		LocalizationManager.CurrentLanguageCode = "en-US";
-		Starter lStarter = Launch(aAssetHost);
-		MonoSingleton<VideoCachingManager>.Instance.m_CachingDataList = new VideoCachingData[0];
-		lStarter.SendMessage("HandleAppConfigurationReady");
-		Assert.True(RunUntil(() => Shown<KeyCodeScreen>() != null, 10f));
+		Program.Boot(mPersistentPath, mServer.Url);
+		Assert.True(RunUntil(() => Shown<KeyCodeScreen>() != null, 60f));
 	}
 
 	[Theory]
@@ -55,7 +53,7 @@ public class OptionsTests : GameTest, IClassFixture<ServerFixture>
 		Assert.Equal(aServerUp ? 1 : 0, lChanged);
 		if (!aServerUp) Assert.Equal("Update error", Shown<GenericPopupInfo>().Title.text);
 
-		Restart(lHost);
+		Restart();
 		Assert.Equal(aExpected, LocalizationManager.CurrentLanguageCode);
 		Assert.Equal(0.25f, OptionsManager.Instance.Options.MusicVolume);
 		Assert.Equal(aServerUp ? "Quitter" : "Quit", LocalizationManager.GetTermTranslation("QuitGame/Title"));

@@ -38,6 +38,7 @@ public abstract class ProgressionGameTest : GameTest
 /// <summary>Job 24: XP from a won battle raises the team level at the table's thresholds.</summary>
 public class ProgressionTests : ProgressionGameTest
 {
+	// Mission 1's result screen adds its 100 XP: the team reaches level 2, which the screen shows, Clay's stats rise, and the save keeps them.
 	[Fact]
 	public void WonBattleXpRaisesTeamLevelAndKnightStatsAndIsSaved()
 	{
@@ -47,16 +48,25 @@ public class ProgressionTests : ProgressionGameTest
 		lProgression.OnTeamlevelUp += l => lLevelUps++;
 		Assert.Equal(20, lClay.CurrentLevelProgression.Attack);
 
-		Assert.False(lProgression.AddEarnedXp(60));
-		Assert.True(lProgression.AddEarnedXp(60));
-		Run(0.1f);
+		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
+		MissionData lMission = BattleTests.Mission("Mission01");
+		BattleTests.StartBattle(lMission);
+		BattleTests.FightZone();
+		BattleTests.OpenLastChest();
+		BattleTests.TapThroughEndEvent();
+		CombatResultScreenWin lResult = null;
+		Assert.True(RunUntil(() => (lResult = UnityEngine.Object.FindObjectOfType<CombatResultScreenWin>()) != null, 30f));
+		Run(0.1f);	// the screen's start hides Next until its flow has added the XP
+		Assert.True(RunUntil(() => lResult.m_NextButton.activeInHierarchy, 20f));
 
+		Assert.Equal(lMission.EndBattleXP, lProgression.EarnedXP);
 		Assert.Equal(2, lProgression.TeamLevel);
+		Assert.Equal("2", lResult.m_LevelNumberLabel.text);
 		Assert.Equal(1, lLevelUps);
 		Assert.Equal(24, lClay.CurrentLevelProgression.Attack);
 		Assert.Equal(28, lClay.NextLevelProgression.Attack);
 		SaveAndReload();
-		Assert.Equal(120, lProgression.EarnedXP);
+		Assert.Equal(100, lProgression.EarnedXP);
 		Assert.Equal(2, lProgression.TeamLevel);
 	}
 

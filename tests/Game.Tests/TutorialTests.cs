@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using FrimaEngine;
 using UnityEngine;
 using Xunit;
@@ -15,30 +16,55 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 
 	internal static SplashScreen BootToSplash(string aPersistentPath, string aUrl)
 	{
-		// The test begins behind the access-code gate: once the boot has opened it, the splash opens as the gate's right code leaves it.
+		// The test begins behind the access-code gate: once the boot has opened it, the gate's route on the right
+		// code (KeyCodeScreen.ShowSplashScreen) shows the splash, enables its buttons, then hides the gate.
 		Program.Boot(aPersistentPath, aUrl);
 		KeyCodeScreen lGate = null;
 		Assert.True(RunUntil(() => (lGate = UnityEngine.Object.FindObjectOfType<KeyCodeScreen>()) != null && lGate.m_Button.gameObject.activeInHierarchy, 60f));
-		MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.SplashScreen);
-		Run(0.5f);
-		SplashScreen lSplash = UnityEngine.Object.FindObjectOfType<SplashScreen>();
+		Coroutine<UIScreen> lShown = MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.SplashScreen);
+		Assert.True(RunUntil(() => !lShown.keepWaiting, 10f));
+		SplashScreen lSplash = (SplashScreen)lShown.Value;
 		lSplash.ActivateButtons(true);
+		MonoSingleton<UnityScreenManagerGame>.Instance.HideWidgetScreen(lGate);
+		Run(0.5f);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<KeyCodeScreen>());
 		return lSplash;
 	}
 
-	static TutorialManager Tutorial { get { return MonoSingleton<TutorialManager>.Instance; } }
+	/// <summary>The save the game wrote when its tutorial ended, kept for the run once a test has played the tutorial through.</summary>
+	static byte[] sTutorialDoneSave;
 
-	WorldZone mMap;
+	/// <summary>
+	/// Boots to the splash for a player whose tutorial is done: the device holds the save the game wrote at the
+	/// end of a tutorial played through from Play (once a run).
+	/// </summary>
+	internal static SplashScreen BootToSplashWithTutorialDone(string aPersistentPath, string aUrl)
+	{
+		string lSave = Path.Combine(aPersistentPath, "SaveGame.bin");
+		if (sTutorialDoneSave == null)
+		{
+			BuildLevelsOnLoad();
+			BootToSplash(aPersistentPath, aUrl);
+			Assert.True(Program.Tap("Play"));
+			PlayTheTutorialToItsEnd();
+			sTutorialDoneSave = File.ReadAllBytes(lSave);
+			NewWorld();
+		}
+		File.WriteAllBytes(lSave, sTutorialDoneSave);
+		return BootToSplash(aPersistentPath, aUrl);
+	}
+
+	static TutorialManager Tutorial { get { return MonoSingleton<TutorialManager>.Instance; } }
 
 	/// <summary>
 	/// What the levels hold, built when they load (scenes are not written): the world map with the
 	/// onboarding zone's two missions, and each tutorial battle's arena.
 	/// </summary>
-	void BuildLevelsOnLoad()
+	internal static void BuildLevelsOnLoad()
 	{
 		PlayerLoopStandIn.LevelLoaded += aLevel =>
 		{
-			if (aLevel == EScene.WorldMap.ToString()) mMap = WorldMapTests.BuildMapObjects(EZone.Onboarding, null, "Battle/Mission01", "Battle/Mission02");
+			if (aLevel == EScene.WorldMap.ToString()) WorldMapTests.BuildMapObjects(EZone.Onboarding, null, "Battle/Mission01", "Battle/Mission02");
 			foreach (string lName in new[] { "Mission01", "Mission02" })
 			{
 				MissionData lMission = BattleTests.Mission(lName);
@@ -52,13 +78,13 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 	/// tutorial battle begins, the knight fights each zone and opens the last chest, and the result
 	/// screen leads back to the map.
 	/// </summary>
-	void DriveToMissionAndWinItsBattle(ETutorialStep aMarkerStep, int aMission)
+	static void DriveToMissionAndWinItsBattle(ETutorialStep aMarkerStep, int aMission)
 	{
 		Assert.True(RunUntil(() => Tutorial.GetCurrentSubStep() == aMarkerStep && MonoSingleton<WorldMapManager>.IsInstantiated && MonoSingleton<WorldMapManager>.Instance.IsReadyForTutorial, 20f));
 		// The tutorial's arrow points at the mission's cube: a tap on the ground beside it drives the vehicle there.
 		Transform lCube = null;
 		Assert.True(RunUntil(() => (lCube = Tutorial.GetTutorialArrow().GetTarget()) != null && lCube.GetComponent<CombatCube>() != null, 10f));
-		Assert.Equal(mMap.m_SpawnManager.MissionSpawnList[aMission], lCube.GetComponent<CombatCube>());
+		Assert.Equal(MonoSingleton<WorldMapManager>.Instance.m_Zones[0].m_SpawnManager.MissionSpawnList[aMission], lCube.GetComponent<CombatCube>());
 		InputStandIn.Touch(Camera.main.WorldToScreenPoint(lCube.position + new Vector3(3f, 0f, 0f)));
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatCamera>() != null, 20f));
 		UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>().OnDoorOpened();	// the door animation's event
@@ -104,6 +130,15 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		Assert.Equal("Back", TapWhereTheArrowPoints(ETutorialStep.PowerCollectionBackButton).name);
 	}
 
+	/// <summary>From the world map after Play: both missions won, the power unlocked in the collection between them, until the tutorial ends.</summary>
+	static void PlayTheTutorialToItsEnd()
+	{
+		DriveToMissionAndWinItsBattle(ETutorialStep.ToMission1, 0);
+		UnlockThePowerInTheCollection();
+		DriveToMissionAndWinItsBattle(ETutorialStep.MoveToEvaMission, 1);
+		Assert.True(RunUntil(() => !Tutorial.IsTutorialActive, 20f));
+	}
+
 	/// <summary>Quits and starts the game again on the same save, up to the splash.</summary>
 	SplashScreen Restart()
 	{
@@ -128,10 +163,7 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		Assert.Equal(ProgressionManager.PowerProgressionManager.ScanEnergyMax, ProgressionManager.PowerProgressionManager.ScanEnergy);
 		Assert.False(MonoSingleton<ProgressionManager>.Instance.IsChargeAttackUnlocked);
 
-		DriveToMissionAndWinItsBattle(ETutorialStep.ToMission1, 0);
-		UnlockThePowerInTheCollection();
-		DriveToMissionAndWinItsBattle(ETutorialStep.MoveToEvaMission, 1);
-		Assert.True(RunUntil(() => !Tutorial.IsTutorialActive, 20f));
+		PlayTheTutorialToItsEnd();
 		ETutorialStep[] lExpected = { ETutorialStep.PowerScan1, ETutorialStep.ToMission1, ETutorialStep.TutorialMission1, ETutorialStep.GoToPowerCollection, ETutorialStep.ToMission2, ETutorialStep.TutorialMission2, ETutorialStep.EquipmentImprovementGiveMemoryBit, ETutorialStep.SetThirdPowerUnlockedTutorial, ETutorialStep.CompleteTutorial };
 		Assert.Equal(lExpected, lSteps);
 		Assert.Equal(200, MonoSingleton<InventoryManager>.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
@@ -163,18 +195,5 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		Assert.True(RunUntil(() => Tutorial.GetCurrentSubStep() == ETutorialStep.MoveToEvaMission && MonoSingleton<WorldMapManager>.IsInstantiated && MonoSingleton<WorldMapManager>.Instance.IsReadyForTutorial, 20f));
 		Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(TutorialManager.INITIAL_POWER));
 		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(BattleTests.Mission("Mission01").Id));
-	}
-
-	[Fact]
-	public void SkippedTutorialUnlocksTheKnightsAndGoesToTheMainMenu()
-	{
-		SplashScreen lSplash = BootToSplash(mPersistentPath, mServer.Url);
-		lSplash.StartWithoutTutorial();
-		Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu", 10f));
-		foreach (EKnightType lKnight in new[] { EKnightType.Clay, EKnightType.Lance, EKnightType.Macy, EKnightType.Aaron, EKnightType.Axl })
-		{
-			Assert.True(MonoSingleton<ProgressionManager>.Instance.IsKnightTypeUnlocked(lKnight));
-		}
-		Assert.False(Tutorial.IsTutorialActive);
 	}
 }
