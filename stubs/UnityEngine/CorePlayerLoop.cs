@@ -134,6 +134,7 @@ namespace UnityEngine
 			Application.sLoadedLevelName = ""; Application.sLoadedLevel = 0;
 			Time.sTime = Time.sDeltaTime = Time.sUnscaledTime = Time.sUnscaledDeltaTime = Time.sFixedTime = Time.sTimeSinceLevelLoad = 0f;
 			Time.sFrameCount = 0; Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
+			DeviceClockStandIn.sAhead = TimeSpan.Zero;
 			Screen.SetResolution(1920, 1080, true);
 		}
 	}

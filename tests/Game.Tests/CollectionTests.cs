@@ -23,7 +23,7 @@ public class CollectionTests : ProgressionGameTest
 	}
 
 	// Job 20: the collection opened from the main menu shows the unlocked powers available and the others locked; the quest
-	// tab's completed quest pays its bits once, saved as COMPLETED.
+	// tab's completed quest pays its bits once, and then has nothing left to open, saved as COMPLETED.
 	[Fact]
 	public void CollectionListsTheUnlockedPowersAndAQuestChestPaysOnce()
 	{
@@ -41,6 +41,7 @@ public class CollectionTests : ProgressionGameTest
 		Assert.Equal(lBits + lQuest.m_BitReward, Bits);
 		Assert.False(Program.Tap("Chest"));
 		Assert.False(lScreen.PowerQuestScreen.m_IconQuest.activeSelf);
+		Assert.False(Quests.HasPowerQuestToOpen());
 		SaveAndReload();
 		Assert.Equal(PowerQuestStatus.COMPLETED, Quests.m_PowerQuestProgressions[0].m_Status);
 		Assert.Equal(lBits + lQuest.m_BitReward, Bits);
@@ -67,7 +68,17 @@ public class CollectionTests : ProgressionGameTest
 		CombatPowerUI lSlot = WorldMapTests.Shown<CombatHUD>().PowerHUD.PowerUI[0];
 		Assert.True(RunUntil(() => lSlot.PowerReadyState.activeSelf, 5f));
 
+		// Its slot, tapped once the wave is there, casts it (the cast clip sends its events): the enemies are blinded.
 		Assert.True(RunUntil(() => BattleTests.Combat.GetEnemyList().Count > 0, 5f));
+		KnightController lKnight = BattleTests.Combat.GetControlledKnight();
+		Assert.True(Program.Tap("Slot0"));
+		Assert.NotNull(lKnight.GetComponent<ThundershockPower>());
+		Run(0.5f);
+		lKnight.SendMessage("OnPowerActivate");
+		Run(0.5f);
+		lKnight.SendMessage("OnPowerHit");
+		Assert.True(lSlot.PowerActiveState.activeSelf);
+		Assert.True(RunUntil(() => BattleTests.Combat.GetEnemyList().Any(e => !e.IsDead() && e.GetComponent<ConfusedBehaviour>() != null), 10f));
 		// The first wave is beaten; past the win delay the fight goes on with the next wave, and no win comes.
 		Assert.True(RunUntil(() =>
 		{
@@ -87,22 +98,22 @@ public class CollectionTests : ProgressionGameTest
 		Assert.Equal(lBits, Bits);
 	}
 
-	// The first quest needs two powers: it is completed, with a chest to open, only once both are unlocked, and until its
-	// chest has been opened (its saved status COMPLETED).
+	// The first quest needs two powers: it is completed, with a chest to open, only once both are unlocked (its chest opened:
+	// see above).
 	[Theory]
-	[InlineData(2, true, PowerQuestStatus.COMPLETED, false)]
-	public void QuestCompletesWhenAllItsPowersAreUnlocked(int aUnlocked, bool aOpened, PowerQuestStatus aStatus, bool aToOpen)
+	[InlineData(1, false)]
+	[InlineData(2, true)]
+	public void QuestCompletesWhenAllItsPowersAreUnlocked(int aUnlocked, bool aCompleted)
 	{
 		WorldMapTests.LoadPowers();
 		PowerQuestData lQuest = Quests.m_PowerQuests.m_Quests[0];
 		ProgressionManager.PowerProgressionManager.ClearProgression();
 		for (int i = 0; i < aUnlocked; i++) ProgressionManager.PowerProgressionManager.UnlockPower(lQuest.m_PowerRequired[i]);
-		if (aOpened) Quests.m_PowerQuestProgressions[0].m_Status = PowerQuestStatus.COMPLETED;
 		int lNoMore = 0;
 		Quests.OnNoMoreQuestToOpened += () => lNoMore++;
 
-		Assert.Equal(aStatus, PowerQuest.ValidateQuest(lQuest));
-		Assert.Equal(aToOpen, Quests.HasPowerQuestToOpen());
-		Assert.Equal(aToOpen ? 0 : 1, lNoMore);
+		Assert.Equal(aCompleted, PowerQuest.ValidateQuest(lQuest) == PowerQuestStatus.COMPLETED);
+		Assert.Equal(aCompleted, Quests.HasPowerQuestToOpen());
+		Assert.Equal(aCompleted ? 0 : 1, lNoMore);
 	}
 }

@@ -138,25 +138,22 @@ public class VideoTests : GameTest, IClassFixture<ServerFixture>
 		Assert.False(ScreenManager.Instance.ContainsScreen(lBlocker));
 	}
 
+	// The zone's spawn manager shows its touch point; the vehicle driven to it asks to watch; Fight plays a video that pays
+	// memory bits, hides the touch point and saves it; once the wait the data sets has gone by, it is shown again and saved.
 	[Fact]
 	public void TouchPointVideoPaysMemoryBitsThenHidesAndSavesIt()
 	{
 		NavigationTests.Launch(mServer.Url);
 		MonoSingleton<LootManager>.Instance.Initialize();
 		RunCache();
-		// The world map as its scene holds it, with the zone's touch point.
 		ZoneProgressionManager lZones = MonoSingleton<ProgressionManager>.Instance.ZoneProgression;
-		lZones.m_ActiveTouchPointZone[0] = true;
-		WorldMapTests.BuildMap(EZone.Knightonia, null);
-		TouchPointCube lTouchPoint = new GameObject("TouchPoint").AddComponent<TouchPointCube>();
-		lTouchPoint.m_Zone = EZone.Knightonia;
-		lTouchPoint.transform.position = new Vector3(0f, 0f, 30f);
+		TouchPointCube lTouchPoint = WorldMapTests.BuildMap(EZone.Knightonia, null).m_SpawnManager.TouchPointSpawnList[0];
+		Assert.True(lTouchPoint.gameObject.activeSelf);
 		Wallet lWallet = MonoSingleton<InventoryManager>.Instance.Wallet;
 		int lBits = lWallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit);
-		Run(0.5f);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<TouchpointConfirm>());
 
-		InputStandIn.Touch(Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, 29f)));
+		WorldMapTests.DriveTo(lTouchPoint.transform.position);
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<TouchpointConfirm>() != null, 10f));
 		Assert.True(Program.Tap("Fight"));
 		Run(0.2f);
@@ -168,17 +165,26 @@ public class VideoTests : GameTest, IClassFixture<ServerFixture>
 		// Team level 1 times the loot table's multiplier (10 to 20).
 		Assert.InRange(lWallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) - lBits, 10, 20);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<TouchpointConfirm>());
-		SaveGameData lSaved;
-		using (BinaryReader lReader = new BinaryReader(new MemoryStream(ReadSave())))
-			lSaved = new SaveGameSerializer().ReadSaveData(lReader);
+		SaveGameData lSaved = ReadSaveData();
 		Assert.False(lSaved.m_ProgressionData.m_ZoneProgression.m_AllZoneProgression[0].m_IsTouchPointReady);
 		Assert.Equal(lWallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit), (int)(lSaved.m_InventoryData.m_EarnedMemoryBits - lSaved.m_InventoryData.m_SpentMemoryBits));
+
+		// Just short of its wait the touch point stays hidden; past it, the spawn manager shows it again.
+		DeviceClockStandIn.Pass(lZones.DailyTouchPointVideoWaitTime - TimeSpan.FromMinutes(1));
+		Run(0.5f);
+		Assert.False(lTouchPoint.gameObject.activeSelf);
+		DeviceClockStandIn.Pass(TimeSpan.FromMinutes(2));
+		Run(0.5f);
+		Assert.True(lTouchPoint.gameObject.activeSelf);
+		Assert.True(ReadSaveData().m_ProgressionData.m_ZoneProgression.m_AllZoneProgression[0].m_IsTouchPointReady);
 	}
 
-	static byte[] ReadSave()
+	/// <summary>The save as the game wrote it.</summary>
+	static SaveGameData ReadSaveData()
 	{
 		byte[] lBytes = null;
 		new LocalStorage().Read((aResult, aBytes) => lBytes = aBytes);
-		return lBytes;
+		using (BinaryReader lReader = new BinaryReader(new MemoryStream(lBytes)))
+			return new SaveGameSerializer().ReadSaveData(lReader);
 	}
 }

@@ -45,16 +45,14 @@ public class WorldMapTests : ProgressionGameTest
 
 	/// <summary>
 	/// The world map scene's objects: the vehicle, the main camera following it, one zone (gated by
-	/// aRequirement when given) whose spawn manager holds a mission cube for each of aMissions, and
-	/// the manager with the map boundaries.
+	/// aRequirement when given) whose spawn manager holds a mission cube for each of aMissions and a
+	/// touch point, and the manager with the map boundaries.
 	/// </summary>
 	internal static WorldZone BuildMap(EZone aZone, string aRequirement, params string[] aMissions)
 	{
-		if (Screens.CurrentLevel != EScene.WorldMap)
-		{
-			Screens.ChangeLevel(EScene.WorldMap, true, null, true, false, true);
-			Run(2f);
-		}
+		if (Screens.CurrentLevel != EScene.WorldMap) Screens.ChangeLevel(EScene.WorldMap, true, null, true, false, true);
+		// Once the level has loaded (the game itself may be on its way there).
+		Assert.True(RunUntil(() => Application.loadedLevelName == EScene.WorldMap.ToString(), 10f));
 		WorldZone lZone = BuildMapObjects(aZone, aRequirement, aMissions);
 		Run(0.5f);
 		return lZone;
@@ -64,19 +62,26 @@ public class WorldMapTests : ProgressionGameTest
 	internal static WorldZone BuildMapObjects(EZone aZone, string aRequirement, params string[] aMissions)
 	{
 		new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+		// The level's ground, which the vehicle rolls on: its controller gives it the driving material at a tap and the
+		// braking one once the finger is up.
 		GameObject lGround = new GameObject("Ground");
 		lGround.layer = LayerConstants.GROUND;
 		lGround.transform.position = new Vector3(100f, -0.5f, 100f);
-		lGround.AddComponent<BoxCollider>().size = new Vector3(400f, 1f, 400f);
+		MeshCollider lLevel = lGround.AddComponent<MeshCollider>();
+		lLevel.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(400f, 1f, 400f)) };
 		GameObject lFortrex = new GameObject("WorldMapFortrex");
-		lFortrex.AddComponent<Rigidbody>();
+		Rigidbody lRigidbody = lFortrex.AddComponent<Rigidbody>();
+		lRigidbody.mass = 50f;
+		lRigidbody.drag = 5f;
 		BoxCollider lBody = lFortrex.AddComponent<BoxCollider>();
 		lBody.center = new Vector3(0f, 1.5f, 0f);
 		lBody.size = new Vector3(4f, 3f, 6f);
 		FortrexController lController = lFortrex.AddComponent<FortrexController>();
 		lController.mVisual = new GameObject("Visual");
 		lController.mVisual.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
-		lController.mLevelCollider = new GameObject("Level").AddComponent<MeshCollider>();
+		lController.mLevelCollider = lLevel;
+		lController.mFloorPhys = new PhysicMaterial("Drive") { dynamicFriction = 0f, staticFriction = 0f };
+		lController.mFloorPhysBreak = new PhysicMaterial("Brake") { dynamicFriction = 1f, staticFriction = 1f };
 		lController.mFrontSampler = lFortrex.transform;
 		lController.m_ZoneVehicles = new List<ZoneVehicle>();
 		GameObject lCamera = new GameObject("Main Camera");
@@ -97,27 +102,14 @@ public class WorldMapTests : ProgressionGameTest
 			lZone.m_SpawnManager.MissionSpawnList.Add(BuildCube(aMissions[i], new Vector3(50f * (i + 1), 0f, 0f)));
 		}
 		lZone.m_SpawnManager.WeeklyBattleSpawnPoint = BuildCube("WorldMap/WeeklyBoss", new Vector3(0f, 0f, 150f));
-		if (aRequirement != null)
-		{
-			ZoneRequirementSpawn lSpawn = lZoneObject.AddComponent<ZoneRequirementSpawn>();
-			lSpawn.m_Requirement = new RData { m_Path = aRequirement };
-			lSpawn.m_WorldZone = lZone;
-			GameObject lGate = new GameObject("Gate");
-			lGate.transform.SetParent(lZoneObject.transform);
-			lGate.AddComponent<Animator>();
-			GameObject lLights = new GameObject("FX_ZoneGate_Lights");
-			lLights.AddComponent<ParticleSystem>();
-			lLights.transform.SetParent(lGate.transform);
-			lSpawn.m_GateZone = lGate.AddComponent<GateZone>();
-			lSpawn.m_GateZone.m_LockGO = new GameObject("Lock");
-			lSpawn.m_GateZone.m_KnightZone = EKnightType.None;
-			BoxCollider lGateTrigger = lZoneObject.AddComponent<BoxCollider>();
-			lGateTrigger.isTrigger = true;
-			lGateTrigger.center = new Vector3(0f, 1f, GATE_Z);
-			lGateTrigger.size = new Vector3(20f, 6f, 2f);
-			lZone.m_EnterRequirements = new RData { m_Path = aRequirement };
-			lZone.m_ZoneRequirement = lSpawn;
-		}
+		// The zone's touch point spot, hidden until its spawn manager shows it.
+		GameObject lTouchPoint = new GameObject("TouchPoint");
+		lTouchPoint.SetActive(false);
+		lTouchPoint.transform.position = TOUCH_POINT;
+		lTouchPoint.AddComponent<TouchPointCube>().m_Zone = aZone;
+		lZone.m_SpawnManager.TouchPointSpawnList = new List<TouchPointCube> { lTouchPoint.GetComponent<TouchPointCube>() };
+		lZone.m_SpawnManager.TouchPointSpawnMaxCount = 1;
+		if (aRequirement != null) BuildGate(lZone, aRequirement);
 
 		WorldMapManager lMap = new GameObject("WorldMapManager").AddComponent<WorldMapManager>();
 		lMap.m_Fortrex = lController;
@@ -127,6 +119,36 @@ public class WorldMapTests : ProgressionGameTest
 		lMap.m_MapBoundary_TopRight = new GameObject("TopRight").transform;
 		lMap.m_MapBoundary_TopRight.position = new Vector3(200f, 0f, 200f);
 		return lZone;
+	}
+
+	/// <summary>Where the zone's touch point stands, off the vehicle's other ways.</summary>
+	internal static readonly Vector3 TOUCH_POINT = new Vector3(30f, 0f, 60f);
+
+	/// <summary>The zone's gate GATE_Z ahead of it, with its lights and lock, and the trigger that asks for aRequirement; set up before it wakes.</summary>
+	static void BuildGate(WorldZone aZone, string aRequirement)
+	{
+		ZoneRequirementSpawn lSpawn = aZone.gameObject.AddComponent<ZoneRequirementSpawn>();
+		lSpawn.m_Requirement = new RData { m_Path = aRequirement };
+		lSpawn.m_WorldZone = aZone;
+		GameObject lGate = new GameObject("Gate");
+		lGate.SetActive(false);
+		lGate.transform.SetParent(aZone.transform, false);
+		lGate.transform.localPosition = new Vector3(0f, 0f, GATE_Z);
+		lGate.AddComponent<Animator>();
+		GameObject lLights = new GameObject("FX_ZoneGate_Lights");
+		lLights.AddComponent<ParticleSystem>();
+		lLights.transform.SetParent(lGate.transform, false);
+		lSpawn.m_GateZone = lGate.AddComponent<GateZone>();
+		lSpawn.m_GateZone.m_LockGO = new GameObject("Lock");
+		lSpawn.m_GateZone.m_LockGO.transform.SetParent(lGate.transform, false);
+		lSpawn.m_GateZone.m_KnightZone = EKnightType.None;
+		lGate.SetActive(true);
+		BoxCollider lGateTrigger = aZone.gameObject.AddComponent<BoxCollider>();
+		lGateTrigger.isTrigger = true;
+		lGateTrigger.center = new Vector3(0f, 1f, GATE_Z);
+		lGateTrigger.size = new Vector3(20f, 6f, 2f);
+		aZone.m_EnterRequirements = new RData { m_Path = aRequirement };
+		aZone.m_ZoneRequirement = lSpawn;
 	}
 
 	/// <summary>A mission spot with its combat cube, as the zone's spawn manager lists them.</summary>
@@ -164,22 +186,29 @@ public class WorldMapTests : ProgressionGameTest
 		Assert.Null(Shown<WorldMinimapPopup>());
 
 		// A tap on the ground drives the vehicle there.
-		Transform lFortrex = MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform;
 		Vector3 lTapped = new Vector3(12f, 0f, 30f);
-		InputStandIn.Touch(Camera.main.WorldToScreenPoint(lTapped));
-		Assert.True(RunUntil(() => Vector3.Distance(lFortrex.position, lTapped) < 2f, 10f));
+		DriveTo(lTapped);
 		NavigationTests.Tap("Back", 2f);
 		Assert.Equal(EScene.MainMenu, Screens.CurrentLevel);
 		Assert.NotNull(Shown<MainMenuUI>());
 		Assert.True(Vector3.Distance(lTapped, MonoSingleton<NavigationManager>.Instance.m_FortrexPos) < 2f);
 	}
 
+	/// <summary>The player taps the ground at aPoint: the vehicle sets off, drives there and stops on it.</summary>
+	internal static void DriveTo(Vector3 aPoint)
+	{
+		FortrexController lFortrex = MonoSingleton<WorldMapManager>.Instance.m_Fortrex;
+		Rigidbody lBody = lFortrex.GetComponent<Rigidbody>();
+		InputStandIn.Touch(Camera.main.WorldToScreenPoint(aPoint));
+		Assert.True(RunUntil(() => lFortrex.HasDestination(), 2f));
+		Assert.True(RunUntil(() => !lFortrex.HasDestination() && lBody.velocity == Vector3.zero, 15f));
+		Assert.True(Vector3.Distance(lFortrex.transform.position, aPoint) < 1.5f, "stopped at " + lFortrex.transform.position + ", tapped " + aPoint);
+	}
+
 	/// <summary>Drives the vehicle by a tap on the ground this far beside the first mission cube of the map.</summary>
 	static void DriveToMission(WorldZone aZone, float aDistance)
 	{
-		Vector3 lTapped = aZone.m_SpawnManager.MissionSpawnList[0].transform.position + new Vector3(aDistance, 0f, 0f);
-		InputStandIn.Touch(Camera.main.WorldToScreenPoint(lTapped));
-		Assert.True(RunUntil(() => Vector3.Distance(MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position, lTapped) < 2f, 10f));
+		DriveTo(aZone.m_SpawnManager.MissionSpawnList[0].transform.position + new Vector3(aDistance, 0f, 0f));
 		Run(0.5f);
 	}
 
@@ -228,49 +257,99 @@ public class WorldMapTests : ProgressionGameTest
 
 	const float GATE_Z = 20f;
 
-	/// <summary>The player taps the ground short of the zone's gate, then past it: the vehicle drives into the gate's trigger, which shows its requirement screen.</summary>
-	static ZoneRequirementScreen ShowRequirement(WorldZone aZone)
+	/// <summary>
+	/// The world map as its scene holds it (see BuildMapObjects) with Knightonia behind its gate, and Lance's vehicle zone,
+	/// whose gate stands 40 units left of Knightonia's, both built when the level loads.
+	/// </summary>
+	static WorldZone BuildMapWithVehicleZone()
 	{
-		Transform lFortrex = MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform;
-		InputStandIn.Touch(Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, GATE_Z - 12f)));
-		Assert.True(RunUntil(() => Mathf.Abs(lFortrex.position.z - (GATE_Z - 12f)) < 2f, 10f));
+		WorldZone lZone = null;
+		PlayerLoopStandIn.LevelLoaded += aLevel =>
+		{
+			if (aLevel != EScene.WorldMap.ToString()) return;
+			lZone = BuildMapObjects(EZone.Knightonia, "Knightonia");
+			GameObject lVehicleZone = new GameObject(EZone.VehicleLance.ToString());
+			lVehicleZone.transform.position = new Vector3(-40f, 0f, 0f);
+			WorldZone lVehicle = lVehicleZone.AddComponent<WorldZone>();
+			lVehicle.m_Zone = EZone.VehicleLance;
+			BuildGate(lVehicle, "VehicleLance");
+			// Listed ahead of Knightonia: the HUD points at the last story zone unlocked or, with none, at the list's last zone.
+			MonoSingleton<WorldMapManager>.Instance.m_Zones.Insert(0, lVehicle);
+		};
+		Screens.ChangeLevel(EScene.WorldMap, true, null, true, false, true);
+		Assert.True(RunUntil(() => lZone != null, 10f));
+		Run(2f);
+		return lZone;
+	}
+
+	/// <summary>The player drives short of the gate at aGateX, then taps past it: the vehicle drives into the gate's trigger, which shows its requirement screen.</summary>
+	static T ShowRequirement<T>(float aGateX) where T : UIScreen
+	{
+		DriveTo(new Vector3(aGateX, 0f, GATE_Z - 12f));
 		Run(1.5f);
-		InputStandIn.Touch(Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, GATE_Z + 6f)));
-		ZoneRequirementScreen lScreen = null;
-		Assert.True(RunUntil(() => (lScreen = Shown<ZoneRequirementScreen>()) != null, 10f));
+		InputStandIn.Touch(Camera.main.WorldToScreenPoint(new Vector3(aGateX, 0f, GATE_Z + 6f)));
+		T lScreen = null;
+		Assert.True(RunUntil(() => (lScreen = Shown<T>()) != null, 10f));
 		Run(0.5f);
 		return lScreen;
 	}
 
+	/// <summary>The screen's own Back button.</summary>
+	static void PressBack(UIScreen aScreen)
+	{
+		Assert.True(aScreen.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "Back").Press());
+		Run(0.5f);
+	}
+
+	// Knightonia's gate refuses until mission 1 is won, then its Unlock opens the zone, the gate's hologram fades away and
+	// the zone is saved; Lance's vehicle zone refuses while his vehicle is not built.
 	[Fact]
 	public void ZoneUnlocksWhenItsRequirementsAreMetAndIsSaved()
 	{
-		WorldZone lZone = BuildMap(EZone.Knightonia, "Knightonia");
+		LoadPowers();
+		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
+		WorldZone lZone = BuildMapWithVehicleZone();
 		ZoneProgressionManager lZones = MonoSingleton<ProgressionManager>.Instance.ZoneProgression;
 		Assert.False(lZone.Unlocked);
 
 		// Mission 1 not won yet: the unlock stays refused.
-		ZoneRequirementScreen lScreen = ShowRequirement(lZone);
-		Assert.False(lScreen.UnlockButton.interactable);
+		ZoneRequirementScreen lScreen = ShowRequirement<ZoneRequirementScreen>(0f);
 		Assert.True(lScreen.m_LockIcon.activeSelf);
-		Assert.True(lScreen.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "Back").Press());
-		Run(0.5f);
+		Assert.False(lScreen.UnlockButton.Press());
+		PressBack(lScreen);
+
+		// Lance is there but not his vehicle: its zone refuses too.
+		ZoneRequirementVehicleScreen lVehicleScreen = ShowRequirement<ZoneRequirementVehicleScreen>(-40f);
+		Assert.True(lVehicleScreen.CharacterCheckbox.activeSelf);
+		Assert.False(lVehicleScreen.VehicleCheckbox.activeSelf);
+		Assert.True(lVehicleScreen.LockIcon.activeSelf);
+		Assert.False(lVehicleScreen.UnlockButton.Press());
+		PressBack(lVehicleScreen);
 
 		MissionData lMission = Load<MissionData>("Battle/Mission01");
 		MonoSingleton<ProgressionManager>.Instance.CompleteMission(lMission.Id, lMission.MissionOrder);
-		lScreen = ShowRequirement(lZone);
-		Assert.True(lScreen.UnlockButton.interactable);
+		lScreen = ShowRequirement<ZoneRequirementScreen>(0f);
+		GateZone lGate = lZone.m_ZoneRequirement.m_GateZone;
+		GameObject lHologram = lGate.m_Hologram;
+		Assert.NotNull(lHologram);
 		List<EZone> lUnlocked = new List<EZone>();
 		lZones.OnZoneUnlocked += lUnlocked.Add;
-		lScreen.UnlockButton.onClick.Invoke();
+		Assert.True(lScreen.UnlockButton.Press());
 		Run(0.5f);
+		Assert.Null(Shown<ZoneRequirementScreen>());
 		Assert.True(lZone.Unlocked);
 		Assert.True(lZones.IsZoneUnlocked(EZone.Knightonia));
 		Assert.Equal(new[] { EZone.Knightonia }, lUnlocked);
-		Assert.False(lZone.m_ZoneRequirement.m_GateZone.m_LockGO.activeSelf);
+		Assert.False(lGate.m_LockGO.activeSelf);
+		Run(lGate.m_WaitingTimeFade + 0.5f);
+		Assert.True(lHologram == null);
 
+		// Saved: the next start (the map left) loads it.
+		NavigationTests.Tap("Back", 2f);
+		Assert.Equal(EScene.MainMenu, Screens.CurrentLevel);
 		SaveAndReload();
 		Assert.True(MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(EZone.Knightonia));
+		Assert.False(MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(EZone.VehicleLance));
 		Assert.False(MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(EZone.Rockland));
 	}
 
