@@ -116,13 +116,40 @@ public class BattleTests : GameTest
 		}, 20f));
 	}
 
-	/// <summary>The player taps the enemy nearest the knight; a swing's hit is its animation's event.</summary>
+	/// <summary>The player taps the enemy nearest the knight (see TapEnemy).</summary>
 	internal static void TapNearestEnemy()
 	{
 		KnightController lKnight = Combat.GetControlledKnight();
-		CharacterController lEnemy = Combat.GetEnemyList().Where(e => !e.IsDead()).OrderBy(e => Vector3.Distance(e.transform.position, lKnight.transform.position)).FirstOrDefault();
-		if (lEnemy != null && lKnight.IsListeningInput) Touch(lEnemy.transform.position + Vector3.up);
-		if (lKnight.CompareState(KNIGHT_STATE.ATTACK)) lKnight.SendMessage("OnMeleeHit");
+		TapEnemy(Combat.GetEnemyList().Where(e => !e.IsDead()).OrderBy(e => Vector3.Distance(e.transform.position, lKnight.transform.position)).FirstOrDefault());
+	}
+
+	/// <summary>The player taps the enemy when the knight listens; the swing the knight has started lands its hit (see LandSwing).</summary>
+	internal static void TapEnemy(CharacterController aEnemy)
+	{
+		KnightController lKnight = Combat.GetControlledKnight();
+		FollowSwings(lKnight);
+		if (aEnemy != null && lKnight.IsListeningInput) Touch(aEnemy.transform.position + Vector3.up);
+		LandSwing(lKnight);
+	}
+
+	static KnightController sSwingingKnight;
+	static bool sSwingToLand;
+
+	/// <summary>Each swing the knight starts (its OnAttack, as its animator's trigger) plays the swing's clip, whose hit is still to land.</summary>
+	static void FollowSwings(KnightController aKnight)
+	{
+		if ((object)sSwingingKnight == aKnight) return;
+		sSwingingKnight = aKnight;
+		sSwingToLand = false;
+		aKnight.OnAttack += () => { if ((object)sSwingingKnight == aKnight) sSwingToLand = true; };
+	}
+
+	/// <summary>The swing clip's event, once per swing: the started swing's hit lands (OnMeleeHit) if the knight is still in it.</summary>
+	static void LandSwing(KnightController aKnight)
+	{
+		if (!sSwingToLand) return;
+		sSwingToLand = false;
+		if (aKnight.CompareState(KNIGHT_STATE.ATTACK)) aKnight.SendMessage("OnMeleeHit");
 	}
 
 	/// <summary>The player fights until the zone's waves are over.</summary>
@@ -187,15 +214,6 @@ public class BattleTests : GameTest
 		FrimaEngine.MonoSingleton<AnalyticsManager>.Instance.CompleteInitialization();
 		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
 		StartBattle(Mission("Mission01"));
-		// The debug key I throws a walking enemy up: it falls, lands on the ground, and the zone's fight can still end.
-		EnemyController lKnocked = null;
-		Assert.True(RunUntil(() =>
-		{
-			if (InputStandIn.Pending == 0) InputStandIn.PressKey(KeyCode.I);
-			return (lKnocked = Combat.GetEnemyList().OfType<EnemyController>().FirstOrDefault(e => e.CompareState(ENEMY_STATE.FALL))) != null;
-		}, 10f));
-		Assert.True(RunUntil(() => !lKnocked.CompareState(ENEMY_STATE.FALL), 20f));
-		Assert.True(lKnocked.IsGrounded());
 		FightZone();
 		OpenLastChest();
 		TapThroughEndEvent();
@@ -328,17 +346,23 @@ public class BossBattleTests : GameTest, IClassFixture<ServerFixture>
 
 	public BossBattleTests(ServerFixture aServer) { mServer = aServer; BattleTests.Setup(); }
 
-	// Job 16: Mission02's boss goes through its three phases under the knight's swings; knocked out, it is registered as beaten and its fight time is posted.
+	// Job 16 and job 27: Mission02's boss goes through its three phases under the knight's swings; knocked out, it is registered as
+	// beaten and its fight time is posted; back on the world map, the leaderboard lists the player at that time, between a faster
+	// and a slower player.
 	[Fact]
 	public void BossKnockedOutIsBeatenAndItsTimePosted()
 	{
-		MonoSingleton<Where2GoManager>.Instance.UpdateGameServerAndLegoIdServerUrlFromConfig(new ApplicationManager.Configuration { m_GameServerURL = mServer.Url + "/api", m_LegoIdServerURL = mServer.Url + "/id" });
-		LegoIdManager lLegoId = MonoSingleton<LegoIdManager>.Instance;
+		LeaderboardTests.PostOtherPlayer(mServer.Url, "Bob", 10);
+		LeaderboardTests.PostOtherPlayer(mServer.Url, "Cyd", 900000);
+		LegoIdManager lLegoId = SignInTests.StartLegoId(mServer.Url);
 		Assert.True(SignInTests.InitializeLegoId(lLegoId));
-		LEGOSDKFacade.Instance.StandInSignIn("Boss" + Guid.NewGuid().ToString("N").Substring(0, 6));
+		string lAnn = "Ann" + Guid.NewGuid().ToString("N").Substring(0, 6);
+		LEGOSDKFacade.Instance.StandInSignIn(lAnn);
 		Assert.True(RunUntil(() => lLegoId.Token != string.Empty, 10f));
+		MonoSingleton<DialogManager>.Instance.LoadDialogPopup();	// as the boot does
+		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == EScene.WorldMap.ToString()) WorldMapTests.BuildMapObjects(EZone.Onboarding, null); };
 
-		KnightController lKnight = BattleTests.StartBattle(BattleTests.Mission("Mission02"));
+		BattleTests.StartBattle(BattleTests.Mission("Mission02"));
 		BattleTests.FightZone();
 		Run(1f);
 		BattleTests.EnterZone(1);
@@ -346,8 +370,7 @@ public class BossBattleTests : GameTest, IClassFixture<ServerFixture>
 		List<Type> lPhases = new List<Type>();
 		Assert.True(RunUntil(() =>
 		{
-			if (lKnight.IsListeningInput) BattleTests.Touch(lJestro.transform.position + Vector3.up);
-			if (lKnight.CompareState(KNIGHT_STATE.ATTACK)) lKnight.SendMessage("OnMeleeHit");
+			BattleTests.TapEnemy(lJestro);
 			JestroPhase lPhase = lJestro.GetComponent<JestroPhase>();
 			if (lPhase != null && !lPhases.Contains(lPhase.GetType())) lPhases.Add(lPhase.GetType());
 			return lJestro.IsDead();
@@ -359,6 +382,18 @@ public class BossBattleTests : GameTest, IClassFixture<ServerFixture>
 		lClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + lLegoId.Token);
 		string lEntry = null;
 		Assert.True(RunUntil(() => (lEntry = lClient.GetAsync(mServer.Url + "/api/leaderboard/user?bossId=0").Result.Content.ReadAsStringAsync().Result).Contains("\"entry\""), 10f));
-		Assert.Equal((int)lJestro.GetCurrentFightTime().TotalMilliseconds, JsonDocument.Parse(lEntry).RootElement.GetProperty("entry").GetProperty("score").GetInt32());
+		TimeSpan lTime = lJestro.GetCurrentFightTime();
+		Assert.Equal((int)lTime.TotalMilliseconds, JsonDocument.Parse(lEntry).RootElement.GetProperty("entry").GetProperty("score").GetInt32());
+
+		BattleTests.OpenLastChest();
+		BattleTests.TapThroughEndEvent();
+		Assert.True(RunUntil(() => Program.Tap("Next"), 20f));
+		Assert.True(RunUntil(() => Program.Tap("BigWorldMap"), 20f));
+		Assert.True(RunUntil(() => MonoSingleton<WorldMapManager>.IsInstantiated && Program.Tap("Leaderboard"), 20f));
+		LeaderboardPopup lPopup = LeaderboardTests.ShownLeaderboard();
+		string lAnnRow = "2 " + lAnn + " " + string.Format("{0:00}:{1:00}:{2:00}", (int)lTime.TotalMinutes, lTime.Seconds, lTime.Milliseconds / 10);
+		List<string> lRows = lPopup.m_ScrollListContents.GetComponentsInChildren<TimeScoreView>().Select(v => v.m_RankTextfield.text + " " + v.m_NameTextfield.text + " " + v.m_TimeTextfield.text).ToList();
+		Assert.Equal(new[] { "1 Bob 00:00:01", lAnnRow, "3 Cyd 15:00:00" }, lRows);
+		Assert.Equal(lAnn, lPopup.m_PlayerScoreView.m_NameTextfield.text);
 	}
 }

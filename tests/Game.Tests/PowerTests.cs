@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using FrimaEngine;
@@ -33,26 +34,21 @@ public class PowerTests : GameTest
 		return lController;
 	}
 
-	/// <summary>Equips the powers in the first slots and fights the first mission until its enemies stand in the zone.</summary>
+	/// <summary>
+	/// Equips the powers in the first slots and fights the first mission, with a team at level 6 (whose enemies, at its level,
+	/// outlive a power's first hit), until its enemies stand in the zone.
+	/// </summary>
 	static KnightController BeginBattle(params EPower[] aPowers)
 	{
 		for (int i = 0; i < aPowers.Length; i++) MonoSingleton<InventoryManager>.Instance.SetPowerAtIndex(i, aPowers[i]);
-		MissionData lMission = new RData("Battle/Mission01", null, typeof(MissionData)).target as MissionData;
-		MonoSingleton<ProgressionManager>.Instance.UnlockCharacter(EKnightType.Lance);
-		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == lMission.m_Scene.ToString()) BattleTests.BuildArena(1); };
-		MonoSingleton<CombatTransitionManager>.Instance.BeginCombat(lMission);
-		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatCamera>() != null, 20f));
-		UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>().OnDoorOpened();
-		Run(0.5f);
-		Assert.True(Program.Tap("Clay") && Program.Tap("Lance"));
-		Assert.True(Program.Tap("Fight"));
-		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetKnightList().Count == 2, 10f));
-		KnightController lKnight = MonoSingleton<CombatManager>.Instance.GetControlledKnight();
-		Assert.True(RunUntil(() => lKnight.IsListeningInput, 15f));
-		BattleTests.EnterZone(0);
-		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetEnemyList().Count > 0, 10f));
+		MonoSingleton<ProgressionManager>.Instance.AddEarnedXp(1000, true);
+		KnightController lKnight = BattleTests.StartBattle(BattleTests.Mission("Mission01"));
+		Assert.True(RunUntil(() => BattleTests.Combat.GetEnemyList().Count > 0, 10f));
 		return lKnight;
 	}
+
+	/// <summary>Where a cast power's effect is found.</summary>
+	public enum EffectOn { Enemy, Knight, Beside }
 	#endregion
 
 	[Fact]
@@ -85,50 +81,44 @@ public class PowerTests : GameTest
 		Assert.Equal(lBase, lKnight.GetMoveSpeed(), 3);
 	}
 
+	// The knight's swings charge each slot, which is ready only once the charge they gave fills its recharge rate; tapped, it
+	// casts its power (the cast animation's events), whose effect is on an enemy of the battle, on the knight or beside it, with
+	// the damage it deals; once done, the second slot casts in the same battle.
 	[Theory]
-	[InlineData(0.5f, false)]
-	[InlineData(1f, true)]
-	public void SlotIsReadyOnlyOnceKnightHitsFillItsRechargeRate(float aShareOfRate, bool aReady)
-	{
-		CombatPowerUI lSlot = (UnityEngine.Object.Instantiate(Resources.Load("Powers/CombatPowerSlot")) as GameObject).GetComponent<CombatPowerUI>();
-		Run(0.1f);
-		PowerData lData = PowerUtil.GetPowerData(EPower.STRONGHOLD_OF_RESOLUTION);
-		lSlot.SetPower(lData);
-		Assert.True(lSlot.PowerChargingState.activeSelf);
-		// What KnightController.HitEnemies gives for its hits, in two swings.
-		for (int i = 0; i < 2; i++)
-		{
-			MonoSingleton<PowerActivationManager>.Instance.ChargePower(lData.RechargeRate * aShareOfRate / 2f);
-			Run(0.5f);
-		}
-		Assert.Equal(aReady, lSlot.PowerReadyState.activeSelf);
-		Assert.Equal(!aReady, lSlot.PowerChargingState.activeSelf);
-	}
-
-	[Theory]
-	[InlineData(EPower.ROLLING_FIREBALL, "RollingFireball", true)]
-	[InlineData(EPower.THUNDERSHOCK, "ConfusedBehaviour", false)]
-	[InlineData(EPower.CLONING, "KnightClone", false)]
-	[InlineData(EPower.AVENGING_ULTRA_ARMOR, "ReceivedDamageModifierEffect", false)]
-	[InlineData(EPower.DRAGON_OF_JUSTICE, "AttachToTransform", true)]	// its projectile
-	[InlineData(EPower.TRACTOR_BEAM, "TractorBeamBehavior", true)]
-	[InlineData(EPower.TARGET_BLASTER, "ReceivedDamageModifierEffect", false)]	// on the enemies it marks
-	[InlineData(EPower.TIME_BREACH, "ParalyzedEffect", false)]
-	[InlineData(EPower.TOXIC_STING, "ToxicSting", false)]	// its scorpion (its sting comes from its animation)
-	public void ReadySlotCastsItsPowerInBattle(EPower aPower, string aEffect, bool aDamagesEnemies)
+	[InlineData(EPower.ROLLING_FIREBALL, "RollingFireball", EffectOn.Beside, true)]	// the ball rolling beside the knight
+	[InlineData(EPower.THUNDERSHOCK, "ConfusedBehaviour", EffectOn.Enemy, false)]
+	[InlineData(EPower.CLONING, "KnightClone", EffectOn.Beside, false)]
+	[InlineData(EPower.AVENGING_ULTRA_ARMOR, "ReceivedDamageModifierEffect", EffectOn.Knight, false)]
+	[InlineData(EPower.DRAGON_OF_JUSTICE, "AttachToTransform", EffectOn.Beside, true)]	// its projectile, back at the goblin that hit from afar
+	[InlineData(EPower.TRACTOR_BEAM, "TractorBeamBehavior", EffectOn.Enemy, true)]
+	[InlineData(EPower.TARGET_BLASTER, "ReceivedDamageModifierEffect", EffectOn.Enemy, false)]	// on the enemies it marks
+	[InlineData(EPower.TIME_BREACH, "ParalyzedEffect", EffectOn.Enemy, false)]
+	[InlineData(EPower.TOXIC_STING, "PoisonEffect", EffectOn.Enemy, true)]	// on the enemy its scorpion stings
+	public void ReadySlotCastsItsPowerInBattle(EPower aPower, string aEffect, EffectOn aOn, bool aDamagesEnemies)
 	{
 		KnightController lKnight = BeginBattle(aPower, EPower.STRONGHOLD_OF_RESOLUTION);
-		CombatPowerUI lSlot = UnityEngine.Object.FindObjectOfType<CombatPowerHUD>().PowerUI[0];
-		CombatPowerUI lSecond = UnityEngine.Object.FindObjectOfType<CombatPowerHUD>().PowerUI[1];
-		Assert.True(lSlot.PowerChargingState.activeSelf);
-		// The knight's swings charge the slots.
+		CombatPowerUI[] lSlots = UnityEngine.Object.FindObjectOfType<CombatPowerHUD>().PowerUI.Take(2).ToArray();
+		float[] lRates = new[] { aPower, EPower.STRONGHOLD_OF_RESOLUTION }.Select(p => PowerUtil.GetRechargeRate(PowerUtil.GetPowerData(p).RechargeRate, PowerUtil.GetPowerData(p).PowerColor)).ToArray();
+		float lCharge = 0f;
+		MonoSingleton<PowerActivationManager>.Instance.PowerIncrease += a => lCharge += a;
+		// The knight's swings charge the slots: after each hit (and the fill's tween), a slot is ready only if their hits have filled its rate.
+		float lChecked = 0f;
 		Assert.True(RunUntil(() =>
 		{
 			BattleTests.TapNearestEnemy();
-			return lSlot.PowerReadyState.activeSelf && lSecond.PowerReadyState.activeSelf;
+			if (lCharge == lChecked) return false;
+			Run(0.5f);
+			lChecked = lCharge;
+			for (int i = 0; i < 2; i++) Assert.Equal(lCharge >= lRates[i], lSlots[i].PowerReadyState.activeSelf && !lSlots[i].PowerChargingState.activeSelf);
+			return lSlots.All(s => s.PowerReadyState.activeSelf);
 		}, 30f));
-		// Cast on the next wave, as it comes.
-		Assert.True(RunUntil(() => MonoSingleton<CombatManager>.Instance.GetEnemyList().Count(e => !e.IsDead()) >= 2, 10f));
+		// The knight fights on until the next wave comes; the power is cast on it.
+		Assert.True(RunUntil(() =>
+		{
+			if (BattleTests.Combat.GetEnemyList().Count(e => !e.IsDead()) >= 2) return true;
+			BattleTests.TapNearestEnemy();
+			return false;
+		}, 20f));
 		var lHP = MonoSingleton<CombatManager>.Instance.GetEnemyList().ToDictionary(e => e, e => e.HP);
 		Assert.True(Program.Tap("Slot0"));
 		Assert.NotNull(lKnight.GetComponent(PowerUtil.GetPowerData(aPower).m_PowerScriptClass));
@@ -137,7 +127,7 @@ public class PowerTests : GameTest
 		lKnight.SendMessage("OnPowerActivate");
 		Run(0.5f);
 		lKnight.SendMessage("OnPowerHit");
-		Assert.True(lSlot.PowerActiveState.activeSelf);
+		Assert.True(lSlots[0].PowerActiveState.activeSelf);
 		// A goblin hitting from the far end of its reach (over ~2.2 units away) gets the dragon's projectile back.
 		foreach (Goblin lGoblin in lHP.Keys.OfType<Goblin>().Where(e => !e.IsDead()).Take(aPower == EPower.DRAGON_OF_JUSTICE ? 1 : 0))
 		{
@@ -146,15 +136,28 @@ public class PowerTests : GameTest
 			lGoblin.SendMessage("OnMeleeHit");
 		}
 		Type lEffect = AssetStandIn.ResolveType(aEffect);
-		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType(lEffect) != null, 20f));
-		Assert.Equal(aDamagesEnemies, RunUntil(() => lHP.Any(p => p.Key.HP < p.Value), 5f));
+		List<CharacterController> lBearers = null;
+		bool lStung = false;
+		Assert.True(RunUntil(() =>
+		{
+			// The scorpion's strike clip, once it plays, sends its sting (OnDamage) once.
+			ToxicSting lSting = UnityEngine.Object.FindObjectOfType<ToxicSting>();
+			if (!lStung && lSting != null && lSting.GetComponent<Animator>().GetBool("OnAttack")) { lStung = true; lSting.SendMessage("OnDamage"); }
+			lBearers = aOn == EffectOn.Enemy ? lHP.Keys.Where(e => e != null && e.GetComponent(lEffect) != null).ToList() : null;
+			return aOn == EffectOn.Enemy ? lBearers.Count > 0
+				: aOn == EffectOn.Knight ? lKnight.GetComponent(lEffect) != null
+				: UnityEngine.Object.FindObjectsOfType(lEffect).Any(o => Vector3.Distance(((Component)o).transform.position, lKnight.transform.position) < 5f);
+		}, 20f));
+		// Its damage lands on the enemies that bear the effect, or beside the knight where the effect is placed.
+		if (aDamagesEnemies) Assert.True(RunUntil(() => lHP.Keys.Any(e => e.HP < lHP[e] && (lBearers != null ? lBearers.Contains(e) : Vector3.Distance(e.transform.position, lKnight.transform.position) < 3f)), 5f));
+		else Assert.False(RunUntil(() => lHP.Keys.Any(e => e.HP < lHP[e]), 5f));
 
 		// Once the first power is done, the second slot casts its power in the same battle.
-		Assert.True(RunUntil(() => lSlot.PowerChargingState.activeSelf && Program.Tap("Slot1"), 20f));
+		Assert.True(RunUntil(() => lSlots[0].PowerChargingState.activeSelf && Program.Tap("Slot1"), 20f));
 		Run(0.5f);
 		lKnight.SendMessage("OnPowerActivate");
 		Run(0.5f);
 		lKnight.SendMessage("OnPowerHit");
-		Assert.True(RunUntil(() => lSecond.PowerActiveState.activeSelf, 5f));
+		Assert.True(RunUntil(() => lSlots[1].PowerActiveState.activeSelf, 5f));
 	}
 }
