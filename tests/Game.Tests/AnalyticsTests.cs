@@ -40,8 +40,7 @@ public class AnalyticsTests : GameTest, IClassFixture<ServerFixture>
 		// An enemy's swing lands (its animation's event).
 		Assert.True(RunUntil(() =>
 		{
-			foreach (CharacterController lEnemy in lCombat.GetEnemyList().ToArray()) lEnemy.SendMessage("OnMeleeHit", SendMessageOptions.DontRequireReceiver);
-			Run(0.3f);
+			BattleTests.LandEnemySwings();
 			return lLance.HP < lLance.MaxHP;
 		}, 10f));
 		// The knight's swings charge the slot, which casts its power (the cast animation's events).

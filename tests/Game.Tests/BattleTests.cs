@@ -168,10 +168,23 @@ public class BattleTests : GameTest
 		KnightController lKnight = Combat.GetControlledKnight();
 		Assert.True(RunUntil(() =>
 		{
-			foreach (CharacterController lEnemy in Combat.GetEnemyList().ToArray()) lEnemy.SendMessage("OnMeleeHit", SendMessageOptions.DontRequireReceiver);
-			Run(0.3f);
+			LandEnemySwings();
+			Run(0.2f);	// a swing's clip
 			return Combat.GetControlledKnight() != lKnight || lKnight.HP <= 0;
 		}, 60f));
+	}
+
+	/// <summary>Each melee swing an enemy has started (its animator's trigger) plays its clip once: the hit lands, then the swing ends.</summary>
+	internal static void LandEnemySwings()
+	{
+		foreach (CharacterController lEnemy in Combat.GetEnemyList().ToArray())
+		{
+			Animator lAnimator = lEnemy.GetComponentInChildren<Animator>();
+			if (lAnimator == null || !lAnimator.GetBool("MeleeAttack")) continue;
+			lAnimator.ResetTrigger("MeleeAttack");	// the clip's transition takes the trigger
+			lEnemy.SendMessage("OnMeleeHit");
+			lEnemy.SendMessage("MeleeAttackDone");
+		}
 	}
 
 	/// <summary>The player taps the chest of the last zone: the knight walks to it, which wins the fight.</summary>
