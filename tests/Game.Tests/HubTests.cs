@@ -41,26 +41,49 @@ public class HubTests : GameTest, IClassFixture<ServerFixture>
 		Assert.False(UnityEngine.Object.FindObjectOfType<HubNewsScreen>().m_MessageBox.activeSelf);
 	}
 
-	// Job 7 and job 9: an item's video whose adaptive stream is missing on the server plays its plain URL instead.
-	[Fact]
-	public void HubVideoFallsBackToItsPlainUrlWhenItsStreamIsMissing()
+	/// <summary>The Videos screen's item of that title, once the feed has filled the screen.</summary>
+	HubItem ShownVideo(string aTitle)
 	{
 		LoadConfigs();
 		NavigationTests.Tap("Videos");
 		HubItem lItem = null;
-		Assert.True(RunUntil(() => (lItem = UnityEngine.Object.FindObjectOfType<HubItem>()) != null));
-		string lPlayed = null;
-		MonoSingleton<VideoPlaybackManager>.Instance.OnVideoPlaybackCompleted += p => lPlayed = p;
-		string lStream = Path.Combine(AppContext.BaseDirectory, "ServerStandIn", "www", "hub", "video", "trailer.m3u8");
+		Assert.True(RunUntil(() => (lItem = Array.Find(UnityEngine.Object.FindObjectsOfType<HubItem>(), i => i.m_TextTitle.text == aTitle)) != null));
+		return lItem;
+	}
+
+	/// <summary>Taps the item's video while its adaptive stream is missing on the server, until aDone.</summary>
+	static void PlayWithStreamMissing(HubItem aItem, string aStream, Func<bool> aDone)
+	{
+		string lStream = Path.Combine(AppContext.BaseDirectory, "ServerStandIn", "www", "hub", "video", aStream);
 		File.Move(lStream, lStream + ".away");
 		try
 		{
-			Assert.True(lItem.m_VideoButton.GetComponent<Button>().Press());
-			Assert.True(RunUntil(() => lPlayed != null, 10f));
+			Assert.True(aItem.m_VideoButton.GetComponent<Button>().Press());
+			Assert.True(RunUntil(aDone, 10f));
 		}
 		finally { File.Move(lStream + ".away", lStream); }
+	}
+
+	// Job 7 and job 9: an item's video whose adaptive stream is missing on the server plays its plain URL instead.
+	[Fact]
+	public void HubVideoFallsBackToItsPlainUrlWhenItsStreamIsMissing()
+	{
+		HubItem lItem = ShownVideo("Trailer");
+		string lPlayed = null;
+		MonoSingleton<VideoPlaybackManager>.Instance.OnVideoPlaybackCompleted += p => lPlayed = p;
+		PlayWithStreamMissing(lItem, "trailer.m3u8", () => lPlayed != null);
 		Assert.Equal(mServer.Url + "/hub/video/trailer.mp4", lPlayed);
 		Assert.False(MonoSingleton<PopupManagerGame>.Instance.IsPopupActive());
+	}
+
+	// Job 7: with no plain URL to fall back on, the error popup names the failed stream under the playback error's terms.
+	[Fact]
+	public void HubVideoWithNoFallbackShowsThePlaybackErrorWhenItsStreamIsMissing()
+	{
+		GenericPopupInfo lPopup = null;
+		PlayWithStreamMissing(ShownVideo("Teaser"), "teaser.m3u8", () => (lPopup = UnityEngine.Object.FindObjectOfType<GenericPopupInfo>()) != null);
+		Assert.Equal("Video error", lPopup.Title.text);
+		Assert.Equal("The video could not be played. (Error 4)\n" + mServer.Url + "/hub/video/teaser.m3u8", lPopup.Description.text);
 	}
 
 	[Fact]
