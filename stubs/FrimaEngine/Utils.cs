@@ -32,17 +32,18 @@ namespace FrimaEngine
 		public void Dispose() { Clear(); }
 	}
 
+	// Each curve holds its start value before t = 0 and its end value from t = d on.
 	public static class Easing
 	{
 		public static float QuadEaseOut(float t, float b, float c, float d)
 		{
-			t /= d;
+			t = Mathf.Clamp01(t / d);
 			return -c * t * (t - 2f) + b;
 		}
 
 		public static float QuadEaseInOut(float t, float b, float c, float d)
 		{
-			t /= d / 2f;
+			t = Mathf.Clamp01(t / d) * 2f;
 			if (t < 1f) return c / 2f * t * t + b;
 			t -= 1f;
 			return -c / 2f * (t * (t - 2f) - 1f) + b;

@@ -263,7 +263,7 @@ public class BattleTests : GameTest
 		Run(1f);
 	}
 
-	// Job 15: the HUD's switch button swaps the knights, there and back; the life bar follows the knight in control.
+	// Job 15: the HUD's switch button swaps the knights, there and back; the life bar follows the knight in control, its fades ending at a frame step that does not divide them.
 	[Fact]
 	public void HudSwapsKnights()
 	{
@@ -272,10 +272,11 @@ public class BattleTests : GameTest
 		foreach (EKnightType lNext in new[] { EKnightType.Lance, EKnightType.Clay })
 		{
 			Assert.True(RunUntil(() => Program.Tap("SwitchKnights"), 10f));
-			Assert.True(RunUntil(() => Combat.GetControlledKnight() != null && Combat.GetControlledKnight().GetKnightType() == lNext && Combat.GetControlledKnight().IsListeningInput, 10f));
-			Run(1f);
+			for (int i = 0; i < 100; i++) PlayerLoopStandIn.RunFrame(0.045f);
+			Assert.True(Combat.GetControlledKnight().GetKnightType() == lNext && Combat.GetControlledKnight().IsListeningInput);
 			Assert.Same(Combat.GetControlledKnight(), lBar.CharacterController);
-			Assert.Equal(EKnightMap.GetKnightData(lNext).LocalizedFirstName, lBar.KnightName.text);
+			Assert.Equal(lNext.ToString(), lBar.KnightName.text);
+			Assert.Equal("UiKnightPict" + lNext + "_Ui", lBar.KnightImage.sprite.name);
 		}
 	}
 
