@@ -127,10 +127,11 @@ namespace FrimaEngine
 	public class PoolGroup
 	{
 		public readonly string m_Name;
+		private readonly PoolManager mManager;
 		private readonly Transform mRoot;
 		private readonly List<BasicPool> mPools = new List<BasicPool>();
 
-		public PoolGroup(string aName, Transform aRoot) { m_Name = aName; mRoot = aRoot; }
+		public PoolGroup(string aName, PoolManager aManager, Transform aRoot) { m_Name = aName; mManager = aManager; mRoot = aRoot; }
 
 		public bool IsLoaded { get { return mPools.TrueForAll(p => p.IsFilled); } }
 
@@ -160,9 +161,10 @@ namespace FrimaEngine
 			if (aOnLoaded != null) aOnLoaded(this);
 		}
 
+		// A group hands out and takes back any prefab that its manager pools, whichever group loaded it.
 		public GameObject GetInstance(RData aRData)
 		{
-			BasicPool lPool = Find(aRData);
+			BasicPool lPool = Find(aRData) ?? mManager.FindPool(g => g.Find(aRData));
 			if (lPool == null)
 			{
 				UnityEngine.Debug.LogWarning("PoolGroup " + m_Name + ": no pool for " + aRData);
@@ -174,7 +176,7 @@ namespace FrimaEngine
 		public void ReleaseInstance(GameObject aGO)
 		{
 			if (aGO == null) return;
-			BasicPool lPool = mPools.Find(p => p.Owns(aGO));
+			BasicPool lPool = mManager.FindPool(g => g.mPools.Find(p => p.Owns(aGO)));
 			if (lPool != null) lPool.Release(aGO);
 			else UnityEngine.Object.Destroy(aGO);
 		}
@@ -211,9 +213,20 @@ namespace FrimaEngine
 			{
 				GameObject lRoot = new GameObject("PoolGroup_" + aName);
 				lRoot.transform.SetParent(transform, false);
-				mGroups[aName] = lGroup = new PoolGroup(aName, lRoot.transform);
+				mGroups[aName] = lGroup = new PoolGroup(aName, this, lRoot.transform);
 			}
 			return lGroup;
+		}
+
+		// The first pool that aFind picks in the manager's groups, or null.
+		internal BasicPool FindPool(Func<PoolGroup, BasicPool> aFind)
+		{
+			foreach (PoolGroup lGroup in mGroups.Values)
+			{
+				BasicPool lPool = aFind(lGroup);
+				if (lPool != null) return lPool;
+			}
+			return null;
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using FrimaEngine;
 using UnityEngine;
@@ -38,19 +39,19 @@ public class GarageTests : ProgressionGameTest
 		PlayerLoopStandIn.LevelLoaded += aLevel => { if (aLevel == "Garage") UnityEngine.Object.Instantiate(Resources.Load("Garage/Garage")); };
 	}
 
-	[Fact]
-	public void PartsUpgradedWithBlueprintsThenBuiltMakeTheVehicleBuiltAndSaved()
+	/// <summary>The player upgrades the shown vehicle's three parts, then builds each one: drags it onto the vehicle and taps it there.</summary>
+	internal static void BuildShownVehicle()
 	{
-		OpenGarage(5);
+		EKnightType lKnight = MonoSingleton<GarageManager>.Instance.CurrentVehiculeData.KnightType;
+		List<VehiculePartProgression> lParts = ProgressionManager.GarageProgressionManager.GetVehiculeProgressionByKnight(lKnight).m_Parts;
 		for (int i = 0; i < 3; i++) Assert.True(Press(Screen.m_PanelPart[i].m_ButtonUpgrade));
-		Assert.True(RunUntil(() => Part(0).IsBuilded && Part(1).IsBuilded && Part(2).IsBuilded, 5f));
-		Assert.False(MonoSingleton<ProgressionManager>.Instance.IsVehicleBuilt(EKnightType.Clay));
+		Assert.True(RunUntil(() => lParts.TrueForAll(p => p.IsBuilded), 5f));
+		Assert.False(MonoSingleton<ProgressionManager>.Instance.IsVehicleBuilt(lKnight));
 
 		for (int i = 0; i < 3; i++)
 		{
 			Assert.True(Press(Screen.m_PanelPart[i].m_ButtonBuild));
 			Run(1.5f);
-			// The player drags the part onto the vehicle and taps it there.
 			GarageManager lGarage = MonoSingleton<GarageManager>.Instance;
 			Vector3 lOnVehicle = lGarage.MainCamera.WorldToScreenPoint(lGarage.m_VehiculeAnchor.transform.position);
 			InputStandIn.SetMousePosition(lOnVehicle);
@@ -58,11 +59,18 @@ public class GarageTests : ProgressionGameTest
 			Assert.True(UnityEngine.Object.FindObjectOfType<VehiculeBuildFollowMouse>().IsInPosition);
 			InputStandIn.Touch(lOnVehicle);
 			Run(0.1f);
-			Assert.True(Part(i).IsPlacedOnVehicule);
+			Assert.True(lParts[i].IsPlacedOnVehicule);
 			Assert.True(RunUntil(() => Screen != null, 6f));
 			Run(0.1f);
 		}
+		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsVehicleBuilt(lKnight));
+	}
 
+	[Fact]
+	public void PartsUpgradedWithBlueprintsThenBuiltMakeTheVehicleBuiltAndSaved()
+	{
+		OpenGarage(5);
+		BuildShownVehicle();
 		Assert.Equal(1, Part(2).CurrentLevel);
 		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsVehicleBuilt(EKnightType.Clay));
 		Assert.True(Screen.m_PanelPart[0].m_CompletedVisual.activeSelf);

@@ -109,7 +109,7 @@ public class WorldMapTests : ProgressionGameTest
 		lTouchPoint.AddComponent<TouchPointCube>().m_Zone = aZone;
 		lZone.m_SpawnManager.TouchPointSpawnList = new List<TouchPointCube> { lTouchPoint.GetComponent<TouchPointCube>() };
 		lZone.m_SpawnManager.TouchPointSpawnMaxCount = 1;
-		if (aRequirement != null) BuildGate(lZone, aRequirement);
+		if (aRequirement != null) BuildGate(lZone, aRequirement, EKnightType.None);
 
 		WorldMapManager lMap = new GameObject("WorldMapManager").AddComponent<WorldMapManager>();
 		lMap.m_Fortrex = lController;
@@ -124,8 +124,11 @@ public class WorldMapTests : ProgressionGameTest
 	/// <summary>Where the zone's touch point stands, off the vehicle's other ways.</summary>
 	internal static readonly Vector3 TOUCH_POINT = new Vector3(30f, 0f, 60f);
 
-	/// <summary>The zone's gate GATE_Z ahead of it, with its lights and lock, and the trigger that asks for aRequirement; set up before it wakes.</summary>
-	static void BuildGate(WorldZone aZone, string aRequirement)
+	/// <summary>
+	/// The zone's gate GATE_Z ahead of it, with its lock (and, with no knight, its lights), and the trigger that asks for
+	/// aRequirement; set up before it wakes.
+	/// </summary>
+	static void BuildGate(WorldZone aZone, string aRequirement, EKnightType aKnight)
 	{
 		ZoneRequirementSpawn lSpawn = aZone.gameObject.AddComponent<ZoneRequirementSpawn>();
 		lSpawn.m_Requirement = new RData { m_Path = aRequirement };
@@ -135,13 +138,17 @@ public class WorldMapTests : ProgressionGameTest
 		lGate.transform.SetParent(aZone.transform, false);
 		lGate.transform.localPosition = new Vector3(0f, 0f, GATE_Z);
 		lGate.AddComponent<Animator>();
-		GameObject lLights = new GameObject("FX_ZoneGate_Lights");
-		lLights.AddComponent<ParticleSystem>();
-		lLights.transform.SetParent(lGate.transform, false);
+		GameObject lLock = new GameObject("ZoneGate_A_Lock_WM");
+		lLock.transform.SetParent(lGate.transform, false);
 		lSpawn.m_GateZone = lGate.AddComponent<GateZone>();
-		lSpawn.m_GateZone.m_LockGO = new GameObject("Lock");
-		lSpawn.m_GateZone.m_LockGO.transform.SetParent(lGate.transform, false);
-		lSpawn.m_GateZone.m_KnightZone = EKnightType.None;
+		lSpawn.m_GateZone.m_KnightZone = aKnight;
+		if (aKnight == EKnightType.None)
+		{
+			GameObject lLights = new GameObject("FX_ZoneGate_Lights");
+			lLights.AddComponent<ParticleSystem>();
+			lLights.transform.SetParent(lGate.transform, false);
+			lSpawn.m_GateZone.m_LockGO = lLock;
+		}
 		lGate.SetActive(true);
 		BoxCollider lGateTrigger = aZone.gameObject.AddComponent<BoxCollider>();
 		lGateTrigger.isTrigger = true;
@@ -259,7 +266,7 @@ public class WorldMapTests : ProgressionGameTest
 
 	/// <summary>
 	/// The world map as its scene holds it (see BuildMapObjects) with Knightonia behind its gate, and Lance's vehicle zone,
-	/// whose gate stands 40 units left of Knightonia's, both built when the level loads.
+	/// whose knight gate stands 40 units left of Knightonia's, both built each time the level loads.
 	/// </summary>
 	static WorldZone BuildMapWithVehicleZone()
 	{
@@ -272,7 +279,7 @@ public class WorldMapTests : ProgressionGameTest
 			lVehicleZone.transform.position = new Vector3(-40f, 0f, 0f);
 			WorldZone lVehicle = lVehicleZone.AddComponent<WorldZone>();
 			lVehicle.m_Zone = EZone.VehicleLance;
-			BuildGate(lVehicle, "VehicleLance");
+			BuildGate(lVehicle, "VehicleLance", EKnightType.Lance);
 			// Listed ahead of Knightonia: the HUD points at the last story zone unlocked or, with none, at the list's last zone.
 			MonoSingleton<WorldMapManager>.Instance.m_Zones.Insert(0, lVehicle);
 		};
@@ -301,8 +308,17 @@ public class WorldMapTests : ProgressionGameTest
 		Run(0.5f);
 	}
 
+	/// <summary>Lance's knight gate, which holds its hologram at the gate from its wake while locked.</summary>
+	static GateZone LockedVehicleGate()
+	{
+		GateZone lGate = MonoSingleton<WorldMapManager>.Instance.m_Zones[0].m_ZoneRequirement.m_GateZone;
+		Assert.True(lGate.m_Hologram.activeSelf);
+		Assert.Equal(lGate.transform.position, lGate.m_Hologram.transform.position);
+		return lGate;
+	}
+
 	// Knightonia's gate refuses until mission 1 is won, then its Unlock opens the zone, the gate's hologram fades away and
-	// the zone is saved; Lance's vehicle zone refuses while his vehicle is not built.
+	// the zone is saved; Lance's vehicle zone refuses while his vehicle is not built, then opens once it is.
 	[Fact]
 	public void ZoneUnlocksWhenItsRequirementsAreMetAndIsSaved()
 	{
@@ -311,6 +327,7 @@ public class WorldMapTests : ProgressionGameTest
 		WorldZone lZone = BuildMapWithVehicleZone();
 		ZoneProgressionManager lZones = MonoSingleton<ProgressionManager>.Instance.ZoneProgression;
 		Assert.False(lZone.Unlocked);
+		LockedVehicleGate();
 
 		// Mission 1 not won yet: the unlock stays refused.
 		ZoneRequirementScreen lScreen = ShowRequirement<ZoneRequirementScreen>(0f);
@@ -351,6 +368,29 @@ public class WorldMapTests : ProgressionGameTest
 		Assert.True(MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(EZone.Knightonia));
 		Assert.False(MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(EZone.VehicleLance));
 		Assert.False(MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(EZone.Rockland));
+
+		// Lance's vehicle built in the garage, back on the map: his gate's Unlock plays its unlock FX and leaves its go arrow
+		// at the gate, and a ground tap drives the vehicle again.
+		for (int i = 1; i <= 3; i++)
+			for (int n = 0; n < 5; n++) MonoSingleton<InventoryManager>.Instance.AddBlueprintToInventory(Load<Blueprint>("Blueprints/LanceVehiclePart" + i), EEconomyEventLocation.LoadSaveGame);
+		GarageTests.BuildGarageOnLoad();
+		NavigationTests.Tap("FortrexButton");
+		NavigationTests.Tap("Garage");
+		Assert.True(RunUntil(() => Shown<GarageScreen>() != null && MonoSingleton<GarageManager>.Instance.CurrentVehicule != null, 5f));
+		Assert.True(Shown<GarageScreen>().m_NextVehicle.Press());
+		GarageTests.BuildShownVehicle();
+		Assert.True(Shown<GarageScreen>().m_BackButton.Press());
+		Assert.True(RunUntil(() => Shown<MainMenuUI>() != null, 5f));
+		NavigationTests.Tap("Play");
+		Assert.True(RunUntil(() => MonoSingleton<WorldMapManager>.IsInstantiated, 10f));
+		Run(2f);
+		GateZone lVehicleGate = LockedVehicleGate();
+		Assert.True(ShowRequirement<ZoneRequirementVehicleScreen>(-40f).UnlockButton.Press());
+		Run(0.5f);
+		Assert.True(MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(EZone.VehicleLance));
+		Assert.Equal(lVehicleGate.transform.position, GameObject.Find("ZONE_GATE_UNLOCK_LANCE").transform.position);
+		Assert.Equal(lVehicleGate.transform.position, lVehicleGate.m_GoArrow.transform.position);
+		DriveTo(new Vector3(-40f, 0f, GATE_Z - 12f));
 	}
 
 	// Rockland needs team level 3, Clay and Lance and mission 2: each one missing refuses it.
