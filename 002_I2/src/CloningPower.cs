@@ -189,6 +189,8 @@ public class CloningPower : Power
         var length = mCloneList.Count;
         for (int i = 0; i < length; i++)
         {
+            if (tempCloneList[i] == null)
+                continue;
             tempCloneList[i].GetComponent<Collider>().enabled = false;
             tempCloneList[i].OnRemoveClone -= OnCloneRemoved;
             MonoSingleton<CombatManager>.Instance.UnregisterDecoy(tempCloneList[i]);

@@ -75,5 +75,11 @@ public class KnightClone : HitableObject
         MonoSingleton<PowerActivationManager>.Instance.PowerDurationDone += OnPowerDurationDone;
         MonoSingleton<CombatManager>.Instance.RegisterDecoy(this);
 	}
+
+	public void OnDisable()
+	{
+		MonoSingleton<PowerActivationManager>.Instance.PowerDurationDone -= OnPowerDurationDone;
+		MonoSingleton<CombatManager>.Instance.UnregisterDecoy(this);
+	}
 	
 }

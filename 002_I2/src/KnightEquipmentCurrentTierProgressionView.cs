@@ -30,6 +30,11 @@ public class KnightEquipmentCurrentTierProgressionView : MonoBehaviour
         {
             mBarIncreaseFX.AddToPool();
             mBarIncreaseFX = null;
+            if (m_UpgradeBarSizeCoroutine != null)
+            {
+                MonoSingleton<CoroutineManager>.Instance.StopCoroutine(m_UpgradeBarSizeCoroutine);
+                m_UpgradeBarSizeCoroutine = null;
+            }
         }
     }
 

@@ -1139,7 +1139,7 @@ public class ShieldScanner : MonoBehaviour
     {
         Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
         
-        if (MonoSingleton<AssetBundleManager>.IsInstantiated && MonoSingleton<AssetBundleManager>.Instance.AssetBundleActive)
+        if (MonoSingleton<AssetBundleManager>.IsInstantiated && MonoSingleton<AssetBundleManager>.Instance.AssetBundleActive && m_CurrentScannedPower != null)
         {
             PowerUtil.ClosePowerBundles(m_CurrentScannedPower);
         }

@@ -79,6 +79,9 @@ public class EquipmentTests : ProgressionGameTest
 		Assert.Equal(aAccepted, Slot(EBlueprintEquipmentSlotType.Helmet).UpgradeTimer.Ongoing);
 		Assert.Equal(aAccepted, RunUntil(() => Slot(EBlueprintEquipmentSlotType.Helmet).Level == 3, 5f));
 		Assert.False(Slot(EBlueprintEquipmentSlotType.Helmet).IsUpgradeReadyToCollect);
+		// Back while the reached level's bar fills leaves the room.
+		Assert.True(UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>().m_BackButton.Press());
+		Run(1.5f);
 	}
 
 	// The weapon and the armor upgraded together, or the armor alone: the knight shows its upgrades, then the room is usable again.

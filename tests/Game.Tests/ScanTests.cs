@@ -134,6 +134,10 @@ public class ScanTests : GameTest
 		Assert.Equal(EScene.ShieldScanner, NavigationTests.Screens.CurrentLevel);
 		Assert.Equal(aEnergy, Powers.ScanEnergy, 2);
 		if (lPower != null) Assert.Equal(aStars, Powers.GetProgression(lPower.PowerID).StarCount);
+		// Its Back, with no power scanned or with one refused, returns to the main menu with the code reader stopped.
+		NavigationTests.Tap("Back", 2f);
+		Assert.NotNull(NavigationTests.Shown<MainMenuUI>());
+		Assert.False(QRCodeHandler.IsCodeReaderActive);
 	}
 
 	// Refill rates by whole units held: 30, 45, 60, 90, 120 minutes a unit; the cap at team level 1 is 4.
