@@ -370,7 +370,8 @@ public class CombatPowerUI : UnityBehaviour
 			PowerActivationManager.Instance.PowerDeactivated -= OnPowerDeactivated;
 			PowerActivationManager.Instance.PowerDecrease -= OnPowerDecrease;
 
-			CombatManager.Instance.GetCombatHUD().SetKnightsSwitchable(true);
+			// The HUD's own screen: the fight's unload lets go of CombatManager's HUD before a quit destroys the knight that ends the power.
+			(ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.CombatHUD].m_Screen) as CombatHUD).SetKnightsSwitchable(true);
 				
 			mStateMachine.SetState( POWER_UI_STATE.CHARGING );
 		}
@@ -415,7 +416,7 @@ public class CombatPowerUI : UnityBehaviour
 	void OnPowerCompleted()
 	{
 		IsLocked = false;
-		CombatManager.Instance.GetCombatHUD().SetKnightsSwitchable(true);
+		(ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.CombatHUD].m_Screen) as CombatHUD).SetKnightsSwitchable(true);
 		PowerActivationManager.Instance.PowerCompleted -= OnPowerCompleted;
 	}
 

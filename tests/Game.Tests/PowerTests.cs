@@ -165,8 +165,6 @@ public class PowerTests : GameTest
 		// Cloning, charged again by the knight's swings once the second power is done, is cast again from its slot: three decoys again;
 		// the HUD's Pause and Quit leave the battle while its clones are out, which ends it with none left.
 		if (aPower != EPower.CLONING) return;
-		// Left as written (CombatPowerUI): the knight's OnDestroy ends the power, whose slot, still shown, asks for the HUD the fight's unload has let go.
-		mExpectedExceptions.Add("at CombatPowerUI.OnPowerDeactivated(");
 		Assert.True(RunUntil(() => { BattleTests.TapNearestEnemy(); return !lSlots[1].PowerActiveState.activeSelf && lSlots[0].PowerReadyState.activeSelf && Program.Tap("Slot0"); }, 30f));
 		Run(0.5f);
 		lKnight.SendMessage("OnPowerActivate");
