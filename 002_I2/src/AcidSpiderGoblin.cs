@@ -249,6 +249,7 @@ public class AcidSpiderGoblin : EnemyController
 
         if(Vector3.Distance(transform.position, mTarget.transform.position) <= MIN_SPIT_DISTANCE)
         {
+            mHitStrenghtResistance = mInitialHitResistance;
             RandomizeAttackCountDown();
             ChangeState(ACID_SPIDER_GLOBLIN_STATE.FLEE);
             return;
