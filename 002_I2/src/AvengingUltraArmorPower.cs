@@ -86,8 +86,8 @@ public class AvengingUltraArmorPower : Power {
     protected override void ManagePowerDone(bool a_IsPowerCanceled){
         base.ManagePowerDone(a_IsPowerCanceled);
 
-        // Shield scale, stun immunity and rocks are reverted only when the power was not canceled.
-        if (!a_IsPowerCanceled) {
+        // Shield scale, stun immunity and rocks are reverted whether or not the power was canceled.
+        {
             // Restaure la taille normal du bouclier.
             mCaster.GetShieldBone ().transform.localScale = mNormalScale;
 
