@@ -67,6 +67,8 @@ public class BackFireOrb : MonoBehaviour {
         transform.rotation = Quaternion.Euler(Vector3.zero);
         
         m_Caster = aCaster;
+        m_Target = null;
+        m_DamageReceived = 0f;
         m_GlobalRotationSpeed = 0f;
         m_LocalRotationSpeed = 0f;
         m_PowerData = aPowerData;
