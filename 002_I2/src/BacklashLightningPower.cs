@@ -60,6 +60,7 @@ public partial class BacklashLightningPower : Power {
             LookForAvailable();
             
             m_Enemy1 = aHitData.Hitter.GetComponent<EnemyController>();
+            m_Available.Remove(m_Enemy1);
 
 			GameObject _go = MonoSingleton<FXManager>.Instance.PlayFX(mTypedPowerData.m_FX_BacklashLightning_Electrocute, m_Enemy1.transform.position, Vector3.zero, 4f).gameObject;
             _go.transform.parent = m_Enemy1.transform;
