@@ -95,7 +95,11 @@ public class BananaBomb : UnityBehaviour, IPoolableObject
     /// </summary>
     public void OnPowerDone()
     {
-        MonoSingleton<FXManager>.Instance.AddToPool(m_GiantExplosion, "Power");
+        if (m_GiantExplosion != null)
+        {
+            MonoSingleton<FXManager>.Instance.AddToPool(m_GiantExplosion, "Power");
+            m_GiantExplosion = null;
+        }
     }
 
     private void SetRigidBody(bool aIsKinematic)
