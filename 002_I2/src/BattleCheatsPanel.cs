@@ -264,7 +264,7 @@ public class BattleCheatsPanel : CheatSectionPanel
 		List<EnemySpawn> enemyList = new List<EnemySpawn>( aEnemyAvailable );
 		int eliteCount = 0;
 		// Spawn points 0 to enemy-1 are each drawn once without replacement, so every entry gets a
-		// distinct point. ChanceToSpawn is an int draw from the truncated EnemyChanceToSpawn
+		// distinct point. ChanceToSpawn is a float draw between the EnemyChanceToSpawn
 		// bounds.
 		int enemy = UnityEngine.Random.Range( (int)aRandomBattle.EnemyQuantityToSpawn.Min, (int)aRandomBattle.EnemyQuantityToSpawn.Max );
 		aWave.QuantityToSpawn = enemy;
@@ -273,7 +273,7 @@ public class BattleCheatsPanel : CheatSectionPanel
 		{
 			EEnemy randomEnemyToSpawn = GetRandomEnemyToSpawn( enemyList );
 			EnemySpawnData data = new EnemySpawnData();
-			data.ChanceToSpawn = UnityEngine.Random.Range( (int)aRandomBattle.EnemyChanceToSpawn.Min, (int)aRandomBattle.EnemyChanceToSpawn.Max );
+			data.ChanceToSpawn = UnityEngine.Random.Range( aRandomBattle.EnemyChanceToSpawn.Min, aRandomBattle.EnemyChanceToSpawn.Max );
 			data.Enemy = randomEnemyToSpawn;
 			data.SpawnPointToUse = spawnPointList[UnityEngine.Random.Range( 0, spawnPointList.Count )];
 			aWave.EnemyInfo.Add( data );
