@@ -71,7 +71,13 @@ public class BattleTutorialStep : AbstractTutorialStep
     public void Restart()
     {
         mNextSubStepIndex = -1;
-        mCurrentCombatSubStep.OnTutorialStepCompleted -= OnSubStepCompleted;
+        mLastWaveIndexCompleted = -1;
+        ClearTriggerListener();
+        MonoSingleton<EnemySpawnManager>.Instance.OnWaveCompleted -= OnWaveCompletedCounter;
+        if (mCurrentCombatSubStep != null)
+        {
+            mCurrentCombatSubStep.OnTutorialStepCompleted -= OnSubStepCompleted;
+        }
         MonoSingleton<CombatTransitionManager>.Instance.RestartCombat();
         ScreenManager.OnLevelChanged += OnBattleArenaLoaded;
     }
@@ -153,6 +159,8 @@ public class BattleTutorialStep : AbstractTutorialStep
         // The completion listener and end trigger are hooked before the start trigger, because
         // some start triggers begin the sub step within SetupStartTrigger itself.
         mCurrentCombatSubStep.OnTutorialStepCompleted += OnSubStepCompleted;
+        MonoSingleton<CombatManager>.Instance.OnCombatWin -= OnHandleCompleteCombatCheat;
+        MonoSingleton<CombatManager>.Instance.OnCombatWin += OnHandleCompleteCombatCheat;
         SetupEndTrigger();
         SetupStartTrigger();
 
@@ -363,6 +371,10 @@ public class BattleTutorialStep : AbstractTutorialStep
 
         if(mCurrentCombatSubStep != null)
         {
+            ClearTriggerListener();
+            MonoSingleton<EnemySpawnManager>.Instance.OnChestSpawn -= OnChestSpawn;
+            MonoSingleton<CombatManager>.Instance.OnBattleEventDone -= OnBattleEventDone;
+            mCurrentCombatSubStep.OnTutorialStepCompleted -= OnSubStepCompleted;
             mCurrentCombatSubStep.Dispose();
             mCurrentCombatSubStep = null;
         }
@@ -490,7 +502,12 @@ public class BattleTutorialStep : AbstractTutorialStep
     public override void Reset()
     {
         ClearTriggerListener();
-        mCurrentCombatSubStep.OnTutorialStepCompleted -= OnSubStepCompleted;
+        MonoSingleton<EnemySpawnManager>.Instance.OnWaveCompleted -= OnWaveCompletedCounter;
+        mLastWaveIndexCompleted = -1;
+        if (mCurrentCombatSubStep != null)
+        {
+            mCurrentCombatSubStep.OnTutorialStepCompleted -= OnSubStepCompleted;
+        }
 
         foreach (RData dataToDispose in SubStepList)
         {
