@@ -22,6 +22,7 @@ public class BeamJumpPower : Power
 	
 	float m_TimeScale = 1f;
 	bool m_StopThePower;
+	bool m_AllEffectStopped;
 	
 	GameObject									m_Aura;
 	GameObject									m_Trail;
@@ -90,9 +91,10 @@ public class BeamJumpPower : Power
 				UpdateTrailFX();
 			}
 		}
-		else
+		else if(!m_AllEffectStopped && !MonoSingleton<CombatManager>.Instance.IsGamePaused())
 		{
 			StopAllEffect();
+			m_AllEffectStopped = true;
 		}
 	}
 	
@@ -201,7 +203,7 @@ public class BeamJumpPower : Power
 				}
 				else if(!MonoSingleton<CombatManager>.Instance.IsGamePaused())
 				{
-					// From now on, Update calls StopAllEffect every frame.
+					// From now on, Update calls StopAllEffect once, when the game is not paused.
 					m_StopThePower = true;
 				}
 			}
