@@ -88,6 +88,7 @@ public class BeastMasterVehicle : EnemyController
 	protected override void InitStateMachine()
     {
         mStateMachine.AddState(BEASTMASTER_VEHICLE_STATE.BVS_CLAPPER_CLAW, StateMachineGame.TypeActionState.OnEnter, OnEnterClapperClaw);
+        mStateMachine.AddState(BEASTMASTER_VEHICLE_STATE.BVS_CLAPPER_CLAW, StateMachineGame.TypeActionState.OnExit, OnExitClapperClaw);
         mStateMachine.AddState(BEASTMASTER_VEHICLE_STATE.BVS_FIRE_BEAM_CHARGE, StateMachineGame.TypeActionState.OnEnter, OnEnterFireBeamCharge);
         mStateMachine.AddState(BEASTMASTER_VEHICLE_STATE.BVS_FIRE_BEAM, StateMachineGame.TypeActionState.OnEnter, OnEnterFireBeam);
         mStateMachine.AddState(BEASTMASTER_VEHICLE_STATE.BVS_FIRE_BEAM, StateMachineGame.TypeActionState.Update, OnUpdateFireBeam);
@@ -574,7 +575,7 @@ public class BeastMasterVehicle : EnemyController
     public void OnFireBreathHitKnight(CharacterController aCharacterController)
     {
         HitData lHitData = new HitData(mFireBreathDamage, this);
-        mTarget.ReceiveHit(lHitData);
+        aCharacterController.ReceiveHit(lHitData);
     }
 
 
