@@ -176,8 +176,11 @@ public class BeetleBomb : MonoBehaviour
 	{
 		// Returns the child FX to the pool. BeetleBombPower calls this before pooling the beetle
 		// object itself.
-		MonoSingleton<FXManager>.Instance.AddToPool(mActivateFX, "Power");
-		MonoSingleton<FXManager>.Instance.AddToPool(mSpawnFX, "Power");
-		MonoSingleton<FXManager>.Instance.AddToPool(mMarkerFX, "Power");
+		if(mActivateFX != null) MonoSingleton<FXManager>.Instance.AddToPool(mActivateFX, "Power");
+		if(mSpawnFX != null) MonoSingleton<FXManager>.Instance.AddToPool(mSpawnFX, "Power");
+		if(mMarkerFX != null) MonoSingleton<FXManager>.Instance.AddToPool(mMarkerFX, "Power");
+		mActivateFX = null;
+		mSpawnFX = null;
+		mMarkerFX = null;
 	}
 }
