@@ -115,7 +115,7 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
 			float x = width * Mathf.Cos (t); 
 			float z = dist * Mathf.Sin (t);
 			
-			m_ElipsePos.Set(x, m_Height, z + dist);
+			m_ElipsePos.Set(x, 0f, z + dist);
 			
 			// q turns local +z toward the target direction.
 			m_Body.MovePosition(pos + q * m_ElipsePos);
