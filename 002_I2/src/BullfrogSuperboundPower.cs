@@ -91,6 +91,7 @@ public class BullfrogSuperboundPower : Power {
 
 	protected override void ManagePowerDone(bool a_IsPowerCanceled) {
 		base.ManagePowerDone(a_IsPowerCanceled);
+		m_Activated = false;
 		// This also cancels frogs still in flight and pending explosions.
 		StopAllCoroutines();
 		if (a_IsPowerCanceled){
