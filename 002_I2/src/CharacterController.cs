@@ -509,10 +509,10 @@ public abstract class CharacterController : HitableObject, IPoolableObject
 	
 	protected void ReleaseAllCrowdControls()
 	{
-		if(mCrowdControlledInfo != null)
+		while(mCrowdControlledInfo != null)
 		{
-			// Releasing the current control may promote a queued one. That key is still in the
-			// snapshot below, so it is then released through the current branch.
+			// Releasing the current control may promote a queued one, so this repeats until no
+			// control is current.
 			ReleaseCrowdControl(mCrowdControlledInfo.ID);
 		}
 		
@@ -744,15 +744,22 @@ public abstract class CharacterController : HitableObject, IPoolableObject
 			}
 		}
 		// info is not null but the priority is lower
-		else if(mCrowdControlledInfo != null)
+		else if(mCrowdControlledInfo != null && aInfo.ID != mCrowdControlledInfo.ID)
 		{
 			// Equal or lower priority is queued. An existing entry with the same ID is
 			// overwritten.
 			mCrowdControlInfoByID[aInfo.ID] = aInfo;
 		}
-		// info is null so it's the first one
+		// info is null so it's the first one, or the current ID is reapplied
 		else
 		{
+			if(mCrowdControlledInfo != null && mCrowdControlledInfo.BehaviourType != null)
+			{
+				mCrowdControlledInfo.Behavior.BehaviorDone -= OnCrowdControlBehaviorDone;
+				mCrowdControlledInfo.Behavior.OnInterrupted();
+				Destroy(mCrowdControlledInfo.Behavior);
+			}
+			
 			mCrowdControlledInfo = aInfo;
 			
 			if(aInfo.BehaviourType != null)
