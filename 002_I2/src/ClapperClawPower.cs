@@ -43,6 +43,9 @@ public class ClapperClawPower : Power
             {
                 for (int i = 0; i < mTypedPowerData.m_AmountOfHit; i++)
                 {
+                    if (aEnemyController == null)
+                        break;
+
                     // The position is read again for each strike, so the effects follow a moving
                     // enemy, raised 0.5 and pushed 0.5 along z.
                     var pos = aEnemyController.transform.position;
