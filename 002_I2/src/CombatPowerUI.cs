@@ -113,7 +113,7 @@ public class CombatPowerUI : UnityBehaviour
 	{
 		// Only the slot showing this power reacts; SetPower recomputes the rate and switches to
 		// CHARGING.
-		if (mPowerData.PowerID != a_PowerData.PowerID)
+		if (mPowerData == null || mPowerData.PowerID != a_PowerData.PowerID)
 		{
 		    return;
         }
@@ -219,6 +219,7 @@ public class CombatPowerUI : UnityBehaviour
 		}
 		
 		// Becomes READY only if this tween ended at the full rate.
+		mCurrentCharge = mTargetCharge;
 		if ( mCurrentCharge >= mRechargeRate )
 		{
 			mStateMachine.SetState( POWER_UI_STATE.READY );
