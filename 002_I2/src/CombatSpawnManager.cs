@@ -113,7 +113,7 @@ public class CombatSpawnManager : MonoBehaviour
 
 		for(int _i = _currentMissionNumber; _i < MissionSpawnList.Count; _i++)
 		{
-			if(MissionSpawnList[_i] != null)
+			if(MissionSpawnList[_i] != null && MissionSpawnList[_i].FightData != null)
 			{
 				SpawnCombat(MissionSpawnList[_i].FightData, MissionSpawnList[_i]);
 				MissionSpawnList[_i].SetInactiveCombatCube();
@@ -518,7 +518,7 @@ public class CombatSpawnManager : MonoBehaviour
 		{
 			EEnemy _enemyType = GetRandomEnemyToSpawn(_enemyAvailable);
 			EnemySpawnData _enemySpawnData = new EnemySpawnData();
-			_enemySpawnData.ChanceToSpawn = UnityEngine.Random.Range((int)aRandomBattle.EnemyChanceToSpawn.Min, (int)aRandomBattle.EnemyChanceToSpawn.Max);
+			_enemySpawnData.ChanceToSpawn = UnityEngine.Random.Range(aRandomBattle.EnemyChanceToSpawn.Min, aRandomBattle.EnemyChanceToSpawn.Max);
 			_enemySpawnData.Enemy = _enemyType;
 			_enemySpawnData.SpawnPointToUse = _spawnList[UnityEngine.Random.Range(0 , _spawnList.Count)];
 			aWave.EnemyInfo.Add(_enemySpawnData);
