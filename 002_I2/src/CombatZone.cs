@@ -45,6 +45,12 @@ public class CombatZone : MonoBehaviour
 		{			
 			// The chest is put under the zone center at height 0. This requires a ChestSpawnPoint
 			// among the children.
+			if(m_Center == null)
+			{
+				m_Center = new GameObject("ZoneCenter").transform;
+				m_Center.SetParent(transform);
+				m_Center.position = GetComponent<Collider>().bounds.center;
+			}
 			var center = m_Center.position;
 			center.y = 0;
 			mChestSpawnPoint.transform.position = center;
