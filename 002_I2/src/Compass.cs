@@ -100,6 +100,7 @@ public class Compass : MonoBehaviour
         if (mTarget != null && mTarget != aTarget && mNextTarget != aTarget)
         {
             mNextTarget = aTarget;
+            StopCoroutine("FadeOut");
             StartCoroutine("FadeOut");
         }
         else if (mNextTarget == null)
