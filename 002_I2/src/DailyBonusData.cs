@@ -118,6 +118,7 @@ public class DailyBonusData : ScriptableObject
         if(!lRewardDone)
         {
             //if every blueprint was already unlocked, give the default reward
+            dailyBonusLoot = new DailyBonusLoot();
 
             dailyBonusLoot.m_ItemType = EItemType.Currency;
             dailyBonusLoot.m_CurrencyType = ECurrencyType.MemoryBit;
