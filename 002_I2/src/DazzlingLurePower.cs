@@ -218,6 +218,7 @@ public class DazzlingLurePower : Power
 
 
             StopCoroutine(WAIT_UNTIL_DONE);
+            StopCoroutine(SEARCH_TARGET);
 
             OnPowerDone();
         }
