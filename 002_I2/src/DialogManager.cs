@@ -88,21 +88,28 @@ public class DialogManager : MonoSingleton<DialogManager>
     {
         mDialogPopup.OnDialogDone -= OnDialogComplete;
 
-        // Hides the popup first, then fires the completion callback once.
-        HideDialog();
+        // Hides the popup first if the last ShowDialog asked for it, then fires the completion callback once.
+        if (mHideUponCompletion)
+        {
+            HideDialog();
+        }
         if (mOnDialogCompleteCallbak != null)
         {
-            mOnDialogCompleteCallbak();
+            Action callback = mOnDialogCompleteCallbak;
             mOnDialogCompleteCallbak = null;
+            callback();
         }
     }
 
     void OnDialogDisplayComplete()
     {
+        mDialogPopup.OnDialogDisplayCompleted -= OnDialogDisplayComplete;
+
         if (mOnDialogDisplayCompleteCallbak != null)
         {
-            mOnDialogDisplayCompleteCallbak();
+            Action callback = mOnDialogDisplayCompleteCallbak;
             mOnDialogDisplayCompleteCallbak = null;
+            callback();
         }
     }
 
