@@ -158,7 +158,7 @@ public class DialogPopup : UIScreen
                 }
             }
 
-            mCurrentSelectedPanel = DialogPanelList[0];
+            mCurrentSelectedPanel = mCurrentDirection == EDialogDirection.Right ? DialogPanelList[1] : DialogPanelList[0];
             
         }
         else
