@@ -32,10 +32,11 @@ public abstract class DirectProjectile : Projectile
     /// </summary>
     public virtual void Shoot(Vector3 aDirection, float aSpeed, float aLifetime)
     {
-        // m_LifeTimeLeft is only refilled from m_LifeTime in OnEnterPool.
+        // m_LifeTimeLeft is refilled from m_LifeTime here and in OnEnterPool.
         m_HasBeenShot = true;
         m_Direction = aDirection;
         m_LifeTime = aLifetime;
+        m_LifeTimeLeft = m_LifeTime;
         m_Speed = aSpeed;
         if(m_RigidBody == null)
         {
