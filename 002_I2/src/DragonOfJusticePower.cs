@@ -65,7 +65,7 @@ public class DragonOfJusticePower : Power
     }
 
     /// <summary>
-    /// Moves the projectile along its spawn-time forward until it is within about 0.71 units (√0.5)
+    /// Moves the projectile toward the hitter's current position until it is within about 0.71 units (√0.5)
     /// of the hitter.
     /// </summary>
     protected IEnumerator RevengeHit( GameObject projectile, HitData target )
@@ -73,7 +73,7 @@ public class DragonOfJusticePower : Power
         while( ( projectile.transform.position - target.Hitter.gameObject.transform.position ).sqrMagnitude > .5f )
         {
             yield return new WaitForSeconds( .016f );
-            projectile.transform.Translate( projectile.transform.forward * mTypedPowerData.m_ProjectileSpeed, Space.World );
+            projectile.transform.position = Vector3.MoveTowards( projectile.transform.position, target.Hitter.gameObject.transform.position, mTypedPowerData.m_ProjectileSpeed );
         }
 
         //Deal damage
