@@ -428,7 +428,8 @@ public abstract class EnemyController : CharacterController
 
         if (m_EnemyDeathFX != null)
         {
-            MonoSingleton<FXManager>.Instance.AddToPool(m_EnemyDeathFX, "Power");
+            MonoSingleton<FXManager>.Instance.AddToPool(m_EnemyDeathFX, "CombatGeneric");
+            m_EnemyDeathFX = null;
         }
 
         MonoSingleton<FXManager>.Instance.AddToPool(gameObject, "CombatSpecific");
@@ -624,6 +625,7 @@ public abstract class EnemyController : CharacterController
     public virtual void SetupEnemy(EEnemy aEnemyToSpawn, bool aVortexSpawning)
     {
         m_LootDropped = false;
+        m_OutroPlaying = false;
         if (GetEnemyData() == null)
         {
             // Data and the animator are fetched only on the first setup. A pooled enemy reuses
