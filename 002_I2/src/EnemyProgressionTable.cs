@@ -115,6 +115,7 @@ public class EnemyProgressionTable : ScriptableObject, ICsvImporter
                     ++k;
                 }
             }
+            Array.Resize(ref lTable.CustomStatList, k);
             Table[i] = lTable;
         }
     }
