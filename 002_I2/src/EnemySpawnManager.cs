@@ -311,7 +311,10 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 			// Counted when the fight starts rather than when it ends. AreAllFightDone is therefore
 			// already true during the last fight, and FightDoneCount includes the fight in
 			// progress.
-			mFightLeft--;
+			if(DoesZoneHaveFight(aTileIndex))
+			{
+				mFightLeft--;
+			}
 		}
 
 		if(ReachNewBattleZone != null)
@@ -552,12 +555,12 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 			}
 
 			// A spot with something on layer 16 within 1 unit drops that enemy instead of
-			// retrying. The angle only advances on a real spawn, so dropped entries leave no gap
-			// in the circle.
+			// retrying. The angle still advances, so the next enemy tries the next spot.
 			if (Physics.OverlapSphere(lSpawnPos, 1, 1 << 16).Length > 0)
 			{
 				indexToSpawn ++;
 				amountToSpawn --;
+				spawnAngle += anglePerSpawn;
 				continue;
 			}
 
@@ -690,8 +693,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 
 	public bool AreAllFightDone()
 	{
-		// Uses <= because zones that only set m_UseBattleCamAnyway also decrement mFightLeft
-		// without having been counted in SetMissionData.
+		// Only zones counted in SetMissionData decrement mFightLeft.
 		return mFightLeft <= 0;
 	}
 
