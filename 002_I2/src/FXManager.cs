@@ -363,7 +363,8 @@ public class FXManager : MonoSingleton<FXManager>{
 		ParticleSystem[] _Particles = aFX.GetComponentsInChildren<ParticleSystem>();
 		
 		for (int i = 0; i < _Particles.Length; i++) {
-			_Particles[i].startSize *= aSize;
+			if(_Particles[i] != _Particle)
+				_Particles[i].startSize *= aSize;
 		}
 	}
 
