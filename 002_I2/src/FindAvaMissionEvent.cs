@@ -89,6 +89,8 @@ public class FindAvaMissionEvent : MissionEvent
     protected override void EndEvent()
     {
         mAva.StopLooking();
+        Destroy(mClay.gameObject);
+        Destroy(mAva.gameObject);
         // Releases the resource that PrepareCutScene loaded through ENpc.AVA.
         ENpc.AVA.GetRData().Dispose();
         base.EndEvent();
