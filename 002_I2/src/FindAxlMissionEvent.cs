@@ -96,6 +96,8 @@ public class FindAxlMissionEvent : MissionEvent
     protected override void EndEvent()
     {
         mAxl.StopLooking();
+        Destroy(mClay.gameObject);
+        Destroy(mAxl.gameObject);
         base.EndEvent();
     }
 }
