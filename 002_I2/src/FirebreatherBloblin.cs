@@ -29,7 +29,7 @@ public class FirebreatherBloblin : EnemyController
 	{
 		//Ranged
 		mStateMachine.AddState( FIREBREATHER_BLOBLIN_STATE. RANGED_ATTACK, TypeActionState.OnEnter, OnEnterRangedAttack );
-		mStateMachine.AddState( FIREBREATHER_BLOBLIN_STATE. RANGED_ATTACK, TypeActionState.OnEnter, OnUpdateRangedAttack );
+		mStateMachine.AddState( FIREBREATHER_BLOBLIN_STATE. RANGED_ATTACK, TypeActionState.Update, OnUpdateRangedAttack );
 		// DragonBreath
 		mStateMachine.AddState( FIREBREATHER_BLOBLIN_STATE. DRAGON_BREATH, TypeActionState.OnEnter, OnEnterDragonBreath );
 		mStateMachine.AddState( FIREBREATHER_BLOBLIN_STATE. DRAGON_BREATH, TypeActionState.OnExit, OnExitDragonBreath );
