@@ -83,6 +83,8 @@ public class Flama : EnemyController
 
         m_SinProgress = 0;
         m_FatiguedAfterNextSin = false;
+        m_CurrentPhase = -1;
+        m_FireStormActive = false;
 
         m_Reinforcements = new List<EnemyController>();
 	}
