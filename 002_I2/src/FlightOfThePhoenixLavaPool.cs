@@ -87,7 +87,7 @@ public class FlightOfThePhoenixLavaPool :
 			// scan from being added twice.
 			if (cdListCount == 0)
 			{
-				newCdTarget.Add(collisionList[i]);
+				if (!newCdTarget.Contains(collisionList[i])) newCdTarget.Add(collisionList[i]);
 			}
 			else
 			{
