@@ -198,6 +198,7 @@ public class FlightOfThePhoenixPower : Power
 			{
 				m_Hitzone.StopAll();
 				MonoSingleton<FXManager>.Instance.StopParticleEmitters(m_Hitzone.gameObject);
+				m_Hitzone.OnCollisionDetected -= OnCollisionDetected;
 				MonoSingleton<FXManager>.Instance.AddToPool(m_Hitzone.gameObject, "Power");
 			}
 			// MoveCaster already pools the trail on landing; activeSelf is the guard used here.
@@ -232,6 +233,7 @@ public class FlightOfThePhoenixPower : Power
 			yield return 0;
 		}
 		// Pooled only after m_WaitingTimeFadeParticules, so the lava particles can fade first.
+		m_Hitzone.OnCollisionDetected -= OnCollisionDetected;
 		MonoSingleton<FXManager>.Instance.AddToPool(m_Hitzone.gameObject, "Power");
 		OnPowerDone();
 	}
