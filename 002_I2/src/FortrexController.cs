@@ -125,7 +125,7 @@ public class FortrexController : MonoBehaviour
 	public void ForceMovementOnNextUpdate()
 	{
 		mForceMovement = true;
-		if(mControlEnabled)
+		if(!mControlEnabled)
 		{
 			EnableControls();
 		}
