@@ -424,6 +424,7 @@ public class GarageManager : MonoSingleton<GarageManager>
         m_VehiculeAnchor.IsActive = !m_VehiculeAnchor.IsActive;
 
         Vector3 startCameraPosition = MainCamera.transform.position;
+        Vector3 startAnchorPosition = m_VehiculeAnchor.transform.position;
         Vector3 startVehiculeRotation = m_VehiculeAnchor.VehiculeTransform.rotation.eulerAngles;
         
         // Runs at least one frame; Lerp clamps t at 1, so the last step lands exactly on the
@@ -432,6 +433,7 @@ public class GarageManager : MonoSingleton<GarageManager>
         {
             time += Time.deltaTime;
             MainCamera.transform.position = Vector3.Lerp(startCameraPosition, aCameraPosition, time);
+            m_VehiculeAnchor.transform.position = Vector3.Lerp(startAnchorPosition, aAnchorPosition, time);
             if(aResetVehiculeRotation)
             {
                 m_VehiculeAnchor.VehiculeTransform.localEulerAngles = new Vector3(m_VehiculeAnchor.VehiculeTransform.localEulerAngles.x,
