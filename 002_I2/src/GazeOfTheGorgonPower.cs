@@ -249,8 +249,10 @@ public class GazeOfTheGorgonPower : Power
         }
         else
         {
-            MonoSingleton<FXManager>.Instance.StopParticleEmitters(m_AuraFx.gameObject);
-            MonoSingleton<FXManager>.Instance.StopParticleEmitters(m_ShieldFx.gameObject);
+            if (m_AuraFx != null)
+                MonoSingleton<FXManager>.Instance.StopParticleEmitters(m_AuraFx.gameObject);
+            if (m_ShieldFx != null)
+                MonoSingleton<FXManager>.Instance.StopParticleEmitters(m_ShieldFx.gameObject);
             StopCoroutine(WAIT_UNTIL_DONE);
             StartCoroutine(WAIT_UNTIL_DONE);
         }
