@@ -33,6 +33,7 @@ public class GiantGrowthEffect : StatusEffect
 		m_ScaleMultiplier = data.m_ScaleMultiplier;
 		m_DefenseMultiplier = data.m_DefenseMultiplier;
 		m_BaseScale = m_Target.transform.localScale;
+		m_GiantScale = m_BaseScale * m_ScaleMultiplier;
 
 		StartCoroutine(Growth());
 		MonoSingleton<AudioManager>.Instance.PlaySound("GiantGrowth_SFX");
@@ -49,11 +50,11 @@ public class GiantGrowthEffect : StatusEffect
 
 	private IEnumerator Growth()
 	{
-		// Adds 0.1 per axis each step until Unity's approximate Vector3 == reaches (2,2,2). From
-		// (1,1,1) this takes 10 steps.
+		// Moves toward the giant scale (base scale times m_ScaleMultiplier) by up to 0.1 per axis
+		// each step until it is reached. From (1,1,1) to (2,2,2) this takes 10 steps.
 		while(m_Target.transform.localScale != m_GiantScale)
 		{
-			m_Target.transform.localScale += m_GrowthSpeed;
+			m_Target.transform.localScale = Vector3.MoveTowards(m_Target.transform.localScale, m_GiantScale, m_GrowthSpeed.magnitude);
 			yield return new WaitForSeconds(Time.deltaTime);
 		}
 		yield return null;
@@ -63,11 +64,11 @@ public class GiantGrowthEffect : StatusEffect
 	{
 		yield return new WaitForSeconds(1.0f);
 		MonoSingleton<AudioManager>.Instance.PlaySound("GiantGrowth_SFX_V2");
-		// Compares magnitudes, removing 0.1 per axis each frame. (2,2,2) back to (1,1,1) takes 10
-		// frames.
+		// Moves back toward the base scale by up to 0.1 per axis each frame while larger than it.
+		// (2,2,2) back to (1,1,1) takes 10 frames.
 		while(m_Target.transform.localScale.magnitude > m_BaseScale.magnitude)
 		{
-			m_Target.transform.localScale -= m_GrowthSpeed;
+			m_Target.transform.localScale = Vector3.MoveTowards(m_Target.transform.localScale, m_BaseScale, m_GrowthSpeed.magnitude);
 			yield return null;
 		}
 		if(m_Knight != null)
