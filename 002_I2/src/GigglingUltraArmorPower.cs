@@ -207,7 +207,7 @@ public class GigglingUltraArmorPower : Power
             elementCount--;
             if (elementCount != 0)
             {
-                while (m_ElementList[(m_ElementList.Count - 1)].Angle < angleNeeded)
+                while (m_ElementCount < m_ElementList.Count && m_ElementList[(m_ElementList.Count - 1)].Angle < angleNeeded)
                 {
                     yield return new WaitForSeconds(mTypedPowerData.m_ElementRevolutionTick);
                 }
@@ -308,6 +308,7 @@ public class GigglingUltraArmorPower : Power
         }
 
         AddToPoold();
+        OnPowerDone();
     }
 
     private void StopAllElements()
