@@ -32,7 +32,7 @@ public class GloblinAttackPower : Power
     {
         m_TypedPowerData = PowerUtil.GetPowerData(EPower.GLOBLIN_ATTACK) as GloblinAttackData;
         base.SetPowerData(m_TypedPowerData);
-        mCaster.CastPower(EPower.GLOBLIN_ATTACK, base.UnleashPower);
+        mCaster.CastPower(EPower.GLOBLIN_ATTACK, UnleashPower);
     }
 
     public override void UnleashPower()
