@@ -226,6 +226,12 @@ public class GooGeyserPower : Power
         // The count is cached because the loop does not change the list.
         for (int i = 0, lMaxCount = m_EnemyControllerList.Count; i < lMaxCount; ++i)
         {
+            LevitateBahavior lLevitateBahavior = m_EnemyControllerList[i].GetComponent<LevitateBahavior>();
+            if (lLevitateBahavior != null)
+            {
+                lLevitateBahavior.OnEnemyGrounded -= OnEnemyGrounded;
+            }
+
             PlayingFX lPlayingFx = m_EnemyControllerList[i].GetComponentInChildren<PlayingFX>();
             if (lPlayingFx != null)
             {
