@@ -37,6 +37,17 @@ public class HasteEffect : StatusEffect
 		{			
 			MonoSingleton<FXManager>.Instance.AddToPool(mHasteTrail, "Power");
 		}
+		else if(mHasteTrail != null)
+		{
+			foreach(HasteEffect other in components)
+			{
+				if(other != this)
+				{
+					other.mHasteTrail = mHasteTrail;
+					break;
+				}
+			}
+		}
 		// Each instance removes exactly the speed it added, so stacked hastes unwind one at a
 		// time.
 		mTarget.ChangeMoveSpeed(-mSpeedMultiplier);
