@@ -43,7 +43,7 @@ public class HubEndpoint {
                 return null;
             }
             WWWForm wWWForm = new WWWForm();
-            KeyValuePair<string, string>[] @params = m_Params;
+            KeyValuePair<string, string>[] @params = m_Params ?? new KeyValuePair<string, string>[0];
             KeyValuePair<string, string> keyValuePair;
             for (int i = 0; i < @params.Length; i++) {
                 keyValuePair = @params[i];
