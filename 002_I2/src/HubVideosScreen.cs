@@ -20,10 +20,12 @@ public class HubVideosScreen : HubItemsLoader {
     
     protected override IEnumerator LoadItems() {
         yield return m_VideoItem.Load();
+        yield return m_VideoFeaturedItem.Load();
     }
 
     protected override void DisposeItems() {
     	m_VideoItem.Dispose();
+    	m_VideoFeaturedItem.Dispose();
     	Resources.UnloadUnusedAssets();
     }
 
