@@ -28,7 +28,7 @@ public class HyperKickProjectile : MonoBehaviour, IPoolableObject {
 	}
 
 	void Update() {
-		this.transform.Translate(m_Direction * m_PowerData.m_ProjectileSpeed * Time.deltaTime, m_EnemyController.transform);
+		this.transform.Translate(m_Direction * m_PowerData.m_ProjectileSpeed * Time.deltaTime, Space.World);
 	}
 
 	void OnTriggerEnter(Collider a_Col) {
@@ -62,5 +62,7 @@ public class HyperKickProjectile : MonoBehaviour, IPoolableObject {
 	}
 
 	public void OnExitPool() {
+		GetComponent<SphereCollider>().enabled = true;
+		transform.GetChild(0).gameObject.SetActive(true);
 	}
 }
