@@ -27,6 +27,7 @@ public class IceBurstPower : Power {
 	public override void Cast() {
 		m_PowerData = PowerUtil.GetPowerData(EPower.ICE_BURST) as IceBurstData;
 		SetPowerData(m_PowerData);
+		m_ExplosionsGOArray = new GameObject[m_PowerData.m_NbOfPulses];
 		mCaster.CastPower(EPower.ICE_BURST, UnleashPower);
 	}
 
