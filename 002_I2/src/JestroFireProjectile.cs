@@ -40,6 +40,11 @@ public class JestroFireProjectile : DirectProjectile
 	protected override void OnHit(Collider aOther)
 	{
 		KnightController component = aOther.gameObject.GetComponent<KnightController>();
+		if (component == null)
+		{
+			this.Kill();
+			return;
+		}
 		MonoSingleton<AudioManager>.Instance.PlaySound("Hit_Fireball", component.gameObject.transform.position, null, 1f, 0f, 0f);
 		component.ReceiveHit(new HitData(this.mDamage, this.mJestro, EPowerColor.NONE));
 		MonoSingleton<FXManager>.Instance.PlayFX(EFX.FIREBALL_IMPACT, component.transform.position, Vector3.forward, 2f, "CombatSpecific", -1f, false);
