@@ -79,7 +79,7 @@ public class JestroPhase3 : JestroPhase
 			landPosition.z = aSpawnPos.z + Mathf.Cos(angle) * UnityEngine.Random.Range(4f, 6f);
 			angle += anglePerSpawn;
 			landPosition = MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject(spawningEnemy.GetComponent<Collider>(), landPosition, 0f);
-			this.m_SpawningEnemies[i].GetComponent<SummonEnemyFireball>().Init(aSpawnPos, landPosition, UnityEngine.Random.Range(4f, 8f), enemyToSpawn[UnityEngine.Random.Range(0, enemyToSpawn.Length)], this.m_SpawnEnemyImpactFX);
+			spawningEnemy.GetComponent<SummonEnemyFireball>().Init(aSpawnPos, landPosition, UnityEngine.Random.Range(4f, 8f), enemyToSpawn[UnityEngine.Random.Range(0, enemyToSpawn.Length)], this.m_SpawnEnemyImpactFX);
 			MonoSingleton<AudioManager>.Instance.PlaySound("Jestro_SummonMonster_SFX", base.transform, 1f, 0f, 0f);
 			yield return new WaitForSeconds(0.125f);
 			i++;
