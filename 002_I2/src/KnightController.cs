@@ -606,9 +606,9 @@ public abstract class KnightController : CharacterController
         {
             StopCoroutine(WAIT_UNTIL_CHARGE_ATTACK_HIT_ID);
 
-            // The timed hit is restarted only when leaving for a state other than CHARGE_ATTACK or
-            // MOVING. Any pending one is stopped first, so at most one runs.
-            if ((mStateMachine.NextState != (int)KNIGHT_STATE.CHARGE_ATTACK) && (mStateMachine.NextState != (int)KNIGHT_STATE.MOVING))
+            // The timed hit is restarted only when leaving for CHARGE_ATTACK, unless the instant
+            // charge hits on entering it. Any pending one is stopped first, so at most one runs.
+            if (mStateMachine.NextState == (int)KNIGHT_STATE.CHARGE_ATTACK && !PowerActivationManager.Instance.IsInstantChargingAttack)
             {
                 StartCoroutine(WAIT_UNTIL_CHARGE_ATTACK_HIT_ID);
             }
@@ -1051,7 +1051,8 @@ public abstract class KnightController : CharacterController
             if (enemy != null)
             {
                 Vector3 dir = enemy.transform.position - transform.position;
-                FXManager.Instance.PlayFX(GetKnightData().m_SpecificHitFX, enemyEc.VisualReference.HitFXParent.transform.position, dir, 2,"CombatSpecific");
+                Vector3 fxPos = (enemyEc != null) ? enemyEc.VisualReference.HitFXParent.transform.position : enemy.transform.position;
+                FXManager.Instance.PlayFX(GetKnightData().m_SpecificHitFX, fxPos, dir, 2,"CombatSpecific");
 
                 // Enemies without an EnemyController are treated as having 0 defense.
                 int targetDef = (enemyEc == null) ? 0 : enemyEc.Stats.Defense;
