@@ -64,6 +64,7 @@ public class KnightEquipmentCurrentTierProgressionView : MonoBehaviour
             if (i - 1 < LevelSeperatorList.Count)
             {
                 // Reuse separators already created
+                LevelSeperatorList[i - 1].SetActive(true);
                 LevelSeperatorList[i - 1].GetComponent<RectTransform>().anchoredPosition = new Vector2(levelStep * i, LevelSeperatorBar.GetComponent<RectTransform>().anchoredPosition.y);
             }
             else
@@ -78,6 +79,11 @@ public class KnightEquipmentCurrentTierProgressionView : MonoBehaviour
                 divider.localScale = Vector3.one;
                 divider.anchoredPosition = new Vector2(levelStep * i, LevelSeperatorBar.GetComponent<RectTransform>().anchoredPosition.y);
             }
+        }
+        // Hide separators left over from a tier with more levels
+        for (int i = Mathf.Max(mCurrentTierLevelCount - 1, 0); i < LevelSeperatorList.Count; i++)
+        {
+            LevelSeperatorList[i].SetActive(false);
         }
     }
                   
