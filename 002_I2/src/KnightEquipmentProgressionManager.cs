@@ -69,6 +69,7 @@ public class KnightEquipmentProgressionManager
     public void ClearCurrentProgression()
     {
         mCurrentProgression.Clear();
+        mUpgradingEquipmentList.Clear();
         mKnightUpgradingList.Clear();
         mSlotUpgradingList.Clear();
     }
