@@ -111,8 +111,8 @@ public class LavaDragonTrailEffect : TrailEffect
         MonoSingleton<FXManager>.Instance.PlayFX(lavaDragonData.m_Nova, windZone.transform.position, Vector3.zero, 2);
         MonoSingleton<AudioManager>.Instance.PlaySound("LavaDragon_Explosion_SFX", transform);
 
-        // Enemies are gathered around this object's position, not the wind zone's.
-        List<CharacterController> enemyList = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_Data.m_NovaRadius);
+        // Enemies are gathered around the wind zone's position, where the nova is shown.
+        List<CharacterController> enemyList = CombatEnemyUtil.GetEnemiesInRange(windZone.transform.position, m_Data.m_NovaRadius);
 
         for (int i = 0; i < enemyList.Count; i++)
         {
