@@ -86,6 +86,11 @@ public class LavaGladiator : EnemyController
     {
         base.OnUpdateMoving();
         UpdateCooldowns();
+        if (mTarget == null)
+        {
+            ChangeState(ENEMY_STATE.IDLE);
+            return;
+        }
         LookAtTarget();
 
         float distance = Vector3.Distance(transform.position, mTarget.transform.position);
