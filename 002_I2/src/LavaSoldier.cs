@@ -145,8 +145,8 @@ public class LavaSoldier : EnemyController
 	{
 		base.GetHurt();
 		
-		// This also ends both countdown coroutines. Only the normal-attack countdown is restarted
-		// below.
+		// This also ends both countdown coroutines. Both are restarted below, the charged-attack
+		// countdown keeping its remaining time.
 		StopAllCoroutines();
 		
 		// Clears any pending triggers so the interrupted attack does not play after the hurt
@@ -156,6 +156,7 @@ public class LavaSoldier : EnemyController
 		mAnimator.SetBool("IsRunning", false);
 		
 		RandomizeAttackCountDown();
+		StartCoroutine("RunChargedAttackCooldown");
 	}
 
 	private void OnExitNormalAttack()
