@@ -13,8 +13,8 @@ public enum LayerMaskConstants
     THREE = 4, // "TransparentFX"
     WATER = 16, // Water (bit 4)
     UI = 32, // UI (bit 5)
-    SIX = 33, // "Player"
-    SEVEN = 34, // Enemy
+    SIX = 64, // "Player"
+    SEVEN = 128, // Enemy
     /// <summary>
     /// 256 is 1 &lt;&lt; 8.
     /// </summary>
@@ -34,7 +34,7 @@ public enum LayerMaskConstants
     PROJECTILE = 262144, // PROJECTILE
     LOOT = 524288, // LOOT
     ARENA_LIMIT = 1048576, // LIMIT WALL arround arena area.
-    TWENTY_ONE = 1048577, // HIT DETECTION e.g ray casting on certain surf
+    TWENTY_ONE = 2097152, // HIT DETECTION e.g ray casting on certain surf
     RAYCAST_DETECTION = 4194304, // RayCast detection Layer
     TOUCH_POINT_CUBE = 8388608, // TouchPointCube
     WORLDMAP_OBSTACLE = 16777216, // Layer to detect that place is either blocked under or above etc.
