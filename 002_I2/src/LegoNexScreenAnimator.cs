@@ -54,6 +54,7 @@ public class LegoNexScreenAnimator : MonoBehaviour
     public void PlayAnim(AnimationClip aAnim, Action<FrimaEngine.UIScreen> aOnAnimComplete)
     {
         OnAnimComplete += aOnAnimComplete;
+        StopAllCoroutines();
         // A null clip completes immediately, within this call.
         if (aAnim == null)
         {
