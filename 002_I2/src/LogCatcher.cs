@@ -43,6 +43,7 @@ class LogCatcher : MonoSingleton<LogCatcher>
         if (!File.Exists(m_LogFilePath))
         {
             Debug.Log("LogCatcher Will create log file.");
+            Directory.CreateDirectory(Path.GetDirectoryName(m_LogFilePath));
             StreamWriter sw = File.CreateText(m_LogFilePath);
             sw.Close();
             Debug.Log("LogCatcher Will create log file created.");
