@@ -161,6 +161,7 @@ public class LootChest : MonoBehaviour, IPoolableObject
 		m_GlowOpen.SetActive(false);
 		// Spawn sets the collider back to solid.
 		GetComponent<Collider>().isTrigger = true;
+		GetComponent<BoxCollider>().enabled = true;
 		
 	}
 	#endregion
