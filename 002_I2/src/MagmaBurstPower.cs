@@ -19,7 +19,7 @@ public class MagmaBurstPower : Power
     GameObject m_ActivationGO;
 
     /// <summary>
-    /// Spawning fills m_NbOfPulses slots, but the damage and dissolve loops read every slot.
+    /// Spawning fills m_NbOfPulses slots, but the dissolve loop reads every slot.
     /// </summary>
     GameObject[] m_ExplosionsGOArray = new GameObject[5];
 
@@ -49,7 +49,7 @@ public class MagmaBurstPower : Power
         {
             if (m_CurrentScale.x < 1)
             {
-                for (int i = 0; i < m_ExplosionsGOArray.Length; i++)
+                for (int i = 0; i < m_PowerData.m_NbOfPulses; i++)
                 {
                     m_CurrentScale = m_ExplosionsGOArray[i].transform.localScale;
                     m_CurrentScale.x += dt;
@@ -90,7 +90,7 @@ public class MagmaBurstPower : Power
         yield return new WaitForSeconds(m_PowerData.m_ExplosionCooldown);
         MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(EXPLOSION_SOUND, mCaster.transform);
 
-        for (int i = 0; i < m_ExplosionsGOArray.Length; i++)
+        for (int i = 0; i < m_PowerData.m_NbOfPulses; i++)
         {
             List<CharacterController> enemiesToHit = CombatEnemyUtil.GetEnemiesInRange(m_ExplosionsGOArray[i].transform.position, m_PowerData.m_ExplosionDiameter);
             
