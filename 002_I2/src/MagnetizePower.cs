@@ -245,6 +245,7 @@ public class MagnetizePower : Power
         {
             foreach (var trail in m_PullTrails)
                 FXManager.Instance.AddToPool(trail, PowerUtil.DEFAULT_FX_POOL_NAME);
+            m_PullTrails = null;
         }
         OnPowerDone();
     }
