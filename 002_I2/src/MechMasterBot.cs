@@ -31,6 +31,8 @@ public class MechMasterBot : UnityBehaviour , IPoolableObject
     private Vector3 m_DirToGo;
     private float m_SpawnTimer = 0.0f;
     private CharacterController m_Target;
+    private Coroutine m_AttackRoutine;
+    private Coroutine m_PatrolRoutine;
 
     public virtual void Init(MechMasterData aData , Vector3 aSpawnPos)
     {
@@ -116,8 +118,9 @@ public class MechMasterBot : UnityBehaviour , IPoolableObject
     {
         m_Body.velocity = Vector3.zero;
 
-        StopCoroutine(Attack());
-        StartCoroutine(Attack());
+        if (m_AttackRoutine != null)
+            StopCoroutine(m_AttackRoutine);
+        m_AttackRoutine = StartCoroutine(Attack());
     }
 
     private void OnUpdateAttack()
@@ -137,7 +140,8 @@ public class MechMasterBot : UnityBehaviour , IPoolableObject
         }
         else
         {
-            StopCoroutine(Attack());
+            if (m_AttackRoutine != null)
+                StopCoroutine(m_AttackRoutine);
             m_StateMachine.SetState(MECH_MASTER_BOT.IDLE);
         }
     }
@@ -145,7 +149,8 @@ public class MechMasterBot : UnityBehaviour , IPoolableObject
     private void OnExitAttack()
     {
         m_Animator.SetBool("IsIdle", false);
-        StopCoroutine(Attack());
+        if (m_AttackRoutine != null)
+            StopCoroutine(m_AttackRoutine);
     }
 
     private void OnEnterIdle()
@@ -153,8 +158,9 @@ public class MechMasterBot : UnityBehaviour , IPoolableObject
         m_Animator.SetBool("IsIdle", false);
         m_Animator.SetBool("IsRunning", true);
 
-        StopCoroutine(RandomizeDirection());
-        StartCoroutine(RandomizeDirection());
+        if (m_PatrolRoutine != null)
+            StopCoroutine(m_PatrolRoutine);
+        m_PatrolRoutine = StartCoroutine(RandomizeDirection());
     }
 
     /// <summary>
