@@ -121,6 +121,7 @@ public class MightinessPower : Power
         if(mCaster != null)
         {
             mCaster.AddDealtDamageMultiplier(-GetEffect(m_PowerData.m_ImproveDamageAttackPowerPercent));
+            mCaster.Stats.AttackPower -= m_PowerData.m_ImproveDamageFlatBaseDamage;
 
             if(mCaster.GetKnightType() != EKnightType.Aaron)
             { 
