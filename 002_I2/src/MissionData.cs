@@ -99,13 +99,15 @@ public class MissionData : ScriptableObject
 			totalChance += aEnemyList[i].ChanceToSpawn;
 		}
 		
+		float cumulativeChance = 0;
 		for (int i = 0; i < aEnemyList.Count; ++i)
 		{
             // Elite entries add to the total but keep their own values.
             if (!aEnemyList[i].IsElite)
             {
 			    aEnemyList[i].ChanceToSpawn /= totalChance;	
-			    aEnemyList[i].ChanceToSpawn = i == 0 ? aEnemyList[i].ChanceToSpawn : aEnemyList[i].ChanceToSpawn + aEnemyList[i-1].ChanceToSpawn;
+			    cumulativeChance += aEnemyList[i].ChanceToSpawn;
+			    aEnemyList[i].ChanceToSpawn = cumulativeChance;
             }
 		}
 	}
