@@ -164,6 +164,7 @@ public class MissionEvent : MonoBehaviour
 	private void CutsceneEnd()
 	{
 		m_EndCutscene.m_OnCutsceneEnd -= CutsceneEnd;
+		CoroutineManager.Instance.StartCoroutine(UnloadDialogSoundbank());
 		EventDone();
 	}
 
