@@ -111,6 +111,8 @@ public class MothSwarmPower : Power
         if (a_IsPowerCanceled)
         {
             StopCoroutine(WAIT_UNTIL_DONE);
+            if (m_AudioSource != null)
+                m_AudioSource.Stop();
             OnPowerDone();
         }
         else
