@@ -149,9 +149,8 @@ public class NexoBladePower : Power
                             {
                                 // An arc is drawn only when a next target was found.
                                 StartCoroutine(OrientedChainLight(m_PreviousEnemyTargeting.gameObject, m_CurrentEnemyTargeting.gameObject));
+                                StartCoroutine(Electrocute(_Index++));
                             }
-
-                            StartCoroutine(Electrocute(_Index++));
                         }
                     }
                 }
@@ -175,6 +174,7 @@ public class NexoBladePower : Power
             m_PreviousEnemyTargeting = m_CurrentEnemyTargeting;
 
         m_Electrodes.Add(new NexoBladeElectrode(mTypedPowerData.m_Electrocute_FX, m_PreviousEnemyTargeting));
+        CharacterController _Target = m_PreviousEnemyTargeting;
 
         yield return new WaitForSeconds(1.5f);
           
@@ -198,7 +198,7 @@ public class NexoBladePower : Power
 
         HitData _HitData = new HitData(_DammageAmount, null, mTypedPowerData.PowerColor);
         _HitData.HitStrength = EHitStrength.WEAK;
-        m_PreviousEnemyTargeting.ReceiveHit(_HitData);
+        _Target.ReceiveHit(_HitData);
     }
 
     private void SetCurrentKnightFX()
