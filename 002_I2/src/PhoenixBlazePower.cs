@@ -133,6 +133,7 @@ public class PhoenixBlazePower : Power
 			yield return null;
 		}
 
+		knightTransform.localScale = Vector3.one;
 		mCaster.IsListeningInput = true;
 
 		// Ends the power after the respawn, which leads to ManagePowerDone.
