@@ -52,10 +52,14 @@ public class PiranhaBitePower : Power
 
         StopAllCoroutines();
 
-        // A canceled power finishes at once. A normal end lets the puddle disappear and waits for
-        // the fade before pooling it.
+        // A canceled power pools the puddle and finishes at once. A normal end lets the puddle
+        // disappear and waits for the fade before pooling it.
         if(a_IsPowerCanceled == true)
         {
+            if(m_WaterPuddle != null)
+            {
+                MonoSingleton<FXManager>.Instance.AddToPool(m_WaterPuddle, "Power");
+            }
             OnPowerDone();
         }
         else
