@@ -189,7 +189,7 @@ public class PlayerKnightController : MonoBehaviour
 				{
 					
 					HitableObject LHitableObject = LTabHit[i].transform.GetComponent<HitableObject>();
-					if(LHitableObject.IsGrounded())
+					if((LHitableObject != null) && LHitableObject.IsGrounded())
 					{
 						
 						mChargeInputPos = Input.mousePosition;
