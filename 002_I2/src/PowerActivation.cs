@@ -150,6 +150,8 @@ public class PowerActivation : MonoBehaviour
 	public virtual void ContinuePowerSequence() 
 	{
 		if (mPowerCanceled) return;
+		StopCoroutine("WaitAndHit");
+		if (mPowerActivatedCallback != null) mPowerActivatedCallback();
 			
 		DoHit();
 	}
