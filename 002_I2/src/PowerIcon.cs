@@ -438,13 +438,14 @@ public class PowerIcon : UnityBehaviour
 
 	public void SetPower(EPower aPower)
 	{
-		// NONE only releases the current texture reference. Power and the sprite stay as they
-		// were.
+		// NONE only releases the current texture reference and clears the sprite. Power stays as
+		// it was.
 		if (aPower == EPower.NONE && SimpleImage != null)
         {
 			// The release path is built from the texture's name, so it matches the reference added
 			// below only when the texture is named after PowerNameID.
 			MonoSingleton<SpriteResourcesManager>.InstanceOrCreate.DeleteReference("Powers/Icons/" + SimpleImage.mainTexture.name);
+			SimpleImage.sprite = null;
 
 			return;
         }
