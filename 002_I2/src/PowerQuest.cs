@@ -20,6 +20,10 @@ public class PowerQuest:ScriptableObject
                 powerStatus = PowerQuestStatus.IN_PROGRESS;
             }
 		}
+        if (count > 0 && count < aData.m_PowerRequired.Length)
+        {
+            powerStatus = PowerQuestStatus.IN_PROGRESS;
+        }
         if (powerStatus == PowerQuestStatus.NOT_STARTED && count == aData.m_PowerRequired.Length)
 		{
             powerStatus = PowerQuestStatus.COMPLETED;
