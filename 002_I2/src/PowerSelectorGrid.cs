@@ -24,7 +24,7 @@ public class PowerSelectorGrid : PowerGrid
 	/// </summary>
 	public void SetPowerToChange(EPower aPowerToChange)
 	{
-        if (mPowerSelected != EPower.NONE)
+        if (mPowerSelected != EPower.NONE && m_ScrollPowerDataById.ContainsKey(mPowerSelected))
 		{
 			m_ScrollPowerDataById[mPowerSelected].m_IsSelected = true;
 			m_ScrollPowerDataById[mPowerSelected].m_IsCurrentlySelected = false;
@@ -135,7 +135,7 @@ public class PowerSelectorGrid : PowerGrid
 
 	        // The previous icon is first reset to available. Below, it is marked selected again if
 	        // it is still equipped or still current.
-	        if (lPreviousUnlocked != EPower.NONE)
+	        if (lPreviousUnlocked != EPower.NONE && m_ScrollPowerDataById.ContainsKey(lPreviousUnlocked))
 	        {
 	            (m_ScrollPowerDataById[lPreviousUnlocked]).m_IsSelected = false;
 	            (m_ScrollPowerDataById[lPreviousUnlocked]).m_IsCurrentlySelected = false;
@@ -154,7 +154,7 @@ public class PowerSelectorGrid : PowerGrid
                 powerButtonClicked.SetIsCurrentlySelected();
             }
 
-            if (lPreviousUnlocked != EPower.NONE)
+            if (lPreviousUnlocked != EPower.NONE && m_ScrollPowerDataById.ContainsKey(lPreviousUnlocked))
             {
                 if (MonoSingleton<InventoryManager>.Instance.IsPowerEquipped(lPreviousUnlocked) || mPowerSelected == lPreviousUnlocked)
                 {
@@ -177,6 +177,12 @@ public class PowerSelectorGrid : PowerGrid
 
     protected override void SetupPowerIconState(EPower aPower)
     {
+        // A power with no grid data has no state to reset.
+        if (!m_ScrollPowerDataById.ContainsKey(aPower))
+        {
+            return;
+        }
+
         PowerIcon powerButton = GetPowerIconById(aPower);
 
         PowerProgressionManager lPowerProgressionManager = ProgressionManager.PowerProgressionManager;
