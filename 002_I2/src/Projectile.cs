@@ -34,7 +34,7 @@ public abstract class Projectile : MonoBehaviour, IPoolableObject, ICollisionSam
 		OnHit (aOther.GetComponent<Collider>());
 	}
 	
-	void OnDisbale()
+	void OnDisable()
 	{
 		if (OnDisabled != null) OnDisabled(gameObject);
 	}
