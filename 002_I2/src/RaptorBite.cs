@@ -45,11 +45,11 @@ public class RaptorBite : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only valid once traps are placed. Before that the list has fewer than NB_TRAPS entries.
+    /// Acts on the traps placed so far; before WaitAndPutTraps places them it does nothing.
     /// </summary>
     public void ShowTraps(bool aShow)
     {
-        for(int i = 0; i < NB_TRAPS; ++i)
+        for(int i = 0; i < m_Traps.Count; ++i)
         {
             m_Traps[i].ShowRaptor(aShow);
         }
