@@ -35,9 +35,9 @@ public class RawImageResize : MonoBehaviour {
             float resultImageHeight = m_RawImage.texture.height * m_RectTransform.sizeDelta.x / m_RawImage.texture.width;
 
             //get the biggest size to stay in the panel
-            if (resultImageWidth < m_ParentRectTransform.sizeDelta.x)
+            if (resultImageWidth > m_ParentRectTransform.sizeDelta.x)
             {
-                // If the width that fits the height is narrower than the parent, the width is kept
+                // If the width that fits the height is wider than the parent, the width is kept
                 // and the height follows; otherwise the width grows.
                 m_RectTransform.sizeDelta = new Vector2(m_RectTransform.sizeDelta.x, resultImageHeight);
             }
