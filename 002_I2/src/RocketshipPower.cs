@@ -85,9 +85,8 @@ public class RocketshipPower : Power
 	private void ApplyDamageToEnemies()
 	{
 		MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("Rocketship_TakeOff", m_RocketFX.transform, 1f, 500f, 1f);
-		// The spawn position is looked up again on every call, so the damage centre is the current
-		// closest enemy.
-		List<CharacterController> enemiesInRangeExcept = CombatEnemyUtil.GetEnemiesInRangeExcept(GetSpawnPosition(), m_PowerData.m_DamageZoneDiameter, m_EnemiesHit);
+		// The damage centre is the position of the rocket itself.
+		List<CharacterController> enemiesInRangeExcept = CombatEnemyUtil.GetEnemiesInRangeExcept(m_RocketFX.transform.position, m_PowerData.m_DamageZoneDiameter, m_EnemiesHit);
 		foreach (CharacterController item in enemiesInRangeExcept)
 		{
 			HitableObject component = item.GetComponent<HitableObject>();
