@@ -219,6 +219,7 @@ public class SaberSlashAnimation : MonoBehaviour
 	
 	public void StopAll()
 	{
+		StopAllCoroutines();
 		StopCoroutine(AppearUpdate());
 		StopCoroutine(Looping());
 		StopCoroutine(Attack());
