@@ -50,7 +50,7 @@ public class ScanCharge: MonoBehaviour {
             var spacer = Instantiate(m_UnitSpacer.target) as GameObject;
             RectTransform spacerRect = spacer.GetComponent<RectTransform>();
             spacerRect.SetParent(m_SpacerContainer.transform, false);
-            spacerRect.localPosition = new Vector3(spacerRect.localPosition.x, m_ChargeBar.localPosition.y + barRect.width * (i / scanEnergyMax), spacerRect.localPosition.z);
+            spacerRect.localPosition = new Vector3(m_ChargeBar.localPosition.x + barRect.xMin + barRect.width * (i / scanEnergyMax), spacerRect.localPosition.y, spacerRect.localPosition.z);
         }
 
         m_UnitSpacer.Dispose();
