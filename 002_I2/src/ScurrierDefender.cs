@@ -172,7 +172,7 @@ public class ScurrierDefender : EnemyController {
 
         if (m_SpearCharge)
         {
-            MonoSingleton<FXManager>.Instance.AddToPool(m_SpearCharge, "CombatGeneric");
+            MonoSingleton<FXManager>.Instance.AddToPool(m_SpearCharge, "CombatSpecific");
             m_SpearCharge = null;
         }
 
@@ -209,7 +209,7 @@ public class ScurrierDefender : EnemyController {
         
         if (m_SpearCharge)
         {
-            MonoSingleton<FXManager>.Instance.AddToPool(m_SpearCharge, "CombatGeneric");
+            MonoSingleton<FXManager>.Instance.AddToPool(m_SpearCharge, "CombatSpecific");
             m_SpearCharge = null;
         }
     }
