@@ -309,7 +309,10 @@ public class ScurrierWarrior : EnemyController
 		ResetWhirlwindTimer();
 		ResetWhirlwindDamageLoop();
 		ResetWhirlWindCoolDown();
-		mData.HitStrengthResistance = m_HitStrenght;
+		if (mWhirlwindSpinGO != null)
+		{
+			mData.HitStrengthResistance = m_HitStrenght;
+		}
 		mAnimator.SetBool("IsSpinning", false);
 
 		if(mWhirlwindTrailGO != null)
