@@ -73,7 +73,7 @@ public class SeaDragonTrailEffect : TrailEffect
     void SpawnWave()
     {
         // Needs two colliders: the first is the spawn point and the second sets the direction.
-        // With fewer, no wave spawns.
+        // With fewer, no wave spawns and the effect completes at once.
         if (mColliderList.Count > 1)
         {
             Vector3 lSpawnPos = mColliderList[0].transform.position;
@@ -84,6 +84,10 @@ public class SeaDragonTrailEffect : TrailEffect
             m_WaveScript = m_Wave.GetComponent<SeaDragonWave>();
             m_WaveScript.OnWaveCrush += OnWaveCrush;
             m_WaveScript.Init(m_Data, mColliderList);
+        }
+        else
+        {
+            base.EffectDone();
         }
     }
 
