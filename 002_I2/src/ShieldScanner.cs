@@ -1161,7 +1161,7 @@ public class ShieldScanner : MonoBehaviour
 
     void OnApplicationPause(bool aPauseStatus)
     {
-        m_WorldCamera.enabled = aPauseStatus;
+        m_WorldCamera.enabled = !aPauseStatus;
     }
 
     void OnApplicationFocus(bool state)
