@@ -115,7 +115,8 @@ public class ShieldsContourMarkerEventHandler : MonoBehaviour, IContourMarkerTra
         // Drop the pending result so a lost marker is not retried.
         m_PendingContourMarkerResult = null;
         mShieldScanner.OnShieldLost(aContourMarker.MarkerID);
-        m_ShieldDetected--;
+        if (m_ShieldDetected > 0)
+            m_ShieldDetected--;
     }
 
     #endregion // IContourMarkerTrackerEventHandler IMPLEMENTATION
