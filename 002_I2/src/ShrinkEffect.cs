@@ -103,7 +103,7 @@ public class ShrinkEffect : StatusEffect
 
 		yield return new WaitForSeconds(m_Delay);
 
-		while(m_CurrentScale.magnitude <= m_BaseScale.magnitude)
+		while(m_CurrentScale.magnitude < m_BaseScale.magnitude)
 		{
 			if(m_IsKnight)
 			{
@@ -117,6 +117,16 @@ public class ShrinkEffect : StatusEffect
 			}
 			yield return new WaitForSeconds(Time.deltaTime);
 		}
+		Vector3 lScaleOffset = m_BaseScale - m_CurrentScale;
+		if(m_IsKnight)
+		{
+			m_Target.transform.localScale += lScaleOffset;
+		}
+		else
+		{
+			m_Target.VisualReference.m_VisualParent.localScale += lScaleOffset;
+		}
+		m_CurrentScale = m_BaseScale;
         if (m_SpeedMultiplier != 0)
         {
             m_Target.ChangeMoveSpeed(-m_SpeedMultiplier);
