@@ -112,6 +112,12 @@ public class SpiderFlamewalker : EnemyController
 		
 		UpdateCooldowns();
 
+		if(mTarget == null)
+		{
+			ChangeState (ENEMY_STATE.IDLE);
+			return;
+		}
+
 		LookAtTarget();
 
 		float distanceToEnemy = Vector3.Distance(transform.position, mTarget.transform.position);
