@@ -196,9 +196,12 @@ public class SpinDrifterPower : Power
 		// The caster is passed as null, so the hit is not attributed to a character.
 		HitData hitData = new HitData(PowerUtil.GetDamage(mTypedPowerData.m_FlatBaseDamage, mTypedPowerData.m_AttackPowerPercent, mTypedPowerData.PowerColor), null, mTypedPowerData.PowerColor);
 
-		for (int i = 0; i < m_EnemyList.Count && !m_EnemyList[i].IsDead(); i++)
+		for (int i = 0; i < m_EnemyList.Count; i++)
 		{
-			m_EnemyList[i].ReceiveHit(hitData);
+			if (!m_EnemyList[i].IsDead())
+			{
+				m_EnemyList[i].ReceiveHit(hitData);
+			}
 		}
 	}
 
