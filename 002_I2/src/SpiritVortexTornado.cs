@@ -94,7 +94,7 @@ public class SpiritVortexTornado : FireTornado
                 
                 if (FlagHelper.ContainsFlag((int)enemy.GetEnemyData().TargetType, (int)ETargetType.BIG))
                 {
-                    m_NotSpinningEnemyList.Add(enemy);
+                    if (!m_NotSpinningEnemyList.Contains(enemy)) m_NotSpinningEnemyList.Add(enemy);
                 }
                 else if (!m_SpinningEnemyList.Contains(enemy))
                 {
