@@ -47,7 +47,7 @@ public class StoneStunPower : Power
 			sphereCount ++;
 			// Only stones already spawned can be thrown, so a hit in the first half second throws
 			// the single one.
-			m_NbSpheres = sphereCount;
+			m_NbSpheres = m_Stones.Count;
 			yield return new WaitForSeconds(0.5f);
 		}
 	}
@@ -74,9 +74,9 @@ public class StoneStunPower : Power
 	{
 		m_Stones[m_NbSpheres - 1].m_Target = aTarget;
 		m_Stones[m_NbSpheres - 1].StopRotation();
-		// The slot is cleared so ManagePowerDone skips the thrown stone, which returns itself to
+		// The stone is removed from the list so ManagePowerDone skips the thrown stone, which returns itself to
 		// the pool on impact.
-		m_Stones[m_NbSpheres - 1] = null;
+		m_Stones.RemoveAt(m_NbSpheres - 1);
 		m_NbSpheres--;
 	}
 	#endregion
