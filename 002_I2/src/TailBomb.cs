@@ -189,6 +189,7 @@ public class TailBomb : Projectile
         GetComponent<Rigidbody>().velocity = aDirection * 20.0f;
         //Do not rotate anymore
         GetComponent<TrajectoryPrediction>().enabled = false;
+        StopCoroutine("WaitAndExplode");
         StartCoroutine("WaitAndExplode");
     }
 
