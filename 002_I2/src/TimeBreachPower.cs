@@ -89,6 +89,7 @@ public class TimeBreachPower : Power
 			this.m_AppearSfx = null;
 		}
 		MonoSingleton<FXManager>.Instance.AddToPool(this.m_Fx, "Power");
+		this.m_Fx = null;
 		yield break;
 	}
 
@@ -102,6 +103,11 @@ public class TimeBreachPower : Power
 		{
 			this.m_AppearSfx.Stop();
 			this.m_AppearSfx = null;
+		}
+		if (this.m_Fx != null)
+		{
+			MonoSingleton<FXManager>.Instance.AddToPool(this.m_Fx, "Power");
+			this.m_Fx = null;
 		}
 		base.OnPowerDone();
 	}
