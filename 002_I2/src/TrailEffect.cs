@@ -112,7 +112,7 @@ public class TrailEffect : StatusEffect
 
 	public bool IsCharacterOnTrail( CharacterController aCharacter)
 	{
-		return (mCharacterOnTrailList.ContainsKey(aCharacter) && mCharacterOnTrailList[aCharacter] > 1) ;
+		return (mCharacterOnTrailList.ContainsKey(aCharacter) && mCharacterOnTrailList[aCharacter] > 0) ;
 	}
 	
 	protected override void EffectDone ()
