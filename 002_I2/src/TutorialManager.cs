@@ -692,6 +692,11 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 
     IEnumerator LoadCurrentSingleTutorialStep()
     {
+        if (!mCurrentSingleTutorialStepData.IsLoaded)
+        {
+            yield return mCurrentSingleTutorialStepData.Load();
+        }
+
         mCurrentSingleTutorialStep = (AbstractTutorialStep)mCurrentSingleTutorialStepData.target;
 
         yield return null;
@@ -724,9 +729,9 @@ public class TutorialManager : MonoSingleton<TutorialManager>
             m_CompletedSingleTutorialStep.Add(mCurrentSingleTutorialStep.TutorialStep);
         }
         
-        if (OnTutorialStepCompleted != null)
+        if (OnSingleTutorialStepCompleted != null)
         {
-            OnTutorialStepCompleted(mCurrentSingleTutorialStep.GetCurrentSubStep());
+            OnSingleTutorialStepCompleted(mCurrentSingleTutorialStep.GetCurrentSubStep());
         }
 		
 		//save after every tutorial step
