@@ -36,6 +36,7 @@ public class UltraArmourAwesomeSauceOrb : MonoBehaviour
 
     public void Init()
     {
+        mIsDone = false;
         StartCoroutine(SpawnAnim());
     }
 
@@ -110,7 +111,7 @@ public class UltraArmourAwesomeSauceOrbContainer : MonoBehaviour
     {
         Data = aData;
         mKnightTransform = aKnightTransform;
-        mIsDone = false;
+        mIsDone = true;
         StartCoroutine(SetupOrb());
     }
 
@@ -264,6 +265,7 @@ public class UltraArmourAwesomeSaucePower : Power
         base.ManagePowerDone(a_IsPowerCanceled);
 
         StopAllCoroutines();
+        mCaster.OnReceiveHit -= OnReceiveHit;
 
         if (m_LoopSfx != null)
         {
