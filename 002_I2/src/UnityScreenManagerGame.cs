@@ -103,6 +103,7 @@ public class UnityScreenManagerGame : FrimaEngine.MonoSingleton<UnityScreenManag
 			// Started, not awaited, so hiding runs alongside the rest of the load.
 			StartCoroutine(HideAllWidgets());
 		}else{
+			if(mCurrentScreenInstance != null) HideCurrentScreen();
 			StartCoroutine(HideAllScreens());
 		}
 
