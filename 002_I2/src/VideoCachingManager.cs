@@ -173,6 +173,8 @@ public class VideoCachingManager : MonoSingleton<VideoCachingManager>
         string tmpVidPath       = null;
         string currentLocale    = MonoSingleton<LegoIdManager>.Instance.GetCurrentCultureName();
 
+        m_MissingVideoInCacheList.Clear();
+
         // Check if all the current culture video are there!
         foreach (VideoCachingData data in m_CachingDataList)
         {
