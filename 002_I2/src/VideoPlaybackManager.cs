@@ -105,7 +105,7 @@ public class VideoPlaybackManager : MonoSingleton<VideoPlaybackManager>
 			if (IsPlaying)
 				mVideoController.Pause();
 		}
-		else{
+		else if (IsPlaying && !IsPaused && mVideoController != null){
 			// Volume is re-applied from the options on resume.
 			mVideoController.Play();
 			mVideoController.SetVolume(OptionsManager.Instance.Options.MusicVolume);
@@ -187,7 +187,7 @@ public class VideoPlaybackManager : MonoSingleton<VideoPlaybackManager>
 	{
         // Only one video at a time. A request made while playing is dropped and returns false,
         // with no queue.
-        bool shouldPlayVideo    = !mIsPlaying;
+        bool shouldPlayVideo    = !mIsPlaying && m_VideoControllerUI != null;
 
         if (shouldPlayVideo)
         {
@@ -214,7 +214,7 @@ public class VideoPlaybackManager : MonoSingleton<VideoPlaybackManager>
             PlayHandheldVideo(mCurrentVideoPath);
         }
         else
-			Debug.Log("VideoPlaybackManager : PlayVideo warning : Video already playing");
+			Debug.Log("VideoPlaybackManager : PlayVideo warning : Video already playing or player not loaded");
  
         return shouldPlayVideo;
 	}
@@ -444,6 +444,7 @@ public class VideoPlaybackManager : MonoSingleton<VideoPlaybackManager>
         // mIsPlaying is cleared before the event, so handlers can start the next video, which
         // PlayVideo refuses while it is still set.
         mIsPlaying  = false;
+        mIsPaused   = false;
         UnpauseGame();
         HideVideoController();
 
@@ -462,6 +463,7 @@ public class VideoPlaybackManager : MonoSingleton<VideoPlaybackManager>
     private void OnPlaybackStop()
     {
         mIsPlaying = false;
+        mIsPaused = false;
         UnpauseGame();
         HideVideoController();
 
@@ -492,8 +494,11 @@ public class VideoPlaybackManager : MonoSingleton<VideoPlaybackManager>
             UnpauseGame();
         }
         
-        UnpauseGame();
-        HideVideoController();
+        if (isVideoInProgress == false)
+        {
+            UnpauseGame();
+            HideVideoController();
+        }
 
         OnVideoPlaybackError(mCurrentVideoPath);
 
