@@ -188,6 +188,7 @@ public class VideoTutorialStep : AbstractTutorialStep
         playbackVideo.OnVideoPlaybackCompleted -= OnVideoCompleted;
         playbackVideo.OnVideoPlaybackError -= OnVideoError;
         playbackVideo.OnVideoPlaybackStop -= OnVideoStopped;
+        m_LockedLoop = false;
     }
 
     protected override void OnDialogCompleted()
