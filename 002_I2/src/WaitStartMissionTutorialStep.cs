@@ -11,6 +11,7 @@ public class WaitStartMissionTutorialStep : ScreenTutorialStep
 
     public void PrepareFromBattleTutorialStepRestart()
     {   
+        ScreenManager.OnScreenLoaded -= OnPowerSelectorScreenLoaded;
         ScreenManager.OnScreenLoaded += OnPowerSelectorScreenLoaded;
     }
 
@@ -20,6 +21,7 @@ public class WaitStartMissionTutorialStep : ScreenTutorialStep
         // 3 or fewer the base click handling applies.
         if (ProgressionManager.PowerProgressionManager.UnlockedPowerCount > 3)
         { 
+            ScreenManager.OnScreenLoaded -= OnPowerSelectorScreenLoaded;
             ScreenManager.OnScreenLoaded += OnPowerSelectorScreenLoaded;
         }
         else
@@ -33,6 +35,7 @@ public class WaitStartMissionTutorialStep : ScreenTutorialStep
         // Fires for every loaded screen. Only the power selector is hooked.
         if (aScreen is PowerSelectorCollection)
         {
+            ScreenManager.OnScreenLoaded -= OnPowerSelectorScreenLoaded;
             m_PowerSelector = aScreen as PowerSelectorCollection;
             m_PowerSelector.OnContinueClick += OnBattleLaunch;
         }
