@@ -44,7 +44,7 @@ public class WebProjectile : Projectile
 		{
 			MonoSingleton<AudioManager>.Instance.PlaySound("SpiderWebcrawler_SpecialAttack_Hit_SFX", transform.position);
 			var controller = aOther.GetComponent<KnightController>();
-			var status = controller.AddStatusEffect<ParalyzedEffect>();
+			var status = controller != null ? controller.AddStatusEffect<ParalyzedEffect>() : null;
 			// When no effect is added, no duration or color is applied.
 			if(status != null)
 			{
