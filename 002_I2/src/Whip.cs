@@ -117,7 +117,10 @@ public class Whip : MonoBehaviour
 		// Always yields at least one frame before checking the animation.
 		do
 		{
-			Vector3.MoveTowards(mTargetPosition, mEnemyToAttack.transform.position, Time.deltaTime);
+			if (mEnemyToAttack != null)
+			{
+				transform.position = Vector3.MoveTowards(transform.position, mEnemyToAttack.transform.position, Time.deltaTime);
+			}
 			yield return null;
 		} while (mWhipAnim.IsPlaying("WhipHit"));
 	}
