@@ -86,6 +86,7 @@
 		GameObject m_WallOfFear;
 		GameObject m_FearStorm;
 		FearStorm m_FearStormComponent;
+		Coroutine m_FearStormRoutine;
 		GameObject m_FatigueOverHead;
 		//End of FX and Patterns
 
@@ -510,7 +511,8 @@
 
 		void OnExitFearStorm()
 		{
-			StopCoroutine(FearStorm(false));
+			if (m_FearStormRoutine != null)
+				StopCoroutine(m_FearStormRoutine);
 
 			ResetFearStormCooldown();
 
@@ -522,7 +524,7 @@
 
 		protected virtual void StartFearStorm()
 		{
-			StartCoroutine(FearStorm());
+			m_FearStormRoutine = StartCoroutine(FearStorm());
 		}
 
 		/// <summary>
