@@ -236,7 +236,10 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
             }
             else if (m_CurrentWorldZoneUnlocked.m_ZoneRequirement != null)
             {
-                m_CurrentWorldZoneUnlocked.m_ZoneRequirement.m_GateZone.OnGateUnlocked(false);
+                if (m_CurrentWorldZoneUnlocked.m_ZoneRequirement.m_GateZone)
+                {
+                    m_CurrentWorldZoneUnlocked.m_ZoneRequirement.m_GateZone.OnGateUnlocked(false);
+                }
 
                 m_Fortrex.EnableControls();
             }
