@@ -66,8 +66,8 @@ public class WorldMapTutorialStep : AbstractTutorialStep
             yield return new WaitForEndOfFrame();
         }
 
-        // If no cube matches MissionData, mCombatCube and mTrackedObject are left as they were.
-        FindValidMissionCube();
+        // If no object matches, mCombatCube and mTrackedObject are left as they were.
+        LocateTrackedObject();
 
         // Without a WorldCam on the main camera, initialization completes at once, without waiting
         // for it to follow the vehicle.
@@ -87,6 +87,9 @@ public class WorldMapTutorialStep : AbstractTutorialStep
     {
         switch(MarkedObjectType)
         {
+            case TrackedObjectType.Fortrex:
+                FindWorldMapFortrex();
+                break;
             case TrackedObjectType.Mission:
                 FindValidMissionCube();
                 break;
@@ -151,6 +154,7 @@ public class WorldMapTutorialStep : AbstractTutorialStep
             // FindValidMissionCube, and a camera object named "Main Camera".
             Camera sceneCam = GameObject.Find(CAMERA_OBJECT_NAME).GetComponent<Camera>();
             FrimaEngine.MonoSingleton<TutorialManager>.Instance.ShowTutorialArrow(mTrackedObject.transform, sceneCam, TutorialArrowScreen.ArrowOrientation.Down, 40f);
+            mCombatCube.OnFightActivated -= OnMissionBriefActivated;
             mCombatCube.OnFightActivated += OnMissionBriefActivated;
         }
 
@@ -172,6 +176,7 @@ public class WorldMapTutorialStep : AbstractTutorialStep
         WorldMapHUD worldMapHUD = FrimaEngine.ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.WorldMapHUD].m_Screen) as WorldMapHUD;
         FrimaEngine.MonoSingleton<TutorialManager>.Instance.ShowTutorialArrowAndTouchScreenMarker(worldMapHUD.FortrexMoveTutorialButton.transform, worldMapHUD.m_ScreenCameras[0], TutorialArrowScreen.ArrowOrientation.Down, 0f);
         worldMapHUD.ShowFortrexMoveTutorialButton();
+        worldMapHUD.OnFortrexMoveTutorialCompleted -= OnFortexMoveTutorialCompleted;
         worldMapHUD.OnFortrexMoveTutorialCompleted += OnFortexMoveTutorialCompleted;
         PositionMoveFortrexButton(worldMapHUD.FortrexMoveTutorialButton.transform as RectTransform, worldMapHUD.m_ScreenCameras[0]);
     }
@@ -306,8 +311,8 @@ public class WorldMapTutorialStep : AbstractTutorialStep
 
     private void ReenableMarker()
     {
-        // The cube is searched for again because the reloaded level holds new cube instances.
-        FindValidMissionCube();
+        // The tracked object is searched for again because the reloaded level holds new instances.
+        LocateTrackedObject();
         if (mWasMarkerEnabled)
         {
             ShowMarker();
