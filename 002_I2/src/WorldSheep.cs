@@ -235,7 +235,7 @@ public class WorldSheep : MonoBehaviour
 	private void OnUpdateRotate()
 	{
 		//aquire a new random direction to look and determine the rotation needed to look that way
-		Vector3 forward = transform.position - m_Destination;
+		Vector3 forward = m_Destination - transform.position;
 		forward.y = 0;
 		Quaternion targetRotation = Quaternion.LookRotation(forward);
 		//if we are looking at the direction = to the destination, go to the eMoving state
