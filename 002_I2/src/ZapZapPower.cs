@@ -27,9 +27,9 @@ public class ZapZapPower : Power
 	private IEnumerator SpawnOut()
 	{
 		// Sinks the traps toward a point 2 units lower, moving at most 0.1 per frame. It stops
-		// once y is -1.2 or below, then reports the power done.
+		// once y is -1.2 or below or the point is reached, then reports the power done.
 		Vector3 target = new Vector3(m_traps.transform.position.x, m_traps.transform.position.y - 2, m_traps.transform.position.z);
-		while(m_traps.transform.position.y > -1.2f)
+		while(m_traps.transform.position.y > -1.2f && m_traps.transform.position.y > target.y)
 		{
 			m_traps.transform.position = Vector3.MoveTowards(m_traps.transform.position, target, 0.1f);
 			yield return null;
