@@ -69,11 +69,13 @@ public class ZoneRequirementVehicleScreen : UIScreen
 
         base.InitInfos(a_Infos);
 
+        MonoSingleton<InputManager>.Instance.OnBackButtonPressed -= OnClickBack;
         MonoSingleton<InputManager>.Instance.OnBackButtonPressed += OnClickBack;
     }
 
     public void OnClickBack()
     {
+        MonoSingleton<InputManager>.Instance.OnBackButtonPressed -= OnClickBack;
         MonoSingleton<UnityScreenManagerGame>.Instance.HideWidgetScreen(this);
         MonoSingleton<WorldMapManager>.Instance.m_Fortrex.EnableControls();
     }
@@ -151,6 +153,7 @@ public class ZoneRequirementVehicleScreen : UIScreen
             CharacterCheckbox.SetActive(true);
         else
         {
+            CharacterCheckbox.SetActive(false);
             KnightImage.CrossFadeColor(new Color(1, 1, 1, m_KnightOpacityFactor), 0.0f, false, true);
             FamilyImage.CrossFadeColor(new Color(1, 1, 1, m_KnightOpacityFactor), 0.0f, false, true);
             for (int i = 0; i < m_PixelImageImage.Length; ++i)
