@@ -92,6 +92,7 @@ public class SpiderWebcrawler : AcidSpiderGoblin
 		}
 		else if(Vector3.Distance(transform.position, mTarget.transform.position) <= MIN_SPIT_DISTANCE)
 		{
+			mHitStrenghtResistance = mInitialHitResistance;
 			RandomizeAttackCountDown();
 			ChangeState(ACID_SPIDER_GLOBLIN_STATE.FLEE);
 		}
