@@ -241,5 +241,6 @@ public class ToxicSting : MonoBehaviour
 	{
 		// Only the spawn FX is pooled here; the glow is parented to the scorpion.
 		MonoSingleton<FXManager>.Instance.AddToPool(mSpawnFX, "Power");
+		mSpawnFX = null;
 	}
 }
