@@ -99,13 +99,13 @@
 			mStateMachine.AddState(WHIPARELLA_STATE.TAIL_SLASH, StateMachineGame.TypeActionState.OnEnter, OnEnterTailSlash);
 
 			mStateMachine.AddState(WHIPARELLA_STATE.ORB_Of_FEAR, StateMachineGame.TypeActionState.OnEnter, OnEnterOrbOfFear);
-			mStateMachine.AddState(WHIPARELLA_STATE.ORB_Of_FEAR, StateMachineGame.TypeActionState.OnEnter, UpdateOrbOfFear);
+			mStateMachine.AddState(WHIPARELLA_STATE.ORB_Of_FEAR, StateMachineGame.TypeActionState.Update, UpdateOrbOfFear);
 
 			mStateMachine.AddState(WHIPARELLA_STATE.WALL_OF_FEAR, StateMachineGame.TypeActionState.OnEnter, OnEnterWallOfFear);
-			mStateMachine.AddState(WHIPARELLA_STATE.WALL_OF_FEAR, StateMachineGame.TypeActionState.OnEnter, UpdateWallOfFear);
+			mStateMachine.AddState(WHIPARELLA_STATE.WALL_OF_FEAR, StateMachineGame.TypeActionState.Update, UpdateWallOfFear);
 
 			mStateMachine.AddState(WHIPARELLA_STATE.FEAR_STORM, StateMachineGame.TypeActionState.OnEnter, OnEnterFearStorm);
-			mStateMachine.AddState(WHIPARELLA_STATE.FEAR_STORM, StateMachineGame.TypeActionState.OnEnter, UpdateFearStorm);
+			mStateMachine.AddState(WHIPARELLA_STATE.FEAR_STORM, StateMachineGame.TypeActionState.Update, UpdateFearStorm);
 			mStateMachine.AddState(WHIPARELLA_STATE.FEAR_STORM, StateMachineGame.TypeActionState.OnExit, OnExitFearStorm);
 
 			mStateMachine.AddState(WHIPARELLA_STATE.FATIGUED, StateMachineGame.TypeActionState.OnEnter, OnEnterFatigued);
@@ -113,7 +113,7 @@
 			mStateMachine.AddState(WHIPARELLA_STATE.FATIGUED, StateMachineGame.TypeActionState.OnExit, OnExitFatigued);
 
 			mStateMachine.AddState(WHIPARELLA_STATE.PHASECHANGE, StateMachineGame.TypeActionState.OnEnter, OnEnterPhaseChange);
-			mStateMachine.AddState(WHIPARELLA_STATE.PHASECHANGE, StateMachineGame.TypeActionState.OnEnter, UpdatePhaseChange);
+			mStateMachine.AddState(WHIPARELLA_STATE.PHASECHANGE, StateMachineGame.TypeActionState.Update, UpdatePhaseChange);
 
 			base.InitStateMachine();
 
