@@ -27,6 +27,7 @@ public class LightBurstPower : Power
     {
         m_PowerData = PowerUtil.GetPowerData(EPower.LIGHT_BURST) as LightBurstData;
         SetPowerData(m_PowerData);
+        m_ExplosionsGOArray = new GameObject[m_PowerData.m_NbOfPulses];
 
         mCaster.CastPower(EPower.LIGHT_BURST, UnleashPower);
     }

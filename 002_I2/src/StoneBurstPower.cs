@@ -28,6 +28,7 @@ public class StoneBurstPower : Power
 		m_PowerData = PowerUtil.GetPowerData(EPower.STONE_BURST) as StoneBurstData;
 
 		SetPowerData(m_PowerData);
+		m_ExplosionsGOArray = new GameObject [m_PowerData.m_NbOfPulses];
 
 		mCaster.CastPower( EPower.STONE_BURST , UnleashPower );
 	}
