@@ -123,6 +123,11 @@ public class FireScorpion : EnemyController
 	{
 		base.OnUpdateMoving();
 		UpdateCooldowns();
+		if(mTarget == null)
+		{
+			ChangeState(ENEMY_STATE.IDLE);
+			return;
+		}
 		LookAtTarget();
 		
 		// Idle only switches to MOVING when mTarget is set.

@@ -91,6 +91,11 @@ public class LavaGuardian : EnemyController
     {
         base.OnUpdateMoving();
         UpdateCooldowns();
+        if (mTarget == null)
+        {
+            ChangeState(ENEMY_STATE.IDLE);
+            return;
+        }
         LookAtTarget();
 
         float distance = Vector3.Distance(transform.position, mTarget.transform.position);

@@ -103,6 +103,11 @@ public class ScurrierDefender : EnemyController {
         base.OnUpdateMoving();
 
         UpdateCooldowns();
+        if (null == mTarget)
+        {
+            ChangeState(ENEMY_STATE.IDLE);
+            return;
+        }
         LookAtTarget();
 
         float distance = Vector3.Distance(transform.position, mTarget.transform.position);
