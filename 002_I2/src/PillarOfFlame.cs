@@ -78,7 +78,7 @@ public class PillarOfFlame : MonoBehaviour, IPoolableObject {
 		}
 	}
 
-	private void OnDisbale()
+	private void OnDisable()
 	{
 		MonoSingleton<EnemySpawnManager>.Instance.OnFightDone -= OnFightDone;
 	}
