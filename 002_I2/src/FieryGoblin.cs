@@ -176,7 +176,7 @@ public class FieryGoblin : ExplodingGloblin
     {
         // Returns the fire effect created on spawn exit to the pool before the base KO handling
         // runs.
-        MonoSingleton<FXManager>.Instance.AddToPool(m_Fire, "CombatGeneric");
+        MonoSingleton<FXManager>.Instance.AddToPool(m_Fire, "CombatSpecific");
 
         base.OnEnterKO();
     }
