@@ -89,7 +89,7 @@ public class FireTornado : UnityBehaviour, IPoolableObject
             // instead.
             if (FlagHelper.ContainsFlag((int)enemyController.GetEnemyData().TargetType, UNTARGETABLE_TARGET_TYPE))
             {
-                 m_NotSpinningEnemyList.Add(enemyController);
+                 if (!m_NotSpinningEnemyList.Contains(enemyController)) m_NotSpinningEnemyList.Add(enemyController);
             }
             else
             {
