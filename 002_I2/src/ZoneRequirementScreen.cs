@@ -62,6 +62,7 @@ public class ZoneRequirementScreen : UIScreen
 
         base.InitInfos(a_Infos);
 
+        MonoSingleton<InputManager>.Instance.OnBackButtonPressed -= OnClickBack;
         MonoSingleton<InputManager>.Instance.OnBackButtonPressed += OnClickBack;
     }
 
