@@ -86,7 +86,7 @@
 		GameObject m_WallOfFear;
 		GameObject m_FearStorm;
 		FearStorm m_FearStormComponent;
-		Coroutine m_FearStormRoutine;
+		protected Coroutine m_FearStormRoutine;
 		GameObject m_FatigueOverHead;
 		//End of FX and Patterns
 

@@ -252,7 +252,7 @@ public class WhiparellaSOA : Whiparella
 
     protected override void StartFearStorm()
     {
-        StartCoroutine(FearStorm(true));
+        m_FearStormRoutine = StartCoroutine(FearStorm(true));
     }
 
     protected override void ResetAllCooldowns()
