@@ -179,9 +179,11 @@ public class Dynamite : Projectile
 		// The dynamite switches to fuse mode: contact no longer explodes it, and the fuse runs
 		// from the remaining mExplosionTimeLeft.
 		GetComponent<Rigidbody>().velocity = aDirection * 20.0f;
-		mExplodeOnCollision = false;
         GetComponent<TrajectoryPrediction>().enabled = false;
-		StartCoroutine(WaitAndExplode());
+		// A fuse dynamite's countdown already runs since Shoot; only a contact one starts it here.
+		if(mExplodeOnCollision)
+			StartCoroutine(WaitAndExplode());
+		mExplodeOnCollision = false;
 	}
 
 	protected override void OnHit(Collider aOther)
