@@ -28,12 +28,11 @@ public class TakeOffWings : MonoBehaviour
 			return;
 		}
 		MonoSingleton<FXManager>.Instance.PlayFX(this.m_TypedPowerData.ToPreload[1].Object, this.m_Knight.transform.position, this.m_Knight.transform.forward, 2f, "Power", -1f);
-		Collider[] array = Physics.OverlapSphere(base.transform.position, this.m_TypedPowerData.m_LandExplosionRadius, 65536);
+		Collider[] colliders = Physics.OverlapSphere(base.transform.position, this.m_TypedPowerData.m_LandExplosionRadius, 65536);
 		HitData hitData = new HitData(PowerUtil.GetDamage(this.m_TypedPowerData.m_FlatBaseDamage, this.m_TypedPowerData.m_AttackPowerPercent, this.m_TypedPowerData.PowerColor), this.m_Knight, EPowerColor.WHITE);
-		Collider[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			Collider collider = array2[i];
+			Collider collider = colliders[i];
 			EnemyController component = collider.GetComponent<EnemyController>();
 			if (!(component == null))
 			{

@@ -31,11 +31,10 @@ public class TargetBlasterPower : Power
 		MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound("MagicLoop", 1f, 0f, 0f);
 		MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound("Power_TargetBlaster", 1f, 0f, 0f);
 		// The radius is fixed at 30 units. The mask keeps only colliders on its layers.
-		Collider[] array = Physics.OverlapSphere(base.transform.position, 30f, 65536);
-		Collider[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
+		Collider[] colliders = Physics.OverlapSphere(base.transform.position, 30f, 65536);
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			Collider collider = array2[i];
+			Collider collider = colliders[i];
 			if (collider.gameObject.GetComponent<HitableObject>() != null)
 			{
 				// Parented to the collider so the glow follows the enemy it marks.
