@@ -118,7 +118,7 @@ public class AcidProjectile : Projectile
 		// surface under it.
 		RaycastHit hit;
 		// If nothing on the mask lies below, no puddle is made.
-		if(Physics.Raycast(pos, out hit, Mathf.Infinity, 1024))
+		if(Physics.Raycast(pos, out hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
 		{
 			var puddlePosition = hit.point;
 			// The puddle lasts AcidPuddleDuration from the goblin data.
@@ -138,7 +138,7 @@ public class AcidProjectile : Projectile
 		//Se intenta poner la mancha en el suelo
 		Ray pos = new Ray(transform.position + Vector3.up, -Vector3.up);
 		RaycastHit hit;
-		if(Physics.Raycast(pos, out hit, Mathf.Infinity, 1024))
+		if(Physics.Raycast(pos, out hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
 		{
 			var splashPosition = hit.point;
 			MonoSingleton<FXManager>.Instance.PlayFX(EFX.ACID_SPIDER_SPLASH, splashPosition, Vector3.forward, 5.0f, "CombatSpecific");		

@@ -85,7 +85,7 @@ public class AnvilOfTroublePower : Power {
         RaycastHit rayHit;
 
         // PUT THE AIM ON THE GRID
-        Physics.Raycast(ray, out rayHit, 2f, 1024);
+        Physics.Raycast(ray, out rayHit, 2f, (int)LayerMaskConstants.GROUND);
 
         // Sits 0.1 above the ground hit. If the ray misses, rayHit.point keeps its default zero,
         // so y becomes 0.1.

@@ -14,7 +14,7 @@ public class AxlController : KnightController
 	{
 		// The sphere's centre is 6 units ahead and its radius is 4, so it covers 2 to 10 units
 		// along Axl's facing.
-		Collider[] lColliders = Physics.OverlapSphere(transform.position + transform.forward * 6.0f, 4.0f, 65536);
+		Collider[] lColliders = Physics.OverlapSphere(transform.position + transform.forward * 6.0f, 4.0f, (int)LayerMaskConstants.ENEMY);
 		// Crit is rolled once and shared by every enemy hit.
 		bool isCrit = Random.value < m_CritChance.GetCappedValue();
 

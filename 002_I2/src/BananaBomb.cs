@@ -34,7 +34,7 @@ public class BananaBomb : UnityBehaviour, IPoolableObject
         StartCoroutine(PlayBananaExplosionSound());
         // Explosion FX placed on the ground (y = 0) under the banana.
         m_GiantExplosion = MonoSingleton<FXManager>.Instance.PlayFX(m_BananaData.m_GiantExplosion, new Vector3(m_GiantBananaObj.transform.position.x, 0f, m_GiantBananaObj.transform.position.z), Vector3.forward, 0, "Power").gameObject;
-        Collider[] cols = Physics.OverlapSphere(transform.position, m_BananaData.m_ExplosionRadius, 65536);
+        Collider[] cols = Physics.OverlapSphere(transform.position, m_BananaData.m_ExplosionRadius, (int)LayerMaskConstants.ENEMY);
         for (int i = 0; i < cols.Length; ++i)
         {
             HitableObject hitable = cols[i].GetComponent<HitableObject>();

@@ -77,7 +77,7 @@ public class ClayController : KnightController
 	{
 		// The range is read from the ClayData registered in EKnightMap, not from this instance's
 		// own data.
-		Collider[] lColliders = Physics.OverlapSphere(transform.position, ((ClayData)EKnightMap.GetKnightData(EKnightType.Clay)).m_ChargeAttackRange, 65536);
+		Collider[] lColliders = Physics.OverlapSphere(transform.position, ((ClayData)EKnightMap.GetKnightData(EKnightType.Clay)).m_ChargeAttackRange, (int)LayerMaskConstants.ENEMY);
 
 		HitData lHitData = new HitData(10, this, EPowerColor.NONE);
 		lHitData.HitStrength = EHitStrength.MEDIUM;

@@ -137,7 +137,7 @@ public class DazzlingLurePower : Power
 
         // The ray starts 1 unit above the point and looks down m_RaycastDistance for the ground.
         // Its result is not checked: on a miss, hit keeps its default, so both heights become 0.1.
-        Physics.Raycast(ray, out hit, mTypedPowerData.m_RaycastDistance, 1024);
+        Physics.Raycast(ray, out hit, mTypedPowerData.m_RaycastDistance, (int)LayerMaskConstants.GROUND);
 
         spawnPos.y = hit.point.y + 0.1f;
         spawnFrom.y = hit.point.y + 0.1f;

@@ -100,7 +100,7 @@ public class Dynamite : Projectile
 		StopCoroutine(FailSafeKill ());
 		GameAudioManager.Instance.Play3DSound("DynamiteScurrier_Dynamite_Explosion_SFX", transform.position);
 		
-		Collider[] hitColliders = Physics.OverlapSphere(transform.position,m_ExplostionRadius, 32768);
+		Collider[] hitColliders = Physics.OverlapSphere(transform.position,m_ExplostionRadius, (int)LayerMaskConstants.KNIGHT);
 		
       
         // One HitData is shared by every collider in the sphere. An object with several colliders

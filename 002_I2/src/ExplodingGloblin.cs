@@ -93,7 +93,7 @@ public class ExplodingGloblin : EnemyController
         MonoSingleton<AudioManager>.Instance.StopSound("FieryGloblin_Fuse_SFX");
         MonoSingleton<AudioManager>.Instance.PlaySound("FieryGloblin_Explode_SFX", 1.0f, 0.0f, 0.0f);
 
-        Collider[] collider = Physics.OverlapSphere(transform.position, m_ExplosionRadius, 32768);
+        Collider[] collider = Physics.OverlapSphere(transform.position, m_ExplosionRadius, (int)LayerMaskConstants.KNIGHT);
         HitData tData = new HitData( m_ExplosionDamage, this, EPowerColor.NONE);
         // Every explosion hit is STRONG, whatever the goblin's other attacks use.
         tData.HitStrength = EHitStrength.STRONG;

@@ -241,7 +241,7 @@ public class Flama : EnemyController
         RaycastHit hitInfo;
         // The ray starts 1 unit above the boss so ground right at its feet is still hit. If
         // nothing on the masked layers is hit, the zone center's height is kept.
-        if (Physics.Raycast(transform.position + Vector3.up, -Vector3.up, out hitInfo, Mathf.Infinity, 1024))
+        if (Physics.Raycast(transform.position + Vector3.up, -Vector3.up, out hitInfo, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
         {
             m_InitialPos.y = hitInfo.point.y;
         }
@@ -462,7 +462,7 @@ public class Flama : EnemyController
             ray = new Ray(m_ZoneCenter + Vector3.up, Vector3.right);
         }
         
-        Physics.Raycast(ray, out hit, 30, 1048576);
+        Physics.Raycast(ray, out hit, 30, (int)LayerMaskConstants.ARENA_LIMIT);
         // Distance from the zone center to the first hit on the target's side, within 30 units. It
         // is negative to the left, so spawns mirror. A hit 10 units right of center puts the spawn
         // at m_InitialPos.x + 9.

@@ -46,7 +46,7 @@ public class FlamaChargedAttack : DirectProjectile
 		MonoSingleton<AudioManager>.Instance.PlaySound("Flama_LaserBeamBallHit_SFX", explosionFx.transform, 1f, 0f);
 
 		// Third argument is a layer mask, so only colliders on that layer are tested.
-		Collider[] cols = Physics.OverlapSphere(transform.position, m_AOERadius, 32768);
+		Collider[] cols = Physics.OverlapSphere(transform.position, m_AOERadius, (int)LayerMaskConstants.KNIGHT);
 		for(int i = 0; i < cols.Length; ++i)
 		{
 			KnightController kc = cols[i].GetComponent<KnightController>();

@@ -68,7 +68,7 @@ public class FlamaFireTrapImpact : MonoBehaviour, IPoolableObject, ICollisionSam
         Ray downRay = new Ray(transform.position + Vector3.up, -Vector3.up);
         RaycastHit hit;
 
-        if (Physics.Raycast(downRay, out hit, float.PositiveInfinity, 1024))
+        if (Physics.Raycast(downRay, out hit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND))
         {
             Vector3 firePos = hit.point;
             GameObject fireColumnFx = MonoSingleton<FXManager>.Instance.PlayFX(m_FireColumnRData, firePos, Vector3.forward, 5f, "CombatSpecific").gameObject;

@@ -38,7 +38,7 @@ public class FlamaFireball : DirectProjectile {
         GameObject explosionFx = MonoSingleton<FXManager>.Instance.PlayFX(m_ImpactRData, transform.position, Vector3.forward, 2f, "CombatSpecific").gameObject;
         MonoSingleton<AudioManager>.Instance.PlaySound("Flama_FireBall_Explosion_SFX", explosionFx.transform, 1f, 0f);
 
-		Collider[] cols = Physics.OverlapSphere(transform.position, m_AOERadius, 32768);
+		Collider[] cols = Physics.OverlapSphere(transform.position, m_AOERadius, (int)LayerMaskConstants.KNIGHT);
 		for(int i = 0; i < cols.Length; ++i)
 		{
 			KnightController kc = cols[i].GetComponent<KnightController>();

@@ -82,7 +82,7 @@ public class FlamaFiretrap : Projectile
 		Ray downRay = new Ray(transform.position + Vector3.up, -Vector3.up);
 		RaycastHit hit;
 
-		if (Physics.Raycast(downRay, out hit, float.PositiveInfinity, 1024))
+		if (Physics.Raycast(downRay, out hit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND))
 		{
 			Vector3 trapPos = hit.point;
             GameObject trap = MonoSingleton<FXManager>.Instance.PlayFX(m_TrapRData, trapPos, Vector3.forward, 0, "CombatSpecific").gameObject;

@@ -484,7 +484,7 @@ public class FlamaUltimate : EnemyController
         // starts at the boss position.
         Ray ray = new Ray(transform.position + Vector3.up, -Vector3.up);
         RaycastHit hit;
-        if (Physics.Raycast(ray, out hit, float.PositiveInfinity, 1024))
+        if (Physics.Raycast(ray, out hit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND))
             hitPos = hit.point;
 
         CreateFireHammerLine(hitPos, hammerForward, m_FlamaData.m_HammerLineDist, m_FlamaData.m_HammerLineSpacing);

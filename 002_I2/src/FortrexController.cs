@@ -220,7 +220,7 @@ public class FortrexController : MonoBehaviour
 				distance -= distance.normalized * mZoneFenceMargin;
 				var newPoint = transform.position + distance;
 
-				Physics.Raycast(newPoint + Vector3.up * mNullPos.y, Vector3.down, out zoneHit, float.PositiveInfinity, 1024);
+				Physics.Raycast(newPoint + Vector3.up * mNullPos.y, Vector3.down, out zoneHit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND);
 				destination = zoneHit.point;
 			}
 
@@ -500,12 +500,12 @@ public class FortrexController : MonoBehaviour
 			rayStart.y += 200;
 			bool useSamplerHit = true;
 			RaycastHit hit;
-			if (Physics.Raycast(rayStart, -Vector3.up, out hit,float.PositiveInfinity,1024))
+			if (Physics.Raycast(rayStart, -Vector3.up, out hit,float.PositiveInfinity,(int)LayerMaskConstants.GROUND))
 			{
 				rayStart = this.transform.position;
 				rayStart.y += 200;
 				RaycastHit transformHit;
-				if (Physics.Raycast(rayStart, -Vector3.up, out transformHit, float.PositiveInfinity, 1024))
+				if (Physics.Raycast(rayStart, -Vector3.up, out transformHit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND))
 				{
 					if (transformHit.point.y > hit.point.y)
 					{

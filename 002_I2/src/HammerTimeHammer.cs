@@ -181,7 +181,7 @@ public class HammerTimeHammer : UnityBehaviour, IPoolableObject {
 	/// </summary>
 	public void OnHit() {
 		Vector3 areaOfEffectPos = transform.position + transform.forward * 2.0f;
-		Collider[] colliders = Physics.OverlapSphere(areaOfEffectPos, m_Data.m_AoeOnHit, 65536);
+		Collider[] colliders = Physics.OverlapSphere(areaOfEffectPos, m_Data.m_AoeOnHit, (int)LayerMaskConstants.ENEMY);
 		bool foundEnemy = false;
 		
 		for(int i=colliders.Length - 1; i>=0; i--) {

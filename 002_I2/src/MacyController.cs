@@ -75,7 +75,7 @@ public class MacyController : KnightController
 	{
 		// Every collider within radius 5 of the knight counts, with no grounded check. A body with
 		// several colliders is listed once per collider.
-		Collider[] results = Physics.OverlapSphere(transform.position, 5, 65536);
+		Collider[] results = Physics.OverlapSphere(transform.position, 5, (int)LayerMaskConstants.ENEMY);
 		List<GameObject> enemyList = new List<GameObject>();
 		foreach(Collider collider in results)
 		{

@@ -147,7 +147,7 @@ public class OrbOfFear : Projectile
             // is not found by the downward ray.
             aHitPosistion.y = 2;
             aRay = new Ray(aHitPosistion, Vector3.down);
-            if (Physics.Raycast(aRay, out aHitInfo, Mathf.Infinity, 1024))
+            if (Physics.Raycast(aRay, out aHitInfo, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
             {
                 // Replaces the target position with the ground point under the random offset.
                 m_TargetPosition = aHitInfo.point;

@@ -274,7 +274,7 @@ public class PlayerKnightController : MonoBehaviour
 		int LLayerMask = 1024;
 		
 		// A hit on this mask swallows the tap, even with ground behind it.
-		if(Physics.Raycast(gameRay, out LRaycastHit, TOUCH_RAYCAST_MAX_DIST, 1073741824))
+		if(Physics.Raycast(gameRay, out LRaycastHit, TOUCH_RAYCAST_MAX_DIST, (int)LayerMaskConstants.GROUND_NEGATOR))
 		{
 			return;
 		}

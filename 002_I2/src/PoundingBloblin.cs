@@ -85,7 +85,7 @@ public class PoundingBloblin : EnemyController
 			return;
 		}
 		
-		Collider[] hits = Physics.OverlapSphere(transform.position, 1.5f, 32768);
+		Collider[] hits = Physics.OverlapSphere(transform.position, 1.5f, (int)LayerMaskConstants.KNIGHT);
 
 		for (int i = 0; i < hits.Length; i++)
 		{			

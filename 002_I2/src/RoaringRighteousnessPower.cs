@@ -17,7 +17,7 @@ public class RoaringRighteousnessPower : Power
         MonoSingleton<AudioManager>.Instance.PlaySound("RoaringRighteousness_Roaring_SFX");
         MonoSingleton<FXManager>.Instance.PlayFX(EFX.ROARING_RIGHTEOUSNESS, base.transform.position, Vector3.forward, 4f, "Power");
 		// Radius goes through GetEffect, so the data value is a base rather than the final reach.
-		Collider[] array = Physics.OverlapSphere(base.transform.position, GetEffect(mTypedPowerData.m_KnockbackRadius), 65536);
+		Collider[] array = Physics.OverlapSphere(base.transform.position, GetEffect(mTypedPowerData.m_KnockbackRadius), (int)LayerMaskConstants.ENEMY);
 		for (int num = array.Length - 1; num >= 0; num--)
 		{
 			CharacterController component = array[num].GetComponent<CharacterController>();

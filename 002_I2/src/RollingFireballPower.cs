@@ -36,7 +36,7 @@ public class RollingFireballPower : Power
             // Every 0.5 s it plays burn FX on each collider within 2 units of the ball.
             if (this.m_Timer >= 0.5f)
             {
-                Collider[] hitColliders = Physics.OverlapSphere(mfireballGO.transform.position, 2f, 65536);
+                Collider[] hitColliders = Physics.OverlapSphere(mfireballGO.transform.position, 2f, (int)LayerMaskConstants.ENEMY);
                 for (int i = hitColliders.Length - 1; i >= 0; i--)
                 {
                     MonoSingleton<FXManager>.Instance.PlayFX(
@@ -73,7 +73,7 @@ public class RollingFireballPower : Power
         // Timed from unleash, not from the spawn, so with duration 8 the ball exists from 2 s to 6
         // s.
         yield return new WaitForSeconds(GetDuration() - 2f);
-        Collider[] colliders = Physics.OverlapSphere(mFireBall.transform.position, mTypedPowerData.ExplosionHitRadius, 65536);
+        Collider[] colliders = Physics.OverlapSphere(mFireBall.transform.position, mTypedPowerData.ExplosionHitRadius, (int)LayerMaskConstants.ENEMY);
         for (int i = colliders.Length - 1; i >= 0; i--)
         {
             EnemyController component = colliders[i].GetComponent<EnemyController>();

@@ -54,7 +54,7 @@ public class SmallBanana : UnityBehaviour, IPoolableObject
         transform.position = new Vector3(transform.position.x, 0, transform.position.z);
         MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_SmallExplosion, transform.position, Vector3.zero, 5f, "Power");
 
-        Collider[] l_DetectedBananas = Physics.OverlapSphere(transform.position, m_PowerData.m_ExplosionRadius, 65536);
+        Collider[] l_DetectedBananas = Physics.OverlapSphere(transform.position, m_PowerData.m_ExplosionRadius, (int)LayerMaskConstants.ENEMY);
         for (int i = 0; i < l_DetectedBananas.Length; i++)
         {
             HitableObject l_Hit = l_DetectedBananas[i].GetComponent<HitableObject>();

@@ -171,7 +171,7 @@ public class SpiderFlamewalker : EnemyController
 		Collider[] aCollidersInRange;
 		// Only colliders on the mask passed are found. A target with several colliders is hit once
 		// per collider.
-		aCollidersInRange = Physics.OverlapSphere(transform.position, m_Data.m_ExplosionRadius, 32768); 
+		aCollidersInRange = Physics.OverlapSphere(transform.position, m_Data.m_ExplosionRadius, (int)LayerMaskConstants.KNIGHT); 
 
 		// One shared STRONG hit with the level's explosion damage is used for every collider.
 		var fHitData = new HitData (m_ExplosionDamage, this, EPowerColor.NONE);

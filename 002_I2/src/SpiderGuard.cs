@@ -161,7 +161,7 @@ public class SpiderGuard : EnemyController
 		Ray pos = new Ray(transform.position + Vector3.up, -Vector3.up);
 		RaycastHit hit;
 		// If no ground is found on the mask, the splash is placed at the spider's own position.
-		if(Physics.Raycast(pos, out hit, Mathf.Infinity, 1024))
+		if(Physics.Raycast(pos, out hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
 		{
 			creatAcidSplash(hit.point);
 		}

@@ -81,7 +81,7 @@ public class StarfallPower : Power
 
 	private void CheckEnemiesInRange()
 	{
-		m_EnemiesToHit = Physics.OverlapSphere(mCaster.transform.position, m_PowerData.m_AuraRange, 65536);
+		m_EnemiesToHit = Physics.OverlapSphere(mCaster.transform.position, m_PowerData.m_AuraRange, (int)LayerMaskConstants.ENEMY);
 	}
 
 	private IEnumerator SpawnMeteors()

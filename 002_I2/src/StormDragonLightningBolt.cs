@@ -62,7 +62,7 @@ public class StormDragonLightningBolt : MonoBehaviour, IPoolableObject
 	public void Explode()
 	{
 		StormDragonData tData = PowerUtil.GetPowerData(EPower.STORM_DRAGON) as StormDragonData;
-		Collider[] tCols = Physics.OverlapSphere(transform.position, tData.m_OrbExplosionRadius, 65536);
+		Collider[] tCols = Physics.OverlapSphere(transform.position, tData.m_OrbExplosionRadius, (int)LayerMaskConstants.ENEMY);
 
 		for(int i = 0; i < tCols.Length; i++)
 		{

@@ -28,7 +28,7 @@ public class TakeOffWings : MonoBehaviour
 			return;
 		}
 		MonoSingleton<FXManager>.Instance.PlayFX(this.m_TypedPowerData.ToPreload[1].Object, this.m_Knight.transform.position, this.m_Knight.transform.forward, 2f, "Power", -1f);
-		Collider[] colliders = Physics.OverlapSphere(base.transform.position, this.m_TypedPowerData.m_LandExplosionRadius, 65536);
+		Collider[] colliders = Physics.OverlapSphere(base.transform.position, this.m_TypedPowerData.m_LandExplosionRadius, (int)LayerMaskConstants.ENEMY);
 		HitData hitData = new HitData(PowerUtil.GetDamage(this.m_TypedPowerData.m_FlatBaseDamage, this.m_TypedPowerData.m_AttackPowerPercent, this.m_TypedPowerData.PowerColor), this.m_Knight, EPowerColor.WHITE);
 		for (int i = 0; i < colliders.Length; i++)
 		{

@@ -31,7 +31,7 @@ public class TargetBlasterPower : Power
 		MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound("MagicLoop", 1f, 0f, 0f);
 		MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound("Power_TargetBlaster", 1f, 0f, 0f);
 		// The radius is fixed at 30 units. The mask keeps only colliders on its layers.
-		Collider[] colliders = Physics.OverlapSphere(base.transform.position, 30f, 65536);
+		Collider[] colliders = Physics.OverlapSphere(base.transform.position, 30f, (int)LayerMaskConstants.ENEMY);
 		for (int i = 0; i < colliders.Length; i++)
 		{
 			Collider collider = colliders[i];

@@ -149,7 +149,7 @@ public class VenomBite : MonoBehaviour
             // World height 2, then a downward ray. Ground higher than that is not found.
             aHitPosistion.y = 2;
             aRay = new Ray(aHitPosistion, Vector3.down);
-            if (Physics.Raycast(aRay, out aHitInfo, Mathf.Infinity, 1024))
+            if (Physics.Raycast(aRay, out aHitInfo, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
             {
                 m_VenomBallTargetPosition = aHitInfo.point;
                 return true;

@@ -206,7 +206,7 @@ public class WorldSheep : MonoBehaviour
 			destination.y = gameObject.transform.position.y + 100f;
 
 			ray = new Ray(destination, Vector3.down);
-			if (Physics.Raycast(ray, out hit, float.PositiveInfinity, 1024))
+			if (Physics.Raycast(ray, out hit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND))
 			{
 				return hit.point;
 			}
