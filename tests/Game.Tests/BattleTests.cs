@@ -280,6 +280,27 @@ public class BattleTests : GameTest
 		}
 	}
 
+	// Job 14: a finger held on the enemy the knight swings at charges its attack; lifted once the charge is ready, the
+	// charged attack's hit lands on that enemy while the attack plays.
+	[Fact]
+	public void HeldFingerReleasesTheChargedAttackOnTheEnemy()
+	{
+		KnightController lKnight = StartBattle(Mission("Mission01"));
+		CharacterController lEnemy = Combat.GetEnemyList().OrderBy(e => Vector3.Distance(e.transform.position, lKnight.transform.position)).First();
+		Touch(lEnemy.transform.position + Vector3.up);	// the knight walks up to it and swings
+		Assert.True(RunUntil(() => lKnight.CompareState(KNIGHT_STATE.ATTACK), 5f));
+		Vector2 lFinger = Camera.main.WorldToScreenPoint(lEnemy.transform.position + Vector3.up);
+		InputStandIn.Touch(lFinger, TouchPhase.Began);
+		Assert.True(RunUntil(() => lKnight.CompareState(KNIGHT_STATE.CHARGING), 5f));
+		Run(2f);	// held past the charge's ready delay
+		int lHP = lEnemy.HP;
+		InputStandIn.Touch(lFinger, TouchPhase.Ended);
+		Assert.True(RunUntil(() => lKnight.CompareState(KNIGHT_STATE.CHARGE_ATTACK), 1f));
+		Run(0.5f);	// the attack plays on: its clip's end is not sent
+		Assert.True(lKnight.CompareState(KNIGHT_STATE.CHARGE_ATTACK));
+		Assert.True(lEnemy.HP < lHP);
+	}
+
 	// Job 14: enemies come at the higher of the effective and the team level, 5 lower for EASY and 5 higher for HARD.
 	[Theory]
 	[InlineData(EBattleType.REGULAR, 0, 1)]
