@@ -84,6 +84,36 @@ public class EquipmentTests : ProgressionGameTest
 		Run(1.5f);
 	}
 
+	// The cheat panel's restart clears the progression while a memory-bit level builds: the level's timer ending later leaves the fresh helmet alone.
+	[Fact]
+	public void RestartWhileAMemoryBitLevelBuildsLeavesTheClearedProgressionAlone()
+	{
+		BuildRoom();
+		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.KnightEquipmentScreen);
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
+		Run(0.2f);
+		KnightEquipmentSlotView lHelmet = UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>().EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Helmet];
+		GiveBlueprints("Helmet");
+		Assert.True(lHelmet.UpgradeButton.Press());
+		Assert.True(RunUntil(() => lHelmet.ConfirmButton.gameObject.activeInHierarchy, 5f));
+		Assert.True(lHelmet.ConfirmButton.Press());
+		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 50, EEconomyEventLocation.LoadSaveGame);
+		Assert.True(lHelmet.ImproveButton.Press());
+		Assert.True(Slot(EBlueprintEquipmentSlotType.Helmet).UpgradeTimer.Ongoing);
+
+		// The panel as CheatManagerNex opens it once the debug file is found; its restart goes back to the logo and the splash screen.
+		NavigationTests.Screens.ShowWidgetScreen(EScreen.CheatScreen);
+		Run(0.5f);
+		NavigationTests.Tap("SystemSection", 0.5f);
+		NavigationTests.Tap("Restart", 3f);
+		Assert.NotNull(NavigationTests.Shown<SplashScreen>());
+		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Helmet).Level);
+		DeviceClockStandIn.Pass(TimeSpan.FromSeconds(5));
+		Run(0.5f);
+		Assert.Equal(1, Slot(EBlueprintEquipmentSlotType.Helmet).Level);
+		Assert.False(Slot(EBlueprintEquipmentSlotType.Helmet).UpgradeTimer.Ongoing);
+	}
+
 	// The weapon and the armor upgraded together, or the armor alone: the knight shows its upgrades, then the room is usable again.
 	[Theory]
 	[InlineData(true)]
