@@ -177,4 +177,30 @@ public class PowerTests : GameTest
 		Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.WorldMap, 20f));
 		Assert.Empty(BattleTests.Combat.GetDecoyList());
 	}
+
+	// Cloning, charged in the boss mission's first zone, is cast from its slot as the knight enters Jestro's: Jestro, drawn by a
+	// clone, throws his fireball at it (the throw clip's events), which ends on the first clone it touches.
+	[Fact]
+	public void JestrosFireballEndsOnAClone()
+	{
+		MonoSingleton<InventoryManager>.Instance.SetPowerAtIndex(0, EPower.CLONING);
+		KnightController lKnight = BattleTests.StartBattle(BattleTests.Mission("Mission02"));
+		BattleTests.FightZone();
+		Run(1f);
+		BattleTests.EnterZone(1);
+		Assert.True(Program.Tap("Slot0"));
+		Run(0.5f);
+		lKnight.SendMessage("OnPowerActivate");
+		Run(0.5f);
+		lKnight.SendMessage("OnPowerHit");
+		Assert.Equal(3, BattleTests.Combat.GetDecoyList().Count);
+		Jestro lJestro = UnityEngine.Object.FindObjectOfType<Jestro>();
+		Assert.True(RunUntil(() => lJestro.GetComponent<Animator>().GetBool("ShootProjectile"), 10f));
+		JestroFireProjectile lFireball = UnityEngine.Object.FindObjectOfType<JestroFireProjectile>();
+		Run(0.5f);
+		lJestro.SendMessage("OnThrowProjectile");
+		Run(1f);
+		lJestro.SendMessage("OnThrowProjectileDone");
+		Assert.False(lFireball.gameObject.activeInHierarchy);	// back in its pool
+	}
 }
