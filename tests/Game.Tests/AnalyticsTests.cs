@@ -19,7 +19,7 @@ public class AnalyticsTests : GameTest, IClassFixture<ServerFixture>
 		Crittercism.CrittercismRecord.Entries.Clear();
 	}
 
-	// Job 32: the boot starts the session with the config's key and a screen sends its event; a battle fought by taps (a swap,
+	// The boot starts the session with the config's key and a screen sends its event; a battle fought by taps (a swap,
 	// a hit taken, a power cast, a pause through the HUD, enemies knocked out) reports what happened in it when it ends.
 	[Fact]
 	public void SessionScreenAndBattleEventsReachTheAnalyticsService()
@@ -78,7 +78,7 @@ public class AnalyticsTests : GameTest, IClassFixture<ServerFixture>
 		Assert.Equal(lFallen.OrderBy(p => p.Key), lCounted.OrderBy(p => p.Key));
 	}
 
-	// Job 33: the config transaction ends with a listener and fails without one (the log file: BootTests).
+	// The config transaction ends with a listener and fails without one (the log file: BootTests).
 	[Fact]
 	public void ConfigTransactionEndsWithAListenerAndFailsWithout()
 	{

@@ -220,7 +220,7 @@ public class BattleTests : GameTest
 	string SavePath { get { return Path.Combine(mPersistentPath, "SaveGame.bin"); } }
 	#endregion
 
-	// Job 14 (won), job 24 and job 32: the last chest wins the fight, the mission is completed, the result screen adds its XP and saves; the battle's analytics are sent.
+	// The last chest wins the fight, the mission is completed, the result screen adds its XP and saves; the battle's analytics are sent.
 	[Fact]
 	public void BattleIsWonThroughLoaderAndManagers()
 	{
@@ -241,7 +241,7 @@ public class BattleTests : GameTest
 		Assert.True(RunUntil(() => MonoSingleton<UnityScreenManagerGame>.Instance.CurrentLevel == EScene.WorldMap, 20f));
 	}
 
-	// Job 14 (lost), job 15 and job 32: the first knight knocked out hands over to the second, the second loses the fight, each
+	// The first knight knocked out hands over to the second, the second loses the fight, each
 	// knock-out reported; the lose screen saves, then retries or leaves.
 	[Theory]
 	[InlineData("Restart", EScene.Knightonia_Forest_1)]
@@ -263,7 +263,7 @@ public class BattleTests : GameTest
 		Run(1f);
 	}
 
-	// Job 15: the HUD's switch button swaps the knights, there and back; the life bar follows the knight in control, its fades ending at a frame step that does not divide them.
+	// The HUD's switch button swaps the knights, there and back; the life bar follows the knight in control, its fades ending at a frame step that does not divide them.
 	[Fact]
 	public void HudSwapsKnights()
 	{
@@ -280,7 +280,7 @@ public class BattleTests : GameTest
 		}
 	}
 
-	// Job 14: a finger held on the enemy the knight swings at charges its attack; lifted once the charge is ready, the
+	// A finger held on the enemy the knight swings at charges its attack; lifted once the charge is ready, the
 	// charged attack's hit lands on that enemy while the attack plays.
 	[Fact]
 	public void HeldFingerReleasesTheChargedAttackOnTheEnemy()
@@ -301,7 +301,7 @@ public class BattleTests : GameTest
 		Assert.True(lEnemy.HP < lHP);
 	}
 
-	// Job 14: enemies come at the higher of the effective and the team level, 5 lower for EASY and 5 higher for HARD.
+	// Enemies come at the higher of the effective and the team level, 5 lower for EASY and 5 higher for HARD.
 	[Theory]
 	[InlineData(EBattleType.REGULAR, 0, 1)]
 	[InlineData(EBattleType.EASY, 1000, 1)]
@@ -316,7 +316,7 @@ public class BattleTests : GameTest
 		Assert.All(Combat.GetEnemyList(), e => Assert.Equal(aLevel, ((EnemyController)e).Level));
 	}
 
-	// Job 16: a DELAY wave lets the next wave in while the first is alive; a KILL_ALL_ENEMIES wave waits.
+	// A DELAY wave lets the next wave in while the first is alive; a KILL_ALL_ENEMIES wave waits.
 	[Theory]
 	[InlineData(ENextWaveCondition.DELAY, 4)]
 	[InlineData(ENextWaveCondition.KILL_ALL_ENEMIES, 2)]
@@ -333,7 +333,7 @@ public class BattleTests : GameTest
 		Assert.Equal(aEnemies, CombatEnemyUtil.GetEnemyCount());
 	}
 
-	// Job 16: Jestro's phase follows its health: phase 2 at 70% or less, phase 3 at 40% or less (one big hit passes through phase 2), each change entering CHANGE_PHASE.
+	// Jestro's phase follows its health: phase 2 at 70% or less, phase 3 at 40% or less (one big hit passes through phase 2), each change entering CHANGE_PHASE.
 	[Theory]
 	[InlineData(0.71f, typeof(JestroPhase1))]
 	[InlineData(0.70f, typeof(JestroPhase2))]
@@ -351,7 +351,7 @@ public class BattleTests : GameTest
 		Assert.Equal(aPhase != typeof(JestroPhase1), lJestro.CompareState((ENEMY_STATE)JESTRO_STATE.CHANGE_PHASE));
 	}
 
-	// Job 29: the first mission's end event (FindLance) unlocks its knight and tells it in a dialog; tapped through, the result scene follows.
+	// The first mission's end event (FindLance) unlocks its knight and tells it in a dialog; tapped through, the result scene follows.
 	[Fact]
 	public void MissionEndEventUnlocksItsKnight()
 	{
@@ -381,7 +381,7 @@ public class BossBattleTests : GameTest, IClassFixture<ServerFixture>
 
 	public BossBattleTests(ServerFixture aServer) { mServer = aServer; BattleTests.Setup(); }
 
-	// Job 16 and job 27: Mission02's boss goes through its three phases under the knight's swings; knocked out, it is registered as
+	// Mission02's boss goes through its three phases under the knight's swings; knocked out, it is registered as
 	// beaten and its fight time is posted; back on the world map, the leaderboard lists the player at that time, between a faster
 	// and a slower player.
 	[Fact]

@@ -3,7 +3,7 @@ using FrimaEngine;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 20: the power collection screen, its quests and the try battle.</summary>
+/// <summary>The power collection screen, its quests and the try battle.</summary>
 public class CollectionTests : ProgressionGameTest
 {
 	static PowerQuestProgressionManager Quests { get { return MonoSingleton<ProgressionManager>.Instance.PowerQuestProgression; } }
@@ -22,7 +22,7 @@ public class CollectionTests : ProgressionGameTest
 		return WorldMapTests.Shown<PowerCollectionScreen>();
 	}
 
-	// Job 20: the collection opened from the main menu shows the unlocked powers available and the others locked; the quest
+	// The collection opened from the main menu shows the unlocked powers available and the others locked; the quest
 	// tab's completed quest pays its bits once, and then has nothing left to open, saved as COMPLETED.
 	[Fact]
 	public void CollectionListsTheUnlockedPowersAndAQuestChestPaysOnce()
@@ -47,7 +47,7 @@ public class CollectionTests : ProgressionGameTest
 		Assert.Equal(lBits + lQuest.m_BitReward, Bits);
 	}
 
-	// Job 20: Try it fights the try mission in its level with the selected power alone in slot 0, ready at once; its waves
+	// Try it fights the try mission in its level with the selected power alone in slot 0, ready at once; its waves
 	// never end in a win and drop no bits, and leaving through the pause screen returns to the collection with the wallet unchanged.
 	[Fact]
 	public void TryBattleReturnsToTheCollectionWithTheWalletUnchanged()

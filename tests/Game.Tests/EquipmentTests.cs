@@ -2,7 +2,7 @@ using System;
 using FrimaEngine;
 using Xunit;
 
-/// <summary>Job 21: knight equipment upgrades on the equipment screen, paid with memory bits and blueprints, timed, picked up.</summary>
+/// <summary>Knight equipment upgrades on the equipment screen, paid with memory bits and blueprints, timed, picked up.</summary>
 public class EquipmentTests : ProgressionGameTest
 {
 	static KnightEquipmentProgressionManager Equipment { get { return ProgressionManager.EquipmentProgressionManager; } }
@@ -162,7 +162,7 @@ public class EquipmentTests : ProgressionGameTest
 		Assert.Equal(30, Equipment.GetEquipmentHitPointBonus(EKnightType.Clay));
 	}
 
-	// Job 21: each visit to the equipment room from the main menu has the room's own knight stand, so the second visit switches knights too.
+	// Each visit to the equipment room from the main menu has the room's own knight stand, so the second visit switches knights too.
 	[Fact]
 	public void SecondVisitToTheEquipmentRoomSwitchesKnights()
 	{

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 22: the garage's vehicle parts, upgraded with blueprints on a timer, then built onto the vehicle.</summary>
+/// <summary>The garage's vehicle parts, upgraded with blueprints on a timer, then built onto the vehicle.</summary>
 public class GarageTests : ProgressionGameTest
 {
 	static GarageScreen Screen { get { return UnityEngine.Object.FindObjectOfType<GarageScreen>(); } }
@@ -129,7 +129,7 @@ public class GarageTests : ProgressionGameTest
 		Assert.False(Screen.m_PanelPart[0].m_ButtonUpgrade.activeSelf);
 	}
 
-	// Job 22: the garage entered twice from the main menu has one manager each time, whose screen takes an upgrade.
+	// The garage entered twice from the main menu has one manager each time, whose screen takes an upgrade.
 	[Fact]
 	public void SecondVisitToTheGarageHasOneManager()
 	{

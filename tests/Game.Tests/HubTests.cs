@@ -64,7 +64,7 @@ public class HubTests : GameTest, IClassFixture<ServerFixture>
 		finally { File.Move(lStream + ".away", lStream); }
 	}
 
-	// Job 7 and job 9: an item's video whose adaptive stream is missing on the server plays its plain URL instead.
+	// An item's video whose adaptive stream is missing on the server plays its plain URL instead.
 	[Fact]
 	public void HubVideoFallsBackToItsPlainUrlWhenItsStreamIsMissing()
 	{
@@ -76,7 +76,7 @@ public class HubTests : GameTest, IClassFixture<ServerFixture>
 		Assert.False(MonoSingleton<PopupManagerGame>.Instance.IsPopupActive());
 	}
 
-	// Job 7: with no plain URL to fall back on, the error popup names the failed stream under the playback error's terms.
+	// With no plain URL to fall back on, the error popup names the failed stream under the playback error's terms.
 	[Fact]
 	public void HubVideoWithNoFallbackShowsThePlaybackErrorWhenItsStreamIsMissing()
 	{

@@ -57,7 +57,7 @@ public class LeaderboardTests : GameTest, IClassFixture<ServerFixture>
 		Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation(aExpectedTerm), lPopup.m_MessageBoxLabel.text);
 	}
 
-	// Job 27: the world map sets out the weekly boss once two bosses are beaten in play, chosen among them: the shipped boss
+	// The world map sets out the weekly boss once two bosses are beaten in play, chosen among them: the shipped boss
 	// missions' Jestro and Beast Master. The boot asks the game server for the weekly reset once it has loaded the save
 	// (Starter.LaunchGame); each win goes back to the world map, whose scene objects are built as it loads.
 	[Theory]

@@ -5,7 +5,7 @@ using FrimaEngine;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 23: a won battle's memory bits and blueprint roll, the loot-table weights and the wallet's rules; job 25: the daily bonus chest.</summary>
+/// <summary>A won battle's memory bits and blueprint roll, the loot-table weights and the wallet's rules; the daily bonus chest.</summary>
 public class LootTests : ProgressionGameTest
 {
 	static InventoryManager Inventory { get { return MonoSingleton<InventoryManager>.Instance; } }

@@ -5,10 +5,10 @@ using FrimaEngine;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 13: choosing the powers of a battle in the power selector.</summary>
+/// <summary>Choosing the powers of a battle in the power selector.</summary>
 public class PowerSelectorTests : ProgressionGameTest
 {
-	// Job 13: each slot of the selector takes a power of the grid; Ok saves the equipped list and starts the battle's loading.
+	// Each slot of the selector takes a power of the grid; Ok saves the equipped list and starts the battle's loading.
 	[Fact]
 	public void ChosenPowersAreSavedAndTheBattleLoads()
 	{

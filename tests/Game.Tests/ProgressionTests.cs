@@ -35,7 +35,7 @@ public abstract class ProgressionGameTest : GameTest
 	}
 }
 
-/// <summary>Job 24: XP from a won battle raises the team level at the table's thresholds.</summary>
+/// <summary>XP from a won battle raises the team level at the table's thresholds.</summary>
 public class ProgressionTests : ProgressionGameTest
 {
 	// Mission 1's result screen adds its 100 XP: the team reaches level 2, which the screen shows, Clay's stats rise, and the save keeps them.
@@ -70,7 +70,7 @@ public class ProgressionTests : ProgressionGameTest
 		Assert.Equal(2, lProgression.TeamLevel);
 	}
 
-	// The scan-energy cap steps up at team levels 10 and 20 (job 18).
+	// The scan-energy cap steps up at team levels 10 and 20.
 	[Theory]
 	[InlineData(99, 1, 0.99f, 4f)]
 	[InlineData(100, 2, 0f, 4f)]

@@ -147,7 +147,7 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		return BootToSplash(mPersistentPath, mServer.Url);
 	}
 
-	// Job 28: a first Play runs every step of the tutorial through the game's own screens and buttons (the video, the
+	// A first Play runs every step of the tutorial through the game's own screens and buttons (the video, the
 	// world map's marker, mission 1, the collection's unlocked power and Back, mission 2 with its charge-attack
 	// tutorial, the memory bits, the third power); each step is saved, so the next start skips the tutorial: Play
 	// opens the main menu.
@@ -177,7 +177,7 @@ public class TutorialTests : GameTest, IClassFixture<ServerFixture>
 		Assert.False(Tutorial.IsTutorialActive);
 	}
 
-	// Job 28: quit after the collection step, the game resumes from its own save at the next step (the world map's
+	// Quit after the collection step, the game resumes from its own save at the next step (the world map's
 	// marker on mission 2), with the power the tutorial unlocked.
 	[Fact]
 	public void TutorialResumesFromTheStepItSaved()

@@ -5,7 +5,7 @@ using FrimaEngine;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 10-12 over a world map built as its scene would hold it (scenes are not written).</summary>
+/// <summary>Driving the Fortrex, unlocking zones and picking missions, on a world map built as its scene would hold it (scenes are not written).</summary>
 public class WorldMapTests : ProgressionGameTest
 {
 	internal static UnityScreenManagerGame Screens { get { return MonoSingleton<UnityScreenManagerGame>.Instance; } }
