@@ -103,6 +103,11 @@ public class ScurrierDefender : EnemyController {
         base.OnUpdateMoving();
 
         UpdateCooldowns();
+        if (null == mTarget)
+        {
+            ChangeState(ENEMY_STATE.IDLE);
+            return;
+        }
         LookAtTarget();
 
         float distance = Vector3.Distance(transform.position, mTarget.transform.position);
@@ -172,7 +177,7 @@ public class ScurrierDefender : EnemyController {
 
         if (m_SpearCharge)
         {
-            MonoSingleton<FXManager>.Instance.AddToPool(m_SpearCharge, "CombatGeneric");
+            MonoSingleton<FXManager>.Instance.AddToPool(m_SpearCharge, "CombatSpecific");
             m_SpearCharge = null;
         }
 
@@ -209,7 +214,7 @@ public class ScurrierDefender : EnemyController {
         
         if (m_SpearCharge)
         {
-            MonoSingleton<FXManager>.Instance.AddToPool(m_SpearCharge, "CombatGeneric");
+            MonoSingleton<FXManager>.Instance.AddToPool(m_SpearCharge, "CombatSpecific");
             m_SpearCharge = null;
         }
     }

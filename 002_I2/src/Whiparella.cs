@@ -86,6 +86,7 @@
 		GameObject m_WallOfFear;
 		GameObject m_FearStorm;
 		FearStorm m_FearStormComponent;
+		protected Coroutine m_FearStormRoutine;
 		GameObject m_FatigueOverHead;
 		//End of FX and Patterns
 
@@ -98,13 +99,13 @@
 			mStateMachine.AddState(WHIPARELLA_STATE.TAIL_SLASH, StateMachineGame.TypeActionState.OnEnter, OnEnterTailSlash);
 
 			mStateMachine.AddState(WHIPARELLA_STATE.ORB_Of_FEAR, StateMachineGame.TypeActionState.OnEnter, OnEnterOrbOfFear);
-			mStateMachine.AddState(WHIPARELLA_STATE.ORB_Of_FEAR, StateMachineGame.TypeActionState.OnEnter, UpdateOrbOfFear);
+			mStateMachine.AddState(WHIPARELLA_STATE.ORB_Of_FEAR, StateMachineGame.TypeActionState.Update, UpdateOrbOfFear);
 
 			mStateMachine.AddState(WHIPARELLA_STATE.WALL_OF_FEAR, StateMachineGame.TypeActionState.OnEnter, OnEnterWallOfFear);
-			mStateMachine.AddState(WHIPARELLA_STATE.WALL_OF_FEAR, StateMachineGame.TypeActionState.OnEnter, UpdateWallOfFear);
+			mStateMachine.AddState(WHIPARELLA_STATE.WALL_OF_FEAR, StateMachineGame.TypeActionState.Update, UpdateWallOfFear);
 
 			mStateMachine.AddState(WHIPARELLA_STATE.FEAR_STORM, StateMachineGame.TypeActionState.OnEnter, OnEnterFearStorm);
-			mStateMachine.AddState(WHIPARELLA_STATE.FEAR_STORM, StateMachineGame.TypeActionState.OnEnter, UpdateFearStorm);
+			mStateMachine.AddState(WHIPARELLA_STATE.FEAR_STORM, StateMachineGame.TypeActionState.Update, UpdateFearStorm);
 			mStateMachine.AddState(WHIPARELLA_STATE.FEAR_STORM, StateMachineGame.TypeActionState.OnExit, OnExitFearStorm);
 
 			mStateMachine.AddState(WHIPARELLA_STATE.FATIGUED, StateMachineGame.TypeActionState.OnEnter, OnEnterFatigued);
@@ -112,7 +113,7 @@
 			mStateMachine.AddState(WHIPARELLA_STATE.FATIGUED, StateMachineGame.TypeActionState.OnExit, OnExitFatigued);
 
 			mStateMachine.AddState(WHIPARELLA_STATE.PHASECHANGE, StateMachineGame.TypeActionState.OnEnter, OnEnterPhaseChange);
-			mStateMachine.AddState(WHIPARELLA_STATE.PHASECHANGE, StateMachineGame.TypeActionState.OnEnter, UpdatePhaseChange);
+			mStateMachine.AddState(WHIPARELLA_STATE.PHASECHANGE, StateMachineGame.TypeActionState.Update, UpdatePhaseChange);
 
 			base.InitStateMachine();
 
@@ -510,7 +511,8 @@
 
 		void OnExitFearStorm()
 		{
-			StopCoroutine(FearStorm(false));
+			if (m_FearStormRoutine != null)
+				StopCoroutine(m_FearStormRoutine);
 
 			ResetFearStormCooldown();
 
@@ -522,7 +524,7 @@
 
 		protected virtual void StartFearStorm()
 		{
-			StartCoroutine(FearStorm());
+			m_FearStormRoutine = StartCoroutine(FearStorm());
 		}
 
 		/// <summary>
