@@ -55,21 +55,27 @@ public class EquipmentTests : ProgressionGameTest
 		return lScreen;
 	}
 
-	[Theory]
-	[InlineData(49, false)]
-	[InlineData(50, true)]
-	public void MemoryBitLevelCostsItsPriceAndCompletesWithoutPickupAfterItsTimer(int aBits, bool aAccepted)
+	/// <summary>In the upgrade room, Clay's helmet: its first level is paid with blueprints and picked up once built.</summary>
+	static KnightEquipmentSlotView HelmetFirstLevelPickedUp()
 	{
 		BuildRoom();
 		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.KnightEquipmentScreen);
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
 		Run(0.2f);
 		KnightEquipmentSlotView lHelmet = UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>().EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Helmet];
-		// The first level is paid with blueprints and picked up once built.
 		GiveBlueprints("Helmet");
 		Assert.True(lHelmet.UpgradeButton.Press());
 		Assert.True(RunUntil(() => lHelmet.ConfirmButton.gameObject.activeInHierarchy, 5f));
 		Assert.True(lHelmet.ConfirmButton.Press());
+		return lHelmet;
+	}
+
+	[Theory]
+	[InlineData(49, false)]
+	[InlineData(50, true)]
+	public void MemoryBitLevelCostsItsPriceAndCompletesWithoutPickupAfterItsTimer(int aBits, bool aAccepted)
+	{
+		KnightEquipmentSlotView lHelmet = HelmetFirstLevelPickedUp();
 		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, aBits, EEconomyEventLocation.LoadSaveGame);
 
 		Assert.True(lHelmet.ImproveButton.gameObject.activeInHierarchy);
@@ -88,15 +94,7 @@ public class EquipmentTests : ProgressionGameTest
 	[Fact]
 	public void RestartWhileAMemoryBitLevelBuildsLeavesTheClearedProgressionAlone()
 	{
-		BuildRoom();
-		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.KnightEquipmentScreen);
-		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>() != null, 5f));
-		Run(0.2f);
-		KnightEquipmentSlotView lHelmet = UnityEngine.Object.FindObjectOfType<KnightEquipmentScreen>().EquipmentSlotList[(int)EBlueprintEquipmentSlotType.Helmet];
-		GiveBlueprints("Helmet");
-		Assert.True(lHelmet.UpgradeButton.Press());
-		Assert.True(RunUntil(() => lHelmet.ConfirmButton.gameObject.activeInHierarchy, 5f));
-		Assert.True(lHelmet.ConfirmButton.Press());
+		KnightEquipmentSlotView lHelmet = HelmetFirstLevelPickedUp();
 		Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 50, EEconomyEventLocation.LoadSaveGame);
 		Assert.True(lHelmet.ImproveButton.Press());
 		Assert.True(Slot(EBlueprintEquipmentSlotType.Helmet).UpgradeTimer.Ongoing);
