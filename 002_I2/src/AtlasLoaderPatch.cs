@@ -24,10 +24,10 @@ public class AtlasLoaderPatch : MonoBehaviour
                 // Each load is awaited before that entry's sprite is set and before the next entry
                 // starts.
                 yield return m_AtlasInfo[i].m_AtlasResource.Load();
-            }
 
-            m_AtlasInfo[i].m_Sprite.Atlas = m_AtlasInfo[i].m_AtlasResource.target as AtlasIgloo;
-            m_AtlasInfo[i].m_Sprite.ChangeAtlasAndSprite(m_AtlasInfo[i].m_Sprite.Atlas, m_AtlasInfo[i].m_SpriteName);
+                m_AtlasInfo[i].m_Sprite.Atlas = m_AtlasInfo[i].m_AtlasResource.target as AtlasIgloo;
+                m_AtlasInfo[i].m_Sprite.ChangeAtlasAndSprite(m_AtlasInfo[i].m_Sprite.Atlas, m_AtlasInfo[i].m_SpriteName);
+            }
         }
     }
 }
