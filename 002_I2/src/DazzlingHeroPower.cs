@@ -41,17 +41,6 @@ public class DazzlingHeroPower : Power
 
         FrimaEngine.MonoSingleton<FrimaEngine.AudioManager>.Instance.PlaySound("Power_DazzlingHero");
 
-        m_WeaponFXGO = FrimaEngine.MonoSingleton<FXManager>.Instance.PlayFX(m_CurrentWeapFX, mCaster.GetWeaponBone().position, Vector3.zero, GetDuration() + m_PowerData.m_WaitingTimeFadeParticules, "Power", GetDuration(), m_PowerData.m_WantDissolveSpawnIn).gameObject;
-        // Zero local offset and rotation keep the glow fixed on the weapon bone as it animates.
-        m_WeaponFXGO.transform.parent = mCaster.GetWeaponBone().transform;
-        m_WeaponFXGO.transform.localPosition = Vector3.zero;
-        m_WeaponFXGO.transform.localEulerAngles = Vector3.zero;
-        MeleeWeaponTrail weaponTrail = m_WeaponFXGO.GetComponent<MeleeWeaponTrail>();
-        if (weaponTrail != null)
-        {
-            weaponTrail.enabled = true;
-        }
-
         CriticalModifierEffect lCriticalModifierEffect = mCaster.AddStatusEffect<CriticalModifierEffect>();
         if (lCriticalModifierEffect != null)
         {
@@ -83,6 +72,7 @@ public class DazzlingHeroPower : Power
         float duration = GetDuration() + m_PowerData.m_WaitingTimeFadeParticules;
 
         m_WeaponFXGO = FrimaEngine.MonoSingleton<FXManager>.Instance.PlayFX(m_CurrentWeapFX, creationPositionFx, Vector3.zero, duration, "Power", GetDuration(), m_PowerData.m_WantDissolveSpawnIn).gameObject;
+        // Zero local offset and rotation keep the glow fixed on the weapon bone as it animates.
         m_WeaponFXGO.transform.parent = mCaster.GetWeaponBone().transform;
         m_WeaponFXGO.transform.localPosition = Vector3.zero;
         m_WeaponFXGO.transform.localEulerAngles = Vector3.zero;
