@@ -27,8 +27,9 @@ public class FenceCollider : MonoBehaviour
 		// Fence points are flattened onto the world XZ plane: X becomes x and Z becomes y.
 		Vector2[] shape = ZonePolygon.ToArray();
 
-		// Reversing the winding flips which side the extruded wall faces point toward.
-		if(PolygonTools.IsPolygonClockwise(shape) && m_NormalsOrientation == ENormalOrientation.Inward)
+		// Reversing the winding flips which side the extruded wall faces point toward: inward walls
+		// take counter-clockwise points, outward walls clockwise ones.
+		if(PolygonTools.IsPolygonClockwise(shape) == (m_NormalsOrientation == ENormalOrientation.Inward))
 		{
 			Array.Reverse(shape);
 		}
