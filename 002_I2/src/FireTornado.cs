@@ -194,6 +194,7 @@ public class FireTornado : UnityBehaviour, IPoolableObject
                 script.ReleaseFromTornado();
             }   
         }
+        m_SpinningEnemyList.Clear();
         m_NotSpinningEnemyList.Clear();
     }
 
@@ -223,7 +224,7 @@ public class FireTornado : UnityBehaviour, IPoolableObject
 
     /// <summary>
     /// Unsubscribes every handler and empties both lists, so a reused instance starts with no stale
-    /// enemies.
+    /// enemies, and counts as inside the arena, so that re-entry doesn't subscribe the handlers again.
     /// </summary>
     public void OnEnterPool()
     {
@@ -233,6 +234,7 @@ public class FireTornado : UnityBehaviour, IPoolableObject
         m_CollisionSampler.OnCollisionEnd -= OnReleaseEnemy;
         m_SpinningEnemyList.Clear();
         m_NotSpinningEnemyList.Clear();
+        m_IsOutOfArena = false;
     }
 
     /// <summary>
