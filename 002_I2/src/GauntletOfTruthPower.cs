@@ -50,9 +50,9 @@ public class GauntletOfTruthPower : Power
 				
 				effect.Init(data);
 			}
-			
-			MonoSingleton<PowerActivationManager>.Instance.ForcePowerDone(mPowerData.PowerID);
 		}
+		
+		MonoSingleton<PowerActivationManager>.Instance.ForcePowerDone(mPowerData.PowerID);
 	}
 
 	protected override void ManagePowerDone(bool a_IsPowerCanceled)
