@@ -10,6 +10,7 @@ public class StormDragonTrailEffect : TrailEffect
 	private StormDragonData m_Data;
 	private int m_ElectrocuteDmg;
 	private List<CharacterController> m_HitterEnemyList = new List<CharacterController>();
+	private bool m_IsHitting;
 	#endregion
 
 
@@ -23,6 +24,7 @@ public class StormDragonTrailEffect : TrailEffect
         m_DropFrequency = 0.9f;
 		// Cleared so a reused effect starts without enemies from an earlier cast.
 		m_HitterEnemyList.Clear();
+		m_IsHitting = false;
 
         base.Init(aData);
     }
@@ -56,10 +58,17 @@ public class StormDragonTrailEffect : TrailEffect
 	// Activation of the trail
     protected override void CharacterEnteredTrail(CharacterController aEnemy)
     {
-        // An enemy that enters twice is listed twice and hit twice in each later pass, since every
-        // pass hits the whole list.
+        // Each pass hits every enemy in the trail; the first to enter starts the passes.
         m_HitterEnemyList.Add(aEnemy);
-        StartCoroutine(HitEnemies());
+        if (!m_IsHitting)
+        {
+            StartCoroutine(HitEnemies());
+        }
+    }
+
+    protected override void CharacterLeavedTrail(CharacterController aEnemy)
+    {
+        m_HitterEnemyList.Remove(aEnemy);
     }
 
 	// EffectDone >> Explosion process
@@ -92,20 +101,26 @@ public class StormDragonTrailEffect : TrailEffect
 
 	private IEnumerator HitEnemies()
 	{
-		foreach(CharacterController lEnemy in m_HitterEnemyList)
+		// One pass every m_TrailTickFrequency seconds while an enemy stays in the trail.
+		m_IsHitting = true;
+		while (m_HitterEnemyList.Count > 0)
 		{
-			HitData hitData			= new HitData( m_ElectrocuteDmg, null, m_Data.PowerColor );
+			foreach(CharacterController lEnemy in m_HitterEnemyList)
+			{
+				HitData hitData			= new HitData( m_ElectrocuteDmg, null, m_Data.PowerColor );
 
-			hitData.HitStrength		=  EHitStrength.WEAK ;
-			hitData.IsDirect		=  false ;
-			hitData.HitSoundName 	= "Sound_TODO";
-			hitData.HitFX			= m_Data.m_ElectrocuteFX;
-			hitData.FxPoolName		= "Power";
+				hitData.HitStrength		=  EHitStrength.WEAK ;
+				hitData.IsDirect		=  false ;
+				hitData.HitSoundName 	= "Sound_TODO";
+				hitData.HitFX			= m_Data.m_ElectrocuteFX;
+				hitData.FxPoolName		= "Power";
 
-			lEnemy.ReceiveHit(hitData);
+				lEnemy.ReceiveHit(hitData);
+			}
+
+			yield return new WaitForSeconds(m_Data.m_TrailTickFrequency);
 		}
-
-		yield return new WaitForSeconds(m_Data.m_TrailTickFrequency);
+		m_IsHitting = false;
 	}
 	#endregion
 }
