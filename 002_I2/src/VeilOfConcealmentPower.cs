@@ -60,7 +60,7 @@ public class VeilOfConcealmentPower : Power
         m_VeilOfConcealmentSequence = m_InvisibilityFXGO.GetComponent<VeilOfConcealmentSequence>();
         m_VeilOfConcealmentSequence.Init(mCaster);
 
-        StartCoroutine(InvisDuration());
+        StartCoroutine("InvisDuration");
     }
 
     private void ConfuseEnemies()
@@ -142,7 +142,7 @@ public class VeilOfConcealmentPower : Power
 
     IEnumerator PlayerVisible()
     {
-        StopCoroutine(InvisDuration());
+        StopCoroutine("InvisDuration");
 
         m_VeilOfConcealmentSequence.PlayOutSequence();
         yield return new WaitForSeconds(2f);
