@@ -43,8 +43,6 @@ public class SpawnMissionAnimationEvents : MonoBehaviour
             CombatSpawnManager combatSpawnManager = spawnManager.GetComponent<CombatSpawnManager>();
             if(combatSpawnManager != null)
             {
-                CrittercismManager.Instance.LoggingBreadcrumbs(CrittercismManager.Instance.m_MissionNodeUnlockBC + (combatSpawnManager.MissionSpawnList[m_MissionIndex].m_MissionData.target as MissionData).m_MissionNameID + " Camera Animation");
-
                 while (m_MissionIndex < combatSpawnManager.MissionSpawnList.Count && combatSpawnManager.MissionSpawnList[m_MissionIndex] == null)
                 {
                     m_MissionIndex ++;
@@ -53,6 +51,7 @@ public class SpawnMissionAnimationEvents : MonoBehaviour
                 if (m_MissionIndex >= combatSpawnManager.MissionSpawnList.Count) 
                     return;
 
+                CrittercismManager.Instance.LoggingBreadcrumbs(CrittercismManager.Instance.m_MissionNodeUnlockBC + (combatSpawnManager.MissionSpawnList[m_MissionIndex].m_MissionData.target as MissionData).m_MissionNameID + " Camera Animation");
                 CombatCube missionSpawn = combatSpawnManager.MissionSpawnList[m_MissionIndex];
                 combatSpawnManager.SpawnCombat(combatSpawnManager.MissionSpawnList[m_MissionIndex].FightData, missionSpawn);
                 // The first onboarding mission stays active; every other revealed mission is set
