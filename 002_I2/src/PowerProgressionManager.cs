@@ -155,7 +155,7 @@ public class PowerProgressionManager
                     {
                         // Cost follows current stars, e.g. a power at 2 stars costs
                         // m_PowerUpgradeCosts[2].
-                        lRequiredEnergy = m_PowerUpgradeCosts[Math.Min(lPowerProgression.StarCount, m_PowerUpgradeCosts.Length)];
+                        lRequiredEnergy = m_PowerUpgradeCosts[Math.Min(lPowerProgression.StarCount, m_PowerUpgradeCosts.Length - 1)];
                     }
 
                     if (ScanEnergy >= lRequiredEnergy)
