@@ -66,7 +66,7 @@ public class KnightSelectorScreen : UIScreen
             }
         }
 
-		m_AxlUnavailableText.SetActive(true);
+		m_AxlUnavailableText.SetActive(!MonoSingleton<ProgressionManager>.Instance.IsKnightTypeUnlocked(EKnightType.Axl));
 
         // Stays hidden until every position holds a knight.
         FightButton.SetActive(false);

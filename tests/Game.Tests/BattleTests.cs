@@ -88,6 +88,7 @@ public class BattleTests : GameTest
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<CombatCamera>() != null, 20f));
 		UnityEngine.Object.FindObjectOfType<CombatIntroFortrex>().OnDoorOpened();	// the door animation's event
 		Run(0.5f);
+		Assert.Equal(aSecond != EKnightType.Axl, GameObject.Find("AxlUnavailable") != null);	// the notice shows while Axl is locked
 		Assert.True(Program.Tap("Clay") && Program.Tap(aSecond.ToString()) && Program.Tap("Fight"));
 		Assert.True(RunUntil(() => Combat.GetKnightList().Count == 2, 10f));
 		KnightController lKnight = Combat.GetControlledKnight();
