@@ -75,10 +75,10 @@ public class PowerSelectorCollection : PowerCollection
 
     public override void InitInfos(object a_Infos)
     {
-        // a_Infos must be an object[] whose first element is the MissionData. Any other argument
-        // makes the cast throw.
+        // a_Infos must be an object[]. Its first element is the MissionData, or the slot index from
+        // the slot overview, which leaves mFightData null.
         object[] data = (object[])a_Infos;
-        mFightData = (MissionData)data[0];
+        mFightData = data[0] as MissionData;
 	
 		int lMaxPowerToSelect = SelectedPowerIcon.Count;
 		
