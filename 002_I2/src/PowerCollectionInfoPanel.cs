@@ -47,6 +47,8 @@ public class PowerCollectionInfoPanel : PowerInfoPanel
 
         PowerData lPowerData = PowerUtil.GetPowerData(aPower);
 
+        // Only one preview load runs at a time, so a newer selection cancels a pending one.
+        StopAllCoroutines();
         if (lPowerData != null)
         {
 			m_PowerIcon.sprite = SpriteResourcesManager.InstanceOrCreate.AddTextureReference("Powers/Icons/" + PowerUtil.GetPowerData(aPower).PowerNameID);
@@ -55,9 +57,6 @@ public class PowerCollectionInfoPanel : PowerInfoPanel
             m_PowerPreview.gameObject.SetActive(false);
             if (!string.IsNullOrEmpty(lPowerData.PowerPreviewImageTexture.path))
             {
-                // Only one preview load runs at a time, so a newer selection cancels a pending
-                // one.
-                StopAllCoroutines();
                 StartCoroutine("ShowPowerPreview", lPowerData.PowerPreviewImageTexture);
             }
         }
