@@ -57,13 +57,13 @@ public class ChangeLevelTutorialStep : AbstractTutorialStep
 
     IEnumerator WaitForUIToBeReady()
     {
-        // TutorialArrow means there is no screen to wait on. The loop runs while the screen is
-        // still returned, so it waits for that screen to go away. Then it pauses half a second.
+        // TutorialArrow means there is no screen to wait on. The loop runs until the screen is
+        // returned, so it waits for that screen to be shown. Then it pauses half a second.
         if (WaitForScreenToBeReady != EScreen.TutorialArrow)
         {
             RDataAndLayer info = EScreenMap.Value[WaitForScreenToBeReady];
             FrimaEngine.UIScreen screen = ScreenManager.Instance.GetScreen(info.m_Screen);
-            while (screen != null)
+            while (screen == null)
             {
                 yield return new WaitForEndOfFrame();
                 screen = ScreenManager.Instance.GetScreen(info.m_Screen);
