@@ -11,7 +11,7 @@ public class Where2GoManager : FrimaEngine.MonoSingleton<Where2GoManager>
 {
 	public bool m_EnableWhere2GoService;
 
-	const string WHERE_2_GO_SERVICE_URL= "http://routing.example/whereto?build=";
+	const string WHERE_2_GO_SERVICE_URL= "https://routing.example/whereto?build=";
 
     HostInfo m_HostInfo;
     bool m_ErrorPopupClosed = false;
