@@ -306,11 +306,16 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
 
 			path = string.Format(APP_CONFIG_SERVER_FULL_PATH_FORMAT, UnityEngine.Application.persistentDataPath, APP_CONFIG_LOCAL_SUB_PATH);
 
-            // The raw download is cached before parsing, so the cached copy is replaced even if
-            // the content then fails to parse.
-            File.WriteAllBytes(path, appConfigGetRequest.bytes);
-        
-			ReadAppConfig(appConfigGetRequest.text);
+            // The download is cached only once it parsed: on a config that fails to parse or decrypt,
+            // ReadAppConfig throws and the fallback loads the cached copy, or the bundled one.
+            try
+            {
+                ReadAppConfig(appConfigGetRequest.text);
+                File.WriteAllBytes(path, appConfigGetRequest.bytes);
+            }
+            catch
+            {
+            }
 		}
 		else
 		{

@@ -83,11 +83,13 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 		}
 	}
 
-	// Server down: the cached config if any, else the one bundled with the app (its game server is the default port).
+	// Server down, or its config cut short (not cached): the cached config if any, else the one bundled with the app (its game server is the default port).
 	[Theory]
-	[InlineData(true, "http://cached.example/api")]
-	[InlineData(false, "http://127.0.0.1:8642/api")]
-	public void AppConfigFallsBackWhenTheServerIsDown(bool aCached, string aGameServer)
+	[InlineData(true, false, "http://cached.example/api")]
+	[InlineData(false, false, "http://127.0.0.1:8642/api")]
+	[InlineData(true, true, "http://cached.example/api")]
+	[InlineData(false, true, "http://127.0.0.1:8642/api")]
+	public void AppConfigFallsBackWhenTheServerIsDown(bool aCached, bool aTruncated, string aGameServer)
 	{
 		if (aCached)
 		{
@@ -95,7 +97,7 @@ public class BootTests : GameTest, IClassFixture<ServerFixture>
 			File.WriteAllText(Path.Combine(mPersistentPath, "Resources", "Configs", "appconfig.json"),
 				File.ReadAllText(Path.Combine(AssetStandIn.Root, "Configs", "OfflineAppConfig.txt")).Replace("http://127.0.0.1:8642", "http://cached.example"));
 		}
-		LoadConfig(mPersistentPath, SERVER_DOWN);
+		LoadConfig(mPersistentPath, aTruncated ? mServer.Url + "/truncated" : SERVER_DOWN);
 		Assert.Equal(aGameServer, MonoSingleton<Where2GoManager>.Instance.GameServerURL);
 		Assert.Equal(aCached, File.Exists(Path.Combine(mPersistentPath, "Resources", "Configs", "appconfig.json")));
 	}
