@@ -32,7 +32,7 @@ internal class FrameRateProfiler : MonoSingleton<FrameRateProfiler>
 
 	protected override void Init()
 	{
-		m_SampledData.Init(30);
+		m_SampledData.Init(TargetFrameRate);
 		m_IsSampling = false;
 
 		m_FrameCounterView = GetComponent<FrameCounterOverlay>();
