@@ -246,6 +246,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
             m_CurrentPlayingMusic.FadeOut(1.0f);
 
             StartCoroutine(PlayNextMusicWhenFinishFading(aMusic, aVolume, true));
+            yield break;
         }
         else
         {
