@@ -48,8 +48,8 @@ public class QualitySettingMaterial : MonoBehaviour
 			{
 				m_Renderer.sharedMaterial = GetMaterialFromQualitySetting((EQualitySettings)aQuality);
 				m_Renderer.material = m_Renderer.sharedMaterial;
+				Resources.UnloadAsset(oldMaterial);
 			}
-			Resources.UnloadAsset(oldMaterial);
 		}
 	}
 
