@@ -374,12 +374,12 @@ public class BattleTests : GameTest
 		Assert.True(MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(1));
 	}
 
-	// Entering a boss zone while the mission's music plays fades it out, then plays the zone music's intro alone.
+	// Reaching the boss mission's first zone while the mission's intro music plays fades it out, then plays the zone music's
+	// intro alone.
 	[Fact]
 	public void BossZoneMusicStartsWithItsIntro()
 	{
 		MissionData lMission = Mission("Mission02");
-		lMission.m_CombatZoneConfigList.RemoveAt(0);	// straight to the boss zone
 		StartBattle(lMission);
 		Run(2f);	// past the fade
 		Assert.Equal(new[] { lMission.m_CombatZoneConfigList[0].m_MusicToPlay + "Intro" }, UnityEngine.Object.FindObjectsOfType<AudioObject>().Where(a => a.IsPlaying() && a.m_Category == AudioManager.MUSIC_CATEGORY).Select(a => a.name));
