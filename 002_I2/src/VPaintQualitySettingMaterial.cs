@@ -25,8 +25,8 @@ class VPaintQualitySettingMaterial : QualitySettingMaterial
             {
                 base.OnQualityChanged(aQuality, aQualitySetting);
                 m_VPaintObject.SetInstanceMaterial(newMaterial);
+                Resources.UnloadAsset(oldMaterial);
             }
-            Resources.UnloadAsset(oldMaterial);
         }
     }
 }
