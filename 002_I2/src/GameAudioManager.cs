@@ -182,16 +182,20 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
 
     /// <summary>
     /// The caller's FadeOut ends the current track; this waits for it to stop before starting the
-    /// next, so the two tracks never overlap.
+    /// next, so the two tracks never overlap. aPlayNext, when given, starts the next track instead.
     /// </summary>
-    private IEnumerator PlayNextMusicWhenFinishFading(string aMusic, float aVolume = 1.0f, bool aMusicWithIntro = false)
+    private IEnumerator PlayNextMusicWhenFinishFading(string aMusic, float aVolume = 1.0f, bool aMusicWithIntro = false, Action aPlayNext = null)
     {
         while (m_CurrentPlayingMusic != null && m_CurrentPlayingMusic.IsPlaying())
         {
             yield return null;
         }
 
-        if (aMusicWithIntro)
+        if (aPlayNext != null)
+        {
+            aPlayNext();
+        }
+        else if (aMusicWithIntro)
         {
             Play2DMusicWithIntro(aMusic, aVolume);
         }
@@ -275,7 +279,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
         {
             m_CurrentPlayingMusic.FadeOut(1.0f);
 
-            StartCoroutine(PlayNextMusicWhenFinishFading(aMusic, aVolume));
+            StartCoroutine(PlayNextMusicWhenFinishFading(aMusic, aVolume, false, () => Play3DMusic(aMusic, aPosition, aMinDist, aMaxDist, aVolume)));
         }
         else
         {
@@ -305,7 +309,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>
         {
             m_CurrentPlayingMusic.FadeOut(1.0f);
 
-            StartCoroutine(PlayNextMusicWhenFinishFading(aMusic, aVolume));
+            StartCoroutine(PlayNextMusicWhenFinishFading(aMusic, aVolume, false, () => Play3DMusicWithParent(aMusic, aTransform, aMinDist, aMaxDist, aVolume)));
         }
         else
         {
