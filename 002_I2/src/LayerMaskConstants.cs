@@ -9,8 +9,8 @@ public enum LayerMaskConstants
 {
     DEFAULT = 1, // Default
     ONE = 2, // While loading, use for displaying the char.
-    TWO = 3, // "TutorialLayer"
-    THREE = 4, // "TransparentFX"
+    TWO = 4, // "TutorialLayer"
+    THREE = 8, // "TransparentFX"
     WATER = 16, // Water (bit 4)
     UI = 32, // UI (bit 5)
     SIX = 64, // "Player"
