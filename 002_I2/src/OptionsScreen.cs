@@ -39,8 +39,8 @@ public class OptionsScreen : UIScreen
         UpdateLegoIDButtonStatus();
         LegoIdManager.Instance.OnLoggedIn += OnLegoIdLogChanged;
         LegoIdManager.Instance.OnLoggedOut += OnLegoIdLogChanged;
-        // This handler removes itself on the first native window close, so it clears the popup
-        // flag once per Start.
+        // This handler stays until the screen is destroyed, so it clears the popup flag on every
+        // native window close.
         LegoIdManager.Instance.OnNativeWindowClosed += OnNativeLegoWindowClosed;
         LegoIdManager.Instance.ManageLegoIDScreen();
 
@@ -55,7 +55,6 @@ public class OptionsScreen : UIScreen
     private void OnNativeLegoWindowClosed()
     {
         m_LegoIDPopUpActive = false;
-        LegoIdManager.Instance.OnNativeWindowClosed -= OnNativeLegoWindowClosed;
     }
 
     /// <summary>
@@ -83,6 +82,7 @@ public class OptionsScreen : UIScreen
     {
         LegoIdManager.Instance.OnLoggedIn -= OnLegoIdLogChanged;
         LegoIdManager.Instance.OnLoggedOut -= OnLegoIdLogChanged;
+        LegoIdManager.Instance.OnNativeWindowClosed -= OnNativeLegoWindowClosed;
 
         // The screen manager may already be gone during teardown, so the widget is hidden only if
         // it still exists.
