@@ -203,16 +203,16 @@ public class PowerProgressionManager
                             if (FrimaEngine.ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.NexoChargeLevel].m_Screen) == null
                                 && !m_IsLevelPopupLoading)
                             {
-                                MonoSingleton<CoroutineManager>.Instance.StopCoroutine(ShowNexoChargeLevelPopup(() => { aCallback(lScanSuccessful); }));
-                                MonoSingleton<CoroutineManager>.Instance.StartCoroutine(ShowNexoChargeLevelPopup(() => { aCallback(lScanSuccessful); }));
+                                MonoSingleton<CoroutineManager>.Instance.StopCoroutine(ShowNexoChargeLevelPopup(() => { if (aCallback != null) aCallback(lScanSuccessful); }));
+                                MonoSingleton<CoroutineManager>.Instance.StartCoroutine(ShowNexoChargeLevelPopup(() => { if (aCallback != null) aCallback(lScanSuccessful); }));
                             }
                         }
                         else if (
                             FrimaEngine.ScreenManager.Instance.GetScreen(EScreenMap.Value [EScreen.NexoChargePopup].m_Screen) == null
                             && !m_IsChargePopupLoading)
                         {
-                            MonoSingleton<CoroutineManager>.Instance.StopCoroutine(ShowNexoChargePopup(aPowerID, aPowerLevel, lRequiredEnergy, () => { aCallback(lScanSuccessful); }));
-                            MonoSingleton<CoroutineManager>.Instance.StartCoroutine(ShowNexoChargePopup(aPowerID, aPowerLevel, lRequiredEnergy, () => { aCallback(lScanSuccessful); }));
+                            MonoSingleton<CoroutineManager>.Instance.StopCoroutine(ShowNexoChargePopup(aPowerID, aPowerLevel, lRequiredEnergy, () => { if (aCallback != null) aCallback(lScanSuccessful); }));
+                            MonoSingleton<CoroutineManager>.Instance.StartCoroutine(ShowNexoChargePopup(aPowerID, aPowerLevel, lRequiredEnergy, () => { if (aCallback != null) aCallback(lScanSuccessful); }));
                         }
                         
                         // The popup now owns the callback, and OnScanPowerSuccessfull is not

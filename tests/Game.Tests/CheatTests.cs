@@ -37,6 +37,12 @@ public class CheatTests : GameTest, IClassFixture<ServerFixture>
 		Key(KeyCode.P);
 		Assert.True(Shown<PowerCheatsPanel>().gameObject.activeSelf);
 		lPowers.ScanEnergy = 0;
+		// A fake scan without energy shows the recharge popup, whose OK closes it with no callback to answer.
+		Tap("FakeScan");
+		Assert.True(RunUntil(() => Shown<NexoChargePopup>() != null, 5f));
+		Tap("OK");
+		Assert.Null(Shown<NexoChargePopup>());
+		Assert.False(lPowers.IsPowerUnlocked(EPower.CLONING));
 		Tap("MaxEnergy");
 		Assert.Equal(lPowers.ScanEnergyMax, lPowers.ScanEnergy);
 		Tap("UnlockAllPowers");
