@@ -24,9 +24,8 @@ public class QualitySettingMaterial : MonoBehaviour
 		if (QualityManager.Instance != null)
 		{
 			QualityManager.OnQualityChange += OnQualityChanged;
+			OnQualityChanged(QualityManager.Instance.CurrentQuality, null);
 		}
-
-		OnQualityChanged(QualityManager.Instance.CurrentQuality, null);
 	}
 
 	protected virtual void OnDestroy()
