@@ -13,9 +13,8 @@ public class QualityObjectDisabler : MonoBehaviour
 		if (QualityManager.Instance != null)
 		{
 			QualityManager.OnQualityChange += OnQualityChanged;
+			OnQualityChanged(QualityManager.Instance.CurrentQuality, null);
 		}
-
-		OnQualityChanged(QualityManager.Instance.CurrentQuality, null);
 	}
 
 	protected virtual void OnDestroy()
