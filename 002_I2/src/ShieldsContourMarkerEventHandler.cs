@@ -112,8 +112,9 @@ public class ShieldsContourMarkerEventHandler : MonoBehaviour, IContourMarkerTra
 	/// aContourMarker is the marker which was lost
 	/// </summary>
 	public void OnContourMarkerLost(ContourMarker aContourMarker) {
-        // Drop the pending result so a lost marker is not retried.
-        m_PendingContourMarkerResult = null;
+        // Drop the pending result of this marker so a lost marker is not retried.
+        if (m_PendingContourMarkerResult != null && m_PendingContourMarkerResult.ContourMarker.MarkerID == aContourMarker.MarkerID)
+            m_PendingContourMarkerResult = null;
         mShieldScanner.OnShieldLost(aContourMarker.MarkerID);
         if (m_ShieldDetected > 0)
             m_ShieldDetected--;

@@ -140,6 +140,22 @@ public class ScanTests : GameTest
 		Assert.False(QRCodeHandler.IsCodeReaderActive);
 	}
 
+	[Fact]
+	public void ShieldSeenWhileARefusalIsShownIsScannedOnceItCloses()
+	{
+		StartWithFirstPowerOnly();
+		Powers.ScanEnergy = 3f;
+		OpenScanner();
+		PresentShield(PLAIN_BORDER);
+		Assert.True(RunUntil(() => NavigationTests.Shown<PlainShieldScanPopup>() != null, 5f));
+		// The scanner refuses a second shield while the popup is up, and keeps it for when it closes.
+		PresentShield(THUNDERSHOCK_BORDER);
+		ContourMarkerTrackerBehaviour.FindTracker().Lose(PLAIN_BORDER);
+		Assert.True(Program.Tap("OK"));
+		AssertPowerCollectionOpensWith(EPower.THUNDERSHOCK);
+		Assert.True(Powers.IsPowerUnlocked(EPower.THUNDERSHOCK));
+	}
+
 	// Refill rates by whole units held: 30, 45, 60, 90, 120 minutes a unit; the cap at team level 1 is 4.
 	[Theory]
 	[InlineData(0f, 15.004, 0.5f)]
