@@ -38,17 +38,17 @@ public class TutorialButtonDisabler : ButtonDisabler
 
     void Awake()
     {
+        // A null list is replaced with an empty one so Contains can be called.
+        if (TutorialStepToDisableList == null)
+        {
+            TutorialStepToDisableList = new List<ETutorialStep>();
+        }
+
+        mDisableOnAllTutorialStep = TutorialStepToDisableList.Contains(ETutorialStep.All);
+
         if ((MonoSingleton<TutorialManager>.IsInstantiated && MonoSingleton<TutorialManager>.Instance.IsTutorialActive) || MonoSingleton<TutorialManager>.Instance.HasSingleTutorialActive)
         {
             MonoSingleton<TutorialManager>.Instance.OnTutorialStepCompleted += OnTutorialStepCompleted;
-
-            // A null list is replaced with an empty one so Contains can be called.
-            if (TutorialStepToDisableList == null)
-            {
-                TutorialStepToDisableList = new List<ETutorialStep>();
-            }
-
-            mDisableOnAllTutorialStep = TutorialStepToDisableList.Contains(ETutorialStep.All);
         }
         else
         {
