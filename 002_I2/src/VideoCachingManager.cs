@@ -406,13 +406,13 @@ public class VideoCachingManager : MonoSingleton<VideoCachingManager>
         {
             if(m_CurrentRequest.State == HTTPRequestStates.Finished)
             {
-                // A Finished response that succeeded but did not finish streaming leaves the
-                // result at PROCESSING.
+                // A Finished response that failed or did not finish streaming is a download
+                // error.
                 if (httpResponse.IsSuccess && httpResponse.IsStreamingFinished)
                 {
                     m_CurrentCachingResult = EVideoCachingResult.COMPLETED;
                 }
-                else if (httpResponse.IsSuccess == false)
+                else
                 {
                     m_CurrentCachingResult = EVideoCachingResult.DOWNLOAD_ERROR;
                 }
