@@ -91,7 +91,7 @@ public class WhiparellaSOA : Whiparella
         m_FearStormArrowDamage = aProgression["Fear_Storm_Arrow"];
         m_FearStormEnergyBallDamage = aProgression["Fear_Storm_Energy_Ball"];
         m_VenomBiteExplosionDamage = aProgression["Venom_Bite_Explosion"];
-        m_VenomBitePoisonDamage    = aProgression["Venom_Bite_Explosion"];
+        m_VenomBitePoisonDamage    = aProgression["Venom_Bite_Poison"];
     }
 
     //WhipStrike--------------------------------------------------------------------------------------
