@@ -17,7 +17,7 @@ public partial class BacklashLightningPower : Power
 
     /// <summary>
     /// Recreated on each unleash. The closest-enemy query gets it so it can skip targets already
-    /// struck, and its count limits the hops to m_NbMaxEnemies.
+    /// struck, the first one included, and its count limits the enemies struck to m_NbMaxEnemies.
     /// </summary>
     private List<CharacterController> m_EnemiesAlreadyTouched;
 
@@ -58,6 +58,7 @@ public partial class BacklashLightningPower : Power
                 m_CurrentEnemyTargeting = randomEnemy;
                 StartCoroutine(OrientedChainLight(m_Character, m_CurrentEnemyTargeting));
                 Electrocute();
+                m_EnemiesAlreadyTouched.Add(m_CurrentEnemyTargeting);
                 yield return new WaitForSeconds(0.2f);
             }
 
@@ -76,8 +77,8 @@ public partial class BacklashLightningPower : Power
                     if(m_CurrentEnemyTargeting != null)
                     {
                         StartCoroutine(OrientedChainLight(m_PreviousEnemyTargeting, m_CurrentEnemyTargeting));
+                        Electrocute();
                     }
-                    Electrocute();
                     yield return new WaitForSeconds(0.2f);
                 }
             }
@@ -96,15 +97,15 @@ public partial class BacklashLightningPower : Power
 
         MonoSingleton<FXManager>.Instance.PlayFX(mTypedPowerData.m_FX_BacklashLightning_ElectricGate, aBasePosition.transform.position + Vector3.up * 20f, Vector3.forward, 1.0f, "Power", -1f, false);
         // With a 0.1 s step and 0.1 alpha per step, the bolt fades over roughly 1 s before
-        // returning to the pool.
-        StartCoroutine(m_TargetingsLightning[m_TargetingsLightning.Count - 1].FadeChainLight(0.1f, m_TargetingsLightning.Count - 1));
-
-        yield return 0;
+        // returning to the pool, and then stops following its characters.
+        TargetingLightning lLightning = m_TargetingsLightning[m_TargetingsLightning.Count - 1];
+        yield return StartCoroutine(lLightning.FadeChainLight(0.1f, m_TargetingsLightning.Count - 1));
+        m_TargetingsLightning.Remove(lLightning);
     }
 
     /// <summary>
-    /// m_PreviousEnemyTargeting moves only when the current target is non-null. On a null target,
-    /// the electrode and hit go to the last enemy struck.
+    /// Called only with a current target, which becomes m_PreviousEnemyTargeting and takes the
+    /// electrode and hit.
     /// </summary>
     private void Electrocute()
     {
