@@ -253,8 +253,8 @@ public class CombatLoader
                 }
                 
                 
-                //ONDEATH
-                if (wave.NextWaveCondition == ENextWaveCondition.KILL_ALL_ENEMIES)
+                //ONDEATH, or the last wave of the last zone processed
+                if (wave.NextWaveCondition == ENextWaveCondition.KILL_ALL_ENEMIES || (i == 0 && j == combatZoneConfig.m_EnemyWaveList.Count - 1))
                 {
                     foreach (KeyValuePair<EEnemy, int> pair in toPreloadByEnemyThisWave)
                     {
