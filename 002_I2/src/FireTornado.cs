@@ -223,8 +223,8 @@ public class FireTornado : UnityBehaviour, IPoolableObject
     }
 
     /// <summary>
-    /// Unsubscribes every handler and empties both lists, so a reused instance starts with no stale
-    /// enemies, and counts as inside the arena, so that re-entry doesn't subscribe the handlers again.
+    /// Unsubscribes every handler, empties both lists and drops the target, so a reused instance
+    /// starts with no stale enemies, and counts as inside the arena, so that re-entry doesn't subscribe the handlers again.
     /// </summary>
     public void OnEnterPool()
     {
@@ -234,6 +234,7 @@ public class FireTornado : UnityBehaviour, IPoolableObject
         m_CollisionSampler.OnCollisionEnd -= OnReleaseEnemy;
         m_SpinningEnemyList.Clear();
         m_NotSpinningEnemyList.Clear();
+        m_NextTarget = null;
         m_IsOutOfArena = false;
     }
 
