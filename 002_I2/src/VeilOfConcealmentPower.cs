@@ -102,7 +102,8 @@ public class VeilOfConcealmentPower : Power
 
         GameAudioManager.Instance.Play3DSoundWithParent(STRIKE_SOUND, a_HitableObject.transform);
         mCaster.OnHitEnemy -= OnAttack;
-        m_BonusDamage.EndEffect();
+        if (m_BonusDamage != null)
+            m_BonusDamage.EndEffect();
         m_IsAttackFinished = true;
 
         // end confused state
@@ -133,7 +134,8 @@ public class VeilOfConcealmentPower : Power
         // Skipped when a hit already ended the buff, so EndEffect runs only once on this path.
         if (!m_IsAttackFinished)
         {
-            m_BonusDamage.EndEffect();
+            if (m_BonusDamage != null)
+                m_BonusDamage.EndEffect();
             m_IsAttackFinished = true;
         }
 
